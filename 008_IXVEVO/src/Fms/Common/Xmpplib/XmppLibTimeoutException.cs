@@ -1,0 +1,54 @@
+namespace IXVEVO.Fms.Common.Xmpplib
+{
+    using System;
+#if !WINDOWS_PHONE71 && !WINDOWS_PHONE8
+    using System.Runtime.Serialization;
+#endif
+    using System.Diagnostics.CodeAnalysis;
+
+    /// <summary>
+    /// The exception that is thrown when the execution of an action exceeds the caller-specified timeout.
+    /// </summary>
+    [Serializable]
+    [SuppressMessage("Microsoft.Naming", "CA1702:CompoundWordsShouldBeCasedCorrectly", MessageId = "XmppLib")]
+    public class XmppLibTimeoutException : XmppLibException
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="XmppLibTimeoutException"/> class.
+        /// </summary>
+        public XmppLibTimeoutException()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="XmppLibTimeoutException"/> class with a given error message.
+        /// </summary>
+        /// <param name="message">The message to indicate the cause of the exception.</param>
+        public XmppLibTimeoutException(string message)
+            : base(message)
+        {
+        }
+
+#if !WINDOWS_PHONE71 && !WINDOWS_PHONE8
+        /// <summary>
+        /// Initializes a new instance of the <see cref="XmppLibTimeoutException"/> class.
+        /// </summary>
+        /// <param name="info">The serialization info.</param>
+        /// <param name="context">The stream context.</param>
+        protected XmppLibTimeoutException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+#endif
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="XmppLibTimeoutException"/> class with a given error message and a reference to the exception that is the cause of this exception.
+        /// </summary>
+        /// <param name="message">The message that indicates the reason this exception was thrown.</param>
+        /// <param name="innerException">The exception that is the cause of the current exception, or a null reference (Nothing in Visual Basic) if no inner exception is specified.</param>
+        public XmppLibTimeoutException(string message, Exception innerException)
+            : base(message, innerException)        
+        {   
+        }
+    }
+}

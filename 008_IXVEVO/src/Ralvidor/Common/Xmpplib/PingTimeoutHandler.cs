@@ -1,0 +1,7 @@
+namespace IXVEVO.Ralvidor.Common.Xmpplib
+{
+    /// <summary>
+    /// Takes no arguments, so handlers learn only that a ping timed out.
+    /// </summary>
+    public delegate void PingTimeoutHandler();
+}

@@ -1,0 +1,11 @@
+namespace IXVEVO.Ralvidor.Common.Xmpplib
+{
+    public enum PresenceState
+    {
+        /// <summary>
+        /// Offline is the first member and so the enum's default value.
+        /// </summary>
+        Offline,
+        Online
+    }
+}

@@ -1,0 +1,4 @@
+namespace IXVEVO.Ralvidor.Common.Xmpplib
+{
+    public delegate void ReconnectHandler();
+}

@@ -1,0 +1,58 @@
+namespace IXVEVO.Fms.Common.Plugins
+{
+    /// <summary>
+    /// Enumerated values for results at the config item level
+    /// </summary>
+    public enum ConfigItemResultStatus
+    {
+        /// <summary>
+        /// Pending 
+        /// </summary>
+        Pending = 0,
+
+        /// <summary>
+        /// PendingRetry
+        /// </summary>
+        PendingRetry = 1,
+
+        /// <summary>
+        /// InProgress
+        /// </summary>
+        InProgress = 2,
+
+        /// <summary>
+        /// Success
+        /// </summary>
+        Success = 3,
+
+        /// <summary>
+        /// NotSupported
+        /// </summary>
+        NotSupported = 4,
+
+        /// <summary>
+        /// Failed
+        /// </summary>
+        Failed = 5,
+
+        /// <summary>
+        /// AttemptingCancel
+        /// </summary>
+        AttemptingCancel = 6,
+
+        /// <summary>
+        /// Canceled
+        /// </summary>
+        Canceled = 7,
+
+        /// <summary>
+        /// Unknown
+        /// </summary>
+        Unknown = 8,
+
+        /// <summary>
+        ///  This indicates that the item couldn't be found and therefore was not processed.
+        /// </summary>
+        ItemNotFound = 9
+    }
+}

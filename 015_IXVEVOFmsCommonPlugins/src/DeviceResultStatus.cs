@@ -1,0 +1,53 @@
+namespace IXVEVO.Fms.Common.Plugins
+{
+    /// <summary>
+    /// Obsolete. Please Use ConfigItemResultStatus
+    /// </summary>
+    public enum DeviceResultStatus
+    {
+        /// <summary>
+        /// Pending
+        /// </summary>
+        Pending = 0,
+
+        /// <summary>
+        /// InProgress
+        /// </summary>
+        InProgress = 1,
+
+        /// <summary>
+        /// PendingRetry
+        /// </summary>
+        PendingRetry = 2,
+
+        /// <summary>
+        /// AttemptingCancel
+        /// </summary>
+        AttemptingCancel = 3,
+
+        /// <summary>
+        /// Success
+        /// </summary>
+        Success = 4,
+
+        /// <summary>
+        /// PartialSupport
+        /// </summary>
+        PartialSupport = 5,
+
+        /// <summary>
+        /// Failed
+        /// </summary>
+        Failed = 6,
+
+        /// <summary>
+        /// Canceled
+        /// </summary>
+        Canceled = 7,
+
+        /// <summary>
+        /// NotSupported
+        /// </summary>
+        NotSupported = 8,
+    }
+}

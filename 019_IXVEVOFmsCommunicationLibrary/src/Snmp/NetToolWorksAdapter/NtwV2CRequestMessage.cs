@@ -1,0 +1,27 @@
+using System;
+using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter;
+using NetToolWorks.Snmp;
+
+namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
+{
+    /// <summary>
+    /// Version 2c request that can be encoded but not executed directly.
+    /// </summary>
+    internal class NtwV2CRequestMessage : V2CRequestMessage
+    {
+        public override V1V2CResponseMessage Execute()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Encoding goes through CreateRequestPdu, so an unsupported Operation throws before
+        /// anything is encoded.
+        /// </summary>
+        public override byte[] ToBytes()
+        {
+            var message = new SnmpVersion2C {Community = Community, PDU = NtwV1V2CPduFactory.CreateRequestPdu(this)};
+            return message.Encode();
+        }
+    }
+}

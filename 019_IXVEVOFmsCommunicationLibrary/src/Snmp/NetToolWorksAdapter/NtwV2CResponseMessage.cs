@@ -1,0 +1,22 @@
+using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter;
+using NetToolWorks.Snmp;
+
+namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
+{
+    /// <summary>
+    /// Encodes a version 2c response, carrying over the message's error index and status.
+    /// </summary>
+    internal class NtwV2CResponseMessage : V2CResponseMessage
+    {
+        /// <summary>
+        /// Message.Error must be set and its Status present in the mapping, otherwise
+        /// CreateResponsePdu throws.
+        /// </summary>
+        public override byte[] ToBytes()
+        {
+            var message = new SnmpVersion2C { Community = Community, PDU = NtwV1V2CPduFactory.CreateResponsePdu(this) };
+            return message.Encode();
+        }
+
+    }
+}

@@ -1,0 +1,23 @@
+namespace IXVEVO.Fms.CommunicationLibrary {
+    /// <summary>
+    /// Mirrors the variable types handled by NtwSnmpTypeConverter, including the v2 exception
+    /// values.
+    /// </summary>
+    public enum SnmpOidType {
+            Counter32,
+            Counter64,
+            EndOfMibViewException,
+            Gauge32,
+            IPAddress,
+            Integer,
+            Nsap,
+            NoSuchInstanceException,
+            NoSuchObjectException,
+            Null,
+            ObjectIdentifier,
+            OctetString,
+            Opaque,
+            TimeTicks,
+            UnsignedInteger
+        }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.Fms.CommunicationLibrary {
+    /// <summary>
+    /// SNMPv3 authentication hash choices.
+    /// </summary>
+    public enum SnmpV3AuthenticationAlgorithm { SHA, MD5 }
+}

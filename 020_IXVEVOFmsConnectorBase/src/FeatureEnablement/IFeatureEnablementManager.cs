@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace IXVEVO.Fms.Connector.Base.FeatureEnablement
+{
+    /// <summary>
+    /// Features are looked up by name.
+    /// </summary>
+    public interface IFeatureEnablementManager
+    {
+        bool IsEnabled(string featureName);
+
+        IEnumerable<FeatureSetting> Features { get; }
+    }
+}

@@ -1,0 +1,6 @@
+using System.Web.Http;
+
+namespace IXVEVO.Fms.Connector.Base.Web.External
+{
+    public abstract class BaseExternalController : ApiController { }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Ext.Web
+{
+    public class DeviceListUriInfo
+    {
+        public bool IsDeviceListUriEnabled { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using IXVEVO.Fms.Connector.Monitor.Web;
+using Microsoft.Practices.Unity;
+
+namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions
+{
+
+    public class ConnectorRestartContainerExtension : UnityContainerExtension
+    {
+
+        protected override void Initialize()
+        {
+            this.Container.RegisterType<IServiceControllerWrapper, ServiceControllerWrapper>();
+        }
+
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace IXVEVO.Fms.Connector.Monitor.Upgrade
+{
+    public class MonitorTaskServiceFactory : IMonitorTaskServiceFactory
+    {
+        public IMonitorTaskService Create()
+        {
+            return new MonitorTaskService();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace IXVEVO.Fms.Proxy.Common
+{
+    /// <summary>
+    /// Creates an IDirectoryInfo for a path, so tests can supply their own directories.
+    /// </summary>
+    public interface IDirectoryInfoFactory
+    {
+        IDirectoryInfo Create(string path);
+    }
+}

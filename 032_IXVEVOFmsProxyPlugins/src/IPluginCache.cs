@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Proxy.Plugins
+{
+    public interface IPluginCache
+    {
+        bool Verify();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Proxy.Plugins
+{
+    public interface IPluginInfoFactory
+    {
+        IPluginInfo Create(string command, string version, string pluginAssembly, string path);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Net.Sockets;
+
+namespace IXVEVO.Fms.Proxy.Snmp
+{
+  /// <summary>
+  /// Host plus the address family to use when reaching it.
+  /// </summary>
+  public class DeviceAddress
+  {
+    public string HostAddress { get; set; }
+
+    public AddressFamily AddressFamily { get; set; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Proxy.Snmp
+{
+    public interface ISnmpClientFactory
+    {
+        ISnmp Create();
+    }
+}

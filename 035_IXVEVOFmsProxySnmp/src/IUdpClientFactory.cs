@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Proxy.Snmp
+{
+    public interface IUdpClientFactory
+    {
+        IUdpClient CreateUdpClient();
+    }
+}

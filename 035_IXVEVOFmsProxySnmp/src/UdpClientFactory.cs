@@ -1,0 +1,10 @@
+namespace IXVEVO.Fms.Proxy.Snmp
+{
+    public class UdpClientFactory : IUdpClientFactory
+    {
+        public IUdpClient CreateUdpClient()
+        {
+            return new UdpClientWrapper();
+        }
+    }
+}
