@@ -1,5 +1,5 @@
 using IXVEVO.Fms.Common.Utility;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity.Extension;
 using System;
 using System.Collections.Generic;
 

@@ -6,6 +6,7 @@ namespace IXVEVO.Fms.Connector.Base {
     using System.Linq;
     using Common.Diagnostic;
     using FeatureEnablement;
+    using Common.Utility.FeatureEnablement;
 
     /// <summary>
     /// Stores and retrieves FeatureEnablement data for the Connector.

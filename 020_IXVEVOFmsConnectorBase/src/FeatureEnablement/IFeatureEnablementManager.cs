@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IXVEVO.Fms.Common.Utility.FeatureEnablement;
 
 namespace IXVEVO.Fms.Connector.Base.FeatureEnablement
 {

@@ -1,4 +1,4 @@
-namespace IXVEVO.Fms.Connector.Base.FeatureEnablement
+namespace IXVEVO.Fms.Common.Utility.FeatureEnablement
 {
     using LiteDB;
 
