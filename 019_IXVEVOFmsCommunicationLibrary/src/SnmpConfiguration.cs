@@ -1,4 +1,5 @@
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.CommunicationLibrary.Snmp;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary
 {

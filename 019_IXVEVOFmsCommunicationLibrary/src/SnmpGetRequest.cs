@@ -1,3 +1,5 @@
+using IXVEVO.Fms.CommunicationLibrary.Snmp;
+
 namespace IXVEVO.Fms.CommunicationLibrary {
     /// <summary>
     /// One OID to read, with the value type the caller expects for it.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IXVEVO.Fms.CommunicationLibrary.Snmp;
 
 namespace IXVEVO.Fms.CommunicationLibrary
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary
 {

@@ -1,5 +1,6 @@
 using System;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.CommunicationLibrary.Snmp;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary {
 

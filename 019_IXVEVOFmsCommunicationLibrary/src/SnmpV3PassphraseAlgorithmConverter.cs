@@ -1,3 +1,4 @@
+using IXVEVO.Fms.CommunicationLibrary.Snmp;
 using NetToolWorks.Snmp;
 
 namespace IXVEVO.Fms.CommunicationLibrary

@@ -3,7 +3,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
     using System;
     using System.Collections.Generic;
 
-    using IXVEVO.Fms.CommunicationLibrary.Utility;
+    using IXVEVO.Fms.Common.Utility;
 
     /// <summary>
     /// Facade that checks its arguments and then passes each query on unchanged to an inner client.

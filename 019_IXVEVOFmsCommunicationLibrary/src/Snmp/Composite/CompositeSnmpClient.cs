@@ -6,7 +6,8 @@ using System.Net.Sockets;
 using IXVEVO.Fms.CommunicationLibrary.Icmp;
 using IXVEVO.Fms.CommunicationLibrary.Snmp;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
 {

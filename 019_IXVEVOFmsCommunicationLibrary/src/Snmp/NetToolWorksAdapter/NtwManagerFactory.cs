@@ -3,7 +3,8 @@ using System.Net;
 using System.Net.Sockets;
 using NetToolWorks.Snmp;
 using NetToolWorks.Snmp.Management;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
 {

@@ -1,7 +1,7 @@
 using System;
 using NetToolWorks.Snmp;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter.Variables;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
 {

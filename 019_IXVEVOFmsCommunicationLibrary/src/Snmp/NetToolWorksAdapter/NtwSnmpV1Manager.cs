@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter.Variables;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
 using NetToolWorks.Snmp;
 using NetToolWorks.Snmp.Management;
 
@@ -29,7 +30,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         /// Gets the version of this Snmp protocol manager.
         /// </summary>
         /// <value>The version of this Snmp protocol manager.</value>
-        public SnmpVersion VersionType
+        public override SnmpVersion VersionType
         {
             get { return SnmpVersion.Version1; }
         }
@@ -37,7 +38,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         /// <summary>
         /// Releases the underlying Snmp manager.
         /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);
@@ -50,7 +51,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         /// <param name="objectIdentifiers"> The OID list.</param>
         /// <param name="timeout"> The timeout.</param>
         /// <returns>The results of the Snmp Get as <c>ISnmpVariable</c> instances.</returns>
-        public IEnumerable<ISnmpVariable> SnmpGet(DeviceAddress device, IEnumerable<string> objectIdentifiers, int timeout)
+        public override IEnumerable<ISnmpVariable> SnmpGet(DeviceAddress device, IEnumerable<string> objectIdentifiers, int timeout)
         {
             // Issues one Get per OID, in order, and returns results in that same order. A timeout
             // or other failure on any OID throws and discards the results gathered so far.
@@ -121,7 +122,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         /// <param name="objectIdentifier"> The OID.</param>
         /// <param name="timeout"> The timeout.</param>
         /// <returns>The result of the Snmp Get as a <c>SnmpVariable</c>.</returns>
-        public ISnmpVariable SnmpGetNext(DeviceAddress device, string objectIdentifier, int timeout)
+        public override ISnmpVariable SnmpGetNext(DeviceAddress device, string objectIdentifier, int timeout)
         {
             // GetNext returns the first variable after the given OID, so its identifier usually
             // differs from the request and is not compared.

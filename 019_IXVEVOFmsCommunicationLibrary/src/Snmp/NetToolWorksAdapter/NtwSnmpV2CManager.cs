@@ -5,7 +5,8 @@ using System.Net.Sockets;
 using NetToolWorks.Snmp;
 using NetToolWorks.Snmp.Management;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter.Variables;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
 {
@@ -135,7 +136,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
                 var errorPdu = e.SnmpMessage.PDU as ResponsePdu;
                 if (errorPdu != null)
                 {
-                    if (errorPdu.ErrorStatus == SnmpErrorStatus.tooBig)
+                    if (errorPdu.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.tooBig)
                     {
                         Tracer.InfoMsg("Snmp tooBig error");
                         var exception = new SnmpTooBigErrorException(e.Message);
@@ -144,7 +145,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
                         exception.AttemptedGetOidCount = objectIdentifiers.Count();
                         throw exception;
                     }
-                    if (errorPdu.ErrorStatus == SnmpErrorStatus.noSuchName)
+                    if (errorPdu.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.noSuchName)
                     {
                         Tracer.InfoMsg("Snmp noSuchName error");
                         throw new SnmpNoSuchNameException(e.Message);

@@ -4,7 +4,8 @@ using System.Linq;
 using System.Net.Sockets;
 using NetToolWorks.Snmp;
 using NetToolWorks.Snmp.Management;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
 using PDU = NetToolWorks.Snmp.PduBase;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
@@ -173,7 +174,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
                 {
                     return false;
                 }
-                if (errorPdu.ErrorStatus == SnmpErrorStatus.authorizationError)
+                if (errorPdu.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.authorizationError)
                 {
                     return true;
                 }
@@ -214,7 +215,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
                 var reportPdu = exception.SnmpMessage.PDU as ReportPdu;
                 // A Report PDU with a non-noError status is not classed as an unknown-user
                 // rejection.
-                if (reportPdu != null && reportPdu.ErrorStatus == SnmpErrorStatus.noError)
+                if (reportPdu != null && reportPdu.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.noError)
                 {
                     foreach (SnmpVariable variable in reportPdu.Variables)
                     {
@@ -238,7 +239,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
             if (exception.SnmpMessage.PDU.Type == PDU.SnmpPduType.Report)
             {
                 var reportPdu = exception.SnmpMessage.PDU as ReportPdu;
-                if (reportPdu != null && reportPdu.ErrorStatus == SnmpErrorStatus.noError)
+                if (reportPdu != null && reportPdu.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.noError)
                 {
                     foreach (SnmpVariable variable in reportPdu.Variables)
                     {
