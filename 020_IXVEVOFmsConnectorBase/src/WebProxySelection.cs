@@ -20,5 +20,7 @@ namespace IXVEVO.Fms.Connector.Base
         /// Use autoconfig json file web proxy
         /// </summary>
         UseAutoConfigScript = 2,
+
+        IsDirect = 3,
     }
 }

@@ -186,7 +186,8 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorRestart
             // The monitor listens on the loopback address at its configured port.
             var monitorRestartResponse = await this.monitorHttpClient.Post(
                 new Uri(string.Format("http://127.0.0.1:{0}/InternalApi/ConnectorRestart", this.cloudProxyData.MonitorPort)),
-                null);
+                null,
+                CancellationToken.None);
 
             // EnsureSuccessStatusCode throws on a non-success status, which reaches HandleAsync as
             // ConnectorRestartNotStarted; a null response logs false but still counts as

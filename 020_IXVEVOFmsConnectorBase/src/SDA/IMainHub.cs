@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 
-using IXVEVO.Fms.Common.Api.Proxy.Sdm;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Connector.Base.SDA.Models;
 

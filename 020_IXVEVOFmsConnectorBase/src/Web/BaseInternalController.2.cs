@@ -9,7 +9,7 @@ namespace IXVEVO.Fms.Connector.Base.Web
     /// Base Controller for private facing <see cref="ApiController"/>s.
     /// </summary>
     [RequireApiKey]
-    public class BaseInternalController : ApiController
+    public partial class BaseInternalController : ApiController
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="BaseInternalController"/> class.

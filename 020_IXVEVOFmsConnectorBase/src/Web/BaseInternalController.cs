@@ -6,10 +6,8 @@ namespace IXVEVO.Fms.Connector.Base.Web
     /// <summary>
     /// The shared base class for the connector's internal API controllers.
     /// </summary>
-    public abstract class BaseInternalController : ApiController
+    public abstract partial class BaseInternalController : ApiController
     {
-        protected BaseInternalController()
-        {
-        }
+        // The constructor is in BaseInternalController.2.cs.
     }
 }

@@ -6,6 +6,7 @@ using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Base.SDA;
 using Microsoft.AspNet.SignalR;
+using Microsoft.AspNet.SignalR.Hubs;
 using Microsoft.Owin.Hosting;
 using Owin;
 
@@ -57,7 +58,7 @@ namespace IXVEVO.Fms.Connector.Base.Web.External
             Status = ConnectorModuleStatus.Starting;
             try
             {
-                app = WebApp.Start(this.CreateStartOptions(), this.OnStartup);
+                app = Microsoft.Owin.Hosting.WebApp.Start(this.CreateStartOptions(), this.OnStartup);
                 Status = ConnectorModuleStatus.Running;
             }
             catch (Exception e)

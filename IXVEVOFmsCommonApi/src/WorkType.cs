@@ -1,0 +1,55 @@
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    /// <summary>
+    /// The kinds of work the cloud hands a connector and the kinds of result it posts back.
+    /// </summary>
+    public enum WorkType
+    {
+        NoOp,
+        AssessAndRemediate,
+        CancelDiscovery,
+        CertificateResult,
+        CheckDns,
+        CleanTaskScheduler,
+        ConnectorRestart,
+        ConnectorUpgradeV2,
+        UpgradeConnectorV2,
+        CredentialsSync,
+        DDMDeleteDevices,
+        Device,
+        DeviceCacheMissingDevice,
+        DeviceCredentials,
+        DeviceFirmwareUpgrade,
+        DeviceListChanged,
+        DeviceListUpdate,
+        DeviceMsgException,
+        DevicePolling,
+        DeviceRestart,
+        DeviceRetrieveInformation,
+        DeviceServerLog,
+        Discovery,
+        EapLogMessage,
+        FirmwareUpgrade,
+        ImportDeviceResolutionResponse,
+        Internal,
+        InvalidDeviceNotification,
+        Inventory,
+        LogEvents,
+        LogMessageRequest,
+        MVDevicePolling,
+        MgmtDeviceCache,
+        Polling,
+        RemoteEws,
+        ResolverDiscover,
+        ResolverHostNameDiscover,
+        RetrieveConnectorSettings,
+        RetrieveLogFiles,
+        ServerLogMessage,
+        ServerLogMessageResponse,
+        ServerLogRequestMessage,
+        ServiceLogMessage,
+        ServiceObject,
+        Settings,
+        UpdateConnectorSettings
+    }
+}

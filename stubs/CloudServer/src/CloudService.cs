@@ -1,0 +1,331 @@
+// Stand-in for the cloud service that the Connector registers with (a plain program, not the real service).
+// It answers the routes the Connector calls on 127.0.0.1: registration with the one registration key it was
+// started with (issuing the connector's authentication and API keys), the connector settings, the connector
+// information updates and the posted work results; every other call authenticates the connector with the key
+// it was issued. It keeps each request it gets (method, path, body) so that a run can be read.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace CloudServer
+{
+    public sealed class CloudService : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string registrationKey;
+        private readonly string journalFile;
+        private readonly List<ReceivedRequest> received = new List<ReceivedRequest>();
+        private readonly Dictionary<string, Registration> registrations = new Dictionary<string, Registration>(StringComparer.OrdinalIgnoreCase);
+        private Thread thread;
+        private int nextConnectorId = 1000;
+
+        public CloudService(int port, string registrationKey, string journalFile)
+        {
+            this.registrationKey = registrationKey;
+            this.journalFile = journalFile;
+            BaseAddress = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(BaseAddress);
+        }
+
+        public string BaseAddress { get; }
+
+        /// <summary>
+        /// The requests received so far, oldest first.
+        /// </summary>
+        public IList<ReceivedRequest> Received
+        {
+            get
+            {
+                lock (received)
+                {
+                    return received.ToArray();
+                }
+            }
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            thread = new Thread(Serve) { IsBackground = true, Name = "CloudServer" };
+            thread.Start();
+        }
+
+        public void Dispose()
+        {
+            if (listener.IsListening)
+            {
+                listener.Stop();
+            }
+
+            listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var record = new ReceivedRequest
+            {
+                Method = request.HttpMethod,
+                Path = request.Url.AbsolutePath,
+                Body = ReadBody(request)
+            };
+
+            int status;
+            object answer = null;
+            try
+            {
+                record.ConnectorGuid = Authenticate(request);
+                status = Route(record, out answer);
+            }
+            catch (Exception ex)
+            {
+                status = 400;
+                answer = new { Message = ex.Message };
+            }
+
+            record.Status = status;
+            Keep(record);
+
+            var response = context.Response;
+            response.StatusCode = status;
+            if (answer != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
+                response.ContentType = "application/json; charset=utf-8";
+                response.ContentLength64 = bytes.Length;
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+
+            response.Close();
+        }
+
+        private int Route(ReceivedRequest record, out object answer)
+        {
+            answer = null;
+            string route = record.Method + " " + record.Path.TrimEnd('/');
+
+            if (route == "GET ")
+            {
+                return 200;
+            }
+
+            if (route.Equals("POST /ProxyAPI/Proxies", StringComparison.OrdinalIgnoreCase))
+            {
+                return Register(JObject.Parse(record.Body), out answer);
+            }
+
+            Registration registration;
+            lock (registrations)
+            {
+                if (record.ConnectorGuid == null || !registrations.TryGetValue(record.ConnectorGuid, out registration))
+                {
+                    return 401;
+                }
+            }
+
+            switch (route.ToUpperInvariant())
+            {
+                case "GET /PROXYAPI/SETTINGS/CONNECTORCONFIG":
+                    answer = registration.Settings;
+                    return 200;
+                case "PUT /PROXYAPI/SETTINGS/UPDATECONNECTORCONFIG":
+                    JObject.Parse(record.Body);
+                    return 200;
+                case "PUT /PROXYAPI/PROXIES/CLOUDPROXYINFORMATION":
+                    JObject.Parse(record.Body);
+                    return 204;
+                case "POST /PROXYAPI/WORK":
+                    JArray.Parse(record.Body);
+                    return 204;
+                case "GET /PROXYAPI/CONNECTORUPGRADEVERSIONS":
+                    answer = new { Results = new object[0] };
+                    return 200;
+                default:
+                    return 404;
+            }
+        }
+
+        /// <summary>
+        /// Accepts the identification only with the registration key this service was started with,
+        /// and issues the connector a new authentication key and API key (a repeated registration
+        /// replaces them).
+        /// </summary>
+        private int Register(JObject identification, out object answer)
+        {
+            answer = null;
+            var key = (string)identification["RegistrationKey"];
+            var connectorGuid = (string)identification["CloudProxyID"];
+            Guid parsed;
+            if (!string.Equals(key, registrationKey, StringComparison.OrdinalIgnoreCase) || !Guid.TryParse(connectorGuid, out parsed))
+            {
+                return 400;
+            }
+
+            var registration = new Registration
+            {
+                AuthenticationKey = RandomBytes(32),
+                ProxyApiKey = Convert.ToBase64String(RandomBytes(24)),
+                Settings = DefaultSettings((nextConnectorId++).ToString())
+            };
+            lock (registrations)
+            {
+                registrations[connectorGuid] = registration;
+            }
+
+            answer = new
+            {
+                CloudProxyID = connectorGuid,
+                AuthenticationKey = registration.AuthenticationKey,
+                ProxyApiKey = registration.ProxyApiKey
+            };
+            return 201;
+        }
+
+        /// <summary>
+        /// Reads HTTP Basic credentials "connectorGuid:base64(authenticationKey)" and gives the
+        /// connector GUID when they match a registration, else null.
+        /// </summary>
+        private string Authenticate(HttpListenerRequest request)
+        {
+            var header = request.Headers["Authorization"];
+            if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+
+            var credentials = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2);
+            Registration registration;
+            lock (registrations)
+            {
+                if (credentials.Length == 2
+                    && registrations.TryGetValue(credentials[0], out registration)
+                    && credentials[1] == Convert.ToBase64String(registration.AuthenticationKey))
+                {
+                    return credentials[0];
+                }
+            }
+
+            return null;
+        }
+
+        private static JObject DefaultSettings(string connectorId)
+        {
+            return JObject.FromObject(new
+            {
+                AskForWorkInterval = "1",
+                PostWorkResultInterval = "1",
+                SnmpTimeout = "4000",
+                SnmpRetry = "2",
+                ConnectorId = connectorId,
+                DiscoveryRouterHops = "4",
+                MVDeviceOids = new object[0],
+                DiscoveryUseAD = false,
+                DiscoveryResultsCount = "100",
+                EnableDeviceAnnouncement = false,
+                DnsPreferred = false,
+                SdaFlag = false,
+                EnableTestCert = false,
+                ExtendedFmxFlag = false,
+                RemoteEWSCSRFProtectionFlag = true,
+                JamServicesUri = "http://127.0.0.1/"
+            });
+        }
+
+        private static string ReadBody(HttpListenerRequest request)
+        {
+            if (!request.HasEntityBody)
+            {
+                return null;
+            }
+
+            Stream body = request.InputStream;
+            if (string.Equals(request.Headers["Content-Encoding"], "gzip", StringComparison.OrdinalIgnoreCase))
+            {
+                body = new GZipStream(body, CompressionMode.Decompress);
+            }
+
+            using (var reader = new StreamReader(body, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        private void Keep(ReceivedRequest record)
+        {
+            lock (received)
+            {
+                received.Add(record);
+            }
+
+            var line = string.Format("{0:O} {1} {2} -> {3} {4}", DateTime.UtcNow, record.Method, record.Path, record.Status, record.Body);
+            Console.WriteLine(line);
+            if (journalFile != null)
+            {
+                lock (received)
+                {
+                    File.AppendAllText(journalFile, line + Environment.NewLine);
+                }
+            }
+        }
+
+        private static byte[] RandomBytes(int count)
+        {
+            var bytes = new byte[count];
+            using (var random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(bytes);
+            }
+
+            return bytes;
+        }
+
+        private sealed class Registration
+        {
+            public byte[] AuthenticationKey;
+            public string ProxyApiKey;
+            public JObject Settings;
+        }
+    }
+
+    /// <summary>
+    /// One request the service received, with the connector it authenticated as (null if none)
+    /// and the status it answered.
+    /// </summary>
+    public sealed class ReceivedRequest
+    {
+        public string Method { get; set; }
+
+        public string Path { get; set; }
+
+        public string Body { get; set; }
+
+        public string ConnectorGuid { get; set; }
+
+        public int Status { get; set; }
+    }
+}
