@@ -1,0 +1,13 @@
+using System;
+using IXVEVO.Fms.Common.Http;
+
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    /// <summary>
+    /// Sends a plug-in's progress or result to the plug-ins update URI of its work.
+    /// </summary>
+    public interface IPostPluginsResults
+    {
+        IHttpWebResponseWrapper PutPluginsUpdateInfo(Uri uri, PluginsUpdateInfo pluginsUpdateInfo);
+    }
+}
