@@ -169,7 +169,7 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
                 NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(SendRegistrationStatusToClient);
                 // The filter passes only payloads tagged RegistrationStatus. All other
                 // StringValuePayload events never reach the handler.
-                predicateForShowRegistrationStatus += (StringValuePayload i) => (i.StringPayloadEnum == StringValuePayloadEnum.RegistrationStatus);
+                predicateForShowRegistrationStatus += (StringValuePayload i) => (i.StringPayloadEnum == StringValuePayloadEnum.RegistrationStatusForClient);
                 // The handler runs on a background thread, not the publisher's. Passing false
                 // makes the subscription a weak reference; the static singleton field keeps the
                 // target alive.
@@ -179,7 +179,7 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::CommunicationManager:CommunicationManager(): Subscribe for SendRegistrationStatusToClient");
                 NotificationManager.NotificationManagerInstance.Unsubscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient);
                 // The filter passes only payloads tagged JAMRegistrationStatus.
-                predicateForShowJAMRegistrationStatus += (JAMRegistrationStatusPayload i) => (i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.JAMRegistrationStatus);
+                predicateForShowJAMRegistrationStatus += (JAMRegistrationStatusPayload i) => (i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM);
                 NotificationManager.NotificationManagerInstance.Subscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient, ThreadOption.BackgroundThread, false, predicateForShowJAMRegistrationStatus);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::CommunicationManager:CommunicationManager(): Subscribed for SendRegistrationStatusToClient");
 

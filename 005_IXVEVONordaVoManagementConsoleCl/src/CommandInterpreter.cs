@@ -38,12 +38,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(SendCommandForUserAction);
                 // Runs on a background thread and only for ProcessPendingUserActionCommand
                 // payloads; the false argument means the subscriber is held by a strong reference.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(SendCommandForUserAction, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.ProcessPendingUserActionCommand));
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(SendCommandForUserAction, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandInQueueToUser));
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(RunCommand);
                 // Same pattern as above, filtered to ProcessSystemManagementResponse payloads so
                 // the two handlers never receive each other's notifications.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(RunCommand, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.ProcessSystemManagementResponse));
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(RunCommand, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandElementToProcess));
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.InfoTrace, "End::CommandInterpreter:CommandInterpreter");
             }
@@ -116,7 +116,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 UpdateCommandStatusPayload commandStatusPayload = new UpdateCommandStatusPayload();
                 commandStatusPayload.Guid = commandGuid;
-                commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Failed;
+                commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                 commandStatusPayload.Message = "Command not found in library.";
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish(commandStatusPayload);
@@ -135,7 +135,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                     UpdateCommandStatusPayload commandStatusPayload = new UpdateCommandStatusPayload();
                     commandStatusPayload.Guid = commandGuid;
-                    commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Failed;
+                    commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                     commandStatusPayload.Message = exceptionMessage;
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish(commandStatusPayload);
@@ -170,7 +170,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 UpdateCommandStatusPayload commandStatusPayload = new UpdateCommandStatusPayload();
                 commandStatusPayload.Guid = commandGuid;
-                commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Failed;
+                commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                 commandStatusPayload.Message = "Command not found in library.";
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish(commandStatusPayload);

@@ -108,7 +108,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(this.AddQueueElement);
 
                 // Subscribe to the commands
-                NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(this.AddQueueElement, ThreadOption.BackgroundThread, false, payload => payload.StringPayloadEnum == StringValuePayloadEnum.XmlCommandsFromServer);
+                NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(this.AddQueueElement, ThreadOption.BackgroundThread, false, payload => payload.StringPayloadEnum == StringValuePayloadEnum.NotifyToCommandInterpreter);
 
                 // Unsubscribe existing subscription
                 NotificationManager.NotificationManagerInstance.Unsubscribe<UpdateCommandStatusPayload>(this.UpdateCommandStatusQueue);
@@ -273,7 +273,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 commandXml = InterpreterUtility.InterpreterUtilityInstance.GetXmlWithUniqueElement(xmlDocCommandQueue, guid);
 
                 StringValuePayload stringValuePayLoad = new StringValuePayload();
-                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlBack;
+                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandStatusToServer;
                 stringValuePayLoad.StringValue = commandXml.ToString().Trim().Replace("\r\n", string.Empty);
                 NotificationManager.NotificationManagerInstance.Publish(stringValuePayLoad);
 
@@ -330,7 +330,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     }
 
                     BalloonNotificationPayload bNotification = new BalloonNotificationPayload();
-                    bNotification.NotificationType = BalloonPayloadNotificationType.INFO;
+                    bNotification.NotificationType = BalloonPayloadNotificationType.Information;
                     bNotification.Message = cancelledMessage;
                     bNotification.GeneralpanelVisibleTrueFalse = true;
                     NotificationManager.NotificationManagerInstance.Publish(bNotification);
@@ -349,7 +349,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::CommandQueue:AddQueueElement():" + ex.Message);
                 BalloonNotificationPayload payload = new BalloonNotificationPayload();
-                payload.NotificationType = BalloonPayloadNotificationType.ERROR;
+                payload.NotificationType = BalloonPayloadNotificationType.Error;
                 payload.Message = "Error occurred while receiving command from server.";
                 payload.GeneralpanelVisibleTrueFalse = true;
                 NotificationManager.NotificationManagerInstance.Publish(payload);
@@ -499,7 +499,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 XDocument commandXml = null;
                                 commandXml = InterpreterUtility.InterpreterUtilityInstance.GetXmlWithUniqueElement(xmlDocCommandQueue, guid);
                                 StringValuePayload stringValuePayLoad = new StringValuePayload();
-                                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlBack;
+                                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandStatusToServer;
                                 stringValuePayLoad.CommandResultXmlString = string.Empty;
                                 stringValuePayLoad.StringValue = commandXml.ToString().Trim().Replace("\r\n", string.Empty);
                                 NotificationManager.NotificationManagerInstance.Publish(stringValuePayLoad);
@@ -518,7 +518,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 // gives a balloon reading "Command '' ...".
                                 string commandMessage = this.GetCommandMessage(x.Attribute("Name").Value);
                                 BalloonNotificationPayload bNotification = new BalloonNotificationPayload();
-                                bNotification.NotificationType = BalloonPayloadNotificationType.INFO;
+                                bNotification.NotificationType = BalloonPayloadNotificationType.Information;
                                 bNotification.Message = "Command '" + commandMessage + "' Process Completed.";
                                 bNotification.GeneralpanelVisibleTrueFalse = true;
                                 NotificationManager.NotificationManagerInstance.Publish(bNotification);
@@ -550,7 +550,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 // rather than declared again.
                                 commandMessage = this.GetCommandMessage(x.Attribute("Name").Value);
                                 BalloonNotificationPayload bNotification1 = new BalloonNotificationPayload();
-                                bNotification1.NotificationType = BalloonPayloadNotificationType.ERROR;
+                                bNotification1.NotificationType = BalloonPayloadNotificationType.Error;
                                 bNotification1.Message = "Command '" + commandMessage + "' Process Failed. Error: " + message;
                                 bNotification1.GeneralpanelVisibleTrueFalse = true;
                                 NotificationManager.NotificationManagerInstance.Publish(bNotification1);
@@ -589,7 +589,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 }
                                 commandMessage = this.GetCommandMessage(x.Attribute("Name").Value);
                                 BalloonNotificationPayload bNotification2 = new BalloonNotificationPayload();
-                                bNotification2.NotificationType = BalloonPayloadNotificationType.INFO;
+                                bNotification2.NotificationType = BalloonPayloadNotificationType.Information;
                                 bNotification2.Message = "Command '" + commandMessage + "' Cancelled by one or more user(s).";
                                 bNotification2.GeneralpanelVisibleTrueFalse = true;
                                 NotificationManager.NotificationManagerInstance.Publish(bNotification2);
@@ -612,7 +612,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 }
                                 commandMessage = this.GetCommandMessage(x.Attribute("Name").Value);
                                 BalloonNotificationPayload bNotification3 = new BalloonNotificationPayload();
-                                bNotification3.NotificationType = BalloonPayloadNotificationType.ERROR;
+                                bNotification3.NotificationType = BalloonPayloadNotificationType.Error;
                                 bNotification3.Message = "Command '" + commandMessage + "' Process timed out.";
                                 bNotification3.GeneralpanelVisibleTrueFalse = true;
                                 NotificationManager.NotificationManagerInstance.Publish(bNotification3);
@@ -777,7 +777,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     commandXml = InterpreterUtility.InterpreterUtilityInstance.GetXmlWithUniqueElement(xmlDocCommandQueue, guid);
                 }
                 StringValuePayload stringValuePayLoad = new StringValuePayload();
-                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlBack;
+                stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandStatusToServer;
                 if (commandXml != null)
                 {
                     stringValuePayLoad.StringValue = commandXml.ToString().Trim().Replace("\r\n", string.Empty);
@@ -995,7 +995,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::CommandQueue:OnCommandPickTimerEvent():" + ex.Message);
                 BalloonNotificationPayload payload = new BalloonNotificationPayload();
-                payload.NotificationType = BalloonPayloadNotificationType.ERROR;
+                payload.NotificationType = BalloonPayloadNotificationType.Error;
                 payload.Message = "Error occurred on Command Interpreter!";
                 payload.GeneralpanelVisibleTrueFalse = true;
                 NotificationManager.NotificationManagerInstance.Publish(payload);
@@ -1033,7 +1033,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 if (queuedCommandsList.Count() > 0)
                 {
                     BalloonNotificationPayload bNotification = new BalloonNotificationPayload();
-                    bNotification.NotificationType = BalloonPayloadNotificationType.INFO;
+                    bNotification.NotificationType = BalloonPayloadNotificationType.Information;
                     bNotification.Message = message;
                     bNotification.GeneralpanelVisibleTrueFalse = true;
                     NotificationManager.NotificationManagerInstance.Publish(bNotification);
@@ -1059,7 +1059,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                     // send cancelled command status back to server...
                     StringValuePayload stringValuePayLoad = new StringValuePayload();
-                    stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlBack;
+                    stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandStatusToServer;
                     stringValuePayLoad.CommandResultXmlString = string.Empty;
                     // The server receives a single document holding all the cancelled commands,
                     // not one report per command.
@@ -1147,7 +1147,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                         // Process the internal commands right away
                                         string onlyEventMessage = command.Attribute("Message").Value.Trim();
                                         BalloonNotificationPayload bNotification = new BalloonNotificationPayload();
-                                        bNotification.NotificationType = BalloonPayloadNotificationType.INFO;
+                                        bNotification.NotificationType = BalloonPayloadNotificationType.Information;
                                         bNotification.Message = "Command '" + onlyEventMessage + "' accepted from server.";
                                         bNotification.GeneralpanelVisibleTrueFalse = true;
                                         NotificationManager.NotificationManagerInstance.Publish(bNotification);
@@ -1164,7 +1164,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                         XDocument commandXml = InterpreterUtility.InterpreterUtilityInstance.GetXmlWithUniqueElement(xmlDocCommandQueue, currentGUID);
                                         UpdateCommandStatusQueue(currentGUID, CommandStatus.CommandPicked, "Command picked for validation or user action.", string.Empty);
                                         StringValuePayload stringValuePayLoad = new StringValuePayload();
-                                        stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlToClients;
+                                        stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyCommandInQueueToUser;
                                         stringValuePayLoad.StringValue = commandXml.ToString().Trim().Replace("\r\n", string.Empty);
                                         NotificationManager.NotificationManagerInstance.Publish(stringValuePayLoad);
                                     }
@@ -1270,10 +1270,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                             // Pick it up for processing through the notification manager...
                             XDocument commandXml = InterpreterUtility.InterpreterUtilityInstance.GetXmlWithUniqueElement(xmlDocCommandQueue, currentGUID);
                             StringValuePayload stringValuePayLoad = new StringValuePayload();
-                            // QueueAddedXmlForProcessing is the payload type that hands the
-                            // command to the processor, as opposed to QueueAddedXmlToClients for
-                            // user action and QueueAddedXmlBack for the server.
-                            stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.QueueAddedXmlForProcessing;
+                            // NotifyCommandElementToProcess is the payload type that hands the
+                            // command to the processor, as opposed to NotifyCommandInQueueToUser for
+                            // user action and NotifyToCommandStatusToServer for the server.
+                            stringValuePayLoad.StringPayloadEnum = StringValuePayloadEnum.NotifyCommandElementToProcess;
                             stringValuePayLoad.StringValue = commandXml.ToString().Trim().Replace("\r\n", string.Empty);
                             NotificationManager.NotificationManagerInstance.Publish(stringValuePayLoad);
                         }

@@ -91,10 +91,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         //Update the command to Re pickuup
                         UpdateCommandStatusPayload updateCommandPayLoard = new UpdateCommandStatusPayload();
                         updateCommandPayLoard.Guid = commadGuid;
-                        updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Repickup;
+                        updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandPicked;
                         updateCommandPayLoard.Message = "Command Re-picked for validation or user action.";
                         // The status update is published before the command is sent again, so the
-                        // server sees the Repickup state before the interpreter starts on it a
+                        // server sees the CommandPicked state before the interpreter starts on it a
                         // second time.
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandPayLoard);
                         //Re-publish.
@@ -462,7 +462,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                     {
                                         UpdateCommandStatusPayload updateCommandPayLoard = new UpdateCommandStatusPayload();
                                         updateCommandPayLoard.Guid = commandGuidVal;
-                                        updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandCompleted;
+                                        updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                                         updateCommandPayLoard.ResultFileName = validationMessage.Trim();
                                         updateCommandPayLoard.Message = "Server restart command completed.";
                                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandPayLoard);
@@ -510,7 +510,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 UpdateCommandStatusPayload updateCommandPayLoard = new UpdateCommandStatusPayload();
                 updateCommandPayLoard.Guid = currentProcessingCommandGuid;
-                updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Cancelled;
+                updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandCancelled;
                 updateCommandPayLoard.Message = "User cancelled the command.";
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandPayLoard);
             }
@@ -518,7 +518,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             {
                 UpdateCommandStatusPayload updateCommandPayLoard = new UpdateCommandStatusPayload();
                 updateCommandPayLoard.Guid = currentProcessingCommandGuid;
-                updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.UserAccepted;
+                updateCommandPayLoard.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandAccepted;
                 updateCommandPayLoard.Message = "User accepted the command.";
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandPayLoard);
             }

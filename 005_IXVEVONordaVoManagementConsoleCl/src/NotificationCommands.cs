@@ -99,7 +99,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         // result to the request.
                         UpdateCommandStatusPayload updateCommandCompleteMessage = new UpdateCommandStatusPayload();
                         updateCommandCompleteMessage.Guid = commandGuid;
-                        updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandCompleted;
+                        updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                         updateCommandCompleteMessage.Message = "Process Completed";
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandCompleteMessage);
                         break;
@@ -108,14 +108,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         heartbeatInitPayLoad.StringValue = string.Empty;
                         // The heartbeat itself is run by whichever part subscribes to this
                         // payload. The Guid goes along so that part can report status.
-                        heartbeatInitPayLoad.StringPayloadEnum = StringValuePayloadEnum.InitiateHeartbeat;
+                        heartbeatInitPayLoad.StringPayloadEnum = StringValuePayloadEnum.RegistrationKeyforHearbeat;
                         heartbeatInitPayLoad.CommandInterpreterGuid = commandGuid;
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<StringValuePayload>(heartbeatInitPayLoad);
                         break;
                     case "TASKCHECK":
                         StringValuePayload taskCheckInitPayLoad = new StringValuePayload();
                         taskCheckInitPayLoad.StringValue = string.Empty;
-                        taskCheckInitPayLoad.StringPayloadEnum = StringValuePayloadEnum.InitiateTaskCheck;
+                        taskCheckInitPayLoad.StringPayloadEnum = StringValuePayloadEnum.RegistrationKeyforScheduler;
                         taskCheckInitPayLoad.CommandInterpreterGuid = commandGuid;
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<StringValuePayload>(taskCheckInitPayLoad);
                         break;
@@ -132,7 +132,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                                 updateCommandCompleteMessage = new UpdateCommandStatusPayload();
                                 updateCommandCompleteMessage.Guid = commandGuid;
-                                updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandCompleted;
+                                updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                                 updateCommandCompleteMessage.Message = "Process Completed";
                                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandCompleteMessage);
 
@@ -167,7 +167,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                                 updateCommandCompleteMessage = new UpdateCommandStatusPayload();
                                 updateCommandCompleteMessage.Guid = commandGuid;
-                                updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandCompleted;
+                                updateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                                 updateCommandCompleteMessage.Message = "Process Completed";
                                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandCompleteMessage);
                             }
@@ -182,7 +182,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                             NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.NotifyRethrow);
                             UpdateCommandStatusPayload errorUpdateCommandCompleteMessage = new UpdateCommandStatusPayload();
                             errorUpdateCommandCompleteMessage.Guid = commandGuid;
-                            errorUpdateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.CommandFailed;
+                            errorUpdateCommandCompleteMessage.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                             errorUpdateCommandCompleteMessage.Message = "Error occurred on Un registering client. Error :" + ex.Message;
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(errorUpdateCommandCompleteMessage);
                         }
@@ -198,7 +198,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                             // The subscriber receives the trimmed parameter as the configuration
                             // content.
                             jamConfigUpdateMessage.StringValue = commandParameter.Trim();
-                            jamConfigUpdateMessage.StringPayloadEnum = StringValuePayloadEnum.UpdateJAMConfiguration;
+                            jamConfigUpdateMessage.StringPayloadEnum = StringValuePayloadEnum.NotifyJAMConfig;
                             jamConfigUpdateMessage.CommandInterpreterGuid = commandGuid;
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<StringValuePayload>(jamConfigUpdateMessage);
                         }

@@ -337,14 +337,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
                 // Other StringValuePayload messages on the same event are ignored.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>
                                         (StartConnection, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread,
-                                        false, (i) => { return i.StringPayloadEnum == StringValuePayloadEnum.StartDuplexHubConnection; });
+                                        false, (i) => { return i.StringPayloadEnum == StringValuePayloadEnum.NotifyToDuplexToStart; });
 
                 //Stop the connection
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(StopConnection);
                 // Only StopDuplexHubConnection payloads reach StopConnection.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>
                                         (StopConnection, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread,
-                                        false, (i) => { return i.StringPayloadEnum == StringValuePayloadEnum.StopDuplexHubConnection; });
+                                        false, (i) => { return i.StringPayloadEnum == StringValuePayloadEnum.NotifyToDuplexToStop; });
                 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Entry, "End::DuplexClient:Subscribe()");
             }

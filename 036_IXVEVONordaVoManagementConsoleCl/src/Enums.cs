@@ -169,7 +169,23 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// Represents JAMC Registration failure error
         /// </summary>
         JAMCRegistrationFailure = 16,
-        FileExtractFailed = 17
+        FileExtractFailed = 17,
+
+        // The version errors stored in the version status file.
+        GenericError = 18,
+        VersionDowloadError = 19,
+        VersionDownloadCancelByUser = 20,
+        VersionNotRegisteredWithAutoUpdate = 21,
+        VersionDownloadNetworkError = 22,
+        VersionInstallTimeoutError = 23,
+        RollBackSupportEnabled = 24,
+        VersionInstallError = 25,
+        VersionInstallSuccess = 26,
+        VersionDownloadHashMismatchError = 27,
+        VersionDownloadMaxRetryReachedError = 28,
+        VersionInstallCancelByUser = 29,
+        VersionInstallNetworkError = 30,
+        RollBackStarted = 31
     }
 
     /// <summary>
@@ -277,7 +293,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// <summary>
         /// Represents that the job has stopped with an error.
         /// </summary>
-        Error
+        Error,
+
+        // The names the version status file and the downloader use.
+        NotStarted,
+        Failed,
+        Starting
     }
 
     /// <summary>

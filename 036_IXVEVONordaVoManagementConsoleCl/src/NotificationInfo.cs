@@ -1,7 +1,5 @@
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 {
-    using IXVEVO.NordaVo.ManagementConsole.Common;
-
     /// <summary>
     /// Message body sent with a notification: the error, the kind of event, and the module it came
     /// from.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Configuration;
 using System.Management;
-using System.Management.Automation;
 using Microsoft.Win32;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using IXVEVO.NordaVo.ManagementConsole.Security;

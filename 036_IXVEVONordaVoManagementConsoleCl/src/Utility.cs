@@ -7,8 +7,10 @@ using System.Linq;
 using System.IO;
 using System.Configuration;
 using System.Diagnostics;
+#if WINDOWS_POWERSHELL
 using System.Management.Automation.Runspaces;
 using System.Management.Automation;
+#endif
 using System.Text;
 using System.Xml.Linq;
 using System.Management;
@@ -69,6 +71,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 return utility;
             }
         }
+#if WINDOWS_POWERSHELL
+        // Needs Windows PowerShell's System.Management.Automation, which no registry serves for .NET Framework;
+        // nothing calls this method, so it is built only where WINDOWS_POWERSHELL is defined.
         /// <summary>
         /// This function runs power shell script with specified parameters
         /// </summary>
@@ -125,6 +130,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             }
 
         }
+#endif
 
         /// <summary>
         /// This function gets the logged in users

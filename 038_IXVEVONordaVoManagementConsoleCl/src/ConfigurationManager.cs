@@ -337,9 +337,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                 // Unsubscribing first keeps LoadServerConfigXML from being registered twice if
                 // Subscribe runs again.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(LoadServerConfigXML);
-                // The filter lets only ReloadServerConfig messages through. Restart messages sent
+                // The filter lets only TaskCheckerConfigurationXML messages through. Restart messages sent
                 // on the same payload type are not picked up here.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(LoadServerConfigXML, filter: i => i.StringPayloadEnum == StringValuePayloadEnum.ReloadServerConfig);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(LoadServerConfigXML, filter: i => i.StringPayloadEnum == StringValuePayloadEnum.TaskCheckerConfigurationXML);
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::ConfigurationManager:Subscribe()");
             }
@@ -854,24 +854,24 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                 {
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::ConfigurationManager:CreateXML(XDocument xmlDoc, bool isHeartbeatTimeChanged, bool isUnRegisteredFlagChanged): Config folder doesnt exists");
                 }
-                // Subscribers listening for HeartbeatReStart pick up the new Period, which has
+                // Subscribers listening for NotifyConfigChangeToHeartbeat pick up the new Period, which has
                 // already been written into ServerConfig by Comparexml.
                 if (isHeartbeatTimeChanged)
                 {
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "::ConfigurationManager:CreateXML(XDocument xmlDoc, bool isHeartbeatTimeChanged, bool isUnRegisteredFlagChanged):Restarting Heartbeat after XML changed");
                     var stringValuePayload = new StringValuePayload();
-                    stringValuePayload.StringPayloadEnum = StringValuePayloadEnum.HeartbeatReStart;
+                    stringValuePayload.StringPayloadEnum = StringValuePayloadEnum.NotifyConfigChangeToHeartbeat;
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<StringValuePayload>(stringValuePayload);
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "::ConfigurationManager:CreateXML(XDocument xmlDoc, bool isHeartbeatTimeChanged, bool isUnRegisteredFlagChanged):Restarted Heartbeat after XML changed");
 
                 }
-                // The ReStartTaskSchedule signal goes out after ServerConfig holds the new day
+                // The NotifyConfigChangeToScheduler signal goes out after ServerConfig holds the new day
                 // schedules and window, so a restarted scheduler reads the updated values.
                 if (isScheduleChanged)
                 {
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "::ConfigurationManager:CreateXML(XDocument xmlDoc, bool isHeartbeatTimeChanged, bool isUnRegisteredFlagChanged):Restarting TaskScheduler after XML changed");
                     var stringValuePayload = new StringValuePayload();
-                    stringValuePayload.StringPayloadEnum = StringValuePayloadEnum.ReStartTaskSchedule;
+                    stringValuePayload.StringPayloadEnum = StringValuePayloadEnum.NotifyConfigChangeToScheduler;
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<StringValuePayload>(stringValuePayload);
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "::ConfigurationManager:CreateXML(XDocument xmlDoc, bool isHeartbeatTimeChanged, bool isUnRegisteredFlagChanged):Restarted TaskScheduler after XML changed");
                 }

@@ -17,7 +17,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
         string xmlFilePath = xmlFileDirectory + VERSIONXMLNAME;
         static object syncRootLockInstance = new Object();
         System.Xml.Linq.XDocument xdocNordaVoVersion;
-        static string xmlFileDirectory = AppDomain.CurrentDomain.BaseDirectory + ConfigurationManager.AppSettings["ConfigFilePath"].ToUpper();
+        static string xmlFileDirectory = AppDomain.CurrentDomain.BaseDirectory + System.Configuration.ConfigurationManager.AppSettings["ConfigFilePath"].ToUpper();
         
         public NordaVoVersionDetail()
         {

@@ -106,17 +106,17 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 // on a background thread. Their retry loops can sleep up to 90 seconds, and this
                 // keeps the publisher from blocking for that long. The filter lets only Heartbeat
                 // payloads through to this handler.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(Heartbeat, ThreadOption.BackgroundThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.Heartbeat);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(Heartbeat, ThreadOption.BackgroundThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.RegistrationKeyforHearbeat);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe Heartbeat");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe Scheduler");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(Scheduler);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(Scheduler, ThreadOption.BackgroundThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.ConfigInfo);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(Scheduler, ThreadOption.BackgroundThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.RegistrationKeyforScheduler);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe Scheduler");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe SendRegistrationKey");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<JAMRegistrationStatusPayload>(SendRegistrationKey);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<JAMRegistrationStatusPayload>(SendRegistrationKey, ThreadOption.BackgroundThread, false, (JAMRegistrationStatusPayload i) => i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.ClientRegistration);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<JAMRegistrationStatusPayload>(SendRegistrationKey, ThreadOption.BackgroundThread, false, (JAMRegistrationStatusPayload i) => i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.RegistrationDetailForRegisterClient);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe SendRegistrationKey");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe UpdateNotificationInfoToServer");
@@ -131,23 +131,23 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(UpdateCommandStatus);
                 // The PublisherThread handlers run synchronously on the thread that publishes.
                 // Their retries and exceptions happen inside the publisher's Publish call.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateCommandStatus, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.UpdateTask);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateCommandStatus, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyToCommandStatusToServer);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe UpdateCommandStatus");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe UploadFile");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(UploadFile);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UploadFile, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.UploadFile);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UploadFile, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyToSendInstallationLog);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe UploadFile");
 
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe JAM Registration Detail");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(GetJAMRegistrationDetail);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(GetJAMRegistrationDetail, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.GetJAMDetail);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(GetJAMRegistrationDetail, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyBackJAMRegistrationDetail);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe JAM Registration Detail");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe JAM Version State Detail");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(GetJAMVersionStateDetail);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(GetJAMVersionStateDetail, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.GetJAMStateDetail);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(GetJAMVersionStateDetail, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyBackJAMVersionStateDetail);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe JAM Version State Detail");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe JAM Register Client");
@@ -157,17 +157,17 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe Start JAM Timer");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(StartJamTimer);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(StartJamTimer, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.StartJAMRegistration);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(StartJamTimer, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyControllertoStartJamTimer);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe Start JAM Timer");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe Update JAM Config Changes");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(UpdateJAMConfigChanges);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateJAMConfigChanges, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.JAMConfigChange);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateJAMConfigChanges, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifyJAMConfig);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe Update JAM Config Changes");
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller(): Subscribe to update JAM proxy");
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(UpdateJAMProxyDetails);
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateJAMProxyDetails, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.UpdateJAMProxy);
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(UpdateJAMProxyDetails, ThreadOption.PublisherThread, false, (StringValuePayload i) => i.StringPayloadEnum == StringValuePayloadEnum.NotifytoUpdateJAMProxy);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller(): Subscribe to update JAM proxy");
 
                 string encodeValue = string.Empty;
@@ -440,12 +440,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                                             IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.RegistrationKey,
                                                             jamversion, out nordavoCommand);
 
-                        // A non-blank command string from the server is republished as an NORDAVOTask
+                        // A non-blank command string from the server is republished as an NotifyToCommandInterpreter
                         // payload for whatever handles tasks.
                         if (!string.IsNullOrWhiteSpace(nordavoCommand))
                         {
                             NotificationPayLoad.StringValuePayload payload = new NotificationPayLoad.StringValuePayload();
-                            payload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NORDAVOTask;
+                            payload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToCommandInterpreter;
                             payload.StringValue = nordavoCommand;
                             NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "Controller:Heartbeat(): CommandXML :" + nordavoCommand);
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(payload);
@@ -477,7 +477,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                             ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.ClearVersionInfoList(true);
 
                             NotificationPayLoad.StringValuePayload startduplexPayload = new NotificationPayLoad.StringValuePayload();
-                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StopDuplexConnection;
+                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToDuplexToStop;
                             startduplexPayload.StringValue = string.Empty;
 
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startduplexPayload);
@@ -521,7 +521,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                     payLoad.Guid = heartbeatPayload.CommandInterpreterGuid;
-                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Completed;
+                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                     payLoad.Message = "Process Completed";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                 }
@@ -551,7 +551,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                     payLoad.Guid = heartbeatPayload.CommandInterpreterGuid;
-                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Error;
+                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                     payLoad.Message = "Error occurred on Heartbeat";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                 }
@@ -645,8 +645,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     var configurationManager = ConfigManager.ConfigurationManager.ConfigurationManagerInstance;
 
-                    // The flags are read before and after ServerConfigInfo is published, so that
-                    // on/off changes can be detected. This only works if the ServerConfigInfo
+                    // The flags are read before and after TaskCheckerConfigurationXML is published, so that
+                    // on/off changes can be detected. This only works if the TaskCheckerConfigurationXML
                     // handler updates ServerConfig before Publish returns.
                     bool autoupdateflag = ConfigManager.ConfigurationManager.ConfigurationManagerInstance.ServerConfig.IsAutoUpdateRequired;
 
@@ -654,7 +654,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                          ConfigManager.ConfigurationManager.ConfigurationManagerInstance.ServerConfig.IsExternalDuplexEnabled);
 
                     NotificationPayLoad.StringValuePayload serverConfigInfo = new NotificationPayLoad.StringValuePayload();
-                    serverConfigInfo.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.ServerConfigInfo;
+                    serverConfigInfo.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.TaskCheckerConfigurationXML;
                     serverConfigInfo.StringValue = taskConfigtmp.ServerConfig;
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(serverConfigInfo);
 
@@ -721,14 +721,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         }
                     }
 
-                    // StartAutoUpdate and StopAutoUpdate are published only when the flag changes,
+                    // NotifyToStartEverydayScheduler and NotifyToStopEverydayScheduler are published only when the flag changes,
                     // not on every schedule run.
                     if (autoupdateflag_new && (!autoupdateflag))
                     {
                         configurationManager.NordaVoVersionDetail.ClearVersionInfoList(false);
 
                         NotificationPayLoad.StringValuePayload downloadStatus = new NotificationPayLoad.StringValuePayload();
-                        downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartAutoUpdate;
+                        downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToStartEverydayScheduler;
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(downloadStatus);
 
                     }
@@ -737,7 +737,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     {
 
                         NotificationPayLoad.StringValuePayload downloadStatus = new NotificationPayLoad.StringValuePayload();
-                        downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StopAutoUpdate;
+                        downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToStopEverydayScheduler;
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(downloadStatus);
 
                     }
@@ -751,7 +751,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         {
 
                             NotificationPayLoad.StringValuePayload downloadStatus = new NotificationPayLoad.StringValuePayload();
-                            downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NORDAVOVersions;
+                            downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyVersionInfoToDownloader;
                             downloadStatus.StringValue = taskConfigtmp.NordavoVersions;
 
                             NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Controller:Scheduler(StringValuePayload schedulerPayload): taskConfig.NordavoVersions = " + taskConfigtmp.NordavoVersions);
@@ -776,7 +776,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         {
                             //Should start the duplex connection
                             NotificationPayLoad.StringValuePayload startduplexPayload = new NotificationPayLoad.StringValuePayload();
-                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartDuplexConnection;
+                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToDuplexToStart;
                             startduplexPayload.StringValue = string.Empty;
 
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startduplexPayload);
@@ -786,7 +786,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         {
                             //Should stop the duplex connection
                             NotificationPayLoad.StringValuePayload startduplexPayload = new NotificationPayLoad.StringValuePayload();
-                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StopDuplexConnection;
+                            startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToDuplexToStop;
                             startduplexPayload.StringValue = string.Empty;
 
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startduplexPayload);
@@ -828,7 +828,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                     payLoad.Guid = schedulerPayload.CommandInterpreterGuid;
-                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Completed;
+                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                     payLoad.Message = "Process Completed";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                 }
@@ -843,7 +843,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                     payLoad.Guid = schedulerPayload.CommandInterpreterGuid;
-                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Error;
+                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                     payLoad.Message = "Error occurred on schedule task";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                 }
@@ -1094,7 +1094,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         {
 
                             NotificationPayLoad.StringValuePayload serverConfigInfo = new NotificationPayLoad.StringValuePayload();
-                            serverConfigInfo.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.ServerConfigInfo;
+                            serverConfigInfo.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.TaskCheckerConfigurationXML;
                             serverConfigInfo.StringValue = networkInfoConfigreg.ServerConfig;
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(serverConfigInfo);
 
@@ -1132,7 +1132,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                 ConfigManager.ConfigurationManager.ConfigurationManagerInstance.ServerConfig.IsExternalDuplexEnabled)
                             {
                                 NotificationPayLoad.StringValuePayload startduplexPayload = new NotificationPayLoad.StringValuePayload();
-                                startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartDuplexConnection;
+                                startduplexPayload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToDuplexToStart;
                                 startduplexPayload.StringValue = string.Empty;
 
                                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startduplexPayload);
@@ -1149,7 +1149,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                 {
 
                                     NotificationPayLoad.StringValuePayload downloadStatus = new NotificationPayLoad.StringValuePayload();
-                                    downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NORDAVOVersions;
+                                    downloadStatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyVersionInfoToDownloader;
                                     downloadStatus.StringValue = networkInfoConfigreg.NordavoVersions;
 
                                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Controller:Scheduler(StringValuePayload schedulerPayload): taskConfig.NordavoVersions = " + networkInfoConfigreg.NordavoVersions);
@@ -1160,7 +1160,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                 {
                                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "Controller:Scheduler(StringValuePayload schedulerPayload): download not started as the current day and time is not matched with scheduled day and time.");
                                 }
-                                // StartDownload and StartAutoUpdate are published even outside the
+                                // StartDownload and NotifyToStartEverydayScheduler are published even outside the
                                 // scheduled window. Only the NORDAVOVersions payload depends on the
                                 // window.
                                 NotificationPayLoad.StringValuePayload startDownload = new NotificationPayLoad.StringValuePayload();
@@ -1168,7 +1168,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startDownload);
 
                                 NotificationPayLoad.StringValuePayload startAutoUpdate = new NotificationPayLoad.StringValuePayload();
-                                startAutoUpdate.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartAutoUpdate;
+                                startAutoUpdate.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyToStartEverydayScheduler;
                                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startAutoUpdate);
                             }
                         }
@@ -1197,10 +1197,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.BalloonNotificationPayload>(payload);
                     }
 
-                    // RegStatus carries the server's error text. An empty string means success.
+                    // RegistrationStatusForClient carries the server's error text. An empty string means success.
                     NotificationPayLoad.StringValuePayload regstatus = new NotificationPayLoad.StringValuePayload();
                     regstatus.StringValue = regresult.Error.ErrorMessage.Trim();
-                    regstatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegStatus;
+                    regstatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegistrationStatusForClient;
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(regstatus);
 
 
@@ -1239,7 +1239,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     JAMRegistrationStatusPayload jamvalue = new JAMRegistrationStatusPayload();
                     jamvalue.JamStatus = jamstatus.ToString().Trim();
-                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.ClientRegistrationResponse;
+                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM;
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
 
@@ -1248,7 +1248,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     JAMRegistrationStatusPayload jamvalue = new JAMRegistrationStatusPayload();
                     jamvalue.JamStatus = string.Empty;
-                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.ClientRegistrationResponse;
+                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM;
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
 
@@ -1261,7 +1261,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
             {
                 NotificationPayLoad.StringValuePayload regstatus = new NotificationPayLoad.StringValuePayload();
                 regstatus.StringValue = "Error occurred while trying to register";
-                regstatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegStatus;
+                regstatus.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegistrationStatusForClient;
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(regstatus);
 
                 NotificationPayLoad.BalloonNotificationPayload payload = new NotificationPayLoad.BalloonNotificationPayload();
@@ -1445,7 +1445,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     jamvalue.JamNotes = connectorclient.RegistrationRequestData.Notes;
                 }
 
-                jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.JAMDetailInformation;
+                jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.NotifyJAMRegistrationDetail;
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "End::Controller:GetJAMRegistrationDetail(StringValuePayload stringvalue)");
@@ -1695,7 +1695,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     }
                     JAMRegistrationStatusPayload jamvalue = new JAMRegistrationStatusPayload();
                     jamvalue.JamStatus = jamstatus.ToString().Trim();
-                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.ClientRegistrationResponse;
+                    jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM;
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
 
@@ -1709,7 +1709,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     {
                         JAMRegistrationStatusPayload jamvalue = new JAMRegistrationStatusPayload();
                         jamvalue.JamStatus = string.Empty;
-                        jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.ClientRegistrationResponse;
+                        jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM;
 
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
                     }
@@ -1811,7 +1811,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     jamvalue.JamStatus = "ServiceNotStarted";
                 }
 
-                jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.JAMStateVersionInformation;
+                jamvalue.JAMRegistrationPayloadEnum = JAMRegistrationStatusPayloadEnum.NotifyJAMVersionStateDetail;
 
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
@@ -2276,14 +2276,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                             // The service is stopped before the save and started after it, so it
                             // reads the new file when it starts again. Without the JAMServiceName
                             // setting, nothing is saved.
-                            jamserviceinformation.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StopServices;
+                            jamserviceinformation.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifytoStopService;
                             jamserviceinformation.StringValue = servicename;
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(jamserviceinformation);
 
                             xdoc.Save(xmlFilePath);
 
                             NotificationPayLoad.StringValuePayload jamstartservice = new NotificationPayLoad.StringValuePayload();
-                            jamstartservice.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartService;
+                            jamstartservice.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifytoStartSerivce;
                             jamstartservice.StringValue = servicename;
                             NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(jamstartservice);
 
@@ -2299,7 +2299,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     {
                         NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                         payLoad.Guid = stringvalue.CommandInterpreterGuid;
-                        payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Completed;
+                        payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted;
                         payLoad.Message = "Process Completed";
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                     }
@@ -2312,7 +2312,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationPayLoad.UpdateCommandStatusPayload payLoad = new NotificationPayLoad.UpdateCommandStatusPayload();
                     payLoad.Guid = stringvalue.CommandInterpreterGuid;
-                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.Error;
+                    payLoad.CommandStatus = NotificationPayLoad.UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
                     payLoad.Message = "Error occurred on Update JAM Config task";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.UpdateCommandStatusPayload>(payLoad);
                 }

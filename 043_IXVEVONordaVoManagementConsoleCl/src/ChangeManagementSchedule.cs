@@ -19,13 +19,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::ChangeManagementSchedule:ChangeManagementSchedule()");
                 // Unsubscribe before subscribing so that building this class more than once leaves
-                // only one handler on UpdateRepositoryReference.
+                // only one handler on NotifyToStartChangewindowtimer.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(InitializeChangeManagementTimer);
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(
                             InitializeChangeManagementTimer,
                             ThreadOption.BackgroundThread,
                             false,
-                            i => i.StringPayloadEnum == StringValuePayloadEnum.UpdateRepositoryReference);
+                            i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyToStartChangewindowtimer);
                 // The first run happens at construction, with no payload. The handler never reads
                 // its payload, so null is fine here.
                 InitializeChangeManagementTimer(null);
@@ -80,7 +80,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish(payLoad);
                     }
 
-                    // A fresh timer is created on each call, so a later UpdateRepositoryReference
+                    // A fresh timer is created on each call, so a later NotifyToStartChangewindowtimer
                     // notification restarts the hourly countdown from now.
                     changeManagementTimer = new Timer();
                     StartTimer();
@@ -181,7 +181,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 else
                 {
                     // Once the window closes or registration is gone, the timer is torn down. Only
-                    // a new UpdateRepositoryReference notification starts it again.
+                    // a new NotifyToStartChangewindowtimer notification starts it again.
                     DisableTimer();
                 }
 

@@ -32,14 +32,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                             InitializeEverydayScheduler,
                             ThreadOption.BackgroundThread,
                             false,
-                            i => i.StringPayloadEnum == StringValuePayloadEnum.EverydaySchedulerTimer);
+                            i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyToStartEverydayScheduler);
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(KillEverydayScheduler);
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(
                             KillEverydayScheduler,
                             ThreadOption.BackgroundThread,
                             false,
-                            i => i.StringPayloadEnum == StringValuePayloadEnum.EverydaySchedulerTimerClose);
+                            i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyToStopEverydayScheduler);
                 // ServerConfig is tested first so the short-circuit stops before
                 // IsAutoUpdateRequired is read from a null config.
                 if((ConfigurationManager.ConfigurationManagerInstance.ServerConfig != null) 

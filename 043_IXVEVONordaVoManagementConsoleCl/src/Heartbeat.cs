@@ -4,7 +4,9 @@ using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;
+#if NORDAVO_CONTROLLER
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller;
+#endif
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using System.Runtime.CompilerServices;
 
@@ -40,12 +42,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.DEBUG, "Begin::Heartbeat:Heartbeat()");
                 this.InitializeHeartbeat();
                 // Unsubscribing before subscribing keeps a second Heartbeat from adding a
-                // duplicate handler, so one HEARTBEAT_TIMER message restarts the timer once rather
+                // duplicate handler, so one NotifyConfigChangeToHeartbeat message restarts the timer once rather
                 // than once per instance.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(HeartbeatTimer);
-                // Only HEARTBEAT_TIMER payloads reach HeartbeatTimer, and they run on a background
+                // Only NotifyConfigChangeToHeartbeat payloads reach HeartbeatTimer, and they run on a background
                 // thread, so a restart can overlap a running TimerCallback.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(HeartbeatTimer, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, i => i.StringPayloadEnum.Equals(StringValuePayloadEnum.HEARTBEAT_TIMER));
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(HeartbeatTimer, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, i => i.StringPayloadEnum.Equals(StringValuePayloadEnum.NotifyConfigChangeToHeartbeat));
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.DEBUG, "End::Heartbeat:Heartbeat()");
             }
             catch (Exception exp)
@@ -122,8 +124,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 {
                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.DEBUG, "Begin::Heartbeat:TimerCallbackMonth is not same, current month " + this.currentMonth);
                     StringValuePayload valuePayloadMonth = new StringValuePayload();
-                    valuePayloadMonth.StringPayloadEnum = StringValuePayloadEnum.JOB_CHECK_TIMER;
-                    // JOB_CHECK_TIMER makes TaskChecker rebuild its scan schedule once per month
+                    valuePayloadMonth.StringPayloadEnum = StringValuePayloadEnum.NotifyConfigChangeToScheduler;
+                    // NotifyConfigChangeToScheduler makes TaskChecker rebuild its scan schedule once per month
                     // change.
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish(valuePayloadMonth);
                     // Updated after publishing, so if Publish throws the month stays stale and the
@@ -143,20 +145,22 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 {
                     // The value is never used, but reading the property may create the controller
                     // before the messages below are published.
+#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                     var controllerinstance = Controller.Controller.ControllerInstance;
+#endif
                      StringValuePayload valuePayloadClear = new StringValuePayload();
-                     valuePayloadClear.StringPayloadEnum = StringValuePayloadEnum.CLEAR_FIELD;
+                     valuePayloadClear.StringPayloadEnum = StringValuePayloadEnum.RegistrationKeyforHearbeat;
                      valuePayloadClear.StringValue = string.Empty;
                      NotificationManager.NotificationManager.NotificationManagerInstance.Publish(valuePayloadClear);
 
                     // The same payload object is reused, so the payload above must not be held by
                     // a subscriber after Publish returns.
-                    valuePayloadClear.StringPayloadEnum = StringValuePayloadEnum.INVOKE_CHANGE_MANAGEMENT_COMMANDS;
+                    valuePayloadClear.StringPayloadEnum = StringValuePayloadEnum.RegistrationKeyforScheduler;
                     valuePayloadClear.StringValue = string.Empty;
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish(valuePayloadClear);
 
                     StringValuePayload valuePayload = new StringValuePayload();
-                    valuePayload.StringPayloadEnum = StringValuePayloadEnum.DUPLEX_CONNECTION;
+                    valuePayload.StringPayloadEnum = StringValuePayloadEnum.NotifyToDuplexToStart;
                     // The string tells the duplex handler that the heartbeat requested this check.
                     valuePayload.StringValue = "HeartbeatTimer";
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish(valuePayload);

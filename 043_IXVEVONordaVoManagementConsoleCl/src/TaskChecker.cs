@@ -1,10 +1,12 @@
 using System;
 using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
 using System.Collections.Generic;
-using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.ServerConfig.TaskScheduler;
+using static IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.ServerConfig.TaskScheduler;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+#if NORDAVO_CONTROLLER
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller;
+#endif
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using Schedule;
@@ -49,10 +51,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
 
                 // Subscribe for Job Check
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(RestartScheduler);
-                // Only JOB_CHECK_TIMER payloads arrive here, and Heartbeat sends them on a month
+                // Only NotifyConfigChangeToScheduler payloads arrive here, and Heartbeat sends them on a month
                 // change, so the schedule is rebuilt from the current configuration at least once
                 // a month.
-                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(RestartScheduler, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, i => i.StringPayloadEnum.Equals(StringValuePayloadEnum.JOB_CHECK_TIMER));
+                NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(RestartScheduler, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, i => i.StringPayloadEnum.Equals(StringValuePayloadEnum.NotifyConfigChangeToScheduler));
                
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.DEBUG, "End::" + "TaskChecker" + ":" + "TaskChecker()");
             }
@@ -199,7 +201,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 // Scans run only on registered machines, the same check the heartbeat uses.
                 if (IXVEVO.NordaVo.ManagementConsole.Client.Common.RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y")
                 {
+#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                     var controllerinstance = Controller.Controller.ControllerInstance;
+#endif
                       
                     StringValuePayload valuePayload = new StringValuePayload();
                     valuePayload.StringPayloadEnum = StringValuePayloadEnum.SCAN_SYSTEM_BEFORE_CHANGE_WINDOW;

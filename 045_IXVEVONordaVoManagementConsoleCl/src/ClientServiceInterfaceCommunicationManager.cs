@@ -227,7 +227,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                         var notificationManagerInstance = Client.NotificationManager.NotificationManager.NotificationManagerInstance;
                         var controllerInstance = Client.Controller.Controller.ControllerInstance;
                         Client.Common.NotificationPayLoad.StringValuePayload notificationPayload = new Client.Common.NotificationPayLoad.StringValuePayload();
-                        notificationPayload.StringPayloadEnum = Client.Common.NotificationPayLoad.StringValuePayloadEnum.SENDLOGTOSERVER;
+                        notificationPayload.StringPayloadEnum = Client.Common.NotificationPayLoad.StringValuePayloadEnum.NotifyToSendInstallationLog;
                         notificationPayload.StringValue = fullyQualifiedFile;
                         Client.NotificationManager.NotificationManager.NotificationManagerInstance.Publish(notificationPayload);
                     }

@@ -10,6 +10,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
     {
         Information = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        SimpleMessage = 3,
+        LicenseManager = 4
     }
 }

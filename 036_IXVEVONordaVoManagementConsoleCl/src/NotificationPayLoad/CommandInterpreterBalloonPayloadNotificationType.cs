@@ -10,6 +10,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
     {
         Information = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        OkayCancelButtonWithURLWithBodyInputs = 5
     }
 }

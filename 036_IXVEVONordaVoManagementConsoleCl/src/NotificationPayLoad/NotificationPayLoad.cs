@@ -44,7 +44,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         NotifyControllertoStartJamTimer,
         NotifytoStartSerivce,
         NotifytoStopService,
-        NotifytoUpdateJAMProxy
+        NotifytoUpdateJAMProxy,
+        ExecutionRepositoryUpdateStatus,
+        SCAN_SYSTEM_BEFORE_CHANGE_WINDOW,
+        StartDownload,
+        UpdateUIisLicensenValid,
+        ClientCommandSentToInterpreter,
+        NOTIFY_COMMAND_EXECUTIONSTATUS_ASYNC,
+        DuplexMessageReceived,
+        RegisterJAMClient
 
     }
 
