@@ -941,7 +941,7 @@ namespace IXVEVO.Fms.Connector.Base
 
                 var workResult =
                     upgradeDescriptor == null
-                        ? new WorkResult(WorkType.UpgradeConnectorV2, headers, upgradeResponse)
+                        ? new WorkResult(WorkType.ConnectorUpgradeV2, headers, upgradeResponse)
                         : new WorkResult(upgradeDescriptor, headers, upgradeResponse);
 
                 var workResultStatus = "Success";

@@ -27,8 +27,8 @@ namespace IXVEVO.Fms.Connector.Base
         }
 
         /// <summary>
-        /// The value is counted in minutes, not seconds, despite the local name. A missing,
-        /// non-numeric, zero or negative value gives 1 minute.
+        /// The value is counted in seconds. A missing, non-numeric, zero or negative value gives
+        /// 1 second.
         /// </summary>
         public TimeSpan Delay
         {
@@ -42,7 +42,7 @@ namespace IXVEVO.Fms.Connector.Base
                     delaySeconds = configDelaySeconds;
                 }
 
-                return TimeSpan.FromMinutes(delaySeconds);
+                return TimeSpan.FromSeconds(delaySeconds);
             }
         }
 

@@ -13,7 +13,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         CleanTaskScheduler,
         ConnectorRestart,
         ConnectorUpgradeV2,
-        UpgradeConnectorV2,
         CredentialsSync,
         DDMDeleteDevices,
         Device,

@@ -21,6 +21,8 @@ namespace IXVEVO.Fms.Common.Notification.Tests
         public async Task SendsTheMessageOverStartTlsToTheSmtpServer()
         {
             var listener = new TcpListener(IPAddress.Loopback, SmtpPort);
+            // A run just before may leave the port in TIME_WAIT.
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             var received = ServeOneMessage(listener, CreateCertificate());
             var previous = ServicePointManager.ServerCertificateValidationCallback;

@@ -16,9 +16,10 @@ namespace IXVEVO.Fms.Connector.Base.Tests
     /// The Connector's registration with the cloud, through the container and ContainerResolution,
     /// against the CloudServer stand-in on 127.0.0.1.
     /// </summary>
-    public class ConnectorRegistrationTests : IClassFixture<ConnectorRegistrationTests.CloudFixture>
+    [Collection(CloudCollection.Name)]
+    public class ConnectorRegistrationTests
     {
-        private const string AcceptedKey = "5b8e2f1c-3d4a-4e6f-9a0b-1c2d3e4f5a6b";
+        internal const string AcceptedKey = "5b8e2f1c-3d4a-4e6f-9a0b-1c2d3e4f5a6b";
         private readonly CloudFixture cloud;
 
         public ConnectorRegistrationTests(CloudFixture cloud)
@@ -33,9 +34,9 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             using (var run = new ConnectorRun(cloud, AcceptedKey))
             {
                 Assert.True(run.WaitFor(ConnectorStatus.Connected), "status " + run.Connector.ConnectorStatus);
-                Assert.True(WaitUntil(() => cloud.Service.Received.Any(r => r.Path == "/ProxyAPI/Proxies/CloudProxyInformation")));
+                Assert.True(WaitUntil(() => cloud.Service.Received.Skip(earlier).Any(r => r.Path == "/ProxyAPI/Proxies/CloudProxyInformation")));
 
-                var calls = cloud.Service.Received.Skip(earlier).Where(r => r.Path.StartsWith("/ProxyAPI", StringComparison.Ordinal))
+                var calls = cloud.Service.Received.Skip(earlier).Where(r => r.Path.StartsWith("/ProxyAPI", StringComparison.Ordinal) && r.Path != "/ProxyAPI/Work")
                     .Select(r => r.Method + " " + r.Path + " " + r.Status).ToList();
                 Assert.Equal(
                     new[]
@@ -66,16 +67,20 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             }
         }
 
-        private static bool WaitUntil(Func<bool> condition)
+        /// <summary>
+        /// Long enough for the connector's start: its network check pings the DNS server, which under Mono can
+        /// block for about 30 s before the other modules start.
+        /// </summary>
+        internal static bool WaitUntil(Func<bool> condition)
         {
-            return SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(30));
+            return SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(60));
         }
 
         /// <summary>
         /// Starts the connector's modules as the service does, unregistered, with the given key,
         /// and stops them at the end.
         /// </summary>
-        private sealed class ConnectorRun : IDisposable
+        internal sealed class ConnectorRun : IDisposable
         {
             private readonly BaseContainer container = new ConnectorContainer();
             private readonly IContainerResolutionData data;
@@ -122,6 +127,16 @@ namespace IXVEVO.Fms.Connector.Base.Tests
         }
 
         /// <summary>
+        /// One cloud fixture for all the connector tests: the config file and the data folder it points at
+        /// are the process's own, so the test classes share them and run one after another.
+        /// </summary>
+        [CollectionDefinition(Name)]
+        public sealed class CloudCollection : ICollectionFixture<CloudFixture>
+        {
+            public const string Name = "Connector with the cloud stand-in";
+        }
+
+        /// <summary>
         /// Points the connector's data folder at a new temporary folder, gives the local web UI and
         /// API free ports in its config file, and runs the cloud stand-in.
         /// </summary>
@@ -158,7 +173,7 @@ namespace IXVEVO.Fms.Connector.Base.Tests
                 return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
             }
 
-            private static int FreePort()
+            internal static int FreePort()
             {
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();

@@ -146,9 +146,7 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorUpgrade
                                 tracer.ErrorMsg("ConnectorUpgradeV2WorkHandler: Connector has an invalid certificate status:{0}", status);
                                 response.OperationResult = "InvalidCertificate";
                                 response.Details = new ErrorDetails();
-                                // This parameter records the installer location, not the status;
-                                // the status appears only in the trace.
-                                response.Details.Parameters.Add("CertificateStatus", request.InstallerLocation);
+                                response.Details.Parameters.Add("CertificateStatus", status.ToString());
                                 response.Details.Parameters.Add("TempInstallerLocationPath", installerFile);
                             }
                         }

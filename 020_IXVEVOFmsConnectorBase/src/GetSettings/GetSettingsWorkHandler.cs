@@ -65,7 +65,7 @@ namespace IXVEVO.Fms.Connector.Base.GetSettings
 
             if (IsRequestValid(request))
             {
-                await RetrieveConnectorConfigurationSettingsAsync(request.RequestUrl);
+                PostResult(correlationData, await RetrieveConnectorConfigurationSettingsAsync(request.RequestUrl));
             }
             else
             {

@@ -3,10 +3,14 @@
 // started with (issuing the connector's authentication and API keys), the connector settings, the connector
 // information updates and the posted work results; every other call authenticates the connector with the key
 // it was issued. It keeps each request it gets (method, path, body) so that a run can be read.
+// A tester fills its work queue (POST /Tester/Work, a work item or an array of them), which it hands out to
+// GET /ProxyAPI/Work, keeps the results posted back (GET /Tester/Results) and serves files put under
+// /Tester/Files/<name> (an installer for the connector to download).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -23,6 +27,10 @@ namespace CloudServer
         private readonly string journalFile;
         private readonly List<ReceivedRequest> received = new List<ReceivedRequest>();
         private readonly Dictionary<string, Registration> registrations = new Dictionary<string, Registration>(StringComparer.OrdinalIgnoreCase);
+        private readonly Queue<JToken> work = new Queue<JToken>();
+        private readonly JArray results = new JArray();
+        private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        private const string FilesPath = "/Tester/Files/";
         private Thread thread;
         private int nextConnectorId = 1000;
 
@@ -47,6 +55,43 @@ namespace CloudServer
                 {
                     return received.ToArray();
                 }
+            }
+        }
+
+        /// <summary>
+        /// The work results the connector has posted so far, oldest first.
+        /// </summary>
+        public IList<JToken> Results
+        {
+            get
+            {
+                lock (results)
+                {
+                    return results.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Queues a work item ({"WorkType", "CorrelationData", "Request"}) or a JSON array of them.
+        /// </summary>
+        public int AddWork(string json)
+        {
+            var token = JToken.Parse(json);
+            var items = token is JArray ? token.Children().ToList() : new List<JToken> { token };
+            lock (work)
+            {
+                items.ForEach(work.Enqueue);
+            }
+
+            return items.Count;
+        }
+
+        public void AddFile(string name, byte[] content)
+        {
+            lock (files)
+            {
+                files[name] = content;
             }
         }
 
@@ -88,6 +133,12 @@ namespace CloudServer
         private void Answer(HttpListenerContext context)
         {
             var request = context.Request;
+            if (request.Url.AbsolutePath.StartsWith(FilesPath, StringComparison.OrdinalIgnoreCase))
+            {
+                AnswerFile(context);
+                return;
+            }
+
             var record = new ReceivedRequest
             {
                 Method = request.HttpMethod,
@@ -100,7 +151,7 @@ namespace CloudServer
             try
             {
                 record.ConnectorGuid = Authenticate(request);
-                status = Route(record, out answer);
+                status = Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
             {
@@ -124,7 +175,7 @@ namespace CloudServer
             response.Close();
         }
 
-        private int Route(ReceivedRequest record, out object answer)
+        private int Route(ReceivedRequest record, string limit, out object answer)
         {
             answer = null;
             string route = record.Method + " " + record.Path.TrimEnd('/');
@@ -137,6 +188,18 @@ namespace CloudServer
             if (route.Equals("POST /ProxyAPI/Proxies", StringComparison.OrdinalIgnoreCase))
             {
                 return Register(JObject.Parse(record.Body), out answer);
+            }
+
+            if (route.Equals("POST /Tester/Work", StringComparison.OrdinalIgnoreCase))
+            {
+                answer = new { Queued = AddWork(record.Body) };
+                return 202;
+            }
+
+            if (route.Equals("GET /Tester/Results", StringComparison.OrdinalIgnoreCase))
+            {
+                answer = Results;
+                return 200;
             }
 
             Registration registration;
@@ -159,8 +222,22 @@ namespace CloudServer
                 case "PUT /PROXYAPI/PROXIES/CLOUDPROXYINFORMATION":
                     JObject.Parse(record.Body);
                     return 204;
+                case "GET /PROXYAPI/WORK":
+                    answer = new { Results = TakeWork(limit == null ? int.MaxValue : int.Parse(limit)) };
+                    return 200;
                 case "POST /PROXYAPI/WORK":
-                    JArray.Parse(record.Body);
+                    var posted = JArray.Parse(record.Body);
+                    lock (results)
+                    {
+                        foreach (var result in posted)
+                        {
+                            results.Add(result);
+                        }
+                    }
+
+                    return 204;
+                case "PUT /PROXYAPI/CONNECTORLOGFILE":
+                    JObject.Parse(record.Body);
                     return 204;
                 case "GET /PROXYAPI/CONNECTORUPGRADEVERSIONS":
                     answer = new { Results = new object[0] };
@@ -190,7 +267,7 @@ namespace CloudServer
             {
                 AuthenticationKey = RandomBytes(32),
                 ProxyApiKey = Convert.ToBase64String(RandomBytes(24)),
-                Settings = DefaultSettings((nextConnectorId++).ToString())
+                Settings = DefaultSettings((nextConnectorId++).ToString(), BaseAddress)
             };
             lock (registrations)
             {
@@ -233,7 +310,61 @@ namespace CloudServer
             return null;
         }
 
-        private static JObject DefaultSettings(string connectorId)
+        private List<JToken> TakeWork(int limit)
+        {
+            var taken = new List<JToken>();
+            lock (work)
+            {
+                while (taken.Count < limit && work.Count > 0)
+                {
+                    taken.Add(work.Dequeue());
+                }
+            }
+
+            return taken;
+        }
+
+        /// <summary>
+        /// PUT /Tester/Files/&lt;name&gt; keeps the body's bytes; GET gives them back (404 if none).
+        /// </summary>
+        private void AnswerFile(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var name = request.Url.AbsolutePath.Substring(FilesPath.Length);
+            var response = context.Response;
+            byte[] content = null;
+            if (request.HttpMethod == "PUT")
+            {
+                using (var body = new MemoryStream())
+                {
+                    request.InputStream.CopyTo(body);
+                    AddFile(name, body.ToArray());
+                }
+
+                response.StatusCode = 204;
+            }
+            else
+            {
+                lock (files)
+                {
+                    files.TryGetValue(name, out content);
+                }
+
+                response.StatusCode = content == null ? 404 : 200;
+            }
+
+            Keep(new ReceivedRequest { Method = request.HttpMethod, Path = request.Url.AbsolutePath, Status = response.StatusCode });
+            if (content != null)
+            {
+                response.ContentType = "application/octet-stream";
+                response.ContentLength64 = content.Length;
+                response.OutputStream.Write(content, 0, content.Length);
+            }
+
+            response.Close();
+        }
+
+        private static JObject DefaultSettings(string connectorId, string jamServicesUri)
         {
             return JObject.FromObject(new
             {
@@ -252,7 +383,7 @@ namespace CloudServer
                 EnableTestCert = false,
                 ExtendedFmxFlag = false,
                 RemoteEWSCSRFProtectionFlag = true,
-                JamServicesUri = "http://127.0.0.1/"
+                JamServicesUri = jamServicesUri
             });
         }
 

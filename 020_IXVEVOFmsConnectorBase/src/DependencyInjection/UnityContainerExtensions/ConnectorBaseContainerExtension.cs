@@ -81,6 +81,10 @@ namespace IXVEVO.Fms.Connector.Base.DependencyInjection.UnityContainerExtensions
             Container.RegisterFactory<IWorkResultResponder>(c => c.Resolve<WorkResultResponder>());
             Container.RegisterFactory<IConnectorModule>("WorkResultResponder", c => c.Resolve<WorkResultResponder>());
 
+            // Asking for work, handed to the named work handlers below.
+            Container.RegisterType<IWorkRequestorConfig, WorkRequestorConfig>();
+            Container.RegisterType<IConnectorModule, WorkRequestor>("WorkRequestor");
+
             // Local web UI and API, and the SDA hub's work streams.
             Container.RegisterType<IWebAppConfig, WebAppConfig>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IWebApiConfig, WebApiConfig>(new ContainerControlledLifetimeManager());

@@ -7,7 +7,7 @@ namespace IXVEVO.Fms.Connector.Base.Web.Filters
 
     /// <summary>
     /// Sends a list answer wrapped in a Results property, the envelope the cloud's list answers
-    /// use too (EnumerableResults).
+    /// use too (EnumerableResults). A dictionary (the UI strings) goes out as it is.
     /// </summary>
     internal sealed class EnumerableFilter : ActionFilterAttribute
     {
@@ -16,7 +16,7 @@ namespace IXVEVO.Fms.Connector.Base.Web.Filters
             actionExecutedContext.ArgumentNotNull("actionExecutedContext");
 
             var content = actionExecutedContext.Response?.Content as ObjectContent;
-            if (content?.Value is IEnumerable && !(content.Value is string))
+            if (content?.Value is IEnumerable && !(content.Value is string) && !(content.Value is IDictionary))
             {
                 actionExecutedContext.Response.Content = new ObjectContent<EnumerableEnvelope>(
                     new EnumerableEnvelope { Results = (IEnumerable)content.Value },
