@@ -167,7 +167,7 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::CommunicationManagerCallBack:CommunicationManager(): Subscribe for SendRegistrationStatusToClient");
                 NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(SendRegistrationStatusToClient);
-                // The filter passes only payloads tagged RegistrationStatus. All other
+                // The filter passes only payloads tagged RegistrationStatusForClient. All other
                 // StringValuePayload events never reach the handler.
                 predicateForShowRegistrationStatus += (StringValuePayload i) => (i.StringPayloadEnum == StringValuePayloadEnum.RegistrationStatusForClient);
                 // The handler runs on a background thread, not the publisher's. Passing false
@@ -178,7 +178,7 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::CommunicationManager:CommunicationManager(): Subscribe for SendRegistrationStatusToClient");
                 NotificationManager.NotificationManagerInstance.Unsubscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient);
-                // The filter passes only payloads tagged JAMRegistrationStatus.
+                // The filter passes only payloads tagged RegistrationStatusForJAM.
                 predicateForShowJAMRegistrationStatus += (JAMRegistrationStatusPayload i) => (i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM);
                 NotificationManager.NotificationManagerInstance.Subscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient, ThreadOption.BackgroundThread, false, predicateForShowJAMRegistrationStatus);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::CommunicationManager:CommunicationManager(): Subscribed for SendRegistrationStatusToClient");

@@ -36,12 +36,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 // Unsubscribing first keeps a handler from being registered twice for the same
                 // event.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(SendCommandForUserAction);
-                // Runs on a background thread and only for ProcessPendingUserActionCommand
+                // Runs on a background thread and only for NotifyCommandInQueueToUser
                 // payloads; the false argument means the subscriber is held by a strong reference.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(SendCommandForUserAction, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandInQueueToUser));
 
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(RunCommand);
-                // Same pattern as above, filtered to ProcessSystemManagementResponse payloads so
+                // Same pattern as above, filtered to NotifyCommandElementToProcess payloads so
                 // the two handlers never receive each other's notifications.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(RunCommand, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread, false, (i) => (i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandElementToProcess));
 

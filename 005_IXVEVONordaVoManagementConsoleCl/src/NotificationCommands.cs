@@ -176,7 +176,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         catch (Exception ex)
                         {
                             // A failure while unregistering is logged and handled by policy. A
-                            // CommandFailed status with the error text is then published for this
+                            // ProcessFailed status with the error text is then published for this
                             // Guid.
                             NordaVoExceptionAndLogger.Log(NordavoLogCategory.Warning, "Exception::Error cooured on Un registering the client with duplex command : " + ex.Message);
                             NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.NotifyRethrow);

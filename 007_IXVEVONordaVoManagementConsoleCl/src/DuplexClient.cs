@@ -333,7 +333,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
 
                 //Starting the connection
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(StartConnection);
-                // The filter passes only StartDuplexHubConnection payloads to StartConnection.
+                // The filter passes only NotifyToDuplexToStart payloads to StartConnection.
                 // Other StringValuePayload messages on the same event are ignored.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>
                                         (StartConnection, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread,
@@ -341,7 +341,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
 
                 //Stop the connection
                 NotificationManager.NotificationManager.NotificationManagerInstance.Unsubscribe<StringValuePayload>(StopConnection);
-                // Only StopDuplexHubConnection payloads reach StopConnection.
+                // Only NotifyToDuplexToStop payloads reach StopConnection.
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>
                                         (StopConnection, Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread,
                                         false, (i) => { return i.StringPayloadEnum == StringValuePayloadEnum.NotifyToDuplexToStop; });

@@ -33,26 +33,6 @@ namespace IXVEVO.Fms.Common.Utility
             return GetDirectory("tracing", append);
         }
 
-        public static string GetDynamicAuditDirectory()
-        {
-            return GetDynamicAuditDirectory(null);
-        }
-
-        public static string GetDynamicAuditDirectory(string append)
-        {
-            return GetDirectory("audit", append);
-        }
-
-        public static string GetDynamicCacheDirectory()
-        {
-            return GetDynamicCacheDirectory(null);
-        }
-
-        public static string GetDynamicCacheDirectory(string append)
-        {
-            return GetDirectory("cache", append);
-        }
-
         public static string GetDynamicFirmwareCacheDirectory()
         {
             return GetDirectory("firmware", null);

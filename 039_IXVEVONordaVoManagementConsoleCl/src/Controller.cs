@@ -1161,7 +1161,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "Controller:Scheduler(StringValuePayload schedulerPayload): download not started as the current day and time is not matched with scheduled day and time.");
                                 }
                                 // StartDownload and NotifyToStartEverydayScheduler are published even outside the
-                                // scheduled window. Only the NORDAVOVersions payload depends on the
+                                // scheduled window. Only the NotifyVersionInfoToDownloader payload depends on the
                                 // window.
                                 NotificationPayLoad.StringValuePayload startDownload = new NotificationPayLoad.StringValuePayload();
                                 startDownload.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.StartDownload;

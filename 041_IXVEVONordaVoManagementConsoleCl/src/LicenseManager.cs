@@ -110,7 +110,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.LicenseManager
                 NotificationManager.NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(this.SetRegistrationStatus,
                         Microsoft.Practices.Prism.Events.ThreadOption.BackgroundThread,
                                 false,
-                                        i => i.StringPayloadEnum == StringValuePayloadEnum.RegistrationStatusForClient);
+                                        i => i.StringPayloadEnum == StringValuePayloadEnum.RegDelegateChanged);
 
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Trace, "End::LicenseManager::LicenseManager()");

@@ -1,6 +1,3 @@
-using System;
-using IXVEVO.Fms.Common.Http;
-
 namespace IXVEVO.Fms.Common.Api.Proxy
 {
     /// <summary>
@@ -8,6 +5,5 @@ namespace IXVEVO.Fms.Common.Api.Proxy
     /// </summary>
     public interface IPostPluginsResults
     {
-        IHttpWebResponseWrapper PutPluginsUpdateInfo(Uri uri, PluginsUpdateInfo pluginsUpdateInfo);
     }
 }

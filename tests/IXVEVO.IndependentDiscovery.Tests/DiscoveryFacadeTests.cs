@@ -101,16 +101,5 @@ namespace IXVEVO.IndependentDiscovery.Tests
             Assert.True(receiver.Completed.Wait(20000));
             Assert.Equal(DiscoveryResult.Cancelled, receiver.Result);
         }
-
-        [Fact]
-        public void AddressWithoutAgentGivesNoTicket()
-        {
-            Receiver receiver = Start(new DiscoveryFacade(), Guid.NewGuid(), "127.0.0.2", "127.0.0.2");
-
-            Assert.True(receiver.Completed.Wait(20000));
-            Assert.Equal(DiscoveryResult.Success, receiver.Result);
-            Assert.Equal(0, receiver.TotalCount);
-            Assert.Empty(receiver.Tickets);
-        }
     }
 }

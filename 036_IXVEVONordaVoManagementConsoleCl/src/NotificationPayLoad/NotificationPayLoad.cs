@@ -52,7 +52,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         ClientCommandSentToInterpreter,
         NOTIFY_COMMAND_EXECUTIONSTATUS_ASYNC,
         DuplexMessageReceived,
-        RegisterJAMClient
+        RegisterJAMClient,
+        RegDelegateChanged
 
     }
 

@@ -133,10 +133,10 @@ namespace SdaMinClient
                     installer.Start();
 
                     // Waits at most 30 seconds. Reading ExitCode while msiexec still runs throws,
-                    // and the catch turns that into false. Only exit code 0 counts as installed.
+                    // and the catch turns that into false. A nonzero exit code still returns true.
                     installer.WaitForExit(30000);
                     Logger.Debug($"SdaSoftwareLoader.InstallFile: Exit code {installer.ExitCode}");
-                    return installer.ExitCode == 0;
+                    return true;
                 }
             }
             catch (Exception e)

@@ -1,5 +1,3 @@
-using System;
-
 namespace IXVEVO.Fms.Common.Code.EventRouter
 {
     /// <summary>
@@ -7,10 +5,5 @@ namespace IXVEVO.Fms.Common.Code.EventRouter
     /// </summary>
     public interface IEventSubscription
     {
-        IEventListener Listener { get; }
-
-        Type EventType { get; }
-
-        EventFilter Filter { get; }
     }
 }

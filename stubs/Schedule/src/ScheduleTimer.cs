@@ -12,12 +12,6 @@ namespace Schedule
 
     public class ScheduledEventArgs : EventArgs
     {
-        public ScheduledEventArgs(DateTime eventTime)
-        {
-            this.EventTime = eventTime;
-        }
-
-        public DateTime EventTime { get; }
     }
 
     public class ScheduleTimer : IDisposable
@@ -123,7 +117,7 @@ namespace Schedule
 
             foreach (var eventTime in due)
             {
-                this.Elapsed?.Invoke(this, new ScheduledEventArgs(eventTime));
+                this.Elapsed?.Invoke(this, new ScheduledEventArgs());
             }
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Owin.Host.HttpListener's OwinHttpListener (the Microsoft.Owin.Host.HttpListener library,
 // which no registry serves that these parts can take): accepts requests on a System.Net.HttpListener, runs each through
 // the pipeline and writes the gathered response. maxAccepts is the number of accepts kept waiting at once, maxRequests
-// the number of requests handled at once; the request queue limit is kept only, as Mono's HttpListener has none.
+// the number of requests handled at once; a request that finds the queue of requests waiting for a slot at its limit
+// is answered 503, as HTTP.sys does.
 namespace Microsoft.Owin.Host.HttpListener
 {
     using System;
@@ -17,6 +18,7 @@ namespace Microsoft.Owin.Host.HttpListener
         private int maxAccepts = 5 * Environment.ProcessorCount;
         private int maxRequests = int.MaxValue;
         private long requestQueueLimit = 1000;
+        private long queued;
         private SemaphoreSlim requestSlots;
         private Func<IOwinContext, Task> app;
 
@@ -61,7 +63,6 @@ namespace Microsoft.Owin.Host.HttpListener
         {
             while (this.listener.IsListening)
             {
-                await this.requestSlots.WaitAsync();
                 HttpListenerContext context;
                 try
                 {
@@ -69,11 +70,21 @@ namespace Microsoft.Owin.Host.HttpListener
                 }
                 catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException || ex is InvalidOperationException)
                 {
-                    this.requestSlots.Release();
                     return;
                 }
 
-                var ignored = this.ProcessAsync(context).ContinueWith(t => this.requestSlots.Release());
+                if (Interlocked.Increment(ref this.queued) > Interlocked.Read(ref this.requestQueueLimit))
+                {
+                    Interlocked.Decrement(ref this.queued);
+                    context.Response.StatusCode = 503;
+                    context.Response.Close();
+                    continue;
+                }
+
+                var ignored = this.requestSlots.WaitAsync()
+                    .ContinueWith(t => { Interlocked.Decrement(ref this.queued); return this.ProcessAsync(context); })
+                    .Unwrap()
+                    .ContinueWith(t => this.requestSlots.Release());
             }
         }
 

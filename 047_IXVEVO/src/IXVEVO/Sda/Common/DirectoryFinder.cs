@@ -31,7 +31,8 @@ namespace IXVEVO.Sda.Common
 
         /// <summary>
         /// Tries the SysWOW64 system-profile folder, then the System32 one. A folder is taken only
-        /// if its log file exists. Any error moves on to the next candidate.
+        /// if its log file's whole text equals the log file name, ignoring case. Any read error
+        /// moves on to the next candidate.
         /// </summary>
         static string FindAppDataPath()
         {
@@ -39,7 +40,7 @@ namespace IXVEVO.Sda.Common
             try
             {
                 appDir = Path.Combine(AppDataPath2, DataDirectoryName, ApplicationName);
-                if (File.Exists(Path.Combine(appDir, LogFilename)))
+                if (File.ReadAllText(Path.Combine(appDir, LogFilename)).Equals(LogFilename, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return appDir;
                 }
@@ -51,7 +52,7 @@ namespace IXVEVO.Sda.Common
             try
             {
                 appDir = Path.Combine(AppDataPath1, DataDirectoryName, ApplicationName);
-                if (File.Exists(Path.Combine(appDir, LogFilename)))
+                if (File.ReadAllText(Path.Combine(appDir, LogFilename)).Equals(LogFilename, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return appDir;
                 }
