@@ -44,7 +44,8 @@ namespace IXVEVO.Fms.Connector.Base.Tests
                 Assert.Equal("isv notes", (string)Get(http, "api/settings")["notes"]);
                 Assert.Equal(HttpStatusCode.BadRequest, Post(http, "api/settings/isv", new { registrationKey = AcceptedKey, isvApiKey = "isv" }).StatusCode);
 
-                Assert.Equal("{\"results\":[]}", GetWithKey(http, "api/upgradeVersions", apiKey).Content.ReadAsStringAsync().Result);
+                cloud.Service.AddUpgradeVersion("2.5.0");
+                Assert.Equal("{\"results\":[{\"version\":\"2.5.0\"}]}", GetWithKey(http, "api/upgradeVersions", apiKey).Content.ReadAsStringAsync().Result);
                 Assert.Equal(HttpStatusCode.Unauthorized, GetWithKey(http, "api/upgradeVersions", apiKey + "x").StatusCode);
             }
         }

@@ -5,7 +5,8 @@
 // it was issued. It keeps each request it gets (method, path, body) so that a run can be read.
 // A tester fills its work queue (POST /Tester/Work, a work item or an array of them), which it hands out to
 // GET /ProxyAPI/Work, keeps the results posted back (GET /Tester/Results) and serves files put under
-// /Tester/Files/<name> (an installer for the connector to download).
+// /Tester/Files/<name> (an installer for the connector to download). The connector versions it offers for
+// upgrade are the ones a tester posts (POST /Tester/UpgradeVersions, a JSON string).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,7 @@ namespace CloudServer
         private readonly Queue<JToken> work = new Queue<JToken>();
         private readonly JArray results = new JArray();
         private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> upgradeVersions = new List<string>();
         private const string FilesPath = "/Tester/Files/";
         private Thread thread;
         private int nextConnectorId = 1000;
@@ -85,6 +87,17 @@ namespace CloudServer
             }
 
             return items.Count;
+        }
+
+        /// <summary>
+        /// Offers a connector version for upgrade (GET /ProxyAPI/ConnectorUpgradeVersions).
+        /// </summary>
+        public void AddUpgradeVersion(string version)
+        {
+            lock (upgradeVersions)
+            {
+                upgradeVersions.Add(version);
+            }
         }
 
         public void AddFile(string name, byte[] content)
@@ -196,6 +209,12 @@ namespace CloudServer
                 return 202;
             }
 
+            if (route.Equals("POST /Tester/UpgradeVersions", StringComparison.OrdinalIgnoreCase))
+            {
+                AddUpgradeVersion(JToken.Parse(record.Body).ToString());
+                return 204;
+            }
+
             if (route.Equals("GET /Tester/Results", StringComparison.OrdinalIgnoreCase))
             {
                 answer = Results;
@@ -240,7 +259,11 @@ namespace CloudServer
                     JObject.Parse(record.Body);
                     return 204;
                 case "GET /PROXYAPI/CONNECTORUPGRADEVERSIONS":
-                    answer = new { Results = new object[0] };
+                    lock (upgradeVersions)
+                    {
+                        answer = new { Results = upgradeVersions.Select(v => new { Version = v }).ToArray() };
+                    }
+
                     return 200;
                 default:
                     return 404;
