@@ -31,6 +31,7 @@ namespace IXVEVO.Fms.Connector.Base.Tests
         public void RegistersSyncsSettingsAndConnects()
         {
             int earlier = cloud.Service.Received.Count;
+            cloud.Service.ChangeSettings("{'EnableDeviceAnnouncement':true}");
             using (var run = new ConnectorRun(cloud, AcceptedKey))
             {
                 Assert.True(run.WaitFor(ConnectorStatus.Connected), "status " + run.Connector.ConnectorStatus);
@@ -48,7 +49,10 @@ namespace IXVEVO.Fms.Connector.Base.Tests
                     },
                     calls.Take(4));
                 Assert.Matches("^[0-9]+$", run.Config.GetConfigItem("ConnectorId", null));
+                Assert.Equal("True", run.Config.GetConfigItem("EnableDeviceAnnouncement", null));
             }
+
+            cloud.Service.ChangeSettings("{'EnableDeviceAnnouncement':false}");
         }
 
         [Fact]

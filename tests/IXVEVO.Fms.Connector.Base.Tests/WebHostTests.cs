@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -51,7 +50,7 @@ namespace IXVEVO.Fms.Connector.Base.Tests
         }
 
         [Fact]
-        public void SettingsPostUpdatesTheCloudAndStringsWithoutResourcesIsRefused()
+        public void ThePageWithItsStringsAndASettingsPostThatUpdatesTheCloud()
         {
             using (var run = new ConnectorRun(cloud, AcceptedKey))
             using (var http = new HttpClient { BaseAddress = new Uri(run.Config.GetConfigItem("WebUIUrls", null) + "/") })
@@ -64,8 +63,8 @@ namespace IXVEVO.Fms.Connector.Base.Tests
                 Assert.Contains(cloud.Service.Received, r => r.Path == "/ProxyAPI/Proxies/CloudProxyInformation" && r.Body.Contains("settings_post") && r.Body.Contains("by the UI"));
                 Assert.Equal(HttpStatusCode.BadRequest, Post(http, "api/settings", new { registrationKey = AcceptedKey, isvApiKey = "isv" }).StatusCode);
 
-                // 010's string tables (app.strings.*.json) are not in the repository.
-                Assert.Equal(HttpStatusCode.BadRequest, http.GetAsync("api/strings").Result.StatusCode);
+                Assert.Contains("api/settings", http.GetStringAsync("").Result);
+                Assert.Equal("Registration key", (string)Get(http, "api/strings")["registrationKey"]);
             }
         }
 
@@ -94,21 +93,31 @@ namespace IXVEVO.Fms.Connector.Base.Tests
         }
 
         [Fact]
-        public void WorkRequestorRouteAsksForWorkBeforeTheStartupDelayEnds()
+        public void WorkRequestorRouteAsksForWorkAtOnce()
         {
-            var started = Stopwatch.StartNew();
-            int earlier = cloud.Service.Received.Count;
-            Func<bool> askedForWork = () => cloud.Service.Received.Skip(earlier).Any(r => r.Path == "/ProxyAPI/Work" && r.Method == "GET");
-            using (var run = new ConnectorRun(cloud, AcceptedKey))
-            using (var http = new HttpClient { BaseAddress = new Uri(run.Config.GetConfigItem("WebUIUrls", null) + "/") })
+            // An hour between asks, from the start: the requestor's own timer asks at most once (at the end of its
+            // startup delay), so each ask after a route's call comes from that call.
+            cloud.Service.ChangeSettings("{'AskForWorkInterval':'3600'}");
+            ConfigFile.Instance.SetConfigItem("AskForWorkInterval", "3600");
+            Func<int> asks = () => cloud.Service.Received.Count(r => r.Path == "/ProxyAPI/Work" && r.Method == "GET");
+            try
             {
-                Assert.True(run.WaitFor(ConnectorStatus.Connected));
-                Assert.True(WaitUntil(() => Get(http, "api/state") != null));
-                Assert.False(askedForWork());
-
-                Assert.Equal(HttpStatusCode.NoContent, http.PostAsync("api/workrequestor", null).Result.StatusCode);
-                Assert.True(WaitUntil(askedForWork));
-                Assert.True(started.Elapsed < new WorkRequestorConfig(null).StartupDelay, started.Elapsed.ToString());
+                using (var run = new ConnectorRun(cloud, AcceptedKey))
+                using (var http = new HttpClient { BaseAddress = new Uri(run.Config.GetConfigItem("WebUIUrls", null) + "/") })
+                {
+                    Assert.True(run.WaitFor(ConnectorStatus.Connected));
+                    Assert.True(WaitUntil(() => Get(http, "api/state") != null));
+                    for (int call = 0; call < 2; call++)
+                    {
+                        int earlier = asks();
+                        Assert.Equal(HttpStatusCode.NoContent, http.PostAsync("api/workrequestor", null).Result.StatusCode);
+                        Assert.True(WaitUntil(() => asks() > earlier), "call " + call);
+                    }
+                }
+            }
+            finally
+            {
+                cloud.Service.ChangeSettings("{'AskForWorkInterval':'1'}");
             }
         }
 

@@ -72,9 +72,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.Tests
         }
 
         [Fact]
-        public void ChangedServerConfigIsSavedAndRestartsHeartbeatAndSchedule()
+        public void OnlyAChangedServerConfigIsSavedAndRestartsHeartbeatAndSchedule()
         {
             Assert.NotNull(Manager.ServerConfig);
+
+            // The same config as the saved one restarts nothing.
+            PublishServerConfig(ServerConfigXml(60000, "10:00"));
+            Assert.False(this.restarts.TryTake(out _, 1500));
 
             PublishServerConfig(ServerConfigXml(30000, "11:30"));
 
@@ -84,14 +88,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.Tests
             Assert.Equal(30000, Manager.ServerConfig.Scheduler.SchedulerHeartbeat.HeartbeatSchedule);
             Assert.Equal("11:30", Manager.ServerConfig.Scheduler.DaySchedules.Single().Time);
             Assert.Equal("30000", XDocument.Load(ConfigFile).Descendants("Heartbeat").Single().Attribute("Period").Value);
-        }
-
-        [Fact]
-        public void UnchangedServerConfigRestartsNothing()
-        {
-            PublishServerConfig(ServerConfigXml(60000, "10:00"));
-
-            Assert.False(this.restarts.TryTake(out _, 1500));
         }
 
         [Fact]

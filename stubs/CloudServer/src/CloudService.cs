@@ -7,6 +7,11 @@
 // GET /ProxyAPI/Work, keeps the results posted back (GET /Tester/Results) and serves files put under
 // /Tester/Files/<name> (an installer for the connector to download). The connector versions it offers for
 // upgrade are the ones a tester posts (POST /Tester/UpgradeVersions, a JSON string).
+// It keeps what the connector sends: the settings it pushes back (PUT /ProxyAPI/Settings/UpdateConnectorConfig)
+// are the ones it then serves, and GET /Tester/ConnectorConfig lists the settings served to each connector; a
+// tester changes a served setting with PUT /Tester/ConnectorConfig (a JSON object of settings, for every connector,
+// also those registering later). GET /Tester/CloudProxyInformation lists each connector's last information and
+// GET /Tester/LogFiles the log files put to /ProxyAPI/ConnectorLogFile, oldest first.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +37,13 @@ namespace CloudServer
         private readonly JArray results = new JArray();
         private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         private readonly List<string> upgradeVersions = new List<string>();
+        private readonly JObject settingChanges = new JObject();
+        private readonly JArray logFiles = new JArray();
         private const string FilesPath = "/Tester/Files/";
+        private static readonly HashSet<string> TesterRoutes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "GET /Tester/ConnectorConfig", "PUT /Tester/ConnectorConfig", "GET /Tester/CloudProxyInformation", "GET /Tester/LogFiles"
+        };
         private Thread thread;
         private int nextConnectorId = 1000;
 
@@ -97,6 +108,23 @@ namespace CloudServer
             lock (upgradeVersions)
             {
                 upgradeVersions.Add(version);
+            }
+        }
+
+        /// <summary>
+        /// Changes the settings served to every connector, and to those registering later, by the
+        /// properties of a JSON object (e.g. {"EnableDeviceAnnouncement": true}).
+        /// </summary>
+        public void ChangeSettings(string json)
+        {
+            var changes = JObject.Parse(json);
+            lock (registrations)
+            {
+                Merge(settingChanges, changes);
+                foreach (var registration in registrations.Values)
+                {
+                    Merge(registration.Settings, changes);
+                }
             }
         }
 
@@ -221,6 +249,11 @@ namespace CloudServer
                 return 200;
             }
 
+            if (TesterRoutes.Contains(route))
+            {
+                return AnswerTester(route, record.Body, out answer);
+            }
+
             Registration registration;
             lock (registrations)
             {
@@ -233,13 +266,22 @@ namespace CloudServer
             switch (route.ToUpperInvariant())
             {
                 case "GET /PROXYAPI/SETTINGS/CONNECTORCONFIG":
-                    answer = registration.Settings;
+                    lock (registrations)
+                    {
+                        answer = registration.Settings.DeepClone();
+                    }
+
                     return 200;
                 case "PUT /PROXYAPI/SETTINGS/UPDATECONNECTORCONFIG":
-                    JObject.Parse(record.Body);
+                    KeepPushedSettings(registration, JObject.Parse(record.Body));
                     return 200;
                 case "PUT /PROXYAPI/PROXIES/CLOUDPROXYINFORMATION":
-                    JObject.Parse(record.Body);
+                    var information = JObject.Parse(record.Body);
+                    lock (registrations)
+                    {
+                        registration.Information = information;
+                    }
+
                     return 204;
                 case "GET /PROXYAPI/WORK":
                     answer = new { Results = TakeWork(limit == null ? int.MaxValue : int.Parse(limit)) };
@@ -256,7 +298,12 @@ namespace CloudServer
 
                     return 204;
                 case "PUT /PROXYAPI/CONNECTORLOGFILE":
-                    JObject.Parse(record.Body);
+                    var logFile = JObject.Parse(record.Body);
+                    lock (logFiles)
+                    {
+                        logFiles.Add(logFile);
+                    }
+
                     return 204;
                 case "GET /PROXYAPI/CONNECTORUPGRADEVERSIONS":
                     lock (upgradeVersions)
@@ -268,6 +315,63 @@ namespace CloudServer
                 default:
                     return 404;
             }
+        }
+
+        /// <summary>
+        /// The tester's routes: GET /Tester/ConnectorConfig, /Tester/CloudProxyInformation (each by connector GUID)
+        /// and /Tester/LogFiles; PUT /Tester/ConnectorConfig changes served settings.
+        /// </summary>
+        private int AnswerTester(string route, string body, out object answer)
+        {
+            answer = null;
+            switch (route.ToUpperInvariant())
+            {
+                case "PUT /TESTER/CONNECTORCONFIG":
+                    ChangeSettings(body);
+                    return 204;
+                case "GET /TESTER/CONNECTORCONFIG":
+                case "GET /TESTER/CLOUDPROXYINFORMATION":
+                    bool settings = route.EndsWith("ConnectorConfig", StringComparison.OrdinalIgnoreCase);
+                    lock (registrations)
+                    {
+                        answer = new JObject(registrations.Select(r => new JProperty(r.Key, (settings ? r.Value.Settings : r.Value.Information)?.DeepClone())));
+                    }
+
+                    return 200;
+                case "GET /TESTER/LOGFILES":
+                    lock (logFiles)
+                    {
+                        answer = logFiles.DeepClone();
+                    }
+
+                    return 200;
+                default:
+                    return 404;
+            }
+        }
+
+        /// <summary>
+        /// The settings a connector pushes back replace the ones it is served, property by property
+        /// (what it adds, such as its customer-set values, is not served).
+        /// </summary>
+        private void KeepPushedSettings(Registration registration, JObject pushed)
+        {
+            lock (registrations)
+            {
+                foreach (var property in pushed.Properties())
+                {
+                    var served = registration.Settings.Property(property.Name, StringComparison.OrdinalIgnoreCase);
+                    if (served != null)
+                    {
+                        served.Value = property.Value.DeepClone();
+                    }
+                }
+            }
+        }
+
+        private static void Merge(JObject settings, JObject changes)
+        {
+            settings.Merge(changes, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
         }
 
         /// <summary>
@@ -294,6 +398,7 @@ namespace CloudServer
             };
             lock (registrations)
             {
+                Merge(registration.Settings, settingChanges);
                 registrations[connectorGuid] = registration;
             }
 
@@ -463,6 +568,7 @@ namespace CloudServer
             public byte[] AuthenticationKey;
             public string ProxyApiKey;
             public JObject Settings;
+            public JObject Information;
         }
     }
 
