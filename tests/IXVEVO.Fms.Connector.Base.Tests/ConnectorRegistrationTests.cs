@@ -101,6 +101,8 @@ namespace IXVEVO.Fms.Connector.Base.Tests
 
             public IConnector Connector { get; }
 
+            public IContainer Container => container;
+
             public bool WaitFor(ConnectorStatus status)
             {
                 return WaitUntil(() => Connector.ConnectorStatus == status);

@@ -1,16 +1,20 @@
 // Stand-in for the SignalR server's GlobalHost, its dependency resolver and configuration (Microsoft.AspNet.SignalR.Core,
-// which no registry serves that these parts can take). The resolver keeps the last factory registered for each type.
+// which no registry serves that these parts can take). The resolver keeps the last factory registered for each type;
+// the connection manager gives the hub and persistent connection contexts of the process.
 namespace Microsoft.AspNet.SignalR
 {
     using System;
     using System.Collections.Concurrent;
     using Microsoft.AspNet.SignalR.Configuration;
+    using Microsoft.AspNet.SignalR.Infrastructure;
 
     public static class GlobalHost
     {
         public static IDependencyResolver DependencyResolver { get; set; } = new DefaultDependencyResolver();
 
         public static IConfigurationManager Configuration { get; } = new DefaultConfigurationManager();
+
+        public static IConnectionManager ConnectionManager { get; } = new ConnectionManager();
     }
 
     public interface IDependencyResolver

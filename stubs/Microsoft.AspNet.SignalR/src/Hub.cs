@@ -1,7 +1,7 @@
 // Stand-in for the SignalR server's hub types (Microsoft.AspNet.SignalR.Core, which no registry serves that these parts
 // can take): Hub, IGroupManager, and in Microsoft.AspNet.SignalR.Hubs IHub, HubCallerContext,
-// IHubCallerConnectionContext<T>, IHubActivator and HubDescriptor, with the members the parts call. Nothing here
-// connects clients (see OwinExtensions.MapSignalR), so a hub is only made and called by the code itself.
+// IHubConnectionContext<T>, IHubCallerConnectionContext<T>, IHubActivator and HubDescriptor, with the members the parts
+// call. HubDispatcher makes a hub for each call from a client (see OwinExtensions.MapSignalR).
 namespace Microsoft.AspNet.SignalR
 {
     using System.Threading.Tasks;
@@ -79,11 +79,19 @@ namespace Microsoft.AspNet.SignalR.Hubs
         public NameValueCollection QueryString { get; }
     }
 
-    public interface IHubCallerConnectionContext<T>
+    /// <summary>The clients of a hub: each T is a dynamic proxy whose method calls go to the clients' hub proxies.</summary>
+    public interface IHubConnectionContext<T>
     {
-        T Caller { get; }
+        /// <summary>Every connection that named the hub when it connected.</summary>
+        T All { get; }
 
         T Client(string connectionId);
+    }
+
+    public interface IHubCallerConnectionContext<T> : IHubConnectionContext<T>
+    {
+        /// <summary>The connection whose call or event is running.</summary>
+        T Caller { get; }
     }
 
     public interface IHubActivator

@@ -12,6 +12,7 @@ using IXVEVO.Fms.Connector.Base.Web;
 using IXVEVO.Fms.Connector.Base.Web.External;
 using Unity;
 using Unity.Extension;
+using Unity.Injection;
 using Unity.Lifetime;
 
 namespace IXVEVO.Fms.Connector.Base.DependencyInjection.UnityContainerExtensions
@@ -91,7 +92,7 @@ namespace IXVEVO.Fms.Connector.Base.DependencyInjection.UnityContainerExtensions
             Container.RegisterType<IWebAppShutdown, WebAppShutdown>();
             Container.RegisterType<IWebApiShutdown, WebApiShutdown>();
             Container.RegisterType<IWorkStreamManager, WorkStreamManager>(new ContainerControlledLifetimeManager());
-            Container.RegisterType<IMainHub, MainHub>();
+            Container.RegisterType<IMainHub, MainHub>(new InjectionProperty("Clients", new MainHubClients()));
             Container.RegisterType<IConnectorModule, WebApp>("WebApp");
             Container.RegisterType<IConnectorModule, WebApi>("WebApi");
 
