@@ -11,11 +11,15 @@ namespace IXVEVO.Fms.Common.Utility
         bool Exists(string path);
 
         string ReadAllText(string path);
+
+        bool DirectoryExists(string path);
     }
 
     public interface IDirectory
     {
         IEnumerable<string> EnumerateFiles(string path);
+
+        void CreateDirectory(string path);
     }
 
     public class FileWrapper : IFile
@@ -29,6 +33,11 @@ namespace IXVEVO.Fms.Common.Utility
         {
             return File.ReadAllText(path);
         }
+
+        public bool DirectoryExists(string path)
+        {
+            return Directory.Exists(path);
+        }
     }
 
     public class DirectoryWrapper : IDirectory
@@ -36,6 +45,11 @@ namespace IXVEVO.Fms.Common.Utility
         public IEnumerable<string> EnumerateFiles(string path)
         {
             return Directory.EnumerateFiles(path);
+        }
+
+        public void CreateDirectory(string path)
+        {
+            Directory.CreateDirectory(path);
         }
     }
 }

@@ -5,6 +5,7 @@ namespace IXVEVO.Fms.Connector.Monitor
 	using System.ServiceProcess;
 	using IXVEVO.Fms.Connector.Monitor.File;
 	using IXVEVO.Fms.Connector.Monitor.Web;
+	using IXVEVO.Fms.Connector.Base.Web;
 	using IXVEVO.Fms.Common.Utility;
 	using log4net;
 	using log4net.Repository.Hierarchy;

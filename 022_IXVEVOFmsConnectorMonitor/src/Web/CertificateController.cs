@@ -1,6 +1,7 @@
 namespace IXVEVO.Fms.Connector.Monitor.Web
 {
     using System;
+	using System.Net;
 	using System.Web.Http;
 	using Certificate;
 	using Certificate.X509;
@@ -17,7 +18,7 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
         /// <summary>
         /// Tracer to use within the controller.
         /// </summary>
-        private static readonly ITracer CertificateControllerTracer = InstrumentationFactory.CreateTracer(typeof(CertificateCheckController));
+        private static readonly ITracer CertificateControllerTracer = InstrumentationFactory.CreateTracer(typeof(CertificateController));
 
         /// <summary>
         /// Defines the constant for the InstallCertificate string.
@@ -75,6 +76,59 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
 			get
 			{
 				return CertificateControllerTracer;
+			}
+		}
+		#endregion
+
+		#region Actions
+		/// <summary>
+		/// Installs the certificate the cloud signed for the CSR of the request's correlation id and binds it to the Jamc
+		/// port. Answers 202 when the request reports the signing failed, 400 for a bad request or certificate, 200 once
+		/// installed and bound, 409 while another certificate request runs, 500 when the installation or binding failed.
+		/// </summary>
+		/// <param name="request">The signed certificate with its correlation id and the signing status.</param>
+		/// <returns>The answer for the Connector.</returns>
+		[HttpPost]
+		[Route("")]
+		public IHttpActionResult Post([FromBody] CertificateRequest request)
+		{
+			ValidationResult requestValidation = this.ValidateRequestData(request);
+			if (!requestValidation.IsValid)
+			{
+				return this.Content(HttpStatusCode.BadRequest, requestValidation.Message);
+			}
+
+			Guid correlationId = Guid.Parse(request.CorrelationId);
+			if (!"success".Equals(request.Status, StringComparison.OrdinalIgnoreCase))
+			{
+				this.Tracer.WarningMsg(this.BuildMessage(request.CorrelationId, CertificateController.CertificateInstallation, "The certificate request failed with status=" + request.Status));
+				return this.StatusCode(HttpStatusCode.Accepted);
+			}
+
+			ValidationResult certificateValidation = this.ValidateCertificate(request.Certificate, correlationId);
+			if (!certificateValidation.IsValid)
+			{
+				return this.Content(HttpStatusCode.BadRequest, certificateValidation.Message);
+			}
+
+			if (!System.Threading.Monitor.TryEnter(CertificateControllerBase.CertificateStateLock))
+			{
+				return this.Content(HttpStatusCode.Conflict, this.BuildMessage(request.CorrelationId, CertificateController.CertificateInstallation, "Another certificate request is in progress."));
+			}
+
+			try
+			{
+				CertificateInstallationResult result = this.InstallSignedCertificate(request.Certificate, correlationId);
+				if (result == CertificateInstallationResult.InstallationSucceeded)
+				{
+					return this.Ok();
+				}
+
+				return this.Content(HttpStatusCode.InternalServerError, this.BuildMessage(request.CorrelationId, CertificateController.CertificateInstallation, "Certificate installation result=" + result));
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(CertificateControllerBase.CertificateStateLock);
 			}
 		}
 		#endregion

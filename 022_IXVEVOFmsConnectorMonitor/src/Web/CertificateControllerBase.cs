@@ -44,6 +44,11 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
         protected ITlsPortAssociator TlsPortAssociator { get; }
 
         /// <summary>
+        /// Held while a certificate is installed, so that a check made meanwhile answers 409.
+        /// </summary>
+        protected static readonly object CertificateStateLock = new object();
+
+        /// <summary>
         /// Reads the port the connector service uses for secure communication. Falls back to configured fallback port constant.
         /// </summary>
         /// <param name="settings">Settings instance to use for reading port setting.</param>

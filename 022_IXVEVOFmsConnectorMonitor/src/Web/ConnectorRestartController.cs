@@ -1,5 +1,9 @@
 namespace IXVEVO.Fms.Connector.Monitor.Web
 {
+	using System;
+	using System.Net;
+	using System.Threading.Tasks;
+	using System.Web.Http;
 	using Common.Diagnostic;
 
 	/// <summary>
@@ -49,6 +53,39 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
 			{
 				return "monitor connector restart controller";
 			}
+		}
+		#endregion
+
+		#region Actions
+		/// <summary>
+		/// Restarts the connector service, after the request's delay (milliseconds) when one is given; the Connector
+		/// posts no body. Answers 200 once the restart runs and 500 when it fails at once (a later failure is logged).
+		/// </summary>
+		/// <param name="request">The optional restart request.</param>
+		/// <returns>The answer for the Connector.</returns>
+		[HttpPost]
+		[Route("InternalApi/ConnectorRestart")]
+		public IHttpActionResult Post([FromBody] ConnectorRestartRequest request)
+		{
+			string correlationId = request?.CorrelationId;
+			this.Tracer.InfoMsg(this.BuildMessage(correlationId, "ConnectorRestart", "Restarting the connector service."));
+
+			// The connector waits for this answer before it is stopped, so the restart runs on its own task.
+			Task restart = Task.Delay(Math.Max(request?.Delay ?? 0, 0)).ContinueWith(delay => this.jamcServiceController.RestartService());
+			try
+			{
+				restart.Wait(TimeSpan.FromSeconds(1));
+			}
+			catch (AggregateException exception)
+			{
+				string message = this.BuildMessage(correlationId, "ConnectorRestart", "Connector restart failed: " + exception.InnerException?.Message);
+				this.Tracer.ErrorMsg(message, exception.InnerException);
+				return this.Content(HttpStatusCode.InternalServerError, message);
+			}
+
+			restart.ContinueWith(failed => this.Tracer.ErrorMsg(this.BuildMessage(correlationId, "ConnectorRestart", "Connector restart failed."), failed.Exception?.InnerException),
+				TaskContinuationOptions.OnlyOnFaulted);
+			return this.Ok();
 		}
 		#endregion
 	}

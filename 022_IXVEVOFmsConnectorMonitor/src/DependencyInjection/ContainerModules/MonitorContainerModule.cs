@@ -1,6 +1,6 @@
 using IXVEVO.Fms.Common.DependencyInjection;
 using IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions;
-using Microsoft.Practices.Unity;
+using Unity.Extension;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.ContainerModules
 {

@@ -1,5 +1,6 @@
 using IXVEVO.Fms.Connector.Monitor.Certificate;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 { 

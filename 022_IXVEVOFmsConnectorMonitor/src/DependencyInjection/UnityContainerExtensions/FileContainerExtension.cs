@@ -1,6 +1,7 @@
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Monitor.File;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {

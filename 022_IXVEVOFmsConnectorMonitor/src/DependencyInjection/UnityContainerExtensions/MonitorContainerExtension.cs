@@ -1,6 +1,7 @@
 using IXVEVO.Fms.Connector.Monitor.HttpConfiguration;
 using IXVEVO.Fms.Connector.Monitor.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {

@@ -1,5 +1,9 @@
+using IXVEVO.Fms.Connector.Base;
+using IXVEVO.Fms.Connector.Base.Web;
 using IXVEVO.Fms.Connector.Monitor.Web;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Lifetime;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {
@@ -17,6 +21,14 @@ namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensi
             }
 
             Container.RegisterType<IJamcMonitorWebApp, JamcMonitorWebApp>();
+
+            // The web app config and the Monitor's port come from the Connector's configuration.
+            Container.RegisterFactory<IConfigFile>(c => ConfigFile.Instance);
+            Container.RegisterType<ICloudProxyInfo, CloudProxyInfo>();
+            Container.RegisterType<ILocalNetworkInfo, LocalNetworkInfo>();
+            Container.RegisterType<ICloudProxyAuditLogger, CloudProxyAuditLogger>();
+            Container.RegisterType<IFirmwareCache, FirmwareCache>();
+            Container.RegisterType<ICloudProxyData, CloudProxyData>();
         }
     }
 }

@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
 using IXVEVO.Fms.Connector.Monitor.Certificate.X509;
 
 namespace IXVEVO.Fms.Connector.Monitor.DependencyInjection.UnityContainerExtensions

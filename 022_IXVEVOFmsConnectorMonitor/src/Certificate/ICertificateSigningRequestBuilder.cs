@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Monitor.Certificate
+{
+    internal interface ICertificateSigningRequestBuilder
+    {
+        CertificateSigningRequest Build();
+    }
+}

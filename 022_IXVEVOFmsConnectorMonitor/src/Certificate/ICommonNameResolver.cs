@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Monitor.Certificate
+{
+    public interface ICommonNameResolver
+    {
+        string Resolve();
+    }
+}

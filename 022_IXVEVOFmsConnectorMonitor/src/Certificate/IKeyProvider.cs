@@ -1,0 +1,9 @@
+using System.Security.Cryptography;
+
+namespace IXVEVO.Fms.Connector.Monitor.Certificate
+{
+    public interface IKeyProvider
+    {
+        RSAParameters GenerateRsaKeyPair();
+    }
+}

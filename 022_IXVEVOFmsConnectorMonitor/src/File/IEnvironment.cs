@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Monitor.File
+{
+    public interface IEnvironment
+    {
+        string GetLocalApplicationDataFolder();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Monitor.Upgrade
+{
+    public interface IMonitorTaskServiceFactory
+    {
+        IMonitorTaskService Create();
+    }
+}

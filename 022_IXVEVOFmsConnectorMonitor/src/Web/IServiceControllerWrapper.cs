@@ -1,0 +1,7 @@
+namespace IXVEVO.Fms.Connector.Monitor.Web
+{
+    public interface IServiceControllerWrapper
+    {
+        void RestartService();
+    }
+}
