@@ -20,11 +20,14 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
 
         private readonly ICertificateRequestor itsCertificateRequestor;
 
+        private readonly ISettings itsSettings;
+
         public CertificateCheckController(ICertificateRequestor certificateRequestor, ICertificateValidator certificateValidator,
             ISettings settings, ITlsPortAssociator tlsPortAssociator)
             : base(certificateValidator, settings, tlsPortAssociator)
         {
             this.itsCertificateRequestor = certificateRequestor;
+            this.itsSettings = settings;
         }
 
         protected override string Name => "CertificateCheckController";
@@ -33,7 +36,8 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
 
         /// <summary>
         /// Answers 200 when the installed certificate is valid and bound to the Jamc port (binding it when it is not),
-        /// 201 with a new CSR ({correlationId, csr}) when no valid certificate is installed, 400 for a bad request,
+        /// 201 with a new CSR ({correlationId, csr}) when no valid certificate is installed (expired key pairs of earlier
+        /// CSRs are purged first), 400 for a bad request,
         /// 409 while a certificate is being installed and 500 when the check or the CSR fails.
         /// </summary>
         /// <param name="request">The check request with its correlation id.</param>
@@ -71,6 +75,8 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
                     return this.Content(HttpStatusCode.InternalServerError, message);
                 }
 
+                // Each CSR keeps a key pair among the protected settings; those of earlier requests expire.
+                this.itsSettings.PurgeExpiredSettings();
                 string csr = this.itsCertificateRequestor.RequestCertificate(correlationId);
                 return this.Content(HttpStatusCode.Created, new { correlationId = request.CorrelationId, csr });
             }
