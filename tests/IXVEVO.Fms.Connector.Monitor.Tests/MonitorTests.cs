@@ -61,6 +61,20 @@ namespace IXVEVO.Fms.Connector.Monitor.Tests
         }
 
         [Theory]
+        [InlineData("api/certificate", "{'CorrelationId':'3f2504e0-4f89-11d3-9a0c-0305e82c3301','Status':'failure'}", HttpStatusCode.Accepted)]
+        [InlineData("api/certificate", "{'Certificate':'-----BEGIN CERTIFICATE-----AAAA-----END CERTIFICATE-----','CorrelationId':'3f2504e0-4f89-11d3-9a0c-0305e82c3301','Status':'success'}", HttpStatusCode.BadRequest)]
+        [InlineData("api/certificate", "{'Certificate':'x','CorrelationId':'{3f2504e0}','Status':'success'}", HttpStatusCode.BadRequest)]
+        [InlineData("InternalApi/ScheduledTask/ConnectorUpgrade", "", HttpStatusCode.BadRequest)]
+        public void RequestsAreCheckedBeforeTheirJob(string route, string body, HttpStatusCode expected)
+        {
+            using (var http = new HttpClient())
+            {
+                var content = new StringContent(body.Replace('\'', '"'), Encoding.UTF8, "application/json");
+                Assert.Equal(expected, http.PostAsync(fixture.MonitorAddress + route, content).Result.StatusCode);
+            }
+        }
+
+        [Theory]
         [InlineData("ConnectorRestart", "{'Delay':0}", "ConnectorRestartNotStarted", "500 (Internal Server Error)")]
         [InlineData("ConnectorUpgradeV2", "{'InstallerArguments':'/quiet','InstallerLocation':'{cloud}Tester/Files/setup.exe'}", "ConnectorUpgradeNotStarted", "Monitor result: {\"Result\":\"Task at")]
         public void ConnectorWorkGetsTheMonitorsAnswer(string workType, string request, string operationResult, string monitorAnswer)
