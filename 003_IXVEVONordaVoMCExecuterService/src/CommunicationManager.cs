@@ -1,4 +1,3 @@
-using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ClientServiceDataContracts;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
 using System.ServiceModel;
 using IXVEVO.NordaVo.MC.ExecuterService;
@@ -395,8 +394,8 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 NordaVoExceptionAndLogger.HandleException(ex);
                 try
                 {
-                    RegistryClass.RegClassInstance.EditFieldValue("Backup_Restore_Status", Backup_Restore_Status.Failed.ToString());
-                    RegistryClass.RegClassInstance.EditFieldValue("Installation_Status", Installation_Status.Failed.ToString());
+                    RegistryClass.RegClassInstance.EditFieldValue("Backup_Restore_Status", Backup_Restore_Status.Backup_Completed_Failure.ToString());
+                    RegistryClass.RegClassInstance.EditFieldValue("Installation_Status", Installation_Status.Completed_Failure.ToString());
                     string[] arguments = new string[] { "-RC", "Installation_Status", "Installation package failed to execute|0" };
                     this.NotifyRegistryChange(arguments);
                 }

@@ -47,7 +47,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 parameters = string.IsNullOrEmpty(parameters.Trim()) ? string.Empty : parameters.Trim();
 
                 parameters = string.IsNullOrEmpty(parameters.Trim()) ? "[EMPTY]" : parameters.Trim();
-                commandInvokeType = string.IsNullOrEmpty(commandInvokeType) ? CommandInvokeType.Silent.ToString() : commandInvokeType.ToUpper().Trim();
+                commandInvokeType = string.IsNullOrEmpty(commandInvokeType) ? CommandInvokeType.COMMAND.ToString() : commandInvokeType.ToUpper().Trim();
                 parameters = string.Format("\"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"", EscapeArgument(commandGuid), EscapeArgument(parameters), EscapeArgument(commandInvokeType), EscapeArgument(fileName), EscapeArgument(cmdLibrary), EscapeArgument(sessionId));
 
                 //Begin external process

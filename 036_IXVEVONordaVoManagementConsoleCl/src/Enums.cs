@@ -320,6 +320,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// <summary>
         /// Represents that the command interpreter is started as standalone application.
         /// </summary>
-        STANDALONE
+        STANDALONE,
+
+        /// <summary>
+        /// Represents a command whose invoke type was not given.
+        /// </summary>
+        NOT_DEFINED
     }
 }

@@ -168,7 +168,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                             {
                                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Information, "Info::ClientServiceInterfaceCommunicationManager:NotifyCommandExecutionStatus : Client service not found. Sending status to server from interface. Params >>> isSuccess :" + isSuccess + ", guid :" + guid + ", message :" + message + ", resultFileName :" + resultFileName);
                                 var notificationManagerInstance = Client.NotificationManager.NotificationManager.NotificationManagerInstance;
+#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                                 var controllerInstance = Client.Controller.Controller.ControllerInstance;
+#endif
                                 Client.Common.NotificationPayLoad.StringValuePayload notificationPayload = new Client.Common.NotificationPayLoad.StringValuePayload();
                                 notificationPayload.StringPayloadEnum = Client.Common.NotificationPayLoad.StringValuePayloadEnum.NOTIFY_COMMAND_EXECUTIONSTATUS_ASYNC;
                                 notificationPayload.StringValue = string.Empty;
@@ -225,7 +227,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                     {
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Info::ClientServiceInterfaceCommunicationManager:NotifySendLogfile : Client service not found. uploading file to server from interface.");
                         var notificationManagerInstance = Client.NotificationManager.NotificationManager.NotificationManagerInstance;
+#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                         var controllerInstance = Client.Controller.Controller.ControllerInstance;
+#endif
                         Client.Common.NotificationPayLoad.StringValuePayload notificationPayload = new Client.Common.NotificationPayLoad.StringValuePayload();
                         notificationPayload.StringPayloadEnum = Client.Common.NotificationPayLoad.StringValuePayloadEnum.NotifyToSendInstallationLog;
                         notificationPayload.StringValue = fullyQualifiedFile;

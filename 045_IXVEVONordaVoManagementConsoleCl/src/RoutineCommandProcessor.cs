@@ -98,9 +98,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
         #region RegistryFunctions
         private void UpdateTrayCommandStatusRegistry(bool isInProgress, string commandInvokeType, string sessionId, string commandName)
         {
-            // Registry status is only tracked for PACKED commands, and further down only when
+            // Registry status is only tracked for SYSTEMTRAY commands, and further down only when
             // InstallTypeSWOnly reads "1".
-            if (commandInvokeType.ToUpper().Trim() == CommandInvokeType.PACKED.ToString())
+            if (commandInvokeType.ToUpper().Trim() == CommandInvokeType.SYSTEMTRAY.ToString())
             {
                 bool isSoftwareOnly = false;
                 sessionId = string.IsNullOrEmpty(sessionId) ? string.Empty : sessionId.ToUpper().Trim();
@@ -148,7 +148,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::RoutineCommandProcessor:ExecuteCommand");
                 commandInvokeType = string.IsNullOrEmpty(commandInvokeType) ? string.Empty : commandInvokeType.Trim().ToUpper();
 
-                if (commandInvokeType == CommandInvokeType.MULTI_THREADED.ToString() || commandInvokeType == CommandInvokeType.PACKED.ToString())
+                if (commandInvokeType == CommandInvokeType.STANDALONE.ToString() || commandInvokeType == CommandInvokeType.SYSTEMTRAY.ToString())
                 {   
 
                     string commandLibraryPath = ConfigurationManager.AppSettings["CommandLibraryPath"].ToUpper();
@@ -156,9 +156,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                     string scriptToBeExecuted = basePath + "\\" + fileName;
                     string argument1 = string.Format("[EMPTY]");
                     sessionId = string.IsNullOrEmpty(sessionId) ? "[EMPTY]" : sessionId.Trim();
-                    // Only PACKED commands carry a real session id; MULTI_THREADED always sends
+                    // Only SYSTEMTRAY commands carry a real session id; STANDALONE always sends
                     // "[EMPTY]".
-                    sessionId = commandInvokeType == CommandInvokeType.PACKED.ToString() ? sessionId : "[EMPTY]";
+                    sessionId = commandInvokeType == CommandInvokeType.SYSTEMTRAY.ToString() ? sessionId : "[EMPTY]";
 
                     parameters = string.IsNullOrEmpty(parameters) ? string.Empty : parameters.Trim();
                     // Empty or blank parameters become the "[EMPTY]" placeholder, so every
@@ -192,9 +192,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                     {
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::RoutineCommandProcessor:ExecuteCommand:Process Start failed" + exp.Message);
 
-                        if (commandInvokeType == CommandInvokeType.PACKED.ToString())
+                        if (commandInvokeType == CommandInvokeType.SYSTEMTRAY.ToString())
                         {
-                            ClientServiceInterfaceCommunicationManager.CommunicationManagerInstance.SendCommandStatusToTray(100, commandName, CommandInvokeType.PACKED, string.Empty, sessionId);
+                            ClientServiceInterfaceCommunicationManager.CommunicationManagerInstance.SendCommandStatusToTray(100, commandName, CommandInvokeType.SYSTEMTRAY, string.Empty, sessionId);
                         }
                     }
 

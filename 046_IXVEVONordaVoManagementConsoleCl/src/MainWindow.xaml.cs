@@ -1487,12 +1487,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             {
                                 FileName = Path.GetFileName(fullPath),
                                 WorkingDirectory = Path.GetDirectoryName(fullPath),
-                                Arguments = "-EC " + selectedCommandName + " \"" + selectedparametrString + "\"" + " " + CommandInvokeType.Tray + " \"" + uniqueClientId + "\"",
+                                Arguments = "-EC " + selectedCommandName + " \"" + selectedparametrString + "\"" + " " + CommandInvokeType.SYSTEMTRAY + " \"" + uniqueClientId + "\"",
                                 WindowStyle = ProcessWindowStyle.Hidden
                             });
                             // The in-progress entry is written right after the process starts, so
                             // other sessions see the command as busy.
-                            UpdateTrayCommandStatusRegistry(true, CommandInvokeType.Tray.ToString(), uniqueClientId, selectedCommandName);
+                            UpdateTrayCommandStatusRegistry(true, CommandInvokeType.SYSTEMTRAY.ToString(), uniqueClientId, selectedCommandName);
                         }
                     });
                     // The timeout timer runs from the selected command's
@@ -1530,7 +1530,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// <param name="isInProgress">Current State of the Command in Progress or not</param>
         private void UpdateTrayCommandStatusRegistry(bool isInProgress, string commandInvokeType, string sessionId, string commandName)
         {
-            if (commandInvokeType.ToUpper().Trim() == CommandInvokeType.Tray.ToString())
+            if (commandInvokeType.ToUpper().Trim() == CommandInvokeType.SYSTEMTRAY.ToString())
             {
                 bool isSWOnlyType = false;
                 sessionId = string.IsNullOrEmpty(sessionId) ? string.Empty : sessionId.ToUpper().Trim();

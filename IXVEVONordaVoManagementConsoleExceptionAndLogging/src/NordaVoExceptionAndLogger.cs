@@ -66,7 +66,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging
         }
 
         /// <summary>
-        /// Logs the exception; the rethrowing policies then throw it on with its stack trace.
+        /// Logs the exception; the rethrowing policies then throw it on with its stack trace. Throw, the
+        /// command-line interface's policy, only logs: its callers throw or return the exit code 100 themselves.
         /// </summary>
         public static void HandleException(Exception exception, NordaVoExceptionPolicy policy)
         {
@@ -74,7 +75,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging
             switch (policy)
             {
                 case NordaVoExceptionPolicy.ReThrow:
-                case NordaVoExceptionPolicy.Throw:
                 case NordaVoExceptionPolicy.NotifyRethrow:
                 case NordaVoExceptionPolicy.LOG_AND_RETHROW:
                     ExceptionDispatchInfo.Capture(exception).Throw();
