@@ -1,3 +1,4 @@
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
 using System.ServiceModel;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts
@@ -26,5 +27,38 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.S
         /// </summary>
         [OperationContract]
         void NotifyUploadfile(string fileName);
+
+        /// <summary>
+        /// The tray's registration form: register this client with the management server (and the JAM connector).
+        /// </summary>
+        [OperationContract]
+        void SendRegistrationKeyToServer(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract);
+
+        [OperationContract]
+        void GetJAMRegistrationDetailfromServer();
+
+        [OperationContract]
+        void GetJAMVersionStatefromServer();
+
+        [OperationContract]
+        void UpdateJAMProxyDetailsToServer();
+
+        /// <summary>
+        /// The user's answer to the install balloon: install now or not.
+        /// </summary>
+        [OperationContract]
+        void NotifyproceedInstallation(bool installNow);
+
+        /// <summary>
+        /// The user postponed the installation by the given minutes.
+        /// </summary>
+        [OperationContract]
+        void NotifywaitingtimeofInstallation(double waitingTime);
+
+        /// <summary>
+        /// The user's answer to a command's OK/Cancel balloon.
+        /// </summary>
+        [OperationContract]
+        void OkayCancelBalloonNotificationResponse(OkayCancelBalloonNotificationResponseDataContract okayCancelResponse);
     }
 }
