@@ -97,8 +97,12 @@ namespace Microsoft.AspNet.SignalR
 
         private static Dictionary<string, Type> FindHubTypes()
         {
+            // Only this assembly and those that reference it can hold a hub; looking at the others' types would load
+            // their dependencies (under Mono, every field's type) into the process.
             var hubs = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
+            string self = typeof(IHub).Assembly.GetName().Name;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic
+                && (a == typeof(IHub).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == self))))
             {
                 Type[] types;
                 try
