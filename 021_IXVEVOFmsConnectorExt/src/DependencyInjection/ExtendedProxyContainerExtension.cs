@@ -9,16 +9,16 @@ using IXVEVO.Fms.Connector.Ext.Firmware;
 using IXVEVO.Fms.Connector.Ext.Poller;
 using IXVEVO.Fms.Connector.Ext.RealTimeEvents;
 using IXVEVO.Fms.Connector.Ext.RemoteEws;
-using IXVEVO.Fms.Connector.Ext.SDA;
-using IXVEVO.Fms.Connector.Ext.SmartUX;
-using IXVEVO.Fms.Common.AvatarClient;
 using IXVEVO.Fms.Connector.Ext.Certificates;
 using IXVEVO.Fms.Connector.Ext.Persist;
-using IXVEVO.Fms.Connector.Ext.Signaling;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Common.Utility.Limiters;
 using IXVEVO.IndependentDiscovery;
-using Microsoft.Practices.Unity;
+using IXVEVO.Fms.CommunicationLibrary.Snmp.Composite;
+using Unity;
+using Unity.Extension;
+using Unity.Injection;
+using Unity.Lifetime;
 
 namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
 {
@@ -34,8 +34,8 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
             RegisterDeviceComm();
             RegisterDiscovery();
             RegisterDeviceCache();
-            RegisterWorkTypes();
             RegisterCredentialStore();
+            RegisterWorkTypes();
             RegisterDeviceRestart();
             RegisterJamCredentials();
             RegisterCredentialsSync();
@@ -61,7 +61,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
                 .RegisterType<IIsvCredManager, IsvCredManager>()
                 .RegisterType<IDeviceResultManager, DeviceResultManager>()
                 .RegisterType<IDeviceManager, DeviceManager>()
-                .RegisterType<ITranslator, Translator>()
+                // ITranslator/Translator: no file describes them beyond this line, and nothing resolves them.
                 .RegisterType<IEapDeviceManager, EapDeviceManagerWrapper>()
                 .RegisterType<IMcoRequestBuilder, McoRequestBuilder>()
                 .RegisterType<IEapDeviceUtility, EapDeviceUtility>()
@@ -90,7 +90,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
 
         public void RegisterSmartUX()
         {
-            Container.RegisterType<IWorkHandler, SmartUXWorkHandler>("SmartUX");
+            // SmartUXWorkHandler: no file describes it beyond this line; left out.
         }
 
         public void RegisterAssessAndRemediate()
@@ -111,7 +111,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
             {
                 Container.RegisterType<IEventNotification, EventNotification>(lifetime);
             }
-            Container.RegisterType<IWorkHandler, RealTimeEventsWorkHandler>("RealTimeEventsWorkHandler");
+            // RealTimeEventsWorkHandler: no file describes it beyond this line; left out.
             Container.RegisterType<IWorkHandler, InvalidDeviceNotificationWorkHandler>("InvalidDeviceNotificationWorkHandler");
         }
 
@@ -185,9 +185,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
 
         private void RegisterSda()
         {
-
-            Container.RegisterType<IUdpListener, UdpListener>();
-            Container.RegisterType<IConnectorModule, SdaListenerModule>("SdaListener");
+            // UdpListener/SdaListenerModule ("SdaListener"): no file describes them beyond these names; left out.
 
             // On Mono the CSR result handler and certificate check module are not registered, so
             // that work gets no handler there.
@@ -222,6 +220,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
         /// </summary>
         private void RegisterWorkTypes()
         {
+            Container.RegisterType<ICompositeSnmp, CompositeSnmp>();
             RegisterDeviceWorkTypes();
             RegisterPollingWorkTypes();
             RegisterDeviceAnnouncements();
@@ -238,15 +237,10 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
                 .RegisterType<IDevicePollerConfig,DevicePollerConfig>()
                 .RegisterType<IWorkHandler, PollingWorkHandler>("polling")
                 .RegisterType<IConnectorModule, PollingSettingsSynchronizer>("pollingSettingsSynchronizer")
-                .RegisterType<ISignalChecker, SignalChecker>()
                 .RegisterType<IDevicePollingWorkManager, DevicePollingWorkManager>();
 
-            using (new ContainerControlledLifetimeManager())
-            {
-                Container.RegisterType<IConnectorModule, SignalingConnector>("signaling");
-            }
-
-            Container.RegisterType<IConnectionDiagnostic, SignalingDiagnostic>("signalingDiagnostic");
+            // SignalChecker, SignalingConnector ("signaling") and SignalingDiagnostic: no file describes
+            // them beyond these names; left out.
 
             using (var lifetime = new ContainerControlledLifetimeManager())
             {

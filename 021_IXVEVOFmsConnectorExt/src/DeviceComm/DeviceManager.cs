@@ -10,10 +10,6 @@ using IXVEVO.Fms.Common.Utility.Limiters;
 using IXVEVO.Fms.Connector.Base;
 using IXVEVO.Fms.Connector.Ext.Credentials;
 using IXVEVO.Fms.Connector.Ext.Persist;
-using IXVEVO.Fms.CommunicationLibrary.Exceptions;
-using IXVEVO.Fms.CommunicationLibrary.Comm.Discovery;
-using IXVEVO.Fms.CommunicationLibrary.Model;
-using IXVEVO.Fms.CommunicationLibrary.Comm;
 using IXVEVO.Fms.Common.Plugins;
 
 

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EapDeviceLib;
-using EapNetworkLib;
 using IXVEVO.Fms.Common.Api.Proxy;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Plugins;

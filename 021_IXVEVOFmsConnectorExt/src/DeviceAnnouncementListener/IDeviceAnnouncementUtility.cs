@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Common.Diagnostic;
+using Common.Plugins;
+using Common.Api.Proxy;
+using System.Linq;
+using Common.Utility;
+using System;
+using System.Net.NetworkInformation;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
+{
+    /// <summary>
+    /// The public members of DeviceAnnouncementUtility, its one implementation.
+    /// </summary>
+    public interface IDeviceAnnouncementUtility
+    {
+        IList<ConfigItem> CreateInstantOnSetConfigItems(string daConfigServer);
+        Task<string> GetJamcIP(IPAddress deviceIP);
+        string GetJamcIPBasedOnDeviceHostname(string hostName);
+        bool CheckDeviceResponse(DeviceResponse response);
+    }
+}

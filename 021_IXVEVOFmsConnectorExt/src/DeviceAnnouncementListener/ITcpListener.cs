@@ -1,0 +1,16 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
+{
+    /// <summary>
+    /// The public members of TcpListenerWrapper, its one implementation.
+    /// </summary>
+    public interface ITcpListener
+    {
+        Task<TcpClient> AcceptTcpClientAsync();
+        void Start();
+        void StopListener();
+    }
+}

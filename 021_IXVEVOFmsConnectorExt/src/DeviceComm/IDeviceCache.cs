@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Code.EventRouter;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Plugins;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Base;
+using IXVEVO.Fms.Connector.Ext.Persist;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceComm
+{
+    /// <summary>
+    /// The public members of DeviceCache, its one implementation.
+    /// </summary>
+    public interface IDeviceCache
+    {
+        Task<DSDeviceResponseResult> ResolveDeviceAsync(DeviceIdentifier identifier, CancellationToken cancelToken);
+        Task<DSDeviceResponseResult> ResolveDeviceAsync(DeviceIdentifier identifier, bool entitle, CancellationToken cancelToken);
+        Task<DSDeviceResponseResult> ResolveDeviceAsync(long deviceId, CancellationToken cancelToken);
+        void UpdateDevice(CacheDevice device);
+        bool UpdateDevice(DeviceCredentialsRequest updateRequest, DSDevice dsDevice);
+        Task UpdateDevicesAsync();
+        void PopulateCacheFromDatabase();
+        IEnumerable<CacheDevice> GetDevices();
+        void PublishUpdateDeviceCacheEvent();
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Utility;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceComm
+{
+    /// <summary>
+    /// The public members of DeviceWorkExecutor, its one implementation.
+    /// </summary>
+    public interface IDeviceWorkExecutor
+    {
+        Task<DeviceResponse> PerformDeviceWork(DeviceRequest request, CancellationToken cancelToken);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using EapDeviceLib.Binding;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceComm
+{
+    /// <summary>
+    /// The public members of EapBindingManager, its one implementation.
+    /// </summary>
+    public interface IEapBindingManager
+    {
+        IEnumerable<string> SupportedModels { get; }
+    }
+}

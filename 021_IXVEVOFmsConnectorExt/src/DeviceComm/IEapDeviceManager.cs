@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using EapDeviceLib;
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Plugins;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Base;
+using IXVEVO.Fms.Connector.Base.Eap;
+using McoTranslation.Message;
+using McoTranslation.RequestHandler;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceComm
+{
+    /// <summary>
+    /// The public members of EapDeviceManagerWrapper, its one implementation.
+    /// </summary>
+    public interface IEapDeviceManager
+    {
+        Task<InternalDeviceResponse> SubmitAsync(InternalDeviceRequest request, bool performDeviceVerification, CancellationToken cancelToken);
+        Task<InternalDeviceResponse> SubmitAsync(DeviceRequest request, OcvStatus ocvStatus, CancellationToken cancelToken, bool performDeviceVerification);
+    }
+}

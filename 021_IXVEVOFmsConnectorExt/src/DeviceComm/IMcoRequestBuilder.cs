@@ -1,0 +1,22 @@
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using McoCommonLib.MCObjectModel;
+using McoTranslation.Message;
+using System;
+using System.Linq;
+using EapDeviceLib;
+using Ext.Snmp;
+
+namespace IXVEVO.Fms.Connector.Ext.DeviceComm
+{
+    /// <summary>
+    /// The public members of McoRequestBuilder, its one implementation.
+    /// </summary>
+    public interface IMcoRequestBuilder
+    {
+        DeviceAccess BuildDeviceAccess(DeviceRequest deviceRequest);
+        McoDeviceRequest BuildMcoDeviceRequest(DeviceRequest deviceRequest, bool doDeviceVerification);
+        McoDeviceRequest BuildMcoDeviceRequest(InternalDeviceRequest request, bool performDeviceVerification);
+    }
+}

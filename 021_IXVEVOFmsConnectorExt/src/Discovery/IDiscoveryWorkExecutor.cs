@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using System.Threading;
+using System.Collections.Generic;
+using IXVEVO.Fms.Connector.Base;
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Ext.DeviceComm;
+using IXVEVO.Fms.Common.Diagnostic;
+
+namespace IXVEVO.Fms.Connector.Ext.Discovery
+{
+    /// <summary>
+    /// The public members of DiscoveryWorkExecutor, its one implementation.
+    /// </summary>
+    public interface IDiscoveryWorkExecutor
+    {
+        Task PerformHostNameDiscoveryWork(WorkType workType, IDictionary<string, string> correlationData, DiscoveryRequest request, CancellationToken cancelToken);
+        void HandleDiscoveryResponse(WorkType workType, CancellationToken cancelToken, IDictionary<string, string> callbackCorrelationData, DiscoveryResponse response);
+    }
+}

@@ -1,0 +1,17 @@
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace IXVEVO.Fms.Connector.Ext.Firmware
+{
+    /// <summary>
+    /// The public members of ConcurrentLock, its one implementation.
+    /// </summary>
+    public interface IConcurrentFirmwareLock
+    {
+        Task AcquireAsync(CancellationToken cancelToken);
+        void Release();
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Ext.Credentials;
+using LiteDB;
+
+namespace IXVEVO.Fms.Connector.Ext.Persist
+{
+    /// <summary>
+    /// The public members of CredentialsDS, its one implementation.
+    /// </summary>
+    public interface ICredentialsDS
+    {
+        bool DeleteCredentials(int deviceDocumentId, DSCredentialsType credentialsType);
+        bool UpdateCredentials(DeviceDSCredentials credentials, bool isDeleteCredentials);
+        IReadOnlyCollection<DeviceDSCredentials> RetrieveCredentials();
+        DeviceDSCredentials RetrieveCredentials(int deviceDocumentId, DSCredentialsType dsCredentialsType);
+        IReadOnlyCollection<DeviceDSCredentials> RetrieveCredentials(int deviceDocumentId);
+        IReadOnlyCollection<DeviceDSCredentials> RetrieveJamCredentials();
+        DSEntropy RetrieveEntropy();
+        void DropCollection();
+    }
+}

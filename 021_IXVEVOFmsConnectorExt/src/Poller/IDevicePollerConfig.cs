@@ -1,0 +1,19 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace IXVEVO.Fms.Connector.Ext.Poller
+{
+    /// <summary>
+    /// The public members of DevicePollerConfig, its one implementation.
+    /// </summary>
+    public interface IDevicePollerConfig
+    {
+        TimeSpan Interval { get; }
+        TimeSpan InitialDelay { get; }
+        int MaximumOverdueWorkCount { get; }
+        TimeSpan DeviceManagerTaskWaitTime { get; }
+        TimeSpan BaseRequeueTime { get; }
+        TimeSpan MaximumRequeueTime { get; }
+        double RequeueTimeMultiplier { get; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading.Tasks;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Ext.DeviceComm;
+using IXVEVO.Fms.Connector.Ext.Persist;
+
+namespace IXVEVO.Fms.Connector.Ext.Poller
+{
+    /// <summary>
+    /// The public members of DevicePollingStateCache, its one implementation.
+    /// </summary>
+    public interface IDevicePollingStateRepository
+    {
+        Task SaveAsync(DevicePollingState pollingState, bool resetState);
+        Task SetAllTouchedStatesAsync(bool wasTouched);
+        Task DeleteUntouchedRecordsAsync();
+        Task<DevicePollingState> GetByIdsAsync(long devicePollingWorkId, long deviceId);
+        Task<IList<DevicePollingState>> GetOverdueWorkAsync(int numberOfRecordsToRetrieve);
+        void ResetStateAfterSuccessfulPoll(long devicePollingWorkId, long deviceId);
+        void SetPollingInProgressState(long devicePollingWorkId, long deviceId);
+        void SetupRetryPollingWork(long devicePollingWorkId, long deviceId, DateTime nextPollingTime);
+    }
+}

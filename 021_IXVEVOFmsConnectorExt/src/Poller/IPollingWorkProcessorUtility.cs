@@ -1,0 +1,24 @@
+using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Connector.Ext.DeviceComm;
+using IXVEVO.Fms.Connector.Ext.Persist;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace IXVEVO.Fms.Connector.Ext.Poller
+{
+    /// <summary>
+    /// The public members of PollingWorkProcessorUtility, its one implementation.
+    /// </summary>
+    public interface IPollingWorkProcessorUtility
+    {
+        Task<DeviceResponse> SubmitAsync(DeviceRequest request, DSDevice dsDevice, Dictionary<string, string> correlationData, CancellationToken cancelToken);
+        Task<bool> ShouldRetryWork(DeviceResponse response, OverdueDevicePollingWork work);
+        Task<DSDeviceResponseResult> GetDeviceAsync(OverdueDevicePollingWork overdueWork, CancellationToken cancelToken);
+        DeviceRequest CreateDeviceRequest(OverdueDevicePollingWork item, DSDevice dsDevice);
+        Task ProcessDeviceResponse(OverdueDevicePollingWork overdueWork, DeviceResponse response);
+    }
+}

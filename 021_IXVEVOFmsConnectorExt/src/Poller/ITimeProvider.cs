@@ -1,0 +1,12 @@
+using System;
+
+namespace IXVEVO.Fms.Connector.Ext.Poller
+{
+    /// <summary>
+    /// The public members of TimeProvider, its one implementation.
+    /// </summary>
+    public interface ITimeProvider
+    {
+        DateTime Now { get; }
+    }
+}
