@@ -51,5 +51,15 @@ namespace IXVEVO.Fms.Common.Utility
 
             return string.IsNullOrEmpty(append) ? path : Path.Combine(path, append);
         }
+
+        public static string GetDynamicAuditDirectory()
+        {
+            return GetDirectory("audit", null);
+        }
+
+        public static string GetDynamicCacheDirectory()
+        {
+            return GetDirectory("cache", null);
+        }
     }
 }

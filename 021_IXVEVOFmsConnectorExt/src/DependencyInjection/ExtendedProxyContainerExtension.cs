@@ -180,6 +180,7 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
             Container.RegisterType<IFirmwareUpgradeUtility, FirmwareUpgradeUtility>()
                 .RegisterType<IFirmwareUpgrade, PrinterFirmwareUpgrader>()
                 .RegisterType<IFirmwareDownload, FirmwareDownload>()
+                .RegisterType<IZipFile, ZipFileWrapper>()
                 .RegisterType<IWorkHandler, FirmwareWorkHandler>("FirmwareWorkHandler");
         }
 
