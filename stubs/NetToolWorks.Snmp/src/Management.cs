@@ -1,7 +1,8 @@
 // Stand-in for the NetToolWorks SNMP library's management side (NetToolWorks.Snmp.Management):
-// managers that send SNMP v1/v2c get and get-next requests over UDP and wait for the agent's
+// managers that send SNMP v1/v2c get, get-next and set requests over UDP and wait for the agent's
 // response. The host may be given as "host" (port 161) or "host:port".
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -17,6 +18,8 @@ namespace NetToolWorks.Snmp.Management
         SnmpVariableCollection Get(string host, string objectIdentifier, int timeout);
 
         SnmpVariableCollection GetNext(string host, string objectIdentifier, int timeout);
+
+        SnmpVariableCollection Set(string host, SnmpVariable variable, int timeout);
     }
 
     /// <summary>
@@ -104,17 +107,22 @@ namespace NetToolWorks.Snmp.Management
 
         public SnmpVariableCollection Get(string host, string[] objectIdentifiers, int timeout)
         {
-            return Send(host, new GetPdu(), objectIdentifiers, timeout);
+            return Send(host, new GetPdu(), objectIdentifiers.Select(oid => new SnmpNullVariable(oid)), timeout);
         }
 
         public SnmpVariableCollection Get(string host, string objectIdentifier, int timeout)
         {
-            return Send(host, new GetPdu(), new[] { objectIdentifier }, timeout);
+            return Send(host, new GetPdu(), new[] { new SnmpNullVariable(objectIdentifier) }, timeout);
         }
 
         public SnmpVariableCollection GetNext(string host, string objectIdentifier, int timeout)
         {
-            return Send(host, new GetNextPdu(), new[] { objectIdentifier }, timeout);
+            return Send(host, new GetNextPdu(), new[] { new SnmpNullVariable(objectIdentifier) }, timeout);
+        }
+
+        public SnmpVariableCollection Set(string host, SnmpVariable variable, int timeout)
+        {
+            return Send(host, new SetPdu(), new[] { variable }, timeout);
         }
 
         public void Dispose()
@@ -123,13 +131,13 @@ namespace NetToolWorks.Snmp.Management
             socket = null;
         }
 
-        private SnmpVariableCollection Send(string host, CommonPduBase pdu, string[] objectIdentifiers, int timeout)
+        private SnmpVariableCollection Send(string host, CommonPduBase pdu, IEnumerable<SnmpVariable> variables, int timeout)
         {
             var agent = ResolveAgent(host);
             pdu.RequestID = Interlocked.Increment(ref lastRequestId) & 0x7FFFFFFF;
-            foreach (var oid in objectIdentifiers)
+            foreach (var variable in variables)
             {
-                pdu.Variables.Add(new SnmpNullVariable(oid));
+                pdu.Variables.Add(variable);
             }
             var request = createMessage();
             request.Community = community;

@@ -41,6 +41,8 @@ namespace NetToolWorks.Snmp.Management
 
         public SnmpVariableCollection GetNext(string host, string objectIdentifier, int timeout) => throw new SnmpException(NotSupported);
 
+        public SnmpVariableCollection Set(string host, SnmpVariable variable, int timeout) => throw new SnmpException(NotSupported);
+
         public void Dispose()
         {
         }
