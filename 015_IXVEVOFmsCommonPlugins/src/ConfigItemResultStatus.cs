@@ -53,6 +53,16 @@ namespace IXVEVO.Fms.Common.Plugins
         /// <summary>
         ///  This indicates that the item couldn't be found and therefore was not processed.
         /// </summary>
-        ItemNotFound = 9
+        ItemNotFound = 9,
+
+        // Members the Connector's device work (021) names, after the ones above.
+        ApplicationResultFailure = 10,
+        ApplicationResultSucceededWithNotAssessed = 11,
+        ApplicationResultSucceededWithNotNeeded = 12,
+        AssumedSuccess = 13,
+        DeviceExecutionSucceeded = 14,
+        Disabled = 15,
+        Error = 16,
+        OtherInProgress = 17
     }
 }

@@ -49,5 +49,19 @@ namespace IXVEVO.Fms.Common.Plugins
         /// NotSupported
         /// </summary>
         NotSupported = 8,
+
+        // Members the Connector's device work (021) names, after the ones above.
+        Cancel = 9,
+        Completed = 10,
+        ConfigItemsNotPresent = 11,
+        Error = 12,
+        InternalError = 13,
+        NotFound = 14,
+        PartiallyCompleted = 15,
+        Pass = 16,
+        PendingPass = 17,
+        SUCCESS = 18,
+        Timeout = 19,
+        Unreachable = 20
     }
 }

@@ -12,6 +12,11 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         {
         }
 
+        public WorkResult(WorkType workType)
+            : this(workType, null, null)
+        {
+        }
+
         public WorkResult(string descriptor, IDictionary<string, string> correlationData, object response)
         {
             WorkType = descriptor;

@@ -19,10 +19,14 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         DeviceCacheMissingDevice,
         DeviceCredentials,
         DeviceFirmwareUpgrade,
+
+        // The polling processors tell their work apart by these two values.
+        Inventory = 14,
         DeviceListChanged,
         DeviceListUpdate,
         DeviceMsgException,
         DevicePolling,
+        ServiceObject = 19,
         DeviceRestart,
         DeviceRetrieveInformation,
         DeviceServerLog,
@@ -32,7 +36,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         ImportDeviceResolutionResponse,
         Internal,
         InvalidDeviceNotification,
-        Inventory,
         LogEvents,
         LogMessageRequest,
         MVDevicePolling,
@@ -47,7 +50,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         ServerLogMessageResponse,
         ServerLogRequestMessage,
         ServiceLogMessage,
-        ServiceObject,
         Settings,
         UpdateConnectorSettings
     }
