@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -52,6 +53,15 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         public bool Entitle { get; set; }
 
         public bool ForceRestore { get; set; }
+
+        /// <summary>
+        /// The status as its enum, ignoring case; null when it names no member.
+        /// </summary>
+        public DiscoveryResponseStatus? StatusAsEnum()
+        {
+            DiscoveryResponseStatus status;
+            return Enum.TryParse(Status, true, out status) ? status : (DiscoveryResponseStatus?)null;
+        }
 
         /// <summary>
         /// The response as it may leave the connector: without the devices' IP addresses when the

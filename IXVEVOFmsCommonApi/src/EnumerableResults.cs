@@ -7,6 +7,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
     /// </summary>
     public class EnumerableResults<T>
     {
-        public List<T> Results { get; set; }
+        public IEnumerable<T> Results { get; set; }
     }
 }

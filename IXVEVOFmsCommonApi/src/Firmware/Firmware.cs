@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Globalization;
 using IXVEVO.Fms.Common.Plugins;
 
 namespace IXVEVO.Fms.Common.Api.Proxy.Firmware
@@ -39,24 +36,5 @@ namespace IXVEVO.Fms.Common.Api.Proxy.Firmware
         public string Version { get; set; }
 
         public string Compatibility { get; set; }
-    }
-
-    /// <summary>
-    /// A firmware image as its PJL header describes it.
-    /// </summary>
-    public class PJLFirmwareImageInfo : FirmwareImageInfo
-    {
-        public PJLFirmwareImageInfo(string imageFileName, string version, DateTime dateCode, List<string> languages, string size)
-        {
-            ImageFileName = imageFileName;
-            Version = version;
-            DateCode = dateCode;
-            Languages = languages;
-            Size = long.Parse(size, NumberStyles.Integer, CultureInfo.CurrentCulture);
-        }
-
-        public DateTime DateCode { get; set; }
-
-        public List<string> Languages { get; set; }
     }
 }
