@@ -11,6 +11,18 @@ namespace IXVEVO.Fms.Common.Utility
         bool Exists(string path);
 
         string ReadAllText(string path);
+
+        string GetExtension(string path);
+
+        string GetFileName(string path);
+
+        string GetDirectoryName(string path);
+
+        bool DirectoryExists(string path);
+
+        void CreateDirectory(string path);
+
+        void WriteAllText(string path, string contents);
     }
 
     public interface IDirectory
@@ -28,6 +40,36 @@ namespace IXVEVO.Fms.Common.Utility
         public string ReadAllText(string path)
         {
             return File.ReadAllText(path);
+        }
+
+        public string GetExtension(string path)
+        {
+            return Path.GetExtension(path);
+        }
+
+        public string GetFileName(string path)
+        {
+            return Path.GetFileName(path);
+        }
+
+        public string GetDirectoryName(string path)
+        {
+            return Path.GetDirectoryName(path);
+        }
+
+        public bool DirectoryExists(string path)
+        {
+            return Directory.Exists(path);
+        }
+
+        public void CreateDirectory(string path)
+        {
+            Directory.CreateDirectory(path);
+        }
+
+        public void WriteAllText(string path, string contents)
+        {
+            File.WriteAllText(path, contents);
         }
     }
 

@@ -1545,5 +1545,13 @@ namespace IXVEVO.Fms.Connector.Base
                 instance = null;
             }
         }
+
+        /// <summary>
+        /// Gets the config item, or null when it is not set; nothing is added to the settings.
+        /// </summary>
+        public string GetConfigItem(string itemName)
+        {
+            return this.GetConfigItem(itemName, null, false);
+        }
     }
 }

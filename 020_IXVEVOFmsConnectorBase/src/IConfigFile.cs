@@ -33,5 +33,10 @@ namespace IXVEVO.Fms.Connector.Base
         /// Deletes every named entry in a single call.
         /// </summary>
         void RemoveConfigFileEntries(Collection<string> entriesToRemove);
+
+        /// <summary>
+        /// Gets the config item, or null when it is not set; nothing is added to the settings.
+        /// </summary>
+        string GetConfigItem(string itemName);
     }
 }

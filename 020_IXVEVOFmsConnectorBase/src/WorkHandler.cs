@@ -67,5 +67,13 @@ namespace IXVEVO.Fms.Connector.Base
 
             return JToken.FromObject(request).ToObject<TRequest>();
         }
+
+        /// <summary>
+        /// Posts a log message about this work to the cloud.
+        /// </summary>
+        protected void PostServerLog(IDictionary<string, string> correlationData, ServerLogMessageResponse message)
+        {
+            responder.PostResult(new WorkResult(WorkType.ServerLogMessage, correlationData, message));
+        }
     }
 }

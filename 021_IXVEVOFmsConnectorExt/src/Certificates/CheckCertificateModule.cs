@@ -19,6 +19,7 @@ using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Pkcs;
 using X509Extensions = Org.BouncyCastle.Asn1.X509.X509Extensions;
 using WorkType = IXVEVO.Fms.Common.Api.Proxy.WorkType;
+using WorkResult = IXVEVO.Fms.Common.Api.Proxy.WorkResult;
 
 namespace IXVEVO.Fms.Connector.Ext.Certificates
 {

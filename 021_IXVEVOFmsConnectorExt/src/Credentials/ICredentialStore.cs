@@ -1,18 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using IXVEVO.Fms.Common.Api.Proxy;
-using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Common.Utility;
-using IXVEVO.Fms.Connector.Ext.Persist;
-
 namespace IXVEVO.Fms.Connector.Ext.Credentials
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using IXVEVO.Fms.Common.Api.Proxy;
+    using IXVEVO.Fms.Common.Diagnostic;
+    using IXVEVO.Fms.Common.Utility;
+    using IXVEVO.Fms.Connector.Ext.Persist;
+
     /// <summary>
     /// The public members of CredentialStore, its one implementation.
     /// </summary>
     public interface ICredentialStore
     {
+        Dictionary<long, DeviceCredentials> GetJamCredentials();
         bool DeleteCredentials( int deviceDocumentId, DSCredentialsType credentialType, DeviceCredentialsRequest request);
         IReadOnlyCollection<DeviceCredentials> GetCredentials(int deviceDocumentId);
         DeviceCredentials GetCredentials( int deviceDocumentId, DSCredentialsType credentialType);

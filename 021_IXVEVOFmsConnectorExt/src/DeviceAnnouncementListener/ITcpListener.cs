@@ -1,9 +1,9 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
-
 namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
 {
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Threading.Tasks;
+
     /// <summary>
     /// The public members of TcpListenerWrapper, its one implementation.
     /// </summary>

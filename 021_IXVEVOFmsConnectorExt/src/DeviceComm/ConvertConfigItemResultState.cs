@@ -1,30 +1,41 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
     using IXVEVO.Fms.Common.Plugins;
-    using DeviceResultCode = EapDeviceLib.DeviceResultCode;
-    using DeviceResultReason = EapDeviceLib.DeviceResultReason;
+    using McoTranslation.Message;
 
     /// <summary>
-    /// Converts the result of one MCO from EapDeviceLib into the state of its config item.
+    /// Converts the result of one MCO from the device library into the state of its config item,
+    /// choosing only status/reason pairs that ConfigItemResultState ranks.
     /// </summary>
     public static class ConvertConfigItemResultState
     {
-        /// <summary>
-        /// A successful item is applied; any other code takes the same status and reason as a whole
-        /// response with that code.
-        /// </summary>
-        public static ConfigItemResultState ToConfigItemResultState(DeviceResultCode resultCode, DeviceResultReason resultReason)
+        public static ConfigItemResultState ToConfigItemResultState(McoResultCode resultCode, McoResultReason resultReason)
         {
-            if (resultCode == DeviceResultCode.Success)
+            switch (resultCode)
             {
-                return new ConfigItemResultState { Status = ConfigItemResultStatus.Success, Reason = ConfigItemResultReason.Applied };
+                case McoResultCode.Success:
+                    return Create(ConfigItemResultStatus.Success, ConfigItemResultReason.Applied);
+                case McoResultCode.Cancelled:
+                    return Create(ConfigItemResultStatus.Canceled, ConfigItemResultReason.UserCanceled);
             }
 
-            return new ConfigItemResultState
+            switch (resultReason)
             {
-                Status = ConvertDeviceResult.ToOverallConfigItemResultStatus(resultCode),
-                Reason = ConvertDeviceResult.ToOverallConfigItemResultReason(resultCode, resultReason)
-            };
+                case McoResultReason.UnsupportedItem:
+                case McoResultReason.NotPresent:
+                    return Create(ConfigItemResultStatus.NotSupported, ConfigItemResultReason.NotSupported);
+                case McoResultReason.CommunicationTimeout:
+                    return Create(ConfigItemResultStatus.Failed, ConfigItemResultReason.TimedOut);
+                case McoResultReason.InvalidValue:
+                    return Create(ConfigItemResultStatus.Failed, ConfigItemResultReason.InvalidValue);
+                default:
+                    return Create(ConfigItemResultStatus.Failed, ConfigItemResultReason.DeviceError);
+            }
+        }
+
+        private static ConfigItemResultState Create(ConfigItemResultStatus status, ConfigItemResultReason reason)
+        {
+            return new ConfigItemResultState { Status = status, Reason = reason };
         }
     }
 }

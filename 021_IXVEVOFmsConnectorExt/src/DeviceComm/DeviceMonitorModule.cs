@@ -11,7 +11,6 @@ using IXVEVO.Fms.Common.Code.EventRouter;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Plugins;
 using IXVEVO.Fms.Common.Utility;
-using IXVEVO.Fms.Common.Utility.Device;
 using IXVEVO.Fms.Connector.Base;
 using IXVEVO.Fms.Connector.Ext.Discovery;
 using IXVEVO.Fms.Connector.Ext.Firmware;

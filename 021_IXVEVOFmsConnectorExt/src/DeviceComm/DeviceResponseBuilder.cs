@@ -1,5 +1,6 @@
 using EapDeviceLib;
 using IXVEVO.Fms.Common.Api.Proxy;
+using DeviceItemOperation = IXVEVO.Fms.Common.Plugins.DeviceItemOperation;
 using IXVEVO.Fms.Common.Diagnostic;
 using McoTranslation.Message;
 using System;
@@ -135,7 +136,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                         // Materialized into a list so the deferred filter is not re-run, and the
                         // stored value stays a concrete list when serialized.
                         deviceItem.Value = subItems.ToList();
-                        Tracer.DebugMsg($"Filtered OCV subitems of {deviceItem.Name} due to OcvStatus: {ocvStatus} for deviceId {deviceIdentifier?.DeviceIdentity?.DeviceId.ToString(CultureInfo.InvariantCulture) ?? "unknown"}");
+                        Tracer.DebugMsg($"Filtered OCV subitems of {deviceItem.Name} due to OcvStatus: {ocvStatus} for deviceId {deviceIdentifier?.DeviceIdentity?.DeviceId?.ToString(CultureInfo.InvariantCulture) ?? "unknown"}");
                     }
                 }
 

@@ -75,7 +75,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             }
             catch (UriFormatException)
             {
-                tracer.ErrorMsg("Invalid URI path. {0}", exception: null, args: resultsJsonPath);
+                tracer.ErrorMsg("Invalid URI path. {0}", null, resultsJsonPath);
                 throw new DeviceResultManagerException();
             }
 
@@ -89,7 +89,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             {
                 resultsFilename = file.GetFileName(resultsJsonPath);
                 resultsJsonPath = file.GetDirectoryName(resultsJsonPath);
-                tracer.DebugMsg("Filename detected. File: {0} Path: {1}.", exception: null, args: new[] { resultsFilename, resultsJsonPath });
+                tracer.DebugMsg("Filename detected. File: {0} Path: {1}.", null, new[] { resultsFilename, resultsJsonPath });
             }
 
             // Get all the devices in the cache
@@ -100,7 +100,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 devices = new List<DeviceResult>();
             }
 
-            tracer.DebugMsg("Retrieved {0} devices from the cache.", exception: null, args: devices.Count());
+            tracer.DebugMsg("Retrieved {0} devices from the cache.", null, devices.Count());
 
             // Special processing to fill in missing results for devices that were never successful asset dlded
             // or any type of SNMP query.
@@ -151,7 +151,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 // Create the path if it doesn't exist.
                 if (!file.DirectoryExists(path))
                 {
-                    tracer.InfoMsg("Directory: {0} does not exist. Creating path.", exception: null, args: path);
+                    tracer.InfoMsg("Directory: {0} does not exist. Creating path.", null, path);
                     file.CreateDirectory(path);
                 }
 
@@ -162,12 +162,12 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             // the caller is expected to handled the issue.
             catch (Exception exception) when (exception is UnauthorizedAccessException || exception is SecurityException)
             {
-                tracer.ErrorMsg("No permissions for path: {0}.", exception: null, args: Path.Combine(path, resultsFilename));
+                tracer.ErrorMsg("No permissions for path: {0}.", null, Path.Combine(path, resultsFilename));
                 throw new DeviceResultManagerException();
             }
             catch (System.IO.IOException)
             {
-                tracer.ErrorMsg("Failed to write to file or create directory {0}.", exception: null, args: Path.Combine(path, resultsFilename));
+                tracer.ErrorMsg("Failed to write to file or create directory {0}.", null, Path.Combine(path, resultsFilename));
                 throw new DeviceResultManagerException();
             }
         }
@@ -191,7 +191,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 tracer.InfoMsg("No Missing Device Results Found.");
                 return results;
             }
-            tracer.InfoMsg("Found {0} Missing Devices.", exception: null, args: missingIPs.Count);
+            tracer.InfoMsg("Found {0} Missing Devices.", null, missingIPs.Count);
 
             // A local copy is taken so removals do not change the collection owned by the device
             // list manager.
@@ -248,7 +248,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 return results;
             }
 
-            tracer.InfoMsg("{0} Found Devices.", exception: null, args: foundIPs.Count);
+            tracer.InfoMsg("{0} Found Devices.", null, foundIPs.Count);
 
             // Add a FoundNotSupported DeviceResult for each IP that was not already 
             // in the results list.

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Plugins;
 using IXVEVO.Fms.Common.Utility;
 
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm

@@ -17,7 +17,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 // depend on case. The query is lazy and reads SupportedDevices again on each
                 // enumeration.
                 var result =
-                    DeviceManager.Instance.SupportedDevices.Select(x => x.ProductName.ToUpperInvariant());
+                    EapDeviceLib.Binding.DeviceManager.Instance.SupportedDevices.Select(x => x.ProductName.ToUpperInvariant());
                 return result;
             }
         }

@@ -13,9 +13,9 @@ using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Plugins;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Base;
-using IXVEVO.Fms.Connector.Base.Eap;
 using McoTranslation.Message;
 using McoTranslation.RequestHandler;
+using DeviceResultReason = IXVEVO.Fms.Common.Plugins.DeviceResultReason;
 
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {

@@ -34,7 +34,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 SnmpGetCommunityName = "public"
             };
 
-            return this.CreateDeviceAccess(request, defaultCredentials);
+            return CreateDeviceAccess(request, defaultCredentials);
         }
 
         /// <summary>

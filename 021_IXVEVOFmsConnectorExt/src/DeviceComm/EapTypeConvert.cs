@@ -1,8 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
     using System;
-    using EapDeviceLib.DeviceCredentials;
-    using IXVEVO.Fms.Common.Api.Proxy.SnmpV3;
+    using static EapDeviceLib.DeviceCredentials;
+    using static IXVEVO.Fms.Common.Api.Proxy.SnmpV3;
 
     /// <summary>
     /// Methods for converting IXVEVO.Fms.Common.Api.Proxy.DeviceCredentials to EapDeviceLib.DeviceCredentials.

@@ -16,7 +16,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             return configItems.Select(item => new Mco
             {
                 Name = item.Name,
-                Value = item.Value?.ToString(),
+                Value = item.Value,
                 Type = ConvertToMcoType(item.ValueType)
             }).ToList();
         }

@@ -1,6 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
     using IXVEVO.Fms.Common.Api.Proxy;
+    using IXVEVO.Fms.Common.Plugins;
     using IXVEVO.Fms.Common.Diagnostic;
     using IXVEVO.Fms.Common.Utility;
     using McoCommonLib.MCObjectModel;

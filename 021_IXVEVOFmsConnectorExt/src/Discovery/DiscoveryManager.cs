@@ -216,7 +216,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
             // When the caller passed a list it is appended to directly, so the caller's collection
             // gains the stored credentials too.
             IList<DeviceCredentials> newCredentials = credentials as IList<DeviceCredentials> ?? credentials.ToList();
-            foreach (DeviceCredentials jamCredential in credentialStore.GetCredentials((long)CredentialCategory.JetAdvantageManager) ?? new List<DeviceCredentials>())
+            foreach (DeviceCredentials jamCredential in credentialStore.GetCredentials((int)CredentialCategory.JetAdvantageManager) ?? new List<DeviceCredentials>())
             {
                 newCredentials.Add(jamCredential);
             }
@@ -253,7 +253,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                 DevicesPerResult = cloudProxyData.DiscoveryResultsCount,
                 RouterHops = cloudProxyData.DiscoveryRouterHops,
                 Oids = cloudProxyData.MVDeviceOids,
-                Credentials = credentialStore.GetCredentials((long)CredentialCategory.Local),
+                Credentials = credentialStore.GetCredentials((int)CredentialCategory.Local),
                 UseActiveDirectory = cloudProxyData.DiscoveryUseAD
             };
         }

@@ -1,7 +1,7 @@
-using Connector.Base;
-
 namespace IXVEVO.Fms.Connector.Ext.Discovery
 {
+    using Connector.Base;
+
     /// <summary>
     /// The public members of DeviceListFileFactory, its one implementation.
     /// </summary>

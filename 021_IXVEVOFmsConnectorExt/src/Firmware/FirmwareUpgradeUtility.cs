@@ -64,7 +64,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       if (device != null && device.P9100Enabled != null && string.Equals(device.P9100Enabled, "False", StringComparison.InvariantCultureIgnoreCase))
       {
         DeviceRequest deviceRequest = CreateSetRequest(deviceIdentifier, PORT_9100_ENABLED, "False");
-        DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+        DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
         foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
         {
           if (configItemResponse.Name == PORT_9100_ENABLED)
@@ -101,7 +101,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       Tracer.DebugMsg("Entering FirmwareUpgradeUtility - EnablePrinterPort9100...");
 
       DeviceRequest deviceRequest = CreateGetRequest(deviceIdentifier, PORT_9100_ENABLED);
-      DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+      DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
       foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
       {
         if (configItemResponse.Name == PORT_9100_ENABLED)
@@ -139,7 +139,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
             }
 
             DeviceRequest setDeviceRequest = CreateSetRequest(deviceIdentifier, PORT_9100_ENABLED, "True");
-            DeviceWorkResult setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
+            DeviceResponse setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
             // Only the item named PORT_9100_ENABLED decides the outcome. If the set result has no
             // such item, the loop ends and the method still reports success.
             foreach (ConfigItemResponse setConfigItemResponse in setWorkResult.ConfigItems)
@@ -181,7 +181,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       Tracer.DebugMsg("Entering FirmwareUpgradeUtility - EnableRFU...");
 
       DeviceRequest deviceRequest = CreateGetRequest(deviceIdentifier, REMOTE_FIRMWARE_UPGRADE);
-      DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+      DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
       foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
       {
         if (configItemResponse.Name == REMOTE_FIRMWARE_UPGRADE)
@@ -213,7 +213,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
             }
 
             DeviceRequest setDeviceRequest = CreateSetRequest(deviceIdentifier, REMOTE_FIRMWARE_UPGRADE, "True");
-            DeviceWorkResult setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
+            DeviceResponse setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
             foreach (ConfigItemResponse setConfigItemResponse in setWorkResult.ConfigItems)
             {
               if (setConfigItemResponse.Name == REMOTE_FIRMWARE_UPGRADE)
@@ -257,7 +257,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       if (device != null && device.RFUEnabled != null && string.Equals(device.RFUEnabled, "False", StringComparison.InvariantCultureIgnoreCase))
       {
         DeviceRequest deviceRequest = CreateSetRequest(deviceIdentifier, REMOTE_FIRMWARE_UPGRADE, "False");
-        DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+        DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
         foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
         {
           if (configItemResponse.Name == REMOTE_FIRMWARE_UPGRADE)
@@ -332,7 +332,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       var reasonValue = DeviceResultReason.Unknown;
 
       DeviceRequest deviceRequest = CreateGetRequest(deviceIdentifier, DEVICE_FIRMWARE_VERSION);
-      DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+      DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
       foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
       {
         if (configItemResponse.Name == DEVICE_FIRMWARE_VERSION)
@@ -375,7 +375,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
       // Recovery mode is not recorded or restored by ResetDeviceAsync; only port 9100 and RFU are
       // reset there.
       DeviceRequest deviceRequest = CreateGetRequest(deviceIdentifier, DEVICE_RECOVERY_MODE);
-      DeviceWorkResult workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
+      DeviceResponse workResult = await this.deviceWorkExecutor.PerformDeviceWork(deviceRequest, cancelToken);
       foreach (ConfigItemResponse configItemResponse in workResult.ConfigItems)
       {
         if (configItemResponse.Name == DEVICE_RECOVERY_MODE)
@@ -400,7 +400,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
           if (!string.Equals(configItemResponse.Value as string, "Recovery", StringComparison.InvariantCultureIgnoreCase))
           {
             DeviceRequest setDeviceRequest = CreateSetRequest(deviceIdentifier, DEVICE_RECOVERY_MODE, "Recovery");
-            DeviceWorkResult setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
+            DeviceResponse setWorkResult = await this.deviceWorkExecutor.PerformDeviceWork(setDeviceRequest, cancelToken);
             foreach (ConfigItemResponse setConfigItemResponse in setWorkResult.ConfigItems)
             {
               if (setConfigItemResponse.Name == DEVICE_RECOVERY_MODE)

@@ -1,11 +1,11 @@
-using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Common.Utility;
-using System;
-using System.Threading;
-using System.Threading.Tasks;
-
 namespace IXVEVO.Fms.Connector.Ext.Firmware
 {
+    using IXVEVO.Fms.Common.Diagnostic;
+    using IXVEVO.Fms.Common.Utility;
+    using System;
+    using System.Threading;
+    using System.Threading.Tasks;
+
     /// <summary>
     /// The public members of ConcurrentLock, its one implementation.
     /// </summary>

@@ -1,17 +1,17 @@
-using Common.Api.Proxy;
-using Base;
-using Common.Diagnostic;
-using Common.Plugins;
-using Common.Utility;
-using DeviceComm;
-using Persist;
-using System;
-using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
-
 namespace IXVEVO.Fms.Connector.Ext.Firmware
 {
+    using Common.Api.Proxy;
+    using Base;
+    using Common.Diagnostic;
+    using Common.Plugins;
+    using Common.Utility;
+    using DeviceComm;
+    using Persist;
+    using System;
+    using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
+
     /// <summary>
     /// The public members of FirmwareUpgradeUtility, its one implementation.
     /// </summary>

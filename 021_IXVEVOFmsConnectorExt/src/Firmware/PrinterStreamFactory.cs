@@ -31,34 +31,12 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
                 await client.ConnectAsync(address, RawPrintPort);
                 client.SendTimeout = (int)timeout.TotalMilliseconds;
                 client.ReceiveTimeout = (int)timeout.TotalMilliseconds;
-                return new ClientStream(client);
+                return new NetworkStream(client.Client, true);
             }
             catch
             {
                 client.Close();
                 throw;
-            }
-        }
-
-        /// <summary>
-        /// Closes the connection with the stream.
-        /// </summary>
-        private sealed class ClientStream : BufferedStream
-        {
-            private readonly TcpClient client;
-
-            public ClientStream(TcpClient client) : base(client.GetStream(), 64 * 1024)
-            {
-                this.client = client;
-            }
-
-            protected override void Dispose(bool disposing)
-            {
-                base.Dispose(disposing);
-                if (disposing)
-                {
-                    client.Close();
-                }
             }
         }
     }

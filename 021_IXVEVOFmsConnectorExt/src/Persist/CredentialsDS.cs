@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IXVEVO.Fms.Common.Code.Diagnostic;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Ext.Credentials;
@@ -51,7 +50,7 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         var col = db.GetCollection<DeviceDSCredentials>(collectionName);
                         // The type is stored as its string name, so the match compares against
                         // credentialsType.ToString().
-                        col.Delete(x => x.DeviceDocumentId == deviceDocumentId && x.DSCredentialsType == credentialsType.ToString());
+                        col.DeleteMany(x => x.DeviceDocumentId == deviceDocumentId && x.DSCredentialsType == credentialsType.ToString());
                         // Returns true even when no record matched; false only signals a
                         // LiteException.
                         return true;

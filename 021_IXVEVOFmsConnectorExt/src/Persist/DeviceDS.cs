@@ -965,7 +965,7 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                 {
                     // Delete returns the number of removed documents. Zero converts to false and
                     // is logged as a failure without throwing.
-                    if (!Convert.ToBoolean(db.GetCollection<DSDevice>(collectionName).Delete(d => d.IntrinsicAttribute.ModelName == device.IntrinsicAttribute.ModelName && d.IntrinsicAttribute.IntrinsicId == device.IntrinsicAttribute.IntrinsicId)))
+                    if (!Convert.ToBoolean(db.GetCollection<DSDevice>(collectionName).DeleteMany(d => d.IntrinsicAttribute.ModelName == device.IntrinsicAttribute.ModelName && d.IntrinsicAttribute.IntrinsicId == device.IntrinsicAttribute.IntrinsicId)))
                     {
                         tracer.ErrorMsg("Failed to remove device with model: {0}, intrinsic id: {1}", null, device.IntrinsicAttribute.ModelName, device.IntrinsicAttribute.IntrinsicId);
                         return;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IXVEVO.Fms.Common.Code.Diagnostic;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Utility;
 using LiteDB;
@@ -175,7 +174,7 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         {
                             // Removal stops at the first device that deletes nothing, and devices
                             // removed before it stay removed.
-                            if (!Convert.ToBoolean(col.Delete(d => d.IPAddress == mDev.IPAddress)))
+                            if (!Convert.ToBoolean(col.DeleteMany(d => d.IPAddress == mDev.IPAddress)))
                             {
                                 tracer.ErrorMsg("Failed to remove device {0}", null, mDev.IPAddress);
                                 return;

@@ -1,13 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Common.Utility;
-using IXVEVO.Fms.Connector.Ext.Credentials;
-using LiteDB;
-
 namespace IXVEVO.Fms.Connector.Ext.Persist
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using IXVEVO.Fms.Common.Diagnostic;
+    using IXVEVO.Fms.Common.Utility;
+    using IXVEVO.Fms.Connector.Ext.Credentials;
+    using LiteDB;
+
     /// <summary>
     /// The public members of CredentialsDS, its one implementation.
     /// </summary>
@@ -21,5 +21,6 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
         IReadOnlyCollection<DeviceDSCredentials> RetrieveJamCredentials();
         DSEntropy RetrieveEntropy();
         void DropCollection();
+        void Dispose();
     }
 }

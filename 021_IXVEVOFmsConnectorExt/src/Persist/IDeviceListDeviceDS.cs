@@ -1,12 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Common.Utility;
-using LiteDB;
-
 namespace IXVEVO.Fms.Connector.Ext.Persist
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using IXVEVO.Fms.Common.Diagnostic;
+    using IXVEVO.Fms.Common.Utility;
+    using LiteDB;
+
     /// <summary>
     /// The public members of DeviceListDeviceDS, its one implementation.
     /// </summary>
@@ -16,5 +16,6 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
         IReadOnlyCollection<DSDeviceListDevice> RetrieveDevices();
         void RemoveDevices(IReadOnlyCollection<DSDeviceListDevice> devices);
         void DropCollection();
+        void Dispose();
     }
 }

@@ -170,7 +170,7 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         var dsDiscoveries = db.GetCollection<DSScheduledDiscovery>(CollectionName);
                         // Delete returns the number of removed documents, so zero means no
                         // schedule had this id.
-                        deleted = dsDiscoveries.Delete(d => d.Id == id) != 0;
+                        deleted = dsDiscoveries.DeleteMany(d => d.Id == id) != 0;
 
                         if (deleted)
                         {

@@ -1,8 +1,8 @@
-using System;
-using System.Diagnostics.CodeAnalysis;
-
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
+    using System;
+    using System.Diagnostics.CodeAnalysis;
+
     /// <summary>
     /// The public members of DevicePollerConfig, its one implementation.
     /// </summary>

@@ -1,15 +1,15 @@
-using IXVEVO.Fms.Common.Api.Proxy;
-using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Common.Utility;
-using IXVEVO.Fms.Connector.Ext.DeviceComm;
-using IXVEVO.Fms.Connector.Ext.Persist;
-using System;
-using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
-
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
+    using IXVEVO.Fms.Common.Api.Proxy;
+    using IXVEVO.Fms.Common.Diagnostic;
+    using IXVEVO.Fms.Common.Utility;
+    using IXVEVO.Fms.Connector.Ext.DeviceComm;
+    using IXVEVO.Fms.Connector.Ext.Persist;
+    using System;
+    using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
+
     /// <summary>
     /// The public members of PollingWorkProcessorUtility, its one implementation.
     /// </summary>

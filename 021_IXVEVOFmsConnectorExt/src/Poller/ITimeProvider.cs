@@ -1,7 +1,7 @@
-using System;
-
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
+    using System;
+
     /// <summary>
     /// The public members of TimeProvider, its one implementation.
     /// </summary>

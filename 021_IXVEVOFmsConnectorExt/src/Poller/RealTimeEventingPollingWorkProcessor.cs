@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using IXVEVO.Fms.Common.Api.Proxy;
+using IXVEVO.Fms.Common.Plugins;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Base;

@@ -29,9 +29,9 @@ namespace IXVEVO.Fms.Connector.Ext.Snmp
                 oid = getResponse.SnmpVariable.ObjectIdentifier,
                 type = ConvertToVariableBindingType(getResponse.ObjectIdentifierType)
             };
-            if ((getResponse.ObjectIdentifierType == SnmpOidType.NoSuchObject)
-            || (getResponse.ObjectIdentifierType == SnmpOidType.NoSuchInstance)
-            || (getResponse.ObjectIdentifierType == SnmpOidType.NoMoreOids))
+            if ((getResponse.ObjectIdentifierType == SnmpOidType.NoSuchObjectException)
+            || (getResponse.ObjectIdentifierType == SnmpOidType.NoSuchInstanceException)
+            || (getResponse.ObjectIdentifierType == SnmpOidType.EndOfMibViewException))
             {
                 return vb;
             }
@@ -39,7 +39,7 @@ namespace IXVEVO.Fms.Connector.Ext.Snmp
             var variable = getResponse.SnmpVariable;
             switch (getResponse.ObjectIdentifierType)
             {
-                case SnmpOidType.Gauge:
+                case SnmpOidType.Gauge32:
                     vb.value = ((uint)variable.Value).ToString(CultureInfo.InvariantCulture);
                     break;
                 case SnmpOidType.Counter64:
@@ -48,24 +48,22 @@ namespace IXVEVO.Fms.Connector.Ext.Snmp
                 case SnmpOidType.Integer:
                     vb.value = ((int)variable.Value).ToString(CultureInfo.InvariantCulture);
                     break;
-                case SnmpOidType.String:
-                    vb.value = (string)variable.Value;
+                case SnmpOidType.OctetString:
+                    vb.value = variable.Value is byte[] text ? System.Text.Encoding.UTF8.GetString(text) : (string)variable.Value;
                     break;
                 case SnmpOidType.Opaque:
-                    var data = (byte[])variable.Value;
-                    vb.value = data != null ? Convert.ToBase64String(data) : null;
+                    vb.value = (string)variable.Value;
                     break;
-                case SnmpOidType.Counter:
+                case SnmpOidType.Counter32:
                     vb.value = ((uint)variable.Value).ToString(CultureInfo.InvariantCulture);
                     break;
                 case SnmpOidType.TimeTicks:
                     vb.value = ((uint)variable.Value).ToString(CultureInfo.InvariantCulture);
                     break;
                 case SnmpOidType.ObjectIdentifier:
-                    data = (byte[])variable.Value;
-                    vb.value = data != null ? Convert.ToBase64String(data) : null;
+                    vb.value = (string)variable.Value;
                     break;
-                case SnmpOidType.IpAddress:
+                case SnmpOidType.IPAddress:
                     vb.value = (string)variable.Value;
                     break;
                 default:
@@ -85,34 +83,34 @@ namespace IXVEVO.Fms.Connector.Ext.Snmp
         {
             switch (oidType)
             {
-                case SnmpOidType.Gauge:
-                    return type.Gauge;
+                case SnmpOidType.Gauge32:
+                    return type.Gauge32;
                 case SnmpOidType.Counter64:
                     return type.Counter64;
                 case SnmpOidType.Null:
                     return type.Null;
                 case SnmpOidType.Integer:
                     return type.Integer;
-                case SnmpOidType.IpAddress:
+                case SnmpOidType.IPAddress:
                     return type.IpAddress;
-                case SnmpOidType.NoSuchObject:
+                case SnmpOidType.NoSuchObjectException:
                     return type.NoSuchObject;
-                case SnmpOidType.NoSuchInstance:
+                case SnmpOidType.NoSuchInstanceException:
                     return type.NoSuchInstance;
                 case SnmpOidType.ObjectIdentifier:
-                    return type.OID;
-                case SnmpOidType.NoMoreOids:
-                    return type.NoMoreOids;
-                case SnmpOidType.String:
-                    return type.String;
+                    return type.ObjectIdentifier;
+                case SnmpOidType.EndOfMibViewException:
+                    return type.EndOfMibView;
+                case SnmpOidType.OctetString:
+                    return type.OctetString;
                 case SnmpOidType.Opaque:
                     return type.Opaque;
-                case SnmpOidType.Counter:
-                    return type.Counter;
+                case SnmpOidType.Counter32:
+                    return type.Counter32;
                 case SnmpOidType.TimeTicks:
                     return type.TimeTicks;
                 default:
-                    return type.NoMoreOids;
+                    return type.EndOfMibView;
             }
         }
     }

@@ -11,6 +11,7 @@ using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Base.Web;
 using IXVEVO.Fms.Connector.Ext.DeviceComm;
 using IXVEVO.Fms.Connector.Ext.Persist;
+using State = IXVEVO.Fms.Common.Api.Proxy.State;
 
 namespace IXVEVO.Fms.Connector.Ext.Web
 {

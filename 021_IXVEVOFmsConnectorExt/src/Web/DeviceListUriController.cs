@@ -1,6 +1,6 @@
 using System.Web.Http;
 using System.Web.Http.Description;
-using IXVEVO.Fms.CommunicationLibrary.Utility;
+using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Connector.Base;
 using IXVEVO.Fms.Connector.Base.Web;
 

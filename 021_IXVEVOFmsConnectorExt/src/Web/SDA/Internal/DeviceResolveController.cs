@@ -62,7 +62,7 @@ namespace IXVEVO.Fms.Connector.Ext.Web.SDA.Internal
             Tracer.DebugMsg("et=SDA, src=DeviceResolve, msg=Attempting to resolve device with sdaId:" + sdaDeviceId);
 
             // Resolve device, skipping fulltest because sda directly talks to device over usb
-            this.deviceCache.ResolveDeviceAsync(new DeviceIdentifier() { Addressing = foundDevice.Addressing, DeviceIdentity = foundDevice.DeviceIdentity }, true);
+            this.deviceCache.ResolveDeviceAsync(new DeviceIdentifier() { Addressing = foundDevice.Addressing, DeviceIdentity = foundDevice.DeviceIdentity }, true, System.Threading.CancellationToken.None);
         }
     }
 }

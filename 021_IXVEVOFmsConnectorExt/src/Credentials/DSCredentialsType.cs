@@ -1,4 +1,4 @@
-namespace IXVEVO.Fms.Connector.Ext.Persist
+namespace IXVEVO.Fms.Connector.Ext.Credentials
 {
     /// <summary>
     /// Where a stored credential set came from. The credentials store keeps the name as text; the
