@@ -221,7 +221,8 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
         /// </summary>
         private void RegisterWorkTypes()
         {
-            Container.RegisterType<ICompositeSnmp, CompositeSnmp>();
+            // The public constructor: the other one takes an ICompositeSnmp, which would resolve itself.
+            Container.RegisterType<ICompositeSnmp, CompositeSnmp>(new InjectionConstructor());
             RegisterDeviceWorkTypes();
             RegisterPollingWorkTypes();
             RegisterDeviceAnnouncements();
