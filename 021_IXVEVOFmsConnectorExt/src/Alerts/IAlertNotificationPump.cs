@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using TelemetryServiceV1 = IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.V1;
 using System.Security.Cryptography;
-using IXVEVO.Fms.Connector.Common;
 using Newtonsoft.Json;
 
 namespace IXVEVO.Fms.Connector.Ext.Alerts

@@ -1,7 +1,4 @@
 using IXVEVO.Fms.Common.Diagnostic;
-using IXVEVO.Fms.Connector.Common;
-using IXVEVO.Fms.Connector.Ext.ConnectorQueryAPI;
-using IXVEVO.Fms.Connector.Ext.Configuration;
 using System.Diagnostics.CodeAnalysis;
 
 namespace IXVEVO.Fms.Connector.Ext.Alerts

@@ -1,58 +1,31 @@
-using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Http.Headers;
-using IXVEVO.Fms.Common.Api.Proxy;
+using System.Threading;
+using System.Threading.Tasks;
+using IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.Common;
+using IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.V1;
 
 namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
 {
     /// <summary>
-    /// Telemetry service client interface.
+    /// Telemetry service client interface: the asynchronous client (TelemetryServiceClientV1.2.cs)
+    /// that TelemetryEventReceiverLogic calls.
     /// </summary>
-    public interface ITelemetryServiceClientV1 : IDisposable
+    public interface ITelemetryServiceClientV1
     {
-        /// <summary>
-        /// Remote host URL of a resource from which to retrieve the asset event histories
-        /// </summary>
-        /// <param name="certThumbprint">Device machine certificate thumbprint.</param>
-        /// <param name="eventCategory">Category of events.</param>
-        /// <param name="sequenceStart">Sequence of events to get starting number.</param>
-        /// <param name="sequenceEnd">Sequence of events to get ending number.</param>
-        /// <returns>Returned event history.</returns>
-        List<Event> GetEventHistory(string certThumbprint, string eventCategory, int sequenceStart, int sequenceEnd);
+        Task<TelemetryResponse<EventCapabilitiesResponseV1>> GetEventCapabilitiesAsync(CancellationToken cancellationToken);
 
-        /// <summary>
-        /// Get the URL for the Alert Asset in device
-        /// </summary>
-        Uri GetAlertAssetURL(string certThumbprint);
+        Task<TelemetryResponse<MultipleEventHistoryResponseV1>> GetEventHistoryByResourceAsync(string eventCategory, CancellationToken cancellationToken, int sequenceStart = -1, int sequenceEnd = -1);
 
-        /// <summary>
-        /// Get a event history data based on a sequence number
-        /// </summary>
-        Event GetEventHistoryAtSequenceNumber(string certThumbprint, Uri historyEventUrl, string sequenceNumber);
+        Task<IReadOnlyDictionary<int, TelemetryResponse<EventHistoryResponseV1>>> GetSpecificEventHistoryByResourceAsync(string eventCategory, HashSet<int> sequenceNumbers, CancellationToken cancellationToken);
 
-        /// <summary>
-        /// Create a subscription for asset events on the device.
-        /// </summary>
-        /// <param name="eventCategory">String category of the event to be subscribed.</param>
-        /// <param name="subscription">Event dispatcher where subscriptions should be saved for events in this category.</param>
-        /// <param name="certThumbprint">Device machine certificate thumbprint.</param>
-        /// <returns>Returned data from operation</returns>
-        AssetEventSubscription CreateAssetEventSubscription(string eventCategory, AssetEventSubscription subscription, string certThumbprint);
+        Task<TelemetryResponse<SubscriptionsResponseV1>> GetAllSubscriptionsAsync(CancellationToken cancellationToken);
 
-        /// <summary>
-        /// Delete the subscription for an event category on the device.
-        /// </summary>
-        /// <param name="certThumbprint">Device machine certificate thumbprint.</param>
-        /// <param name="eventCategory">String category of the event to be subscribed.</param>
-        /// <returns><see cref="HttpStatusCode"/>The status code for the operation</returns>
-        HttpStatusCode DeleteSubscription( string eventCategory, string certThumbprint);
+        Task<IReadOnlyDictionary<string, TelemetryResponse<SubscriptionsResponseV1>>> GetSubscriptionsForResourcesAsync(HashSet<string> categories, CancellationToken cancellationToken);
 
-        /// <summary>
-        /// Get and log all subscriptions on the device.
-        /// </summary>
-        /// <returns>The subscriptions on the device.</returns>
-        List<AssetEventSubscription> GetAllSubscription();
+        Task<IReadOnlyDictionary<string, TelemetryResponse<SubscriptionResponseV1>>> GetSpecificSubscriptionForResourceAsync(HashSet<string> subscriptionIds, CancellationToken cancellationToken);
 
+        Task<IReadOnlyDictionary<string, TelemetryResponse<SubscriptionResponseV1>>> CreateSubscriptionsForResourcesAsync(HashSet<string> categories, SubscriptionRequestV1 content, CancellationToken cancellationToken);
+
+        Task<IReadOnlyDictionary<string, TelemetryResponse<SubscriptionResponseV1>>> DeleteSpecificSubscriptionForResourceAsync(string eventCategory, HashSet<string> subscriptionIds, CancellationToken cancellationToken);
     }
 }
