@@ -1,12 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.Credentials
 {
-    using System;
     using System.Collections.Generic;
-    using System.Linq;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Ext.Persist;
 
     /// <summary>
     /// The public members of CredentialStore, its one implementation.

@@ -2,15 +2,8 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
 {
     using System.Collections.Generic;
     using System.Net;
-    using System.Net.Sockets;
     using System.Threading.Tasks;
-    using Common.Diagnostic;
-    using Common.Plugins;
     using Common.Api.Proxy;
-    using System.Linq;
-    using Common.Utility;
-    using System;
-    using System.Net.NetworkInformation;
 
     /// <summary>
     /// The public members of DeviceAnnouncementUtility, its one implementation.

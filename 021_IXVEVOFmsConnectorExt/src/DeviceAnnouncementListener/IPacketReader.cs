@@ -1,16 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
 {
-    using System;
     using System.Net;
-    using System.IO;
-    using System.IO.Compression;
-    using System.Security.Authentication;
-    using System.Security.Cryptography.X509Certificates;
     using System.Net.Security;
     using System.Net.Sockets;
-    using System.Runtime.InteropServices;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
 
     /// <summary>
     /// The public members of PacketReader, its one implementation.

@@ -1,6 +1,5 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener
 {
-    using System.Net;
     using System.Net.Sockets;
     using System.Threading.Tasks;
 

@@ -1,19 +1,9 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
-    using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Code.EventRouter;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Plugins;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Base;
     using IXVEVO.Fms.Connector.Ext.Persist;
 
     /// <summary>

@@ -1,12 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
-    using System.Collections.Generic;
     using System.Threading;
     using System.Threading.Tasks;
-    using IXVEVO.Fms.Common.Diagnostic;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Plugins;
-    using IXVEVO.Fms.Common.Utility;
 
     /// <summary>
     /// The public members of DeviceWorkExecutor, its one implementation.

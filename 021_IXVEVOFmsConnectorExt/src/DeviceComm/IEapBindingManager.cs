@@ -1,8 +1,6 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
     using System.Collections.Generic;
-    using System.Linq;
-    using EapDeviceLib.Binding;
 
     /// <summary>
     /// The public members of EapBindingManager, its one implementation.

@@ -1,11 +1,6 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
-    using System.Net;
-    using System.Net.Sockets;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener;
     using EAP = EapDeviceLib;
 
     /// <summary>

@@ -1,11 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
-    using System;
     using System.Collections.Generic;
-    using System.Diagnostics.CodeAnalysis;
-    using System.Linq;
     using IXVEVO.Fms.Common.Plugins;
-    using IXVEVO.Fms.Common.Utility;
 
     /// <summary>
     /// The public members of EapMcoDeviceResponse, its one implementation.

@@ -1,15 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 {
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Plugins;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using McoCommonLib.MCObjectModel;
     using McoTranslation.Message;
-    using System;
-    using System.Linq;
     using EapDeviceLib;
-    using Ext.Snmp;
 
     /// <summary>
     /// The public members of McoRequestBuilder, its one implementation.

@@ -1,6 +1,5 @@
 namespace IXVEVO.Fms.Connector.Ext.Discovery
 {
-    using Connector.Base;
 
     /// <summary>
     /// The public members of DeviceListFileFactory, its one implementation.

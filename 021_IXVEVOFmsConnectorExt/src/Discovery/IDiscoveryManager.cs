@@ -1,18 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.Discovery
 {
     using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using System.DirectoryServices.ActiveDirectory;
-    using System.Linq;
-    using System.Threading;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Base;
-    using IXVEVO.Fms.Connector.Ext.Credentials;
-    using IXVEVO.Fms.Connector.Ext.DeviceComm;
-    using IXVEVO.IndependentDiscovery;
 
     /// <summary>
     /// The public members of DiscoveryManager, its one implementation.

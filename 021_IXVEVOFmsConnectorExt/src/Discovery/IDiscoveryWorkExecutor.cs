@@ -3,11 +3,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
     using System.Threading.Tasks;
     using System.Threading;
     using System.Collections.Generic;
-    using IXVEVO.Fms.Connector.Base;
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Ext.DeviceComm;
-    using IXVEVO.Fms.Common.Diagnostic;
 
     /// <summary>
     /// The public members of DiscoveryWorkExecutor, its one implementation.

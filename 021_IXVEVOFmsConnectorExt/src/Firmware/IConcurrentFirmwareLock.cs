@@ -1,8 +1,5 @@
 namespace IXVEVO.Fms.Connector.Ext.Firmware
 {
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using System;
     using System.Threading;
     using System.Threading.Tasks;
 

@@ -1,13 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.Firmware
 {
     using Common.Api.Proxy;
-    using Base;
-    using Common.Diagnostic;
     using Common.Plugins;
-    using Common.Utility;
-    using DeviceComm;
-    using Persist;
-    using System;
     using System.Collections.Generic;
     using System.Threading;
     using System.Threading.Tasks;

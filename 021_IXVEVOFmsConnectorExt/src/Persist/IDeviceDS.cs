@@ -1,16 +1,9 @@
 namespace IXVEVO.Fms.Connector.Ext.Persist
 {
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Base;
-    using IXVEVO.Fms.Connector.Ext.Credentials;
-    using IXVEVO.Fms.Connector.Ext.DeviceComm;
-    using LiteDB;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.Linq;
 
     /// <summary>
     /// The public members of DeviceDS, its one implementation.

@@ -1,11 +1,6 @@
 namespace IXVEVO.Fms.Connector.Ext.Persist
 {
-    using System;
     using System.Collections.Generic;
-    using System.Linq;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using LiteDB;
 
     /// <summary>
     /// The public members of DeviceListDeviceDS, its one implementation.

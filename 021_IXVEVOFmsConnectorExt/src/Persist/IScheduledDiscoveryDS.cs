@@ -1,12 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.Persist
 {
-    using System;
     using System.Collections.Generic;
-    using System.Linq;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
     using IXVEVO.Fms.Connector.Ext.Discovery;
-    using LiteDB;
 
     /// <summary>
     /// The public members of ScheduledDiscoveryDS, its one implementation.

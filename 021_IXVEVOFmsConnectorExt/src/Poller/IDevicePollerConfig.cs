@@ -1,7 +1,6 @@
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
     using System;
-    using System.Diagnostics.CodeAnalysis;
 
     /// <summary>
     /// The public members of DevicePollerConfig, its one implementation.

@@ -1,14 +1,8 @@
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
     using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.Threading.Tasks;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Ext.DeviceComm;
-    using IXVEVO.Fms.Connector.Ext.Persist;
 
     /// <summary>
     /// The public members of DevicePollingStateCache, its one implementation.

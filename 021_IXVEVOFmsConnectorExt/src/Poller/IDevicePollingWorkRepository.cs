@@ -1,11 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
-    using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
 
     /// <summary>
     /// The public members of DevicePollingWorkCache, its one implementation.

@@ -1,11 +1,7 @@
 namespace IXVEVO.Fms.Connector.Ext.Poller
 {
     using IXVEVO.Fms.Common.Api.Proxy;
-    using IXVEVO.Fms.Common.Diagnostic;
-    using IXVEVO.Fms.Common.Utility;
-    using IXVEVO.Fms.Connector.Ext.DeviceComm;
     using IXVEVO.Fms.Connector.Ext.Persist;
-    using System;
     using System.Collections.Generic;
     using System.Threading;
     using System.Threading.Tasks;
