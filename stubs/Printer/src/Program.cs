@@ -1,5 +1,6 @@
-// Stand-in for a network printer: an SNMP agent on 127.0.0.1 that answers get and get-next
-// requests (SNMP v1 and v2c) from a data file of "OID TYPE VALUE" lines.
+// Stand-in for a network printer: an SNMP agent on 127.0.0.1 that answers get, get-next and set
+// requests (SNMP v1 and v2c) from a data file of "OID TYPE VALUE" lines; a set changes the lines
+// marked "writable" (in memory, until the agent stops).
 //   mono Printer.exe <port> [data file] [--community <name>] [--v1-only]
 // It prints "listening on 127.0.0.1:<port>" once ready and runs until stopped (Ctrl+C).
 using System;
@@ -64,25 +65,44 @@ namespace Printer
     public class MibData
     {
         private readonly List<KeyValuePair<uint[], SnmpVariable>> entries;
+        private readonly HashSet<string> writable;
 
-        private MibData(IEnumerable<SnmpVariable> variables)
+        private MibData(IEnumerable<SnmpVariable> variables, IEnumerable<string> writable)
         {
             entries = variables.Select(v => new KeyValuePair<uint[], SnmpVariable>(Arcs(v.ObjectIdentifier), v)).ToList();
             entries.Sort((a, b) => Compare(a.Key, b.Key));
+            this.writable = new HashSet<string>(writable.Select(Normal));
         }
 
         public static MibData Load(string path)
         {
             var variables = new List<SnmpVariable>();
+            var writable = new List<string>();
             foreach (var raw in File.ReadAllLines(path))
             {
                 var line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal)) continue;
+                bool isWritable = line.StartsWith("writable ", StringComparison.Ordinal);
+                if (isWritable) line = line.Substring(9).TrimStart();
                 var parts = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
                 var value = parts.Length > 2 ? parts[2] : string.Empty;
                 variables.Add(Parse(parts[0].TrimStart('.'), parts[1], value));
+                if (isWritable) writable.Add(parts[0]);
             }
-            return new MibData(variables);
+            return new MibData(variables, writable);
+        }
+
+        public bool IsWritable(string oid)
+        {
+            return writable.Contains(Normal(oid));
+        }
+
+        /// <summary>Replaces the value at the variable's OID.</summary>
+        public void Set(SnmpVariable variable)
+        {
+            var arcs = Arcs(variable.ObjectIdentifier);
+            int index = entries.FindIndex(e => Compare(e.Key, arcs) == 0);
+            entries[index] = new KeyValuePair<uint[], SnmpVariable>(arcs, variable);
         }
 
         public SnmpVariable Get(string oid)
@@ -112,6 +132,11 @@ namespace Printer
                 case "IpAddress": return new SnmpIPAddressVariable(oid, value);
                 default: throw new FormatException("Unknown type " + type + " for " + oid);
             }
+        }
+
+        private static string Normal(string oid)
+        {
+            return string.Join(".", Arcs(oid));
         }
 
         private static uint[] Arcs(string oid)
@@ -162,6 +187,10 @@ namespace Printer
             if (request.Community != community) return null;
 
             bool v1 = request is SnmpVersion1;
+            if (request.PDU.Type == PduType.Set)
+            {
+                return Set(request, v1);
+            }
             var pdu = new ResponsePdu { RequestID = request.PDU.RequestID };
             int index = 0;
             foreach (var variable in request.PDU.Variables)
@@ -189,6 +218,36 @@ namespace Printer
             var response = v1 ? (SnmpMessage)new SnmpVersion1() : new SnmpVersion2C();
             response.Community = request.Community;
             response.PDU = pdu;
+            return response.Encode();
+        }
+
+        /// <summary>
+        /// Sets every variable or none: a variable that is missing or not writable gets notWritable
+        /// (noSuchName in v1), one of another type wrongType (badValue in v1).
+        /// </summary>
+        private byte[] Set(SnmpMessage request, bool v1)
+        {
+            int index = 0;
+            foreach (var variable in request.PDU.Variables)
+            {
+                index++;
+                var current = data.Get(variable.ObjectIdentifier);
+                if (current == null || !data.IsWritable(variable.ObjectIdentifier))
+                {
+                    return Error(request, v1 ? SnmpErrorStatus.NoSuchName : SnmpErrorStatus.NotWritable, index);
+                }
+                if (current.Type != variable.Type)
+                {
+                    return Error(request, v1 ? SnmpErrorStatus.BadValue : SnmpErrorStatus.WrongType, index);
+                }
+            }
+            foreach (var variable in request.PDU.Variables)
+            {
+                data.Set(variable);
+            }
+            var response = v1 ? (SnmpMessage)new SnmpVersion1() : new SnmpVersion2C();
+            response.Community = request.Community;
+            response.PDU = new ResponsePdu { RequestID = request.PDU.RequestID, Variables = request.PDU.Variables };
             return response.Encode();
         }
 
