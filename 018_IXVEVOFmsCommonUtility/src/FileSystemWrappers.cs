@@ -12,7 +12,17 @@ namespace IXVEVO.Fms.Common.Utility
 
         string ReadAllText(string path);
 
+        string GetExtension(string path);
+
+        string GetFileName(string path);
+
+        string GetDirectoryName(string path);
+
         bool DirectoryExists(string path);
+
+        void CreateDirectory(string path);
+
+        void WriteAllText(string path, string contents);
     }
 
     public interface IDirectory
@@ -34,9 +44,34 @@ namespace IXVEVO.Fms.Common.Utility
             return File.ReadAllText(path);
         }
 
+        public string GetExtension(string path)
+        {
+            return Path.GetExtension(path);
+        }
+
+        public string GetFileName(string path)
+        {
+            return Path.GetFileName(path);
+        }
+
+        public string GetDirectoryName(string path)
+        {
+            return Path.GetDirectoryName(path);
+        }
+
         public bool DirectoryExists(string path)
         {
             return Directory.Exists(path);
+        }
+
+        public void CreateDirectory(string path)
+        {
+            Directory.CreateDirectory(path);
+        }
+
+        public void WriteAllText(string path, string contents)
+        {
+            File.WriteAllText(path, contents);
         }
     }
 
