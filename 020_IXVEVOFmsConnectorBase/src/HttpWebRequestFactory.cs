@@ -7,7 +7,7 @@ namespace IXVEVO.Fms.Connector.Base
     /// <summary>
     /// This produces wrappers so diagnostics can be given a request source behind an interface.
     /// </summary>
-    public class HttpWebRequestFactory : IHttpWebRequestFactory
+    public partial class HttpWebRequestFactory : IHttpWebRequestFactory
     {
         public IHttpWebRequestWrapper CreateRequest(Uri uri)
         {

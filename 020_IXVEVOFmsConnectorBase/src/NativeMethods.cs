@@ -7,7 +7,7 @@ namespace IXVEVO.Fms.Connector.Base
     /// The crypt32 (Windows CryptoAPI) calls and structures that X509CertificateRevocationList
     /// reads a CRL with.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         public const int CERT_QUERY_OBJECT_FILE = 1;
         public const int CERT_QUERY_OBJECT_BLOB = 2;

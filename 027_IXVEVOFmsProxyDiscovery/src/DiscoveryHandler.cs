@@ -20,6 +20,7 @@ namespace IXVEVO.Fms.Proxy.Discovery
     using IXVEVO.Fms.Proxy.CloudProxyServiceHttpListener;
     using Fms.Proxy.ServerComm;
     using IndependentDiscovery;
+    using Discovery = IXVEVO.Fms.Common.Api.Proxy.Discovery;
 
 	/// <summary>
 	/// This Class is the handler for discovery request .Responsible for creation of discovery facade object and 

@@ -46,6 +46,6 @@ namespace IXVEVO.Fms.Proxy.ServerComm
         IList<string> DeviceModelNames { get; }
 
         //diagnostic
-        HttpStatusCode PutProxyDiagnosticsResults(IList<Common.Api.Proxy.ConnectionDiagnosisResult> results, Guid proxyId);
+        HttpStatusCode PutProxyDiagnosticsResults(IList<ConnectionDiagnosisResult> results, Guid proxyId);
     }
 }

@@ -1,7 +1,6 @@
 #define CODE_ANALYSIS
 using IXVEVO.Fms.Common.Http;
 using IXVEVO.Fms.Common.MefContract;
-using IXVEVO.Fms.Common.Utility.Trace;
 using IXVEVO.Fms.Proxy.Common;
 using IXVEVO.Fms.Proxy.Common.Logging;
 using System;

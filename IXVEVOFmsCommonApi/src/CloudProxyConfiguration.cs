@@ -11,5 +11,7 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         public byte[] AuthenticationKey { get; set; }
 
         public string ProxyApiKey { get; set; }
+
+        public XmppConfig XmppConfig { get; set; }
     }
 }

@@ -20,6 +20,7 @@ namespace IXVEVO.Fms.Common.Api.Proxy
 
     public enum CloudProxyIdentificationAssociatedCloudProxyID
     {
-        OoB
+        OoB,
+        None
     }
 }

@@ -30,12 +30,18 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         public CapabilityInfo CapabilityInfo { get; set; }
 
         public string UpdateReason { get; set; }
+
+        public Contact[] ContactInfo { get; set; }
     }
 
     public enum CloudProxyInformationCloudProxyType
     {
         HPJam,
-        IsvCloud
+        IsvCloud,
+        CloudProxy,
+        Appliance,
+        RMA,
+        RMShim
     }
 
     public class CapabilityInfo
@@ -51,6 +57,12 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         HTTPProtocol,
         Monitoring,
         RemoteInstall,
-        WebUI
+        WebUI,
+        webproxy,
+        config,
+        fms_connect,
+        rm_reachability,
+        sw_upload,
+        time_for_all_upgrade
     }
 }

@@ -5,5 +5,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
     /// </summary>
     public interface IPostPluginsResults
     {
+        IXVEVO.Fms.Common.Http.IHttpWebResponseWrapper PutPluginsUpdateInfo(System.Uri uri, PluginsUpdateInfo pluginsUpdateInfo);
     }
 }

@@ -172,7 +172,7 @@ namespace IXVEVO.Fms.Proxy.Common
                 {
                     switch (webproxyConfig.WebProxySelection)
                     {
-                        case WebProxySelection.PreConfigured:
+                        case WebProxySelection.UseDefault:
                             // webproxy already exists
                             break;
 
@@ -200,7 +200,7 @@ namespace IXVEVO.Fms.Proxy.Common
                     if (webproxyConfig.UseCredentials)
                     {
                         // Credentials are set on whichever proxy was chosen, including the system
-                        // proxy for PreConfigured.
+                        // proxy for UseDefault.
                         webproxy.Credentials = new NetworkCredential(username, password);
                     }
                 }

@@ -29,6 +29,11 @@ namespace NetToolWorks.Snmp
         Opaque,
         TimeTicks,
         UnsignedInteger,
+        EndOfMibView = EndOfMibViewException,
+        Nsap = NSAP,
+        NoSuchInstance = NoSuchInstanceException,
+        NoSuchObject = NoSuchObjectException,
+        Unsigned32 = UnsignedInteger,
     }
 
     public class SnmpException : Exception
@@ -175,6 +180,9 @@ namespace NetToolWorks.Snmp
         public byte[] ValueByteArray { get; }
         internal override byte Tag => 0x45;
         internal override byte[] EncodeValue() => ValueByteArray;
+
+        /// <summary>The address bytes as a hexadecimal string, the form the older callers read.</summary>
+        public string Value => SnmpOpaqueVariable.ToHex(ValueByteArray);
     }
 
     /// <summary>Opaque data; Value holds its bytes as a hexadecimal string.</summary>

@@ -7,13 +7,11 @@ using IXVEVO.Fms.Common.Diagnostic;
 using Matrix;
 using Matrix.Xmpp;
 using Matrix.Xmpp.Client;
-using Matrix.Xmpp.XData;
-using Matrix.Xmpp.Inband;            
 
 
 namespace IXVEVO.Fms.Common.Xmpplib
 {
-    internal class IbbTransferEventArgs : EventArgs
+    internal class IbbTransferEventArgs : System.EventArgs
     {
         public IbbTransferEventArgs()
         {

@@ -7,19 +7,12 @@ using System.Diagnostics.CodeAnalysis;
 
 using Matrix;
 
-using Matrix.Attributes;
-using Matrix.Extensions.Client.UserSearch;
-using Matrix.Extensions.Client.VCard;
-using Matrix.Extensions.Client.VCard.Avatar;
 using Matrix.License;
 using Matrix.Net;
 using Matrix.Net.Proxy;
-using Matrix.Util;
 using Matrix.Xml;
 using Matrix.Xmpp;
-using Matrix.Xmpp.Chatstates;
 using Matrix.Xmpp.Client;
-using Matrix.Xmpp.Version;
 
 using PE = Matrix.Xmpp.Client.PresenceEventArgs;
 using System.Threading;

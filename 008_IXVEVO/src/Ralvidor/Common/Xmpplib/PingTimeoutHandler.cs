@@ -1,4 +1,4 @@
-namespace IXVEVO.Ralvidor.Common.Xmpplib
+namespace IXVEVO.Fms.Common.Xmpplib
 {
     /// <summary>
     /// Takes no arguments, so handlers learn only that a ping timed out.

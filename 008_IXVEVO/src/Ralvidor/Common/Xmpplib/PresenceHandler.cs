@@ -1,4 +1,4 @@
-namespace IXVEVO.Ralvidor.Common.Xmpplib
+namespace IXVEVO.Fms.Common.Xmpplib
 {
     /// <summary>
     /// Reports one contact's change to online or offline, identified by the user string.

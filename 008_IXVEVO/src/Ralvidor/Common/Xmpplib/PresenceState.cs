@@ -1,4 +1,4 @@
-namespace IXVEVO.Ralvidor.Common.Xmpplib
+namespace IXVEVO.Fms.Common.Xmpplib
 {
     public enum PresenceState
     {

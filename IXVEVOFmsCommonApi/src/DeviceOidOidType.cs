@@ -1,0 +1,10 @@
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    public enum DeviceOidOidType
+    {
+        Identification,
+        Status,
+        Supporting,
+        Custom
+    }
+}

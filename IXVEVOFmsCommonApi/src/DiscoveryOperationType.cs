@@ -1,0 +1,8 @@
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    public enum DiscoveryOperationType
+    {
+        Start,
+        Cancel
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    public enum DiscoveryUpdateInfoStatus
+    {
+        Running,
+        Complete,
+        Failed
+    }
+}

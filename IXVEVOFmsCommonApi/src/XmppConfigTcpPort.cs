@@ -1,0 +1,10 @@
+namespace IXVEVO.Fms.Common.Api.Proxy
+{
+    using System.Xml.Serialization;
+
+    public class XmppConfigTcpPort
+    {
+        [XmlText]
+        public string Value { get; set; }
+    }
+}
