@@ -38,6 +38,36 @@ namespace IXVEVO.Fms.Common.Utility
             return GetDirectory("firmware", null);
         }
 
+        public static string GetDynamicAuditDirectory(string append)
+        {
+            return GetDirectory("audit", append);
+        }
+
+        public static string GetDynamicCacheDirectory()
+        {
+            return GetDynamicCacheDirectory(null);
+        }
+
+        public static string GetDynamicCacheDirectory(string append)
+        {
+            return GetDirectory("cache", append);
+        }
+
+        public static string GetDynamicComposedDirectory()
+        {
+            return GetDirectory("composed", null);
+        }
+
+        public static string GetDynamicPluginsDirectory()
+        {
+            return GetDynamicPluginsDirectory(null);
+        }
+
+        public static string GetDynamicPluginsDirectory(string append)
+        {
+            return GetDirectory("plugins", append);
+        }
+
         private static string GetDirectory(string directory, string append)
         {
             string baseDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);

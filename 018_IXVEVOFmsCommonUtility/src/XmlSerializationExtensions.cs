@@ -26,5 +26,10 @@ namespace IXVEVO.Fms.Common.Utility
                 return (T)serializer.Deserialize(reader);
             }
         }
+
+        public static T XmlDeserialize<T>(this Stream stream)
+        {
+            return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
+        }
     }
 }

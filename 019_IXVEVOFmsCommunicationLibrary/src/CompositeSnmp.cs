@@ -15,22 +15,20 @@ namespace IXVEVO.Fms.CommunicationLibrary
     public class CompositeSnmp : ICompositeSnmp
     {
         private const string DefaultSnmpCommunity = "public";
-        private readonly Snmp.ISnmpConfiguration configuration;
+        private readonly ISnmpConfiguration configuration;
         private readonly INtwManagerFactory factory;
-        private readonly Snmp.Composite.ICompositeSnmp tableClient;
 
         public CompositeSnmp()
-            : this(new SnmpConfiguration(new SettingsWrapper(Settings.Default)), new NtwManagerFactory(), new Snmp.Composite.CompositeSnmp())
+            : this(new SnmpConfiguration(new SettingsWrapper(Settings.Default)), new NtwManagerFactory())
         {
         }
 
-        internal CompositeSnmp(Snmp.ISnmpConfiguration configuration, INtwManagerFactory factory, Snmp.Composite.ICompositeSnmp tableClient)
+        internal CompositeSnmp(ISnmpConfiguration configuration, INtwManagerFactory factory)
         {
             Guard.ArgumentNotNull(configuration, "configuration");
             Guard.ArgumentNotNull(factory, "factory");
             this.configuration = configuration;
             this.factory = factory;
-            this.tableClient = tableClient;
         }
 
         public IEnumerable<SnmpGetResponse> GetVariableBindingValues(DeviceAddress device, SnmpCredentials credentials, IEnumerable<SnmpGetRequest> snmpGetRequests)
@@ -56,9 +54,7 @@ namespace IXVEVO.Fms.CommunicationLibrary
             var community = credentials == null ? DefaultSnmpCommunity : credentials.Community;
             var endPoint = device.GetLocalEndpoint();
             var timeoutToUse = timeout;
-            using (var manager = credentials != null && credentials.V3Credential != null
-                ? this.factory.GetVersion3Manager(credentials.V3Credential, endPoint)
-                : this.factory.GetVersion2CManager(community, endPoint))
+            using (var manager = this.GetManager(credentials, endPoint))
             {
                 for (var index = 0; ; index++)
                 {
@@ -90,7 +86,44 @@ namespace IXVEVO.Fms.CommunicationLibrary
 
         public IEnumerable<SnmpTableGetResponse> GetTableValues(DeviceAddress device, SnmpCredentials credentials, IEnumerable<SnmpTableGetRequest> requests, int timeout, int maximumRetries)
         {
-            return this.tableClient.GetTableValues(device, credentials, requests, timeout, maximumRetries);
+            Guard.ArgumentNotNull(device, "device");
+            Guard.ArgumentListNotNullOrEmpty(requests, "requests");
+            var responses = new List<SnmpTableGetResponse>();
+            foreach (var request in requests)
+            {
+                for (var pass = 0; ; pass++)
+                {
+                    var table = new TableObjectIdentifier(request.TableObjectId);
+                    var response = new SnmpTableGetResponse { TableObjectId = table };
+                    try
+                    {
+                        using (var manager = this.GetManager(credentials, device.GetLocalEndpoint()))
+                        {
+                            var variable = manager.SnmpGetNext(device, request.TableObjectId, timeout);
+                            while (variable != null && variable.ObjectIdentifier != null && table.IsInTable(variable.ObjectIdentifier) && variable.SnmpOidType != SnmpOidType.EndOfMibViewException)
+                            {
+                                response.Add(ConvertTo(variable));
+                                variable = manager.SnmpGetNext(device, variable.ObjectIdentifier, timeout);
+                            }
+                        }
+
+                        responses.Add(response);
+                        break;
+                    }
+                    catch (DeviceTimeoutException) when (pass < maximumRetries)
+                    {
+                    }
+                }
+            }
+
+            return responses;
+        }
+
+        private INtwSnmpProtocolManager GetManager(SnmpCredentials credentials, System.Net.IPEndPoint endPoint)
+        {
+            return credentials != null && credentials.V3Credential != null
+                ? this.factory.GetVersion3Manager(credentials.V3Credential, endPoint)
+                : this.factory.GetVersion2CManager(credentials == null ? DefaultSnmpCommunity : credentials.Community, endPoint);
         }
 
         private static SnmpGetResponse ConvertTo(NtwSnmpVariable variable)

@@ -18,6 +18,12 @@ namespace IXVEVO.Fms.CommunicationLibrary {
             OctetString,
             Opaque,
             TimeTicks,
-            UnsignedInteger
+            UnsignedInteger,
+            EndOfMibView = EndOfMibViewException,
+            IpAddress = IPAddress,
+            NoSuchInstance = NoSuchInstanceException,
+            NoSuchObject = NoSuchObjectException,
+            Oid = ObjectIdentifier,
+            DisplayString = 100
         }
 }

@@ -646,7 +646,7 @@ namespace IXVEVO.Fms.Proxy
             }
 
             // As default
-            return IXVEVO.Fms.Common.Api.Proxy.XmppConfigUtility.DefaultWhiteSpaceIntervalSec;
+            return IXVEVO.Fms.Common.Utility.XmppConfigUtility.DefaultWhiteSpaceIntervalSec;
         }
 
         /// <summary>

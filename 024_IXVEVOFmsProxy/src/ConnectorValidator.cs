@@ -12,7 +12,6 @@ using IXVEVO.Fms.Common.Http;
 using IXVEVO.Fms.Common.Utility;
 
 using IXVEVO.Fms.Proxy.Common;
-using IXVEVO.Fms.Proxy.Logging;
 
 namespace IXVEVO.Fms.Proxy 
 {

@@ -2,6 +2,7 @@ namespace IXVEVO.Fms.Proxy.Plugins
 {
     using Common;
     using IXVEVO.Fms.Common.Diagnostic;
+    using DirectoryFinder = IXVEVO.Fms.Common.Utility.DirectoryFinder;
     using System;
     using System.Globalization;
     using System.IO;

@@ -90,7 +90,7 @@ namespace IXVEVO.Fms.Proxy.Plugins
                     ValidateFields(resource);
                     switch (resource.Method)
                     {
-                        case Method.Asynchronous:
+                        case Method.Run:
                             Thread thread = new Thread(() =>
                                 {
                                     RunAsynchronous(resource);
@@ -99,7 +99,7 @@ namespace IXVEVO.Fms.Proxy.Plugins
                             thread.Start();
                             handlerResult = CreateHttpHandlerResult(HttpStatusCode.Accepted);
                             break;
-                        case Method.Synchronous:
+                        case Method.RunWait:
                             PluginsUpdateInfo updateInfo = RunSynchronous(resource);
                             handlerResult = CreateHttpHandlerResult(HttpStatusCode.OK, updateInfo);
                             break;
@@ -399,7 +399,7 @@ namespace IXVEVO.Fms.Proxy.Plugins
 			foreach (string file in files)
 			{
 				CertificateValidationStatus status = this.fileSignatureValidator.ValidateFileDigitalSignature(file);
-				if (status != CertificateValidationStatus.SigningValidationSucceed)
+				if (status != CertificateValidationStatus.ValidCertificate)
 				{
 					File.Delete(file);
 					throw new PluginException(PluginsUpdateInfoStatus.Error, PluginsUpdateInfoReason.BadCodeSigning, file);

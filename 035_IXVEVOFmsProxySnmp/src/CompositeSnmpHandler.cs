@@ -5,6 +5,7 @@ using System.Xml;
 using IXVEVO.Fms.Common.Api.Proxy;
 using IXVEVO.Fms.Common.Diagnostic;
 using IXVEVO.Fms.Common.Http;
+using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.CommunicationLibrary;
 using IXVEVO.Fms.Proxy.Common;
 

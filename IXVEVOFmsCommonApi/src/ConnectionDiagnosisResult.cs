@@ -14,7 +14,14 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         ConfigFile,
         Configuration,
         InternetConnection,
-        RegistrationKey
+        RegistrationKey,
+        Certificate,
+        FmsConnectionCheck,
+        Registration,
+        Service,
+        Verisign,
+        WebProxyPing,
+        Xmpp
     }
 
     public enum ConnectionDiagnosisResultError
@@ -29,7 +36,25 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         NotConfigured,
         InternetConnectionFailed,
         WebProxyConnect,
-        WebProxyFailure
+        WebProxyFailure,
+        CanNotConnectFMSServer,
+        CertificateRevoked,
+        ConfigFileHasInvalidRegKey,
+        ConfigFileMissingRegKey,
+        ConfiguationFileContainsDuplicateProperties,
+        ConnectionFailure,
+        FailedToLogin,
+        InvalidCertificate,
+        MissingConfigFile,
+        NotRegistered,
+        ServiceNotInstalled,
+        ServicePassed,
+        SymantecCANotReachable,
+        Timeout,
+        UnableToReadConfigFile,
+        UnknownConfigFormatError,
+        XmppConfigServerError,
+        XmppConfigServerUnreachable
     }
 
     public enum ConnectionDiagnosisResultState
@@ -38,6 +63,9 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         Warning,
         Failed,
         Info,
-        Error
+        Error,
+        Fail,
+        Good,
+        Pass
     }
 }

@@ -16,6 +16,10 @@ namespace IXVEVO.Fms.Proxy.Common
         [EnumMember]
         NoServerContact,
         [EnumMember]
-        NetworkUnavailable
+        NetworkUnavailable,
+        [EnumMember]
+        ServiceUnavailable,
+        [EnumMember]
+        DNSFailure
     }
 }

@@ -1,4 +1,7 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Injection;
+using Unity.Lifetime;
 
 using IXVEVO.Fms.CommunicationLibrary;
 

@@ -1,7 +1,10 @@
 using System.IO;
 using System.Reflection;
 
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Injection;
+using Unity.Lifetime;
 
 using IXVEVO.Fms.Proxy.Common;
 using IXVEVO.IndependentDiscovery;

@@ -3,7 +3,10 @@ namespace IXVEVO.Fms.Proxy.MefComposer.ContainerModules
     using IXVEVO.Fms.Common.DependencyInjection;
     using IXVEVO.Fms.Proxy.MefComposer.UnityContainerExtensions;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
+    using Unity.Injection;
+    using Unity.Lifetime;
 
     /// <summary>
     /// Module that supplies the extension with the proxy's core service registrations.

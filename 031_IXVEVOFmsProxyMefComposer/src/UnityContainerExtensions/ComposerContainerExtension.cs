@@ -3,7 +3,10 @@ using IXVEVO.Fms.Common.DependencyInjection;
 using IXVEVO.Fms.Proxy.Common;
 using IXVEVO.Fms.Proxy.Common.Logging;
 using IXVEVO.Fms.Proxy.ServerComm;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Injection;
+using Unity.Lifetime;
 
 namespace IXVEVO.Fms.Proxy.MefComposer.UnityContainerExtensions
 {

@@ -2,7 +2,10 @@ namespace IXVEVO.Fms.Proxy.MefComposer.UnityContainerExtensions
 {
     using IXVEVO.Fms.Proxy.Common;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
+    using Unity.Injection;
+    using Unity.Lifetime;
 
     public class PerformanceCountersContainerExtension : UnityContainerExtension
     {

@@ -8,10 +8,12 @@ namespace IXVEVO.Fms.Proxy.Service
     using IXVEVO.Fms.Common.DependencyInjection;
     using IXVEVO.Fms.Common.Diagnostic;
     using IXVEVO.Fms.Common.Api.Proxy;
+    using IXVEVO.Fms.Common.Utility;
     using IXVEVO.Fms.Proxy.Common;
     using IXVEVO.Fms.Proxy.DependencyInjection;    
     using IXVEVO.IndependentDiscovery;
     using log4net;
+    using log4net.Config;
 
     /// <summary>
     /// Windows service that hosts the cloud proxy. OnStop uses container and cloudProxy without
@@ -59,6 +61,7 @@ namespace IXVEVO.Fms.Proxy.Service
             GlobalContext.Properties["DynamicAuditPath"] = DirectoryFinder.GetDynamicAuditDirectory(null);
             GlobalContext.Properties["DynamicCachePath"] = DirectoryFinder.GetDynamicCacheDirectory(null);
             GlobalContext.Properties["DirectorySeparatorChar"] = Path.DirectorySeparatorChar;
+            XmlConfigurator.Configure();
             // tracer is static, so each new instance replaces the one shared by all instances and
             // by the static helper.
             tracer = InstrumentationFactory.CreateTracer(typeof(CloudProxyService));
@@ -209,6 +212,32 @@ namespace IXVEVO.Fms.Proxy.Service
             }
 
             tracer.DebugMsg("GetRegistrationKeyAndFmsLocationFromArgs() Exit.");
+        }
+
+        /// <summary>
+        /// Takes the registration key and cloud location from the installer file name argument into the config,
+        /// builds the container with its default modules, and starts the CloudProxy it resolves (OnStop stops it).
+        /// </summary>
+        protected override void OnStart(string[] args)
+        {
+            tracer.DebugMsg("OnStart()");
+            bool setRegistrationKey = false;
+            bool setFmsLocation = false;
+            GetRegistrationKeyAndFmsLocationFromArgs(args, ref this.registrationKey, ref setRegistrationKey, ref this.fmsLocationUri, ref setFmsLocation);
+            if (setRegistrationKey)
+            {
+                this.config.SetConfigItem(ConfigFilePropertyNames.RegistrationKey, this.registrationKey.ToString());
+            }
+
+            if (setFmsLocation)
+            {
+                this.config.SetConfigItem(ConfigFilePropertyNames.FmsLocation, this.fmsLocationUri.ToString());
+            }
+
+            this.container = new Container();
+            this.container.AddDefaultModules();
+            this.cloudProxy = (ICloudProxy)this.container.Resolve(typeof(ICloudProxy));
+            this.cloudProxy.Start();
         }
 
         protected override void OnStop()

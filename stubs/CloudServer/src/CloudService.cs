@@ -21,7 +21,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class CloudService : IDisposable
+    public sealed partial class CloudService : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string registrationKey;
@@ -152,6 +152,11 @@ namespace CloudServer
                 return;
             }
 
+            if (AnswerPluginFile(context))
+            {
+                return;
+            }
+
             var record = new ReceivedRequest
             {
                 Method = request.HttpMethod,
@@ -221,6 +226,12 @@ namespace CloudServer
                 return 200;
             }
 
+            int proxyStatus;
+            if (RouteProxyTester(record, out answer, out proxyStatus))
+            {
+                return proxyStatus;
+            }
+
             Registration registration;
             lock (registrations)
             {
@@ -228,6 +239,11 @@ namespace CloudServer
                 {
                     return 401;
                 }
+            }
+
+            if (RouteProxy(record, registration, out answer, out proxyStatus))
+            {
+                return proxyStatus;
             }
 
             switch (route.ToUpperInvariant())

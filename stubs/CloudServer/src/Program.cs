@@ -23,6 +23,8 @@ namespace CloudServer
             using (var service = new CloudService(port, args[1], args.Length > 2 ? args[2] : null))
             {
                 service.Start();
+                service.StartXmpp(port + 1);
+                Console.WriteLine("CloudServer XMPP listening on 127.0.0.1:" + (port + 1));
                 Console.WriteLine("CloudServer listening on " + service.BaseAddress + ", accepting registration key " + args[1]);
 
                 var stop = new ManualResetEventSlim();

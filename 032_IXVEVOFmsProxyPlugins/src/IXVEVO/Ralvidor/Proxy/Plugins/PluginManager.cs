@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Common.Utility;
-using IXVEVO.Ralvidor.Proxy.Common;
-using IXVEVO.Ralvidor.Common.Http;
+using IXVEVO.Fms.Common.Diagnostic;
+using IXVEVO.Fms.Common.Utility;
+using IXVEVO.Fms.Proxy.Common;
+using IXVEVO.Fms.Common.Http;
 using System.Timers;
 
-namespace IXVEVO.Ralvidor.Proxy.Plugins
+namespace IXVEVO.Fms.Proxy.Plugins
 {
     public class PluginManager : IPluginManager, IDisposable
     {
