@@ -71,13 +71,19 @@ namespace CloudServer
         /// <summary>Closes every session's connection; gives how many were open.</summary>
         public int Drop()
         {
-            var open = this.Sessions;
+            XmppSession[] open;
+            lock (this.sessions)
+            {
+                open = this.sessions.ToArray();
+                this.sessions.Clear();
+            }
+
             foreach (var session in open)
             {
                 session.Close();
             }
 
-            return open.Count;
+            return open.Length;
         }
     }
 

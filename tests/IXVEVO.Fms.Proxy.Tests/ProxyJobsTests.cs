@@ -1,0 +1,168 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using IXVEVO.Fms.Proxy.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace IXVEVO.Fms.Proxy.Tests
+{
+    /// <summary>
+    /// The Proxy as its service starts it (the 026 container with its default modules, the CloudProxy it resolves),
+    /// against the cloud stand-in (REST and XMPP) and the printer stand-in on free ports of 127.0.0.1. The Proxy's own
+    /// local API listens on 127.0.0.1:12349, as its code fixes it.
+    /// </summary>
+    public sealed class ProxyJobsTests : IClassFixture<ProxyJobsTests.ProxyFixture>
+    {
+        private const string SysName = "1.3.6.1.2.1.1.5.0";
+        private readonly ProxyFixture proxy;
+
+        public ProxyJobsTests(ProxyFixture proxy)
+        {
+            this.proxy = proxy;
+        }
+
+        [Fact]
+        public void RegistersUploadsItsInformationAndLogsOnToXmppAgainAfterTheCloudDropsTheSession()
+        {
+            Assert.True(this.proxy.WaitFor(() => this.proxy.Cloud.Received.Any(r => r.Method == "PUT" && r.Path == "/ProxyAPI/Proxies/CloudProxyInformation" && r.Status == 204)));
+            var paths = this.proxy.Cloud.Received.Select(r => r.Method + " " + r.Path + " " + r.Status).ToList();
+            Assert.Contains("POST /ProxyAPI/Proxies 201", paths);
+            Assert.Contains("GET /ProxyAPI/Proxies/XmppConfig 200", paths);
+
+            Assert.Equal(1, (int)this.proxy.Tester("POST", "Tester/Xmpp/Drop", string.Empty)["Dropped"]);
+            Assert.True(this.proxy.WaitForXmppLogOn(), "the Proxy did not log on again");
+        }
+
+        [Fact]
+        public void AnswersAnIbbRequestFromTheCloudWithItsLocalStatusHandler()
+        {
+            var reply = this.proxy.Tester("POST", "Tester/Xmpp/Ibb", "GET http://127.0.0.1:12349/API/ConnectorStatus HTTP/1.1\r\n\r\n");
+
+            Assert.StartsWith("HTTP/1.1 200 OK", (string)reply["Reply"]);
+            Assert.Contains("<Status>Online</Status>", (string)reply["Reply"]);
+        }
+
+        [Fact]
+        public void ReadsPrinterVariablesThroughItsLocalCompositeSnmpApi()
+        {
+            var request = "<MultiVariableBindingRequest><CommunityName>public</CommunityName><VarBindParameters>"
+                + "<VarBindParameter><oid>" + SysName + "</oid></VarBindParameter></VarBindParameters></MultiVariableBindingRequest>";
+            using (var client = new WebClient())
+            {
+                var response = client.UploadString("http://127.0.0.1:12349/API/CompositeSnmp/" + this.proxy.PrinterAddress, request);
+
+                Assert.Contains("<oid>" + SysName + "</oid>", response);
+                Assert.Contains("<value>" + Convert.ToBase64String(Encoding.UTF8.GetBytes("printer-400")) + "</value>", response);
+            }
+        }
+
+        /// <summary>
+        /// Points the Proxy's data folder at a new temporary folder whose config names the cloud stand-in and its
+        /// registration key, runs the stand-ins and starts the Proxy; waits until it is logged on to XMPP.
+        /// </summary>
+        public sealed class ProxyFixture : IDisposable
+        {
+            private const string RegistrationKey = "proxy-test-key";
+            private readonly string home = Path.Combine(Path.GetTempPath(), "proxy-tests-" + Guid.NewGuid().ToString("N"));
+            private readonly Process printer;
+            private readonly Container container = new Container();
+            private readonly ICloudProxy cloudProxy;
+
+            public ProxyFixture()
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.home);
+                var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
+                Directory.CreateDirectory(configDirectory);
+                var cloudPort = FreePort();
+                File.WriteAllText(
+                    Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
+                    "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
+                    + Property("FmsLocation", "http://127.0.0.1:" + cloudPort + "/")
+                    + Property("RegistrationKey", RegistrationKey)
+                    + "</fms:configuration>");
+
+                this.Cloud = new CloudServer.CloudService(cloudPort, RegistrationKey, null);
+                this.Cloud.Start();
+                this.Cloud.StartXmpp(FreePort());
+
+                var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Printer.exe");
+                bool mono = Type.GetType("Mono.Runtime") != null;
+                this.printer = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : string.Empty) + FreePort())
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                });
+                var ready = this.printer.StandardOutput.ReadLine();
+                this.PrinterAddress = ready.Substring(ready.LastIndexOf(' ') + 1);
+
+                this.container.AddDefaultModules();
+                this.cloudProxy = (ICloudProxy)this.container.Resolve(typeof(ICloudProxy));
+                this.cloudProxy.Start();
+                Assert.True(this.WaitForXmppLogOn(), "the Proxy did not log on to XMPP");
+            }
+
+            public CloudServer.CloudService Cloud { get; }
+
+            public string PrinterAddress { get; }
+
+            public JToken Tester(string method, string path, string body)
+            {
+                using (var client = new WebClient())
+                {
+                    var address = this.Cloud.BaseAddress + path;
+                    return JToken.Parse(method == "GET" ? client.DownloadString(address) : client.UploadString(address, method, body));
+                }
+            }
+
+            public bool WaitForXmppLogOn()
+            {
+                return this.WaitFor(() => this.Tester("GET", "Tester/Xmpp", null).Any(s => (string)s["Jid"] != null));
+            }
+
+            public bool WaitFor(Func<bool> condition)
+            {
+                for (var wait = 0; wait < 300; wait++)
+                {
+                    if (condition())
+                    {
+                        return true;
+                    }
+
+                    Thread.Sleep(100);
+                }
+
+                return false;
+            }
+
+            public void Dispose()
+            {
+                this.cloudProxy.Stop();
+                this.container.Dispose();
+                this.printer.Kill();
+                this.printer.Dispose();
+                this.Cloud.Dispose();
+                Directory.Delete(this.home, true);
+            }
+
+            private static string Property(string name, string value)
+            {
+                return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
+            }
+
+            private static int FreePort()
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                return port;
+            }
+        }
+    }
+}
