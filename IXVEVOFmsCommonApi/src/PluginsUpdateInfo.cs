@@ -1,8 +1,10 @@
 namespace IXVEVO.Fms.Common.Api.Proxy
 {
     /// <summary>
-    /// A plug-in run's progress or result, put to the work's plug-ins update URI.
+    /// A plug-in run's progress or result, put to the work's plug-ins update URI (or handed back across the plug-in's
+    /// AppDomain to the synchronous caller).
     /// </summary>
+    [System.Serializable]
     public class PluginsUpdateInfo
     {
         public PluginsUpdateInfoStatus Status { get; set; }

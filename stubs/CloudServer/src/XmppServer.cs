@@ -124,8 +124,12 @@ namespace CloudServer
                 var parts = Encoding.UTF8.GetString(Convert.FromBase64String(auth.Value)).Split('\0');
                 if (auth.Name.LocalName != "auth" || parts.Length != 3 || !this.authenticate(parts[1], parts[2]))
                 {
-                    this.Write("<failure xmlns='" + SaslNs + "'><not-authorized/></failure></stream:stream>");
+                    this.Write("<failure xmlns='" + SaslNs + "'><not-authorized/></failure>");
                     Console.WriteLine("XMPP login refused for " + (parts.Length > 1 ? parts[1] : "?"));
+                    while (reader.Next() != null)
+                    {
+                    }
+
                     return;
                 }
 
