@@ -62,6 +62,42 @@ namespace IXVEVO.Fms.Proxy.Tests
             }
         }
 
+        [Fact]
+        public void DownloadsThePluginTheManifestNamesAndRunsItInItsAppDomain()
+        {
+            this.proxy.Cloud.AddFile("Sample.EchoPlugin.dll", CompileEchoPlugin());
+            this.proxy.Tester("POST", "Tester/Plugins/Manifest", "[{\"Instruction\":\"Echo\",\"InstructionVersion\":\"1.0\",\"PrimaryPlugin\":\"Sample.EchoPlugin.dll\"}]");
+            var resource = "<MefResource><Instruction>Echo</Instruction><InstructionVersion>1.0</InstructionVersion><WorkId>42</WorkId>"
+                + "<PluginsSettingId>7</PluginsSettingId><Method>RunWait</Method><PluginsUpdateUri>" + this.proxy.Cloud.BaseAddress + "ProxyAPI/Updates/42</PluginsUpdateUri></MefResource>";
+            using (var client = new WebClient())
+            {
+                var response = client.UploadString("http://127.0.0.1:12349/API/Mef", resource);
+
+                Assert.Contains("<PluginsResultContent xsi:type=\"xsd:string\">Echo_1.0: WorkId=42</PluginsResultContent>", response);
+            }
+        }
+
+        /// <summary>A plug-in as the cloud serves one: exports IMefPlugin by convention and posts its domain and work id.</summary>
+        private static byte[] CompileEchoPlugin()
+        {
+            var output = Path.Combine(Path.GetTempPath(), "Sample.EchoPlugin." + Guid.NewGuid().ToString("N") + ".dll");
+            var source = "namespace Sample { public class EchoPlugin : IXVEVO.Fms.Common.MefContract.IMefPlugin {"
+                + " public void Initialize() { } public void Shutdown() { }"
+                + " public string Run(System.Collections.ObjectModel.Collection<IXVEVO.Fms.Common.MefContract.DataValues> p, IXVEVO.Fms.Common.Api.Proxy.IPostPluginsResults r, System.Uri u) {"
+                + " var text = System.AppDomain.CurrentDomain.FriendlyName + \": WorkId=\" + System.Linq.Enumerable.First(p, v => v.Key == \"WorkId\").Value;"
+                + " r.PutPluginsUpdateInfo(u, new IXVEVO.Fms.Common.Api.Proxy.PluginsUpdateInfo { PercentComplete = 100, PluginsResultContent = text }); return text; } } }";
+            var references = new[] { "System.dll", "System.Core.dll", typeof(IXVEVO.Fms.Common.MefContract.IMefPlugin).Assembly.Location, typeof(IXVEVO.Fms.Common.Api.Proxy.IPostPluginsResults).Assembly.Location, typeof(IXVEVO.Fms.Common.Http.IHttpWebResponseWrapper).Assembly.Location };
+            using (var compiler = new Microsoft.CSharp.CSharpCodeProvider())
+            {
+                var result = compiler.CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(references, output), source);
+                Assert.False(result.Errors.HasErrors, string.Join("; ", result.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
+            }
+
+            var bytes = File.ReadAllBytes(output);
+            File.Delete(output);
+            return bytes;
+        }
+
         /// <summary>
         /// Points the Proxy's data folder at a new temporary folder whose config names the cloud stand-in and its
         /// registration key, runs the stand-ins and starts the Proxy; waits until it is logged on to XMPP.
@@ -86,6 +122,9 @@ namespace IXVEVO.Fms.Proxy.Tests
                     + Property("FmsLocation", "http://127.0.0.1:" + cloudPort + "/")
                     + Property("RegistrationKey", RegistrationKey)
                     + "</fms:configuration>");
+
+                // Under Mono the code takes plug-ins unsigned when this file stands beside its config.
+                File.WriteAllText(Path.Combine(configDirectory, "NoSigs.txt.hpc"), string.Empty);
 
                 this.Cloud = new CloudServer.CloudService(cloudPort, RegistrationKey, null);
                 this.Cloud.Start();
@@ -116,7 +155,8 @@ namespace IXVEVO.Fms.Proxy.Tests
                 using (var client = new WebClient())
                 {
                     var address = this.Cloud.BaseAddress + path;
-                    return JToken.Parse(method == "GET" ? client.DownloadString(address) : client.UploadString(address, method, body));
+                    var answer = method == "GET" ? client.DownloadString(address) : client.UploadString(address, method, body);
+                    return answer.Length == 0 ? null : JToken.Parse(answer);
                 }
             }
 
