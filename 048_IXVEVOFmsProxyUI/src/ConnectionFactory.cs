@@ -46,12 +46,13 @@ namespace IXVEVO.Fms.Proxy.UI
             binding.SendTimeout = TimeSpan.FromMinutes(5);
             var endpoint = new EndpointAddress(serverAddress);
 
-            // This is the proxied interface used to call the Cloud Connector service.
-            hello = DuplexChannelFactory<ICloudConnector>.CreateChannel(callback, binding, endpoint);
             // Every failure to subscribe collapses to null, so callers never see why the
-            // connection failed.
+            // connection failed. The channel is made inside the try: Mono's WCF connects when it
+            // makes the channel, where .NET connects on the first call.
             try
             {
+                // This is the proxied interface used to call the Cloud Connector service.
+                hello = DuplexChannelFactory<ICloudConnector>.CreateChannel(callback, binding, endpoint);
                 // A service that answers but refuses the subscription is treated like one that
                 // cannot be reached.
                 if (!hello.Subscribe())

@@ -371,7 +371,7 @@ namespace IXVEVO.Fms.Proxy.UI
             {
                 // A null result from a failed call becomes an empty list, so callers cannot tell
                 // "no results" from "service unreachable".
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.ConfigFileDiagnosisResults;
@@ -381,7 +381,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);
@@ -407,7 +407,7 @@ namespace IXVEVO.Fms.Proxy.UI
             get
             {
                 // A null result from a failed call becomes an empty list.
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.ProxyDiagnosisResults;
@@ -417,7 +417,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);
@@ -445,7 +445,7 @@ namespace IXVEVO.Fms.Proxy.UI
             get
             {
                 // A null result from a failed call becomes an empty list.
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.FmsConnectionDiagnosisResults;
@@ -455,7 +455,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);
@@ -481,7 +481,7 @@ namespace IXVEVO.Fms.Proxy.UI
             get
             {
                 // A null result from a failed call becomes an empty list.
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.RegistrationDiagnosisResults;
@@ -491,7 +491,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);
@@ -516,7 +516,7 @@ namespace IXVEVO.Fms.Proxy.UI
             get
             {
                 // A null result from a failed call becomes an empty list.
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.XmppDiagnosisResults;
@@ -526,7 +526,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);
@@ -551,7 +551,7 @@ namespace IXVEVO.Fms.Proxy.UI
             get
             {
                 // A null result from a failed call becomes an empty list.
-                ConnectionDiagnosisResult[] results = JaccGetCommuncationWithRetry(() =>
+                IList<ConnectionDiagnosisResult> results = JaccGetCommuncationWithRetry(() =>
                 {
                     // Expect the proxy to report correct service status...
                     return service.VerisignDiagnosisResults;
@@ -561,7 +561,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 if (null != results)
                 {
-                    for (int i = 0; i < results.Length; ++i)
+                    for (int i = 0; i < results.Count; ++i)
                     {
                         ConnectionDiagnosisResult temp = results[i];
                         a.Add(temp);

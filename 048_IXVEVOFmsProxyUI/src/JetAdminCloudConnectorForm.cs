@@ -85,7 +85,7 @@ namespace IXVEVO.Fms.Proxy.UI
             ConnectorStatus status = this.connectorCom.Status;
 
             // If the connector is not started or offline then show the status as red and disable the button
-            if (status == ConnectorStatus.NotStarted || status == ConnectorStatus.Offline)
+            if (status == ConnectorStatus.NotStarted || status == ConnectorStatus.Offline || status == ConnectorStatus.ServiceDown)
             {
                 this.statusText.ForeColor = Color.Red;
                 this.applyButton.Enabled = false;
@@ -97,7 +97,7 @@ namespace IXVEVO.Fms.Proxy.UI
             }
 
             // The same status groups are applied in StatusChanged. Keep both places in step.
-            if (status == ConnectorStatus.Registered || status == ConnectorStatus.Registering || status == ConnectorStatus.Online)
+            if (status == ConnectorStatus.Registered || status == ConnectorStatus.Registering || status == ConnectorStatus.Online || status == ConnectorStatus.Running)
             {
                 this.registrationTextBox.Enabled = false;
             }
@@ -160,12 +160,12 @@ namespace IXVEVO.Fms.Proxy.UI
             {
                 switch (webProxy.WebProxySelection)
                 {
-                    case WebProxySelection.Default:
+                    case WebProxySelection.UseDefault:
                         this.useDefaultProxySettingRadioButton.Checked = true;
                         this.userDefinedProxyAddressTextBox.Enabled = false;
                         this.userDefinedProxyPortTextBox.Enabled = false;
                         break;
-                    case WebProxySelection.UserDefined:
+                    case WebProxySelection.UseUserDefined:
                         this.userDefinedProxySettingRadioButton.Checked = true;
                         this.userDefinedProxyAddressTextBox.Text = webProxy.UserDefinedServer;
                         this.userDefinedProxyPortTextBox.Text = webProxy.UserDefinedPort.ToString(CultureInfo.InvariantCulture);
@@ -225,7 +225,7 @@ namespace IXVEVO.Fms.Proxy.UI
 
                 // The key box is locked while registration is under way or done, so the key cannot
                 // be edited then.
-                if (status == ConnectorStatus.Registered || status == ConnectorStatus.Registering || status == ConnectorStatus.Online)
+                if (status == ConnectorStatus.Registered || status == ConnectorStatus.Registering || status == ConnectorStatus.Online || status == ConnectorStatus.Running)
                 {
                     this.registrationTextBox.Enabled = false;
                 }
@@ -348,30 +348,39 @@ namespace IXVEVO.Fms.Proxy.UI
             switch (statusValue)
             {
                 case ConnectorStatus.NotRegistered:
+                case ConnectorStatus.Unregistered:
                     return Properties.Resources.NotRegistered;
                 case ConnectorStatus.NotStarted:
+                case ConnectorStatus.ServiceDown:
                     return Properties.Resources.NotStarted;
                 case ConnectorStatus.Offline:
+                case ConnectorStatus.XmppReconnecting:
                     return Properties.Resources.Offline;
                 case ConnectorStatus.Online:
+                case ConnectorStatus.Running:
                     return Properties.Resources.Online;
                 case ConnectorStatus.Registered:
                     return Properties.Resources.Registered;
                 case ConnectorStatus.Registering:
                     return Properties.Resources.Registering;
                 case ConnectorStatus.Initializing:
+                case ConnectorStatus.Starting:
                     return Properties.Resources.Initializing;
                 case ConnectorStatus.BadRegistrationKey:
+                case ConnectorStatus.RegistrationFailed:
                     return Properties.Resources.InvalidRegistrationKey;
                 case ConnectorStatus.BadServiceConfiguration:
+                case ConnectorStatus.InvalidCertificate:
                     return Properties.Resources.InvalidCertificate;
                 case ConnectorStatus.UnableToDownloadCRL:
                     return Properties.Resources.CannotRetrieveCRL;
                 case ConnectorStatus.VerifyingProxySettings:
                     return Properties.Resources.ProxySettingsVerify;
                 case ConnectorStatus.AttemptingLogOn:
+                case ConnectorStatus.XmppLoggingIn:
                     return Properties.Resources.AttemptingLogOn;
                 case ConnectorStatus.FailedLogOn:
+                case ConnectorStatus.XmppLoginFail:
                     return Properties.Resources.LogOnFailed;
                 default:
                     return Properties.Resources.Error;
@@ -450,11 +459,11 @@ namespace IXVEVO.Fms.Proxy.UI
             // Setting up the values of the Proxy server
             if (this.useDefaultProxySettingRadioButton.Checked)
             {
-                webProxy.WebProxySelection = WebProxySelection.Default;
+                webProxy.WebProxySelection = WebProxySelection.UseDefault;
             }
             else if (this.userDefinedProxySettingRadioButton.Checked)
             {
-                webProxy.WebProxySelection = WebProxySelection.UserDefined;
+                webProxy.WebProxySelection = WebProxySelection.UseUserDefined;
                 webProxy.UserDefinedServer = this.userDefinedProxyAddressTextBox.Text;
                 int userDefinedPort;
                 // Validation has already parsed this same text with int.TryParse, so this parse
@@ -499,7 +508,7 @@ namespace IXVEVO.Fms.Proxy.UI
                 this.connectorCom.WebProxyInformation = webProxy;
 
                 // Only verify the proxy settings if the connector was online when the settings were applied.
-                if (this.savedStatus == ConnectorStatus.Online && !this.CheckProxySettings())
+                if ((this.savedStatus == ConnectorStatus.Online || this.savedStatus == ConnectorStatus.Running) && !this.CheckProxySettings())
                 {
                     this.FallBack(savedWebProxy);
                     return;
@@ -527,13 +536,13 @@ namespace IXVEVO.Fms.Proxy.UI
                 // has to stay above the plain FaultException clause or it would never be reached.
                 switch (fe.Detail.Status)
                 {
-                    case InvalidProxyFaultStatus.BadResponse:
+                    case InvalidProxyFaultStatus.ServiceUnavailable:
                         this.wrapper.Show(Properties.Resources.NoServerContactError);
                         break;
-                    case InvalidProxyFaultStatus.NetworkDown:
+                    case InvalidProxyFaultStatus.DNSFailure:
                         this.wrapper.Show(Properties.Resources.NetworkUnavailable);
                         break;
-                    case InvalidProxyFaultStatus.InvalidSetting:
+                    case InvalidProxyFaultStatus.InvalidProxy:
                         this.wrapper.Show(Properties.Resources.InvalidProxySetting);
                         break;
                     default:
@@ -611,10 +620,10 @@ namespace IXVEVO.Fms.Proxy.UI
             // Restores only when the connector was Online at the start of the apply. Otherwise it
             // does nothing and shows no message. savedWebProxy is written back to the connector
             // and then mirrored into the controls.
-            if (this.savedStatus == ConnectorStatus.Online)
+            if (this.savedStatus == ConnectorStatus.Online || this.savedStatus == ConnectorStatus.Running)
             {
                 this.connectorCom.WebProxyInformation = savedWebProxy;
-                if (savedWebProxy.WebProxySelection == WebProxySelection.Default)
+                if (savedWebProxy.WebProxySelection == WebProxySelection.UseDefault)
                 {
                     this.useDefaultProxySettingRadioButton.Checked = true;
                     this.userDefinedProxySettingRadioButton.Checked = false;

@@ -104,39 +104,50 @@ namespace IXVEVO.Fms.Proxy.UI
             switch (status)
             {
                 case ConnectorStatus.ConnectorNotRegistered:
+                case ConnectorStatus.Unregistered:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.NotRegistered, ToolTipIcon.Warning);
                     break;
                 case ConnectorStatus.ConnectorRegistered:
+                case ConnectorStatus.Registered:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.Registered, ToolTipIcon.Info);
                     break;
                 case ConnectorStatus.ConnectorRegistering:
+                case ConnectorStatus.Registering:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.Registering, ToolTipIcon.Info);
                     break;
                 case ConnectorStatus.ConnectorStopped:
+                case ConnectorStatus.ServiceDown:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.NotStarted, ToolTipIcon.Error);
                     break;
                 case ConnectorStatus.ProxyInitialising:
+                case ConnectorStatus.Starting:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.Initializing, ToolTipIcon.Info);
                     break;
                 case ConnectorStatus.Online:
+                case ConnectorStatus.Running:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.Online, ToolTipIcon.Info);
                     break;
                 case ConnectorStatus.Offline:
+                case ConnectorStatus.XmppReconnecting:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.Offline, ToolTipIcon.Warning);
                     break;
                 case ConnectorStatus.InvalidRegistrationKey:
+                case ConnectorStatus.RegistrationFailed:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.InvalidRegistrationKey, ToolTipIcon.Error);
                     break;
                 case ConnectorStatus.CertificateInvalid:
+                case ConnectorStatus.InvalidCertificate:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.InvalidCertificate, ToolTipIcon.Error);
                     break;
                 case ConnectorStatus.CRLRetrievalFailed:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.CannotRetrieveCRL, ToolTipIcon.Error);
                     break;
                 case ConnectorStatus.AttemptingLogon:
+                case ConnectorStatus.XmppLoggingIn:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.AttemptingLogOn, ToolTipIcon.Info);
                     break;
                 case ConnectorStatus.LogonError:
+                case ConnectorStatus.XmppLoginFail:
                     notifyIcon1.ShowBalloonTip(baloonTimeoutMs, Properties.Resources.BaloonTitle, Properties.Resources.LogOnFailed, ToolTipIcon.Error);
                     break;
                 // Any status not listed above, including values added later, shows the generic
