@@ -329,7 +329,9 @@ namespace IXVEVO.Fms.Proxy.UI
             // 
             // errorProvider
             // 
-            this.errorProvider.BlinkRate = 0;
+            // Never blinks (BlinkStyle below); the rate is not 0 because Mono's ErrorProvider gives it to a timer,
+            // which refuses 0.
+            this.errorProvider.BlinkRate = 250;
             this.errorProvider.BlinkStyle = System.Windows.Forms.ErrorBlinkStyle.NeverBlink;
             this.errorProvider.ContainerControl = this;
             // 
