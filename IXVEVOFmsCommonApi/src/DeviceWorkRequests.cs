@@ -161,35 +161,6 @@ namespace IXVEVO.Fms.Common.Api.Proxy
     }
 
     /// <summary>
-    /// One SNMP variable: its OID, its type and its value as text.
-    /// </summary>
-    public class VariableBinding
-    {
-        public string oid { get; set; }
-
-        public type type { get; set; }
-
-        public string value { get; set; }
-    }
-
-    public enum type
-    {
-        Integer,
-        OctetString,
-        Null,
-        ObjectIdentifier,
-        IpAddress,
-        Counter32,
-        Gauge32,
-        TimeTicks,
-        Opaque,
-        Counter64,
-        NoSuchObject,
-        NoSuchInstance,
-        EndOfMibView
-    }
-
-    /// <summary>
     /// Credentials the cloud adds, updates or removes, for one device or for all (global).
     /// </summary>
     public class DeviceCredentialsRequest

@@ -26,7 +26,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class CloudService : IDisposable
+    public sealed partial class CloudService : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string registrationKey;
@@ -180,6 +180,11 @@ namespace CloudServer
                 return;
             }
 
+            if (AnswerPluginFile(context))
+            {
+                return;
+            }
+
             var record = new ReceivedRequest
             {
                 Method = request.HttpMethod,
@@ -254,6 +259,12 @@ namespace CloudServer
                 return AnswerTester(route, record.Body, out answer);
             }
 
+            int proxyStatus;
+            if (RouteProxyTester(record, out answer, out proxyStatus))
+            {
+                return proxyStatus;
+            }
+
             Registration registration;
             lock (registrations)
             {
@@ -261,6 +272,11 @@ namespace CloudServer
                 {
                     return 401;
                 }
+            }
+
+            if (RouteProxy(record, registration, out answer, out proxyStatus))
+            {
+                return proxyStatus;
             }
 
             switch (route.ToUpperInvariant())
