@@ -29,7 +29,7 @@ namespace IXVEVO.Fms.Connector.Ext.Web.SDA.External
             try
             {
                 var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                var version = $"{path}\\..\\IXVEVO Smart Device Agent\\v2\\HPSmartDeviceAgentUpgrade.msi";
+                var version = Path.Combine(path, "..", "IXVEVO Smart Device Agent", "v2", "HPSmartDeviceAgentUpgrade.msi");
 
                 if (!File.Exists(version))
                 {

@@ -23,7 +23,7 @@ namespace IXVEVO.Fms.Connector.Ext.Web.SDA.External
         public string Get()
         {
             var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var version = $"{path}\\..\\IXVEVO Smart Device Agent\\HPSmartDeviceAgentUpgrade.msi";
+            var version = Path.Combine(path, "..", "IXVEVO Smart Device Agent", "HPSmartDeviceAgentUpgrade.msi");
 
             if (!File.Exists(version))
             {
