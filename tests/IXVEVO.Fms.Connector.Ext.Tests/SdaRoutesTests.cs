@@ -1,0 +1,170 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using SdaAgent;
+using Xunit;
+
+namespace IXVEVO.Fms.Connector.Ext.Tests
+{
+    /// <summary>
+    /// The Connector as its service host starts it (023 /console, building the extended container) against the cloud
+    /// stand-in, with the SDA agent stand-in on its external API (WebApi) and the internal SDA routes on its WebApp.
+    /// It runs in a process of its own: its config file is a process-wide singleton, held by the first start.
+    /// </summary>
+    public sealed class SdaRoutesTests : IDisposable
+    {
+        private const string RegistrationKey = "5b0e2c7d-9a41-4e36-b8f2-6d3c1a7e9f16";
+        private readonly string home = Path.Combine(Path.GetTempPath(), "connector-sda-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(FreePort(), RegistrationKey, null);
+        private readonly string webApp;
+        private readonly string webApi;
+        private readonly string program = Path.Combine(RepositoryRoot(), "023_IXVEVOFms", "bin", "Debug", "IXVEVO.Fms.Connector.Service.exe");
+        private readonly Process connector;
+        private readonly HttpClient http = new HttpClient();
+
+        public SdaRoutesTests()
+        {
+            int webUiPort = FreePort(), webApiPort = FreePort();
+            webApp = "http://127.0.0.1:" + webUiPort;
+            webApi = "http://127.0.0.1:" + webApiPort;
+            var configDirectory = Path.Combine(home, "IXVEVO", "JAMC", "config");
+            Directory.CreateDirectory(configDirectory);
+            File.WriteAllText(Path.Combine(configDirectory, "Local.txt"), string.Empty);
+            File.WriteAllText(
+                Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
+                "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
+                + Property("FmsLocation", cloud.BaseAddress)
+                + Property("RegistrationKey", RegistrationKey)
+                + Property("WebUIUrls", webApp + ",http://localhost:" + webUiPort)
+                + Property("WebApiPort", webApiPort.ToString())
+                + Property("EnableDeviceAnnouncement", "True")
+                + "</fms:configuration>");
+            // Announcements enabled in the file and by the cloud alike: the settings sync changes nothing, so the device
+            // listener (fixed TCP port 3329, which another Connector on this machine may hold) is not started again.
+            cloud.ChangeSettings("{\"EnableDeviceAnnouncement\":true}");
+            cloud.Start();
+            var start = new ProcessStartInfo("mono", "\"" + program + "\" /console") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            connector = Process.Start(start);
+            var output = new System.Text.StringBuilder();
+            connector.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            connector.BeginOutputReadLine();
+            if (!SpinWait.SpinUntil(() => Get(webApp + "/api/state").Contains("\"Connected\"") && Get(webApi + "/signalr/ping") != string.Empty, TimeSpan.FromSeconds(90)))
+            {
+                Dispose();
+                Assert.Fail(output.ToString());
+            }
+        }
+
+        [Fact]
+        public void AnnouncedAgentIsToldOfWorkAndServesTheRelayedRequests()
+        {
+            string files = Path.Combine(home, "agent");
+            Directory.CreateDirectory(Path.Combine(files, "DevMgmt"));
+            File.WriteAllText(Path.Combine(files, "DevMgmt", "ProductConfigDyn.xml"), "<ProductConfig/>");
+            using (var agent = new Agent(webApi, files, TextWriter.Null))
+            {
+                string deviceId = agent.AnnounceAsync("IXVEVO", "IXVEVO USB Printer", "USB0000001").Result;
+                Assert.Equal(16, deviceId.Length);
+                Assert.Equal("{\"deviceId\":\"" + deviceId + "\",\"model\":\"IXVEVO USB Printer\",\"managementContractId\":null,\"protocols\":[\"HTTP\"]}", Get(webApp + "/usb/" + deviceId + "/resolutionInformation"));
+                Assert.Equal(HttpStatusCode.NoContent, http.GetAsync(webApi + "/usb/" + deviceId + "/workItems").Result.StatusCode);
+
+                string resource = webApp + "/usb/" + deviceId + "/http?resourcePath=DevMgmt/ProductConfigDyn.xml";
+                Task<HttpResponseMessage> waiting = http.GetAsync(resource);
+                Assert.True(SpinWait.SpinUntil(() => http.GetAsync(webApi + "/usb/" + deviceId + "/workItems").Result.StatusCode == HttpStatusCode.OK, TimeSpan.FromSeconds(5)));
+                agent.ConnectAsync(deviceId).Wait();
+                Assert.Equal("<ProductConfig/>", waiting.Result.Content.ReadAsStringAsync().Result);
+
+                Assert.Equal(HttpStatusCode.OK, http.PutAsync(webApp + "/usb/" + deviceId + "/http?resourcePath=/DevMgmt/Settings.xml", new StringContent("<Settings/>")).Result.StatusCode);
+                Assert.Equal("<Settings/>", File.ReadAllText(Path.Combine(files, "DevMgmt", "Settings.xml")));
+                Assert.Equal(HttpStatusCode.NotFound, http.DeleteAsync(webApp + "/usb/" + deviceId + "/http?resourcePath=/DevMgmt/Missing.xml").Result.StatusCode);
+            }
+        }
+
+        [Fact]
+        public void AgentSoftwareAndItsVersionComeFromTheMsiBesideTheProgramFolder()
+        {
+            Assert.Equal("\"1.0\"", Get(webApi + "/v2/software/version"));
+            Assert.Equal(HttpStatusCode.NoContent, http.GetAsync(webApi + "/v2/software").Result.StatusCode);
+
+            string folder = Path.Combine(Path.GetDirectoryName(program), "..", "IXVEVO Smart Device Agent", "v2");
+            Directory.CreateDirectory(folder);
+            string msi = Path.Combine(folder, "HPSmartDeviceAgentUpgrade.msi");
+            File.WriteAllText(Path.Combine(home, "Property.idt"), "Property\tValue\ns72\tl0\nProperty\tProperty\nProductVersion\t3.2.1\n");
+            using (var msibuild = Process.Start(new ProcessStartInfo("msibuild", "\"" + msi + "\" -i Property.idt") { WorkingDirectory = home, UseShellExecute = false }))
+            {
+                msibuild.WaitForExit();
+            }
+
+            try
+            {
+                Assert.Equal("\"3.2.1\"", Get(webApi + "/v2/software/version"));
+                Assert.Equal(File.ReadAllBytes(msi), http.GetByteArrayAsync(webApi + "/v2/software").Result);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(folder), true);
+            }
+        }
+
+        public void Dispose()
+        {
+            connector.Kill();
+            connector.WaitForExit();
+            http.Dispose();
+            cloud.Dispose();
+            try
+            {
+                Directory.Delete(home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>The body of a GET; empty when nothing answers or the answer is not a success.</summary>
+        private string Get(string url)
+        {
+            try
+            {
+                var response = http.GetAsync(url).Result;
+                return response.IsSuccessStatusCode ? response.Content.ReadAsStringAsync().Result : string.Empty;
+            }
+            catch (AggregateException)
+            {
+                return string.Empty;
+            }
+        }
+
+        private static string RepositoryRoot()
+        {
+            var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(directory.FullName, "IXVEVO.sln")))
+            {
+                directory = directory.Parent;
+            }
+
+            return directory.FullName;
+        }
+
+        private static string Property(string name, string value)
+        {
+            return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
