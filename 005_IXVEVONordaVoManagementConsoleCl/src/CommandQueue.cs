@@ -283,7 +283,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 // exactly "1". A forced command therefore passes even while an installation is
                 // pending or running.
                 string status = RegistryClass.RegClassInstance.GetRegistryFieldValue("Installation_Status").Trim();
-                if (status != Common.Installation_Status.Pending.ToString() && status != Common.Installation_Status.Running.ToString()
+                if (status != Common.Installation_Status.Installation_Pending.ToString() && status != Common.Installation_Status.InProgress.ToString()
                     || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                 {
                     // Passing the gate does not process the command here; it only lets the picker
@@ -299,7 +299,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     string culprit = string.Empty;
 
                     string currentCommand = newCommandElement.Attribute("Name").Value.Trim();
-                    if (status == Common.Installation_Status.Pending.ToString())
+                    if (status == Common.Installation_Status.Installation_Pending.ToString())
                     {
                         culprit = "pending";
                     }
@@ -1135,7 +1135,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 string currentCommandName = firstUnProcessedCommand.Attribute("Name").Value.Trim();
                                 string isCommandForced = firstUnProcessedCommand.Attribute("IsCommandForced") == null ? string.Empty : firstUnProcessedCommand.Attribute("IsCommandForced").Value;
 
-                                if (status != Common.Installation_Status.Pending.ToString() && status != Common.Installation_Status.Running.ToString()
+                                if (status != Common.Installation_Status.Installation_Pending.ToString() && status != Common.Installation_Status.InProgress.ToString()
                                     || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                                 {
                                     var command = (from q in xmlDocCommandLibrary.Descendants("Command") where q.Attribute("Name").Value == currentCommandName select q).Select(commandCurrent => commandCurrent).FirstOrDefault();
@@ -1187,7 +1187,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                 {
                                     currentGUID = queueCommand.Attribute("Guid").Value.Trim();
                                     string isCommandForced = queueCommand.Attribute("IsCommandForced") == null ? string.Empty : queueCommand.Attribute("IsCommandForced").Value;
-                                    if (status != Common.Installation_Status.Pending.ToString() && status != Common.Installation_Status.Running.ToString()
+                                    if (status != Common.Installation_Status.Installation_Pending.ToString() && status != Common.Installation_Status.InProgress.ToString()
                                         || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                                     {
                                         UpdateCommandStatusQueue(currentGUID, CommandStatus.CommandAccepted, "No User Logged in. Accepted the command", string.Empty);
@@ -1205,7 +1205,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         {
                             currentGUID = queueCommand.Attribute("Guid").Value.Trim();
                             string isCommandForced = queueCommand.Attribute("IsCommandForced") == null ? string.Empty : queueCommand.Attribute("IsCommandForced").Value;
-                            if (status != Common.Installation_Status.Pending.ToString() && status != Common.Installation_Status.Running.ToString()
+                            if (status != Common.Installation_Status.Installation_Pending.ToString() && status != Common.Installation_Status.InProgress.ToString()
                                 || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                             {
                                 UpdateCommandStatusQueue(currentGUID, CommandStatus.CommandAccepted, "No User Logged in. Accepted the command", string.Empty);
@@ -1259,7 +1259,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     {
                         string status = RegistryClass.RegClassInstance.GetRegistryFieldValue("Installation_Status").Trim();
                         string isCommandForced = processingNotStartedCommand.Attribute("IsCommandForced") == null ? string.Empty : processingNotStartedCommand.Attribute("IsCommandForced").Value;
-                        if (status != Common.Installation_Status.Pending.ToString() && status != Common.Installation_Status.Running.ToString()
+                        if (status != Common.Installation_Status.Installation_Pending.ToString() && status != Common.Installation_Status.InProgress.ToString()
                             || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                         {
                             string currentGUID = processingNotStartedCommand.Attribute("Guid").Value.Trim();

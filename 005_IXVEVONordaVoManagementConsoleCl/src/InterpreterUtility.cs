@@ -81,7 +81,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     // Picks the InProgress command with the lowest numeric Id, because on startup
                     // it is the one left unfinished when the client last stopped. An Id that is
                     // not an integer makes int.Parse throw, and the constructor rethrows that.
-                    var lastInProcessCommand = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == CommandInterpreter.CommandStatus.InProgress.ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
+                    var lastInProcessCommand = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == ((int)CommandQueue.CommandStatus.InProcess).ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
 
                     if (lastInProcessCommand != null)
                     {
@@ -109,7 +109,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     // Uses the same lowest-Id rule, here for commands whose process has exited. A
                     // RESTARTSERVER command in this state is still waiting for the reboot to be
                     // confirmed.
-                    var lastinProgress = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == CommandStatus.ProcessExited.ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
+                    var lastinProgress = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == ((int)CommandQueue.CommandStatus.ProcessCompleted).ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
 
                     if (lastinProgress != null)
                     {
@@ -334,7 +334,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 executeshellCommand.FileName = shellScriptFile;
                 executeshellCommand.CommandGuid = guid;
                 executeshellCommand.Parameters = parameters;
-                executeshellCommand.CommandInvokeType = CommandInvokeType.CommandInterpreter;
+                executeshellCommand.CommandInvokeType = CommandInvokeType.COMMAND;
                 //Execute the command
                 NotificationManager.NotificationManager.NotificationManagerInstance.Publish<ExternalCommandExecuterPayLoad>(executeshellCommand);
 
@@ -389,7 +389,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.FlowTrace, "Begin::InterpreterUtility::CheckRestartServerStatus()");
                 
                     //Get the detais of inprocess command
-                var lastinProgress = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == CommandStatus.ProcessExited.ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
+                var lastinProgress = (from o in CommandQueue.XmlDocCommandQueue.Descendants("Command") where o.Attribute("Status").Value == ((int)CommandQueue.CommandStatus.ProcessCompleted).ToString() select o).OrderBy(element => int.Parse(element.Attribute("Id").Value.Trim())).Select(item => item).FirstOrDefault();
 
                 string lastInProcessCommandUniqueId=string.Empty;
                 if (lastinProgress != null)
@@ -458,7 +458,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                     // The status is checked again before reporting, so a command
                                     // whose status changed while the log was being read is not
                                     // marked complete.
-                                    if (recentEntryCollection.Attribute("Status").Value == CommandStatus.ProcessExited.ToString())
+                                    if (recentEntryCollection.Attribute("Status").Value == ((int)CommandQueue.CommandStatus.ProcessCompleted).ToString())
                                     {
                                         UpdateCommandStatusPayload updateCommandPayLoard = new UpdateCommandStatusPayload();
                                         updateCommandPayLoard.Guid = commandGuidVal;

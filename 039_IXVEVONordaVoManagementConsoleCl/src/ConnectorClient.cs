@@ -6,7 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Threading.Tasks;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utility;
+using Utility = IXVEVO.NordaVo.ManagementConsole.Client.Common.Utility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Net.Security;
@@ -576,11 +576,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
         {
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.Deploy, "::ConnectorClient:SerializeAsync");
 
-            return JsonConvert.SerializeObjectAsync(value, Formatting.Indented,
+            return Task.Run(() => JsonConvert.SerializeObject(value, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     ContractResolver = new CamelCasePropertyNamesContractResolver()
-                });
+                }));
         }
 
     }

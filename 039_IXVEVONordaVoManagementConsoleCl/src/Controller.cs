@@ -24,7 +24,8 @@ using System.ServiceModel;
 using System.Threading;
 using System.Timers;
 using System.Xml.Linq;
-using static IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using NotificationPayLoad = IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {
@@ -438,7 +439,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         int returnValue = proxy.Heartbeat(registrationkey,
                                                             mgtsversion, installTypeSWOnlyMode,
                                                             IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.RegistrationKey,
-                                                            jamversion, out nordavoCommand);
+                                                            jamversion, ref nordavoCommand);
 
                         // A non-blank command string from the server is republished as an NotifyToCommandInterpreter
                         // payload for whatever handles tasks.
@@ -1630,9 +1631,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationInfo notificationInfo = new NotificationInfo()
                     {
-                        ModuleName = ClientModuleName.Client
+                        ModuleName = ClientModuleName.ClientService
                         , NotificationEventType = NotificationEventType.Error
-                        , ErrorInfo = NotificationErrorType.ServerUnavailable
+                        , ErrorInfo = NotificationErrorType.TransientError
                         , Message = "Unable to get JAM Registration Key."
                     };
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationInfo>(notificationInfo);
@@ -1665,9 +1666,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "::Controller:RegisterJAMClient:JAM Registered Successfully. JAM Status:" + jamstatus.ToString());
                         NotificationInfo notificationInfo = new NotificationInfo()
                         {
-                            ModuleName = ClientModuleName.Client
-                            , NotificationEventType = NotificationEventType.Success
-                            , ErrorInfo = NotificationErrorType.None
+                            ModuleName = ClientModuleName.ClientService
+                            , NotificationEventType = NotificationEventType.Information
+                            , ErrorInfo = NotificationErrorType.NoError
                             , Message = "JAMC registered successfully."
                         };
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationInfo>(notificationInfo);
@@ -1686,9 +1687,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Controller, "Exception::Controller:RegisterJAMClient(StringValuePayload stringvalue) : Unable to register JAMC. JAM Status:" + jamstatus.ToString());
                         NotificationInfo notificationInfo = new NotificationInfo()
                         {
-                            ModuleName = ClientModuleName.Client
+                            ModuleName = ClientModuleName.ClientService
                             , NotificationEventType = NotificationEventType.Error
-                            , ErrorInfo = NotificationErrorType.ServerUnavailable
+                            , ErrorInfo = NotificationErrorType.TransientError
                             , Message = "Unable to register JAMC." + jamstatus.ToString()
                         };
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationInfo>(notificationInfo);
@@ -1717,9 +1718,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     NotificationInfo notificationInfo = new NotificationInfo()
                     {
-                        ModuleName = ClientModuleName.Client
+                        ModuleName = ClientModuleName.ClientService
                         , NotificationEventType = NotificationEventType.Error
-                        , ErrorInfo = NotificationErrorType.ServerUnavailable
+                        , ErrorInfo = NotificationErrorType.TransientError
                         , Message = "Error occured while trying to register JAMC. JAM response is null." + Convert.ToString(jamstatus)
                     };
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationInfo>(notificationInfo);
@@ -1735,9 +1736,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     NotificationInfo notificationInfo = new NotificationInfo()
                     {
-                        ModuleName = ClientModuleName.Client
+                        ModuleName = ClientModuleName.ClientService
                         , NotificationEventType = NotificationEventType.Error
-                        , ErrorInfo = NotificationErrorType.ServerUnavailable
+                        , ErrorInfo = NotificationErrorType.TransientError
                         , Message = "JAMC Registraion failed. Error occured while trying to register JAMC." + Convert.ToString(jamstatus)
                     };
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationInfo>(notificationInfo);
@@ -2415,7 +2416,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         certificate,
                         proxyInfo.WebProxy);
 
-                    if (!isCertificateRevoked)
+                    if (isCertificateRevoked)
                     {
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "::Controller:TROUBLESHOOTING FAIL - Certificates - Certificate failed CRL validation");
                         return false;

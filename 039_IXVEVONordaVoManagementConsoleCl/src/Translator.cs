@@ -225,7 +225,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 {
                     tmpContractEnumNotificationErrorType = EnumsNotificationErrorType.FileExtractFailed;
                 }
-                else if (NotificationErrorType.JAMCRegisterationFailure.ToString() == strNotificationErrorType)
+                else if (NotificationErrorType.JAMCRegistrationFailure.ToString() == strNotificationErrorType)
                 {
                     tmpContractEnumNotificationErrorType = EnumsNotificationErrorType.JAMCRegisterationFailure;
                 }

@@ -144,7 +144,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                     //notify in notification area
                     ClientCommon.NotificationInfo notificationInfo = new ClientCommon.NotificationInfo
                             {
-                                ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                ModuleName = ClientCommon.ClientModuleName.Downloader,
                                 NotificationEventType = ClientCommon.NotificationEventType.Information,
                                 ErrorInfo = ClientCommon.NotificationErrorType.NoError,
                                 Message = "Download started successfully. Job-name :" + nordaVoJob.DisplayName,
@@ -230,14 +230,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                             string errorMsg = "Unable to download; Transient error." + NotifyError(job.Error);
                             job.Cancel();
                             versInfo.DownloadStatus = ClientCommon.VersionExecutionStatus.Failed;
-                            versInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadTransientError;
+                            versInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.TransientError;
                             ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.UpdateVersionStatusXml(versInfo.VersionNumber, true);
                             ClientCommon.NotificationInfo errNotificationInfo = new ClientCommon.NotificationInfo
                                     {
-                                        ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                        ModuleName = ClientCommon.ClientModuleName.Downloader,
                                         NotificationEventType = ClientCommon.NotificationEventType.Error,
-                                        ErrorInfo = ClientCommon.NotificationErrorType.DownloadTransientError,
-                                        NotificationInfoType = ClientCommon.NotificationInformationType.Tray,
+                                        ErrorInfo = ClientCommon.NotificationErrorType.TransientError,
+                                        NotificationInfoType = ClientCommon.NotificationInformationType.NoInformation,
                                         Message = errorMsg,
                                         VersionNumber = versInfo.VersionNumber
                                     };
@@ -252,14 +252,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                 string errorMsg = "Unable to download; Suspended error" + NotifyError(job.Error);
                                 job.Cancel();
                                 versInfo.DownloadStatus = ClientCommon.VersionExecutionStatus.Failed;
-                                versInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadSuspendError;
+                                versInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.SuspendedError;
                                 ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.UpdateVersionStatusXml(versInfo.VersionNumber, true);
                                 ClientCommon.NotificationInfo errNotificationInfo = new ClientCommon.NotificationInfo
                                         {
-                                            ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                            ModuleName = ClientCommon.ClientModuleName.Downloader,
                                             NotificationEventType = ClientCommon.NotificationEventType.Error,
-                                            ErrorInfo = ClientCommon.NotificationErrorType.DownloadSuspendError,
-                                            NotificationInfoType = ClientCommon.NotificationInformationType.Tray,
+                                            ErrorInfo = ClientCommon.NotificationErrorType.SuspendedError,
+                                            NotificationInfoType = ClientCommon.NotificationInformationType.NoInformation,
                                             Message = errorMsg,
                                             VersionNumber = versInfo.VersionNumber
                                         };
@@ -330,21 +330,21 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                         && e.Message.Contains("denied"))
                                     {
                                         errorMsg = "Download could not complete, as access is denied.";
-                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadAccessDenied;
+                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.AccessDenied;
                                     }
                                     else
                                     {
                                         errorMsg = "Download could not complete, as file is not found.";
-                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadFileNotFound;
+                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.FileNotFound;
                                     }
                                     ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.UpdateVersionStatusXml(versionInfo.VersionNumber, true);
 
                                     ClientCommon.NotificationInfo errNotificationInfo = new ClientCommon.NotificationInfo
                                     {
-                                        ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                        ModuleName = ClientCommon.ClientModuleName.Downloader,
                                         NotificationEventType = ClientCommon.NotificationEventType.Error,
                                         ErrorInfo = versionInfo.DownloadErrorInfo,
-                                        NotificationInfoType = ClientCommon.NotificationInformationType.Tray,
+                                        NotificationInfoType = ClientCommon.NotificationInformationType.NoInformation,
                                         Message = errorMsg,
                                         VersionNumber = versionInfo.VersionNumber
                                     };
@@ -371,32 +371,32 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                     if (fileIntegrity == FileIntegrity.ChecksumError)
                                     {
                                         errorMsg = "Download completed but checksum didn't match.";
-                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadChecksumError;
+                                        versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.ChecksumFailed;
                                     }
                                     else
                                         if (fileIntegrity == FileIntegrity.SignatureFailed)
                                         {
                                             errorMsg = "Download completed but signature is invalid.";
-                                            versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadSignatureFailed;
+                                            versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.InvalidSignature;
                                         }
                                         else
                                             if (fileIntegrity == FileIntegrity.FileExtractFailed)
                                             {
                                                 errorMsg = "Download completed but unable to extract the file.";
-                                                versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadFileExtractFailed;
+                                                versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.FileExtractFailed;
                                             }
                                             else
                                             {
                                                 errorMsg = "Download completed but unable to validate checksum or signature or extract.";
-                                                versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.DownloadChecksumError;
+                                                versionInfo.DownloadErrorInfo = ClientCommon.NotificationErrorType.ChecksumFailed;
                                             }
                                     ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.UpdateVersionStatusXml(versionInfo.VersionNumber, true);
                                     ClientCommon.NotificationInfo errNotificationInfo = new ClientCommon.NotificationInfo
                                     {
-                                        ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                        ModuleName = ClientCommon.ClientModuleName.Downloader,
                                         NotificationEventType = ClientCommon.NotificationEventType.Error,
                                         ErrorInfo = versionInfo.DownloadErrorInfo,
-                                        NotificationInfoType = ClientCommon.NotificationInformationType.Tray,
+                                        NotificationInfoType = ClientCommon.NotificationInformationType.NoInformation,
                                         Message = errorMsg,
                                         VersionNumber = versionInfo.VersionNumber
                                     };
@@ -412,7 +412,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                     //notify in notification area
                                     ClientCommon.NotificationInfo notificationInfo = new ClientCommon.NotificationInfo
                                     {
-                                        ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                                        ModuleName = ClientCommon.ClientModuleName.Downloader,
                                         NotificationEventType = ClientCommon.NotificationEventType.Information,
                                         ErrorInfo = ClientCommon.NotificationErrorType.NoError,
                                         Message = "Download completed successfully. Job-name :" + jobName,
@@ -439,7 +439,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                     string errorMsg = NotifyError(job.Error);
                                     ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Warning, "BITSWrapper:: Download Error. Cancelling the job - name: " + jobName + "Message :" + errorMsg);
                                     job.Cancel();
-                                    UpdateErrorInfoInVersionXmlStatus(jobName, errorMsg, ClientCommon.NotificationErrorType.Downloader);
+                                    UpdateErrorInfoInVersionXmlStatus(jobName, errorMsg, ClientCommon.NotificationErrorType.VersionDowloadError);
                                 }
 
                     }
@@ -469,9 +469,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                     //Publish Error Notification
                     ClientCommon.NotificationInfo notificationInfo = new ClientCommon.NotificationInfo
                     {
-                        ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                        ModuleName = ClientCommon.ClientModuleName.Downloader,
                         NotificationEventType = ClientCommon.NotificationEventType.Information,
-                        ErrorInfo = ClientCommon.NotificationErrorType.DownloadTransientError,
+                        ErrorInfo = ClientCommon.NotificationErrorType.TransientError,
                         Message = "Download Error. Exception occurred while completing job. " + e.Message + " Job-name :" + (nordaVoJob != null ? nordaVoJob.DisplayName : string.Empty),
                         VersionNumber = versionNumber
                     };
@@ -729,7 +729,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                             || v.ExecutionStatus == ClientCommon.VersionExecutionStatus.Completed))
                             break;
                         if (v.DownloadStatus == ClientCommon.VersionExecutionStatus.Failed
-                                && v.DownloadErrorInfo == ClientCommon.NotificationErrorType.Downloader
+                                && v.DownloadErrorInfo == ClientCommon.NotificationErrorType.VersionDowloadError
                                 && v.DownloadRetryCount < RETRYCOUNT)
                         {
                             CheckForDownloadRetryAndUpdateXML(v, string.Empty);
@@ -807,10 +807,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                             , "BITSWrapper:CheckForDownloadRetryAndUpdateXML(): Maximum retry attempt is done, notify to server about download error for version: " + versionInfo.VersionNumber + ",Error:" + errorMessage);
                         ClientCommon.NotificationInfo errNotificationInfo = new ClientCommon.NotificationInfo
                         {
-                            ModuleName = ClientCommon.ClientModuleName.DOWNLOADER,
+                            ModuleName = ClientCommon.ClientModuleName.Downloader,
                             NotificationEventType = ClientCommon.NotificationEventType.Error,
-                            ErrorInfo = ClientCommon.NotificationErrorType.Downloader,
-                            NotificationInfoType = ClientCommon.NotificationInformationType.Tray,
+                            ErrorInfo = ClientCommon.NotificationErrorType.VersionDowloadError,
+                            NotificationInfoType = ClientCommon.NotificationInformationType.NoInformation,
                             Message = errorMessage,
                             VersionNumber = versionInfo.VersionNumber
                         };
@@ -1294,7 +1294,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                                 ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Exception, "BITSWrapper:job_OnJobErroredEvent(): Download error , so cancelling the job name: " + job.DisplayName);
                                 string jobname = job.DisplayName;
                                 job.Cancel();
-                                UpdateErrorInfoInVersionXmlStatus(jobname, errMessage, ClientCommon.NotificationErrorType.Downloader);
+                                UpdateErrorInfoInVersionXmlStatus(jobname, errMessage, ClientCommon.NotificationErrorType.VersionDowloadError);
                                 break;
                             }
                         }

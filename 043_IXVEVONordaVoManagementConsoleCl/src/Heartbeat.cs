@@ -4,9 +4,7 @@ using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;
-#if NORDAVO_CONTROLLER
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller;
-#endif
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using System.Runtime.CompilerServices;
 
@@ -145,9 +143,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 {
                     // The value is never used, but reading the property may create the controller
                     // before the messages below are published.
-#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                     var controllerinstance = Controller.Controller.ControllerInstance;
-#endif
                      StringValuePayload valuePayloadClear = new StringValuePayload();
                      valuePayloadClear.StringPayloadEnum = StringValuePayloadEnum.RegistrationKeyforHearbeat;
                      valuePayloadClear.StringValue = string.Empty;

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using static IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.ServerConfig.TaskScheduler;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
-#if NORDAVO_CONTROLLER
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller;
-#endif
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using Schedule;
@@ -201,9 +199,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 // Scans run only on registered machines, the same check the heartbeat uses.
                 if (IXVEVO.NordaVo.ManagementConsole.Client.Common.RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y")
                 {
-#if NORDAVO_CONTROLLER // defined once the Controller part (039) is in the build
                     var controllerinstance = Controller.Controller.ControllerInstance;
-#endif
                       
                     StringValuePayload valuePayload = new StringValuePayload();
                     valuePayload.StringPayloadEnum = StringValuePayloadEnum.SCAN_SYSTEM_BEFORE_CHANGE_WINDOW;

@@ -204,6 +204,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference {
         }
     }
 
+#if NORDAVO_ADMIN_REFERENCES // the admin-portal clients: nothing in the client calls them (README)
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     public partial class NordaVoCustomerManagerServiceClient : System.ServiceModel.ClientBase<NordaVoCustomerManagerService>, NordaVoCustomerManagerService {
@@ -699,4 +700,5 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference {
             return base.Channel.GetContactsByContactIdAsync(contactId, roleId);
         }
     }
+#endif
 }
