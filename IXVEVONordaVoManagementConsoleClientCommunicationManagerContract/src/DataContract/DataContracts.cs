@@ -1,4 +1,3 @@
-using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using System.Runtime.Serialization;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract
@@ -45,17 +44,5 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.D
     {
         [DataMember] public bool IsOkaySelected { get; set; }
         [DataMember] public string StringValue { get; set; }
-    }
-
-    /// <summary>
-    /// A library script for the executer service to run.
-    /// </summary>
-    [DataContract]
-    public class ExternalCommandExecuterDataContract
-    {
-        [DataMember] public string FileName { get; set; }
-        [DataMember] public string CommandGuid { get; set; }
-        [DataMember] public string Parameters { get; set; }
-        [DataMember] public CommandInvokeType CommandInvokeType { get; set; }
     }
 }

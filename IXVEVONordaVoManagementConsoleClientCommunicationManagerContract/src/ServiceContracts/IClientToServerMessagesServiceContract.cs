@@ -4,7 +4,8 @@ using System.ServiceModel;
 namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts
 {
     /// <summary>
-    /// The client service's pipe (net.pipe://localhost/Server): the executer, the command-line interface and the tray call it.
+    /// What the executer, the command-line interface and the tray tell the client service over
+    /// net.pipe://localhost/Server.
     /// </summary>
     [ServiceContract]
     public interface IClientToServerMessagesServiceContract
@@ -13,14 +14,23 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.S
         void NotifyCommandExecutionStatus(bool isSuccess, string guid, string message, string resultFileName);
 
         [OperationContract]
-        void NotifyRegistryChange(string name, string value);
+        void NotifyRegistryChange(string registryName, string registryValue);
 
+        /// <summary>
+        /// The executer has started an update package's installer.
+        /// </summary>
         [OperationContract]
         void NotifyStartingExecution();
 
+        /// <summary>
+        /// Asks the client service to upload a file of the UploadFileStore to the server.
+        /// </summary>
         [OperationContract]
-        void NotifyUploadfile(string fullyQualifiedFile);
+        void NotifyUploadfile(string fileName);
 
+        /// <summary>
+        /// The tray's registration form: register this client with the management server (and the JAM connector).
+        /// </summary>
         [OperationContract]
         void SendRegistrationKeyToServer(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract);
 
@@ -33,32 +43,22 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.S
         [OperationContract]
         void UpdateJAMProxyDetailsToServer();
 
+        /// <summary>
+        /// The user's answer to the install balloon: install now or not.
+        /// </summary>
         [OperationContract]
         void NotifyproceedInstallation(bool installNow);
 
+        /// <summary>
+        /// The user postponed the installation by the given minutes.
+        /// </summary>
         [OperationContract]
         void NotifywaitingtimeofInstallation(double waitingTime);
 
+        /// <summary>
+        /// The user's answer to a command's OK/Cancel balloon.
+        /// </summary>
         [OperationContract]
         void OkayCancelBalloonNotificationResponse(OkayCancelBalloonNotificationResponseDataContract okayCancelResponse);
-    }
-
-    /// <summary>
-    /// The executer service's pipe (net.pipe://localhost/ExecuterClient), called by the client service.
-    /// </summary>
-    [ServiceContract]
-    public interface IServerToExecuterMessagesServiceContract
-    {
-        [OperationContract]
-        void SendStartExecuterServiceNotification(string scriptParameters);
-
-        [OperationContract]
-        void SendExternalCommandToExecute(ExternalCommandExecuterDataContract externalCommandExecuterDataContract);
-
-        [OperationContract]
-        void StartService(string serviceName);
-
-        [OperationContract]
-        void StopService(string serviceName);
     }
 }
