@@ -3,8 +3,11 @@
 // queues under /Tester/: commands for the next heartbeats, the heartbeat result, the ServerConfig, the offered versions,
 // the JAM registration key, a revoked registration. It records every call it gets (UpdateCommandStatus,
 // NotifyInfoOrError, JAMRegisterClient, uploads) and keeps uploaded files. RegisterClient is the licence
-// registration: it is refused, always.
+// registration: it is refused, always. The duplex hub MgtSMCHub is served under /signalr (long polling).
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
+using Microsoft.AspNet.SignalR;
+using Microsoft.Owin.Hosting;
+using Owin;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,6 +27,7 @@ namespace ManagementServer
         private readonly List<ServiceHost> hosts = new List<ServiceHost>();
         private readonly HttpListener tester = new HttpListener();
         private readonly string uploadFolder;
+        private IDisposable duplex;
 
         public ManagementService(int port, string uploadFolder)
         {
@@ -55,6 +59,10 @@ namespace ManagementServer
         {
             Host(typeof(NordaVoClientService), "NordaVoClientService", new BasicHttpBinding { MaxReceivedMessageSize = 10485760, HostNameComparisonMode = HostNameComparisonMode.Exact });
             Host(typeof(NordaVoFileTransferService), "NordaVoFileTransferService", new BasicHttpBinding { TransferMode = TransferMode.Streamed, MaxReceivedMessageSize = 10485760, HostNameComparisonMode = HostNameComparisonMode.Exact });
+            MgtSMCHub.Server = this;
+            var options = new StartOptions();
+            options.Urls.Add(BaseAddress);
+            duplex = WebApp.Start(options, app => app.MapSignalR());
             tester.Prefixes.Add(BaseAddress + "Tester/");
             tester.Start();
             new Thread(ServeTester) { IsBackground = true }.Start();
@@ -63,6 +71,7 @@ namespace ManagementServer
         public void Dispose()
         {
             foreach (ServiceHost host in hosts) host.Abort();
+            duplex?.Dispose();
             tester.Close();
         }
 
@@ -74,7 +83,7 @@ namespace ManagementServer
             hosts.Add(host);
         }
 
-        private void Record(string call)
+        internal void Record(string call)
         {
             Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + call);
             Calls.Add(call);
@@ -160,7 +169,8 @@ namespace ManagementServer
         /// <summary>
         /// The tester's routes: POST Tester/Command (a command XML for the next heartbeat), PUT Tester/ServerConfig,
         /// Tester/Versions, Tester/JamRegistrationKey (the body is the value), PUT Tester/HeartbeatResult (0 or 1),
-        /// PUT Tester/Unregistered (true or false), GET Tester/Calls (every call so far).
+        /// PUT Tester/Unregistered (true or false), POST Tester/Duplex (a message to the connected duplex clients), GET
+        /// Tester/Calls (every call so far).
         /// </summary>
         private void ServeTester()
         {
@@ -187,6 +197,7 @@ namespace ManagementServer
                     case "PUT /Tester/JamRegistrationKey": JamRegistrationKey = body; break;
                     case "PUT /Tester/HeartbeatResult": HeartbeatResult = int.Parse(body.Trim()); break;
                     case "PUT /Tester/Unregistered": Unregistered = bool.Parse(body.Trim()); break;
+                    case "POST /Tester/Duplex": GlobalHost.ConnectionManager.GetHubContext<MgtSMCHub>().Clients.All.SendMessage(body); break;
                     case "GET /Tester/Calls": answer = string.Join("\n", Calls.ToArray()); break;
                     default: context.Response.StatusCode = 404; answer = "unknown route " + route; break;
                 }
