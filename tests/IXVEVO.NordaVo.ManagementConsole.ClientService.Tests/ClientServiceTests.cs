@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Concurrent;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using ManagementServer;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Win32;
+using Xunit;
+using Bus = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager.NotificationManager;
+
+namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
+{
+    /// <summary>
+    /// The client service started as mono-service starts it, in its own application domain with its own .config (the
+    /// test's App.config pointed at the management server stand-in on a free port). The client begins registered: the
+    /// test writes that state into the registry itself, as an earlier registration would.
+    /// </summary>
+    public class ClientServiceTests
+    {
+        private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
+        private static readonly ManagementService Server;
+        private static readonly ServiceDomain Client;
+
+        static ClientServiceTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+            string configFile = directory + "ClientService.config";
+            File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/"));
+            SetUpRegistration();
+
+            var serverConfig = new XElement("ServerConfig",
+                new XElement("UnRegistered", "N"),
+                new XElement("IsAutoUpdateRequired", "N"),
+                new XElement("IsChangeWindowOn", "N"),
+                new XElement("IsInternalDuplexEnabled", "Y"),
+                new XElement("IsExternalDuplexEnabled", "N"),
+                new XElement("MaximumDownloadCount", "3"),
+                new XElement("Heartbeat", new XAttribute("Period", 1000)),
+                new XElement("StartSchedule", new XAttribute("Date", 1), new XAttribute("Month", 1), new XAttribute("Year", 2026), new XAttribute("Time", "00:00")),
+                new XElement("EndSchedule", new XAttribute("Date", 1), new XAttribute("Month", 1), new XAttribute("Year", 2026), new XAttribute("Time", "00:00")),
+                new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
+            serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
+            Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
+            Server.Start();
+
+            var domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = configFile });
+            Client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            Client.Start();
+        }
+
+        private static void SetUpRegistration()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            {
+                foreach (var value in new[]
+                {
+                    "Registered", "Y", "RegistrationKey", "KEY-1", "InstanceID", "7", "CustomerID", "3", "AuthorizationKey", "",
+                    "InstallTypeSWOnly", "0", "InstallTypeSWOnlyMode", "0", "NordaVoVersion", "1.0.0", "TrialPeriod", "30",
+                    "TimeRemaining", "2592000", "InstallDate", DateTime.Now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture),
+                    "HeartbeatFailureCount", "0", "Installation_Status", "No_Installation", "Backup_Restore_Status", "No_Backup",
+                    "JAMRegistered", "N", "JAMCRegistrationKey", "", "Proxy", "", "BITSCredential", "", "BITSDomain", "",
+                }.Select((v, i) => new { v, i }).GroupBy(x => x.i / 2, x => x.v))
+                {
+                    key.SetValue(value.First(), value.Last());
+                }
+            }
+        }
+
+        private static string Registered()
+        {
+            using (var key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+            {
+                return (string)key.GetValue("Registered");
+            }
+        }
+
+        private static bool Called(Func<string, bool> match, int seconds)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < until)
+            {
+                if (Server.Calls.ToArray().Any(match))
+                {
+                    return true;
+                }
+
+                Thread.Sleep(200);
+            }
+
+            return false;
+        }
+
+        [Fact]
+        public void CommandFromTheHeartbeatRunsAndIsReportedCompleted()
+        {
+            Server.Commands.Enqueue("<Command Name=\"TASKCHECK\" UniqueId=\"t-1\" Guid=\"t-1\" Parameters=\"\" />");
+
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"t-1\"") && c.Contains("Status=\"6\""), 60));
+        }
+
+        [Fact]
+        public void RegistrationIsRefusedAndTheClientStaysUnregistered()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            {
+                key.SetValue("Registered", "N");
+            }
+
+            try
+            {
+                Client.Register("NEW-KEY|3");
+
+                Assert.True(Called(c => c.StartsWith("RegisterClient NEW-KEY|0 customer=3"), 60));
+                Thread.Sleep(1000);
+                Assert.Equal("N", Registered());
+            }
+            finally
+            {
+                SetUpRegistration();
+            }
+        }
+
+        [Fact]
+        public void UploadedFileReachesTheServer()
+        {
+            string store = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/UPLOADFILESTORE";
+            Directory.CreateDirectory(store);
+            File.WriteAllText(store + "/diagnostics.log", "log lines");
+
+            Client.Upload("diagnostics.log");
+
+            Assert.True(Called(c => c.StartsWith("UploadFile diagnostics.log instance=7"), 60));
+            Assert.Equal("log lines", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/Uploads/diagnostics.log"));
+            Assert.False(File.Exists(store + "/diagnostics.log"));
+        }
+
+        [Fact]
+        public void DuplexMessageFromTheServerReachesTheBus()
+        {
+            Assert.True(Called(c => c == "MgtSMCHub connected instanceid=7", 60));
+
+            new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "hello client");
+
+            Assert.Equal("hello client", Client.NextDuplexMessage(30000));
+        }
+
+        [Fact]
+        public void HeartbeatResultZeroUnregistersTheClient()
+        {
+            Server.HeartbeatResult = 0;
+            try
+            {
+                var until = DateTime.Now.AddSeconds(60);
+                while (Registered() != "N" && DateTime.Now < until)
+                {
+                    Thread.Sleep(200);
+                }
+
+                Assert.Equal("N", Registered());
+            }
+            finally
+            {
+                Server.HeartbeatResult = 1;
+                SetUpRegistration();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The client service's application domain: starts the service the way its Program does and calls its Server pipe
+    /// service as the pipe would.
+    /// </summary>
+    public class ServiceDomain : MarshalByRefObject
+    {
+        private readonly ClientToServerMessagesService pipe = new ClientToServerMessagesService();
+        private readonly BlockingCollection<string> duplexMessages = new BlockingCollection<string>();
+
+        public void Start()
+        {
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p => duplexMessages.Add(p.StringValue), ThreadOption.PublisherThread, true,
+                p => p.StringPayloadEnum == StringValuePayloadEnum.DuplexMessageReceived);
+            typeof(NordaVoClientService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new NordaVoClientService(), new object[] { new string[0] });
+        }
+
+        public void Register(string key)
+        {
+            pipe.SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
+        }
+
+        public void Upload(string file)
+        {
+            pipe.NotifyUploadfile(file);
+        }
+
+        public string NextDuplexMessage(int milliseconds)
+        {
+            return duplexMessages.TryTake(out var message, milliseconds) ? message : null;
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+}
