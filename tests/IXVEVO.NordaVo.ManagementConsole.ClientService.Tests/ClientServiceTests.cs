@@ -21,25 +21,22 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     /// <summary>
     /// The client service started as mono-service starts it, in its own application domain with its own .config (the
     /// test's App.config pointed at the management server stand-in on a free port). The client begins registered: the
-    /// test writes that state into the registry itself, as an earlier registration would.
+    /// test writes that state into the registry itself (from the service's domain, which keeps Mono's registry cache), as
+    /// an earlier registration would.
     /// </summary>
     public class ClientServiceTests
     {
-        private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
         private static readonly ManagementService Server;
         private static readonly ServiceDomain Client;
 
         static ClientServiceTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
             string directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
             string configFile = directory + "ClientService.config";
-            File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/"));
-            SetUpRegistration();
-
+            File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
+                .Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/")
+                .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/")); // no JAM connector
             var serverConfig = new XElement("ServerConfig",
                 new XElement("UnRegistered", "N"),
                 new XElement("IsAutoUpdateRequired", "N"),
@@ -47,43 +44,28 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 new XElement("IsInternalDuplexEnabled", "Y"),
                 new XElement("IsExternalDuplexEnabled", "N"),
                 new XElement("MaximumDownloadCount", "3"),
-                new XElement("Heartbeat", new XAttribute("Period", 1000)),
+                new XElement("Heartbeat", new XAttribute("Period", 5000)),
                 new XElement("StartSchedule", new XAttribute("Date", 1), new XAttribute("Month", 1), new XAttribute("Year", 2026), new XAttribute("Time", "00:00")),
                 new XElement("EndSchedule", new XAttribute("Date", 1), new XAttribute("Month", 1), new XAttribute("Year", 2026), new XAttribute("Time", "00:00")),
                 new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
+            File.Delete(directory + "CONFIG/CommandQueue.xml");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
             Server.Start();
 
             var domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = configFile });
             Client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            Client.SetUpRegistration();
             Client.Start();
         }
 
-        private static void SetUpRegistration()
+        private static int FreePort()
         {
-            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
-            {
-                foreach (var value in new[]
-                {
-                    "Registered", "Y", "RegistrationKey", "KEY-1", "InstanceID", "7", "CustomerID", "3", "AuthorizationKey", "",
-                    "InstallTypeSWOnly", "0", "InstallTypeSWOnlyMode", "0", "NordaVoVersion", "1.0.0", "TrialPeriod", "30",
-                    "TimeRemaining", "2592000", "InstallDate", DateTime.Now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture),
-                    "HeartbeatFailureCount", "0", "Installation_Status", "No_Installation", "Backup_Restore_Status", "No_Backup",
-                    "JAMRegistered", "N", "JAMCRegistrationKey", "", "Proxy", "", "BITSCredential", "", "BITSDomain", "",
-                }.Select((v, i) => new { v, i }).GroupBy(x => x.i / 2, x => x.v))
-                {
-                    key.SetValue(value.First(), value.Last());
-                }
-            }
-        }
-
-        private static string Registered()
-        {
-            using (var key = Registry.LocalMachine.OpenSubKey(RegistryPath))
-            {
-                return (string)key.GetValue("Registered");
-            }
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static bool Called(Func<string, bool> match, int seconds)
@@ -105,30 +87,27 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         [Fact]
         public void CommandFromTheHeartbeatRunsAndIsReportedCompleted()
         {
-            Server.Commands.Enqueue("<Command Name=\"TASKCHECK\" UniqueId=\"t-1\" Guid=\"t-1\" Parameters=\"\" />");
+            string guid = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"TASKCHECK\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
 
-            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"t-1\"") && c.Contains("Status=\"6\""), 60));
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 60));
         }
 
         [Fact]
         public void RegistrationIsRefusedAndTheClientStaysUnregistered()
         {
-            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
-            {
-                key.SetValue("Registered", "N");
-            }
-
+            Client.SetRegistered("N");
             try
             {
                 Client.Register("NEW-KEY|3");
 
                 Assert.True(Called(c => c.StartsWith("RegisterClient NEW-KEY|0 customer=3"), 60));
                 Thread.Sleep(1000);
-                Assert.Equal("N", Registered());
+                Assert.Equal("N", Client.Registered());
             }
             finally
             {
-                SetUpRegistration();
+                Client.SetUpRegistration();
             }
         }
 
@@ -149,7 +128,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         [Fact]
         public void DuplexMessageFromTheServerReachesTheBus()
         {
-            Assert.True(Called(c => c == "MgtSMCHub connected instanceid=7", 60));
+            // Connected now: an unregistering heartbeat stops the duplex connection until the next registered heartbeat.
+            Assert.True(Called(c => Server.Calls.ToArray().LastOrDefault(h => h.StartsWith("MgtSMCHub")) == "MgtSMCHub connected instanceid=7", 60));
 
             new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "hello client");
 
@@ -163,17 +143,17 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             try
             {
                 var until = DateTime.Now.AddSeconds(60);
-                while (Registered() != "N" && DateTime.Now < until)
+                while (Client.Registered() != "N" && DateTime.Now < until)
                 {
                     Thread.Sleep(200);
                 }
 
-                Assert.Equal("N", Registered());
+                Assert.Equal("N", Client.Registered());
             }
             finally
             {
                 Server.HeartbeatResult = 1;
-                SetUpRegistration();
+                Client.SetUpRegistration();
             }
         }
     }
@@ -184,6 +164,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     /// </summary>
     public class ServiceDomain : MarshalByRefObject
     {
+        private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
         private readonly ClientToServerMessagesService pipe = new ClientToServerMessagesService();
         private readonly BlockingCollection<string> duplexMessages = new BlockingCollection<string>();
 
@@ -192,6 +173,40 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p => duplexMessages.Add(p.StringValue), ThreadOption.PublisherThread, true,
                 p => p.StringPayloadEnum == StringValuePayloadEnum.DuplexMessageReceived);
             typeof(NordaVoClientService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new NordaVoClientService(), new object[] { new string[0] });
+        }
+
+        public void SetUpRegistration()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            {
+                foreach (var value in new[]
+                {
+                    "Registered", "Y", "RegistrationKey", "KEY-1", "InstanceID", "7", "CustomerID", "3", "AuthorizationKey", "",
+                    "InstallTypeSWOnly", "0", "InstallTypeSWOnlyMode", "0", "NordaVoVersion", "1.0.0", "TrialPeriod", "30",
+                    "TimeRemaining", "2592000", "InstallDate", DateTime.Now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture),
+                    "HeartbeatFailureCount", "0", "Installation_Status", "No_Installation", "Backup_Restore_Status", "No_Backup",
+                    "JAMRegistered", "N", "JAMCRegistrationKey", "", "Proxy", "", "BITSCredential", "", "BITSDomain", "",
+                }.Select((v, i) => new { v, i }).GroupBy(x => x.i / 2, x => x.v))
+                {
+                    key.SetValue(value.First(), value.Last());
+                }
+            }
+        }
+
+        public void SetRegistered(string value)
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            {
+                key.SetValue("Registered", value);
+            }
+        }
+
+        public string Registered()
+        {
+            using (var key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+            {
+                return (string)key.GetValue("Registered");
+            }
         }
 
         public void Register(string key)
