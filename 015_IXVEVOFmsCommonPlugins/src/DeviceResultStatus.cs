@@ -51,16 +51,18 @@ namespace IXVEVO.Fms.Common.Plugins
         NotSupported = 8,
 
         // Members the Connector's device work (021) names, after the ones above.
-        Cancel = 9,
-        Completed = 10,
+        // The device-level result is written as Completed, Failed or Canceled and read as Success, Pass or
+        // SUCCESS, InternalError and Cancel: those words name one value each.
+        Cancel = Canceled,
+        Completed = Success,
         ConfigItemsNotPresent = 11,
         Error = 12,
-        InternalError = 13,
+        InternalError = Failed,
         NotFound = 14,
         PartiallyCompleted = 15,
-        Pass = 16,
+        Pass = Success,
         PendingPass = 17,
-        SUCCESS = 18,
+        SUCCESS = Success,
         Timeout = 19,
         Unreachable = 20
     }
