@@ -34,8 +34,8 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
         public bool MissingAssessmentResult { get { return AssessmentResult == null; } }
         public bool MissingRemediationResult { get { return RemediationResult == null; } }
         /// <summary>
-        /// Builds the set request from the assessment results, so AssessmentResult and
-        /// AssessemtRequest must both be set before calling.
+        /// Builds the set request from the assessment results (none when every item is set-only)
+        /// and AssessemtRequest.
         /// </summary>
         public DeviceRequest BuildRemediationRequest()
         {
@@ -48,7 +48,7 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
 
             // Only config items the device returned in the assessment are considered here;
             // set-only items are added later.
-            foreach (var responseConfig in AssessmentResult.ConfigItems)
+            foreach (var responseConfig in AssessmentResult?.ConfigItems ?? Enumerable.Empty<ConfigItemResponse>())
             {
                 var requestConfig = AssessemtRequest.ConfigItems.FirstOrDefault(c => c.Name == responseConfig.Name);
                 bool isBool = false;

@@ -80,7 +80,7 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                 var assessmentRequest = remediator.GetAssessmentDeviceRequest();
 
                 // Assessment is skipped when every item is set-only.
-                if (assessmentRequest != null && assessmentRequest.ConfigItems.Count() > 0)
+                if (assessmentRequest?.ConfigItems != null && assessmentRequest.ConfigItems.Count() > 0)
                 {
                     Tracer.InfoMsg("Performing assessment");
                     InternalDeviceResponse response = await deviceManager.SubmitAsync(assessmentRequest, device.GetOcvStatus(), device, cancelToken);
@@ -98,8 +98,8 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                 if (performRemediation)
                 {
                     Tracer.InfoMsg("Building remediation");
-                    // Remediation is built from the assessment result, so it needs the assessment
-                    // above to have run.
+                    // Remediation is built from the assessment result; with set-only items alone
+                    // there is none and only the set-only items are set.
                     DeviceRequest remediationRequest = remediator.BuildRemediationRequest();
                     if (remediator.HasRemediationRequestConfigItems)
                     {

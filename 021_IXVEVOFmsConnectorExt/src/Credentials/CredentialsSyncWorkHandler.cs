@@ -77,7 +77,7 @@ namespace IXVEVO.Fms.Connector.Ext.Credentials
                 //Global Credentials case uses Id -2
                 if (-2 == jamCredentials.Key)
                 {
-                    credentialsStore.StoreCredentials(-2, jamCredentials.Value, DSCredentialsType.GlobalCloud);
+                    credentialsStore.StoreCredentials(-2, jamCredentials.Value, DSCredentialsType.Cloud);
                 }
                 else
                 {

@@ -43,9 +43,8 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 
             foreach (var changedDevice in deviceList)
             {
-                // The device id is cast to int, so the stored device lookup needs an id within int
-                // range; a null id throws.
-                var device = deviceDS.GetDevice((int)changedDevice.CacheDevice.DeviceIdentity.DeviceId.Value);
+                // The stored device is looked up by its cloud id; a null id throws.
+                var device = deviceDS.GetDeviceByCloudId(changedDevice.CacheDevice.DeviceIdentity.DeviceId.Value);
                 if (device != null)
                 {
                     // Changes that arrive without credentials keep the credentials already stored

@@ -26,7 +26,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class CloudService : IDisposable
+    public sealed partial class CloudService : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string registrationKey;
@@ -53,6 +53,7 @@ namespace CloudServer
             this.journalFile = journalFile;
             BaseAddress = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(BaseAddress);
+            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public string BaseAddress { get; }
@@ -192,7 +193,7 @@ namespace CloudServer
             try
             {
                 record.ConnectorGuid = Authenticate(request);
-                status = Route(record, request.QueryString["limit"], out answer);
+                status = RouteDevices(record, request.Headers["X-API-KEY"], out answer) ?? Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
             {

@@ -55,6 +55,9 @@ namespace EapDeviceLib
         public string Oid { get; }
 
         public string SetType { get; }
+
+        /// <summary>The named values of an Integer item (e.g. PowerCycleReset=4), which a set may send by name.</summary>
+        public Dictionary<string, string> Values { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     }
 
     internal class DeviceTable
@@ -93,7 +96,11 @@ namespace EapDeviceLib
                 }
                 else if (parts.Length >= 2)
                 {
-                    table.items[parts[0]] = new DeviceItem(parts[1].TrimStart('.'), parts.Length > 2 ? parts[2] : "OctetString");
+                    var item = table.items[parts[0]] = new DeviceItem(parts[1].TrimStart('.'), parts.Length > 2 ? parts[2] : "OctetString");
+                    foreach (var named in parts.Skip(3).Select(p => p.Split('=')).Where(p => p.Length == 2))
+                    {
+                        item.Values[named[0]] = named[1];
+                    }
                 }
                 else
                 {

@@ -1,7 +1,7 @@
 // Stand-in for a network printer: an SNMP agent on 127.0.0.1 that answers get, get-next and set
 // requests (SNMP v1 and v2c) from a data file of "OID TYPE VALUE" lines; a set changes the lines
 // marked "writable" (in memory, until the agent stops).
-//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only]
+//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>]
 // It prints "listening on 127.0.0.1:<port>" once ready and runs until stopped (Ctrl+C).
 using System;
 using System.Collections.Generic;
@@ -26,12 +26,13 @@ namespace Printer
             {
                 if (args[i] == "--community" && i + 1 < args.Length) community = args[++i];
                 else if (args[i] == "--v1-only") v1Only = true;
+                else if (args[i] == "--reboot-seconds" && i + 1 < args.Length) Reboot.Duration = TimeSpan.FromSeconds(int.Parse(args[++i], CultureInfo.InvariantCulture));
                 else positional.Add(args[i]);
             }
             int port;
             if (positional.Count == 0 || !int.TryParse(positional[0], out port))
             {
-                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only]");
+                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>]");
                 return 2;
             }
             var dataFile = positional.Count > 1 ? positional[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data");
@@ -170,6 +171,7 @@ namespace Printer
 
         public byte[] Answer(byte[] datagram)
         {
+            if (Reboot.IsDown) return null;
             SnmpMessage request;
             try
             {
@@ -245,6 +247,7 @@ namespace Printer
             {
                 data.Set(variable);
             }
+            Reboot.AfterSet(data);
             var response = v1 ? (SnmpMessage)new SnmpVersion1() : new SnmpVersion2C();
             response.Community = request.Community;
             response.PDU = new ResponsePdu { RequestID = request.PDU.RequestID, Variables = request.PDU.Variables };

@@ -236,12 +236,13 @@ namespace McoTranslation.Message
             SnmpVariable variable;
             if (item.SetType == "Integer")
             {
-                if (!int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int number))
+                text = item.Values.TryGetValue(text, out string number) ? number : text;
+                if (!int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int value))
                 {
                     Set(itemResult, McoResultCode.Failure, McoResultReason.InvalidValue);
                     return;
                 }
-                variable = new SnmpIntegerVariable(item.Oid, number);
+                variable = new SnmpIntegerVariable(item.Oid, value);
             }
             else
             {
