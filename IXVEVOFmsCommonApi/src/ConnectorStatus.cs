@@ -17,6 +17,9 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         CertificateRevoked,
         NotInitialized,
         Ready,
-        Online
+
+        // The modules that wait for the Connector to come online (device cache, polling settings)
+        // filter on Online; the Connector sets Connected.
+        Online = Connected
     }
 }

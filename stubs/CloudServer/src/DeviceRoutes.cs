@@ -1,6 +1,6 @@
 // Part of the cloud stand-in: the cloud's device cache and an ISV's callbacks.
-// GET /ProxyAPI/DeviceCache serves the devices a tester posted (POST /Tester/DeviceCache, a JSON array of
-// devices). POST /Tester/Callback/<name> stands for an ISV's web service that the Connector calls: it keeps each
+// GET /ProxyAPI/DeviceCache serves ({"Results": [...]}) the devices a tester posted (POST /Tester/DeviceCache,
+// a JSON array of devices). POST /Tester/Callback/<name> stands for an ISV's web service that the Connector calls: it keeps each
 // call (path, X-API-KEY, body; GET /Tester/Callbacks lists them) and answers 401 to a key other than the one
 // a tester gave with POST /Tester/IsvCredentials {"ApiKey": ..., "Credentials": {...}}; otherwise it answers
 // {"Results": [...]} with each device identifier posted, its DeviceCredentials set to those credentials.
@@ -85,7 +85,7 @@ namespace CloudServer
 
                 lock (callbacks)
                 {
-                    answer = deviceCache.DeepClone();
+                    answer = new JObject(new JProperty("Results", deviceCache.DeepClone()));
                 }
 
                 return 200;

@@ -36,7 +36,8 @@ namespace EapDeviceLib
             {
                 lock (Sync)
                 {
-                    var directory = configDirectory ?? Path.GetDirectoryName(typeof(EapDeviceManager).Assembly.Location);
+                    // The code base is where the library was loaded from, also when a test host shadow-copies it.
+                    var directory = configDirectory ?? Path.GetDirectoryName(new Uri(typeof(EapDeviceManager).Assembly.CodeBase).LocalPath);
                     return table ?? (table = DeviceTable.Load(Path.Combine(directory, "EapDeviceLib.data")));
                 }
             }
