@@ -55,7 +55,7 @@ namespace CloudServer
                 var body = string.IsNullOrEmpty(record.Body) ? null : JToken.Parse(record.Body);
                 lock (callbacks)
                 {
-                    callbacks.Add(new JObject(new JProperty("Path", record.Path), new JProperty("ApiKey", apiKey), new JProperty("Body", body)));
+                    callbacks.Add(new JObject(new JProperty("Path", record.Path), new JProperty("ApiKey", apiKey), new JProperty("Body", body?.DeepClone())));
                     if (apiKey == null || apiKey != (string)isvCredentials["ApiKey"])
                     {
                         return 401;

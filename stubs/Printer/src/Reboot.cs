@@ -1,5 +1,5 @@
 // Part of the printer stand-in: a reboot. A set of prtGeneralReset (1.3.6.1.2.1.43.5.1.1.3.1) to
-// powerCycleReset(4) makes the device answer nothing for a while (10 s, or --reboot-seconds <n>), then
+// powerCycleReset(4) makes the device answer nothing for a while (30 s, or --reboot-seconds <n>), then
 // answer again with prtGeneralReset back at notResetting(3).
 using System;
 using NetToolWorks.Snmp;
@@ -13,7 +13,7 @@ namespace Printer
         private const int NotResetting = 3;
         private static DateTime downUntil = DateTime.MinValue;
 
-        public static TimeSpan Duration { get; set; } = TimeSpan.FromSeconds(10);
+        public static TimeSpan Duration { get; set; } = TimeSpan.FromSeconds(30);
 
         public static bool IsDown => DateTime.UtcNow < downUntil;
 
