@@ -60,7 +60,8 @@ namespace IXVEVO.Fms.Common.Plugins
         ApplicationResultSucceededWithNotAssessed = 11,
         ApplicationResultSucceededWithNotNeeded = 12,
         AssumedSuccess = 13,
-        DeviceExecutionSucceeded = 14,
+        // An item is written Success and read, by assess and remediate, as DeviceExecutionSucceeded.
+        DeviceExecutionSucceeded = Success,
         Disabled = 15,
         Error = 16,
         OtherInProgress = 17
