@@ -137,7 +137,7 @@ namespace IXVEVO.Fms.Connector.Ext.Web
             }
             finally
             {
-                Tracer.InfoMsg("Finished retrieving invalid devices. elapsed={elapsed}", null, stopWatch.Elapsed.TotalSeconds);
+                Tracer.InfoMsg("Finished retrieving invalid devices. elapsed={0}", null, stopWatch.Elapsed.TotalSeconds);
                 stopWatch.Stop();
             }
 
