@@ -9,6 +9,9 @@ using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+// Each test class starts a Connector that reads XDG_CONFIG_HOME, which is one for the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IXVEVO.Fms.Connector.Ext.Tests
 {
     /// <summary>
@@ -26,6 +29,8 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public DeviceJobsTests()
         {
+            // The config file is a singleton of the process: one read for another test's folder goes.
+            Base.ConfigFile.Instance.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
             Directory.CreateDirectory(configDirectory);
@@ -66,6 +71,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public void Dispose()
         {
+            Base.ConfigFile.Instance.Dispose();
             printer.Close();
             cloud.Dispose();
             try
