@@ -60,7 +60,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 
             // Only the Online status change is subscribed, so other connector status events never
             // trigger a refresh.
-            statusSubcription = eventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Online.ToString()));
+            statusSubcription = eventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Connected.ToString()));
             updateSubscription = eventRouter.SubscribeEvent(this, typeof(UpdateDeviceCacheEvent));
 
             // The returned task completes only when Stop sets the completion source, not when

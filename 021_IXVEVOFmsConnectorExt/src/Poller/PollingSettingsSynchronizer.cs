@@ -61,7 +61,7 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
             this.Status = ConnectorModuleStatus.Starting;
             // Subscribes before the first sync, so an Online event that arrives during startup
             // still causes another sync.
-            statusSubscription = ConnectorContext.EventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Online.ToString()));
+            statusSubscription = ConnectorContext.EventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Connected.ToString()));
             await this.SynchronizePollingSettingsAsync(false, "startup");
             this.Status = ConnectorModuleStatus.Running;
         }
