@@ -165,7 +165,7 @@ public class FirmwareWorkHandler : WorkHandler<FirmwareUpgradeRequest, FirmwareU
 
                 FirmwareVersionResult firmwareResult = await firmwareUpgradeUtility.RetrieveCurrentFirmwareVersionAsync(request.DeviceIdentifier, cancelToken);
 
-                if (firmwareResult.Reason != DeviceResultReason.Success)
+                if (firmwareResult.Reason != DeviceResultReason.Applied)
                 {
                     response.Reason = firmwareResult.Reason;
                     return;
@@ -199,7 +199,7 @@ public class FirmwareWorkHandler : WorkHandler<FirmwareUpgradeRequest, FirmwareU
                 PostServerLog(correlationData, logMsg);
 
                 DeviceResultReason result = await firmwareUpgradeUtility.EnablePrinterPort9100Async(request.DeviceIdentifier, cancelToken);
-                if (result != DeviceResultReason.SettingsApplied)
+                if (result != DeviceResultReason.Success)
                 {
                     Tracer.WarningMsg("Failure to set port 9100 on device.");
                     response.Reason = result;
@@ -207,7 +207,7 @@ public class FirmwareWorkHandler : WorkHandler<FirmwareUpgradeRequest, FirmwareU
                 }
 
                 result = await firmwareUpgradeUtility.EnableRFUAsync(request.DeviceIdentifier, cancelToken);
-                if (result != DeviceResultReason.SettingsApplied)
+                if (result != DeviceResultReason.Success)
                 {
                     Tracer.WarningMsg("Failure to set remote firmware upgrade on device.");
                     response.Reason = result;
@@ -224,7 +224,7 @@ public class FirmwareWorkHandler : WorkHandler<FirmwareUpgradeRequest, FirmwareU
                 PostServerLog(correlationData, logMsg);
 
                 result = await firmwareUpgradeUtility.EnableDeviceRecoveryModeAsync(request.DeviceIdentifier, cancelToken);
-                if (result != DeviceResultReason.SettingsApplied)
+                if (result != DeviceResultReason.Success)
                 {
                     Tracer.WarningMsg("Device is lost on the network after setting device recovery mode. Adding watcher for a week.");
                     firmwareUpgradeUtility.SetupLostDevice(request.DeviceIdentifier);
@@ -242,7 +242,7 @@ public class FirmwareWorkHandler : WorkHandler<FirmwareUpgradeRequest, FirmwareU
                     logMsg.AddCustomData("current_version", response.OriginalFWVersion);
                     PostServerLog(correlationData, logMsg);
 
-                    if (firmwareUpgradeUtility.InsertDeviceMonitor(request.DeviceIdentifier, correlationData, WorkType.FirmwareUpgrade))
+                    if (firmwareUpgradeUtility.InsertDeviceMonitor(request.DeviceIdentifier, correlationData, WorkType.DeviceFirmwareUpgrade))
                     {
                         ConnectorContext.EventRouter.PublishEvent(new RebootDeviceMonitorEvent());
                         failure = false;

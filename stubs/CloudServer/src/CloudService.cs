@@ -26,7 +26,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class CloudService : IDisposable
+    public sealed partial class CloudService : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string registrationKey;
@@ -139,12 +139,14 @@ namespace CloudServer
         public void Start()
         {
             listener.Start();
+            StartRemoteEws();
             thread = new Thread(Serve) { IsBackground = true, Name = "CloudServer" };
             thread.Start();
         }
 
         public void Dispose()
         {
+            remoteEwsHost?.Dispose();
             if (listener.IsListening)
             {
                 listener.Stop();
@@ -191,7 +193,7 @@ namespace CloudServer
             object answer = null;
             try
             {
-                record.ConnectorGuid = Authenticate(request);
+                record.ConnectorGuid = Authenticate(request.Headers["Authorization"]);
                 status = Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
@@ -241,6 +243,11 @@ namespace CloudServer
             {
                 AddUpgradeVersion(JToken.Parse(record.Body).ToString());
                 return 204;
+            }
+
+            if (route.Equals("POST /Tester/RemoteEws", StringComparison.OrdinalIgnoreCase))
+            {
+                return RelayRemoteEws(record.Body, out answer);
             }
 
             if (route.Equals("GET /Tester/Results", StringComparison.OrdinalIgnoreCase))
@@ -415,9 +422,8 @@ namespace CloudServer
         /// Reads HTTP Basic credentials "connectorGuid:base64(authenticationKey)" and gives the
         /// connector GUID when they match a registration, else null.
         /// </summary>
-        private string Authenticate(HttpListenerRequest request)
+        private string Authenticate(string header)
         {
-            var header = request.Headers["Authorization"];
             if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
                 return null;

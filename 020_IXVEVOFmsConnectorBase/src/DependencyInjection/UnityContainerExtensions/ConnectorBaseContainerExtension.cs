@@ -32,7 +32,7 @@ namespace IXVEVO.Fms.Connector.Base.DependencyInjection.UnityContainerExtensions
             Container.RegisterType<ICloudProxyInfo, CloudProxyInfo>();
             Container.RegisterType<ICloudProxyData, CloudProxyData>();
             Container.RegisterType<ILocalNetworkInfo, LocalNetworkInfo>();
-            Container.RegisterType<IFirmwareCache, FirmwareCache>();
+            Container.RegisterType<IFirmwareCache, FirmwareCache>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IConnectorStateQuery, ConnectorStateQuery>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IFeatureEnablementManager, FeatureEnablementManager>();
 
