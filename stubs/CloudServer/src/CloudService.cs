@@ -53,6 +53,7 @@ namespace CloudServer
             this.journalFile = journalFile;
             BaseAddress = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(BaseAddress);
+            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public string BaseAddress { get; }
@@ -194,7 +195,7 @@ namespace CloudServer
             try
             {
                 record.ConnectorGuid = Authenticate(request.Headers["Authorization"]);
-                status = Route(record, request.QueryString["limit"], out answer);
+                status = RouteDevices(record, request.Headers["X-API-KEY"], out answer) ?? Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
             {
