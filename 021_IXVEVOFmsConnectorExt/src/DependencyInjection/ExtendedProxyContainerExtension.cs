@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using IXVEVO.Fms.Connector.Base;
+using IXVEVO.Fms.Common.HttpClient.Clients;
+using IXVEVO.Fms.Connector.Ext.Alerts;
+using IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient;
 using IXVEVO.Fms.Connector.Ext.AssessAndRemediate;
 using IXVEVO.Fms.Connector.Ext.Credentials;
 using IXVEVO.Fms.Connector.Ext.DeviceAnnouncementListener;
@@ -113,6 +116,14 @@ namespace IXVEVO.Fms.Connector.Ext.DependencyInjection
             }
             // RealTimeEventsWorkHandler: no file describes it beyond this line; left out.
             Container.RegisterType<IWorkHandler, InvalidDeviceNotificationWorkHandler>("InvalidDeviceNotificationWorkHandler");
+
+            // The receiver of the devices' event callbacks (jamc/api/eventsink) keeps its subscriptions' state.
+            Container.RegisterType<IHttpClient, JsonHttpClient>()
+                .RegisterType<ITelemetryUriHelper, TelemetryUriHelper>()
+                .RegisterType<ITelemetryClientFactory, TelemetryClientFactory>()
+                .RegisterType<IAlertNotificationPump, AlertNotificationPump>()
+                .RegisterType<ISubscriptionRepository, SubscriptionRepository>(new ContainerControlledLifetimeManager())
+                .RegisterType<Alerts.TelemetryEventReceiver.ITelemetryEventReceiverLogic, Alerts.TelemetryEventReceiver.TelemetryEventReceiverLogic>(new ContainerControlledLifetimeManager());
         }
 
         private void RegisterCredentialStore()

@@ -42,6 +42,7 @@ namespace IXVEVO.Fms.Connector.Ext.Web
         //// POST api/TelemetryEventReceiver
         //// Receives PRISM Courier alert callbacks for device alerts
         [HttpPost]
+        [Route("jamc/api/eventsink")]
         [AllowAnonymousAccess]
         public HttpResponseMessage Post(EventNotification notification)
         {
