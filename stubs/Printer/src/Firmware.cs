@@ -15,8 +15,8 @@ namespace Printer
     public static class Firmware
     {
         public const string FirmwareOid = "1.3.6.1.2.1.47.1.1.1.1.9.1";
-        /// <summary>Takes PJL jobs on TCP 9100 of the address until the process ends.</summary>
-        public static void Listen(IPAddress address, MibData data)
+        /// <summary>Takes PJL jobs on TCP 9100 of the address until the listener returned is stopped.</summary>
+        public static TcpListener Listen(IPAddress address, MibData data)
         {
             var listener = new TcpListener(address, 9100);
             listener.Start();
@@ -25,7 +25,17 @@ namespace Printer
             {
                 while (true)
                 {
-                    using (var client = listener.AcceptTcpClient())
+                    TcpClient accepted;
+                    try
+                    {
+                        accepted = listener.AcceptTcpClient();
+                    }
+                    catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                    {
+                        return;
+                    }
+
+                    using (var client = accepted)
                     using (var job = new MemoryStream())
                     {
                         // The device takes the job's header, starts the upgrade (it stops answering) and reads the rest.
@@ -48,6 +58,7 @@ namespace Printer
                     }
                 }
             }) { IsBackground = true }.Start();
+            return listener;
         }
 
         /// <summary>The version of a firmware upgrade job, set as the device's firmware; null for another job.</summary>

@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using NetToolWorks.Snmp;
+using Xunit;
+
+// Each test starts the Connector in this process, with its configuration folder in the process-wide
+// XDG_CONFIG_HOME and its static context: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IXVEVO.Fms.Connector.Ext.Tests
+{
+    /// <summary>
+    /// A FirmwareUpgrade work item taken by the Connector (started through ExtServiceExtension.ServiceStart) from the
+    /// cloud stand-in: the image is downloaded from the cloud's files, PJL-wrapped and sent to the printer stand-in's
+    /// port 9100, and the reboot monitor posts the original and final versions. The code sends to port 9100 and SNMP's
+    /// 161 of the device's address, so the printer takes a loopback address of its own.
+    /// </summary>
+    public sealed class FirmwareUpgradeTests : IDisposable
+    {
+        private const string RegistrationKey = "0c4e8a2f-61d7-4b3a-9e5f-7a8b9c0d1e2f";
+        private readonly string home = Path.Combine(Path.GetTempPath(), "connector-firmware-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(FreePort(), RegistrationKey, null);
+        private readonly IPAddress address = IPAddress.Parse("127.0.3." + new Random().Next(100, 250));
+        private readonly UdpClient printer;
+        private readonly TcpListener rawPort;
+        private readonly Printer.MibData data = Printer.MibData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data"));
+        private readonly int webUiPort = FreePort();
+
+        public FirmwareUpgradeTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
+            Directory.CreateDirectory(configDirectory);
+            File.WriteAllText(
+                Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
+                "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
+                + Property("FmsLocation", cloud.BaseAddress)
+                + Property("RegistrationKey", RegistrationKey)
+                + Property("WebUIUrls", "http://127.0.0.1:" + webUiPort)
+                + Property("WebApiPort", FreePort().ToString())
+                + Property("MonitorPort", FreePort().ToString())
+                + "</fms:configuration>");
+            cloud.Start();
+
+            // A device already in recovery mode: the upgrade goes on without the two-minute wait of the mode change.
+            data.Set(new SnmpOctetStringVariable("1.3.6.1.4.1.99999.2.3.0", Encoding.UTF8.GetBytes("Recovery")));
+            var agent = new Printer.Agent(data, "public", false);
+            printer = new UdpClient(new IPEndPoint(address, 161));
+            rawPort = Printer.Firmware.Listen(address, data);
+            new Thread(() => Serve(agent)) { IsBackground = true }.Start();
+        }
+
+        [Fact]
+        public void FirmwareUpgradeSendsTheImageToTheDeviceAndPostsTheVersionsAfterItsReboot()
+        {
+            cloud.AddFile("printer400_2.5.0.bdl", Encoding.ASCII.GetBytes(new string('x', 50000)));
+            var extension = new ExtServiceExtension();
+            extension.ServiceStart(new[] { "/console" });
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => State().Contains("\"Connected\""), TimeSpan.FromSeconds(90)));
+                cloud.AddWork("{\"WorkType\":\"FirmwareUpgrade\",\"CorrelationData\":{\"CorrelationId\":\"fw\"},\"Request\":{"
+                    + "\"DeviceIdentifier\":{\"DeviceIdentity\":{\"ModelName\":\"Example Printer 400\",\"SerialNumber\":\"EXA1234567\",\"DeviceId\":501},"
+                    + "\"Addressing\":{\"HostName\":\"" + address + "\",\"IPAddress\":\"" + address + "\",\"UseHostName\":false}},"
+                    + "\"FirmwareInfo\":{\"ImageFileName\":\"printer400_2.5.0.bdl\",\"Size\":50000,\"SourceUrl\":\"" + cloud.BaseAddress + "Tester/Files/printer400_2.5.0.bdl\",\"Version\":\"2.5.0\"}}}");
+                Post("api/workrequestor");
+
+                JToken result = null;
+                Assert.True(
+                    SpinWait.SpinUntil(() => (result = cloud.Results.FirstOrDefault(r => (string)r["WorkType"] == "DeviceFirmwareUpgrade")) != null, TimeSpan.FromSeconds(200)),
+                    string.Join("\n", cloud.Results.Select(r => r.ToString())));
+                Assert.Equal("2.4.1", (string)result["Response"]["OriginalFWVersion"]);
+                Assert.Equal("2.5.0", (string)result["Response"]["FinalFWVersion"]);
+                Assert.Equal("fw", (string)result["CorrelationData"]["CorrelationId"]);
+            }
+            finally
+            {
+                extension.ServiceStop();
+            }
+        }
+
+        public void Dispose()
+        {
+            rawPort.Stop();
+            printer.Close();
+            cloud.Dispose();
+            try
+            {
+                Directory.Delete(home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private void Serve(Printer.Agent agent)
+        {
+            try
+            {
+                while (true)
+                {
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    var answer = agent.Answer(printer.Receive(ref from));
+                    if (answer != null)
+                    {
+                        printer.Send(answer, answer.Length, from);
+                    }
+                }
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (SocketException)
+            {
+            }
+        }
+
+        private string State()
+        {
+            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
+            {
+                try
+                {
+                    return client.GetStringAsync("http://127.0.0.1:" + webUiPort + "/api/state").Result;
+                }
+                catch (AggregateException)
+                {
+                    return string.Empty;
+                }
+            }
+        }
+
+        private void Post(string path)
+        {
+            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+            {
+                client.PostAsync("http://127.0.0.1:" + webUiPort + "/" + path, new StringContent(string.Empty, Encoding.UTF8)).Wait();
+            }
+        }
+
+        private static string Property(string name, string value)
+        {
+            return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
