@@ -98,12 +98,12 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             // Must stay after the object initializer, or the initializer's RetryLimit would win.
             SetRetryAndTimeout(mcoDeviceRequest);
 
-            // The first item decides the operation for the whole request: Get only when it is a
-            // Get, Set for every other operation.
+            // The first item decides the operation for the whole request: Get when it is a Get or
+            // a Query (a read, as the remote EWS checks send), Set for every other operation.
             var configItem = deviceRequest.ConfigItems.FirstOrDefault();
             if (configItem != null)
             {
-                mcoDeviceRequest.RequestOperationType = configItem.Operation == DeviceItemOperation.Get
+                mcoDeviceRequest.RequestOperationType = configItem.Operation == DeviceItemOperation.Get || configItem.Operation == DeviceItemOperation.Query
                     ? RequestOperationType.Get
                     : RequestOperationType.Set;
             }
