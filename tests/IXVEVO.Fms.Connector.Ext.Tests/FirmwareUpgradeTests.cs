@@ -35,6 +35,8 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public FirmwareUpgradeTests()
         {
+            // The Connector's config file is a process-wide singleton: another test's started Connector leaves its own.
+            Base.ConfigFile.Instance.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
             Directory.CreateDirectory(configDirectory);
@@ -91,6 +93,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             rawPort.Stop();
             printer.Close();
             cloud.Dispose();
+            Base.ConfigFile.Instance.Dispose();
             try
             {
                 Directory.Delete(home, true);
