@@ -47,6 +47,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         public void DeviceWorkSetsTwoItemsOnThePrinterAndALaterGetReadsThemBack()
         {
             var extension = new ExtServiceExtension();
+            Base.ConfigFile.Instance.Dispose(); // the config file singleton of a Connector started before in this process
             extension.ServiceStart(new[] { "/console" });
             try
             {

@@ -39,6 +39,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         public void ServiceStartRegistersAndConnectsAndServiceStopStopsTheModules()
         {
             var extension = new ExtServiceExtension();
+            Base.ConfigFile.Instance.Dispose(); // the config file singleton of a Connector started before in this process
             extension.ServiceStart(new[] { "/console" });
             try
             {

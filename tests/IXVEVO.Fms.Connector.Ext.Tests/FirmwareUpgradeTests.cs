@@ -35,8 +35,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public FirmwareUpgradeTests()
         {
-            // The Connector's config file is a process-wide singleton: another test's started Connector leaves its own.
-            Base.ConfigFile.Instance.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
             Directory.CreateDirectory(configDirectory);
@@ -64,6 +62,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         {
             cloud.AddFile("printer400_2.5.0.bdl", Encoding.ASCII.GetBytes(new string('x', 50000)));
             var extension = new ExtServiceExtension();
+            Base.ConfigFile.Instance.Dispose(); // the config file singleton of a Connector started before in this process
             extension.ServiceStart(new[] { "/console" });
             try
             {
@@ -93,7 +92,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             rawPort.Stop();
             printer.Close();
             cloud.Dispose();
-            Base.ConfigFile.Instance.Dispose();
             try
             {
                 Directory.Delete(home, true);

@@ -14,7 +14,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
     /// A RemoteEws work item taken by the Connector (started through ExtServiceExtension.ServiceStart) from the cloud
     /// stand-in: the Connector checks the device (the printer stand-in, on SNMP's port 161 of a loopback address of its
     /// own), connects to the cloud's remote EWS connection, and relays a request from it to the device's web page.
-    /// The telemetry callback is served on the external API.
+    /// The telemetry callback is served on the same Connector's external API.
     /// </summary>
     public sealed class RemoteEwsTests : IDisposable
     {
@@ -29,8 +29,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public RemoteEwsTests()
         {
-            // The Connector's config file is a process-wide singleton: another test's started Connector leaves its own.
-            Base.ConfigFile.Instance.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
             Directory.CreateDirectory(configDirectory);
@@ -53,12 +51,13 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         }
 
         [Fact]
-        public void RemoteEwsRelaysTheCloudsRequestToTheDevicesWebPage()
+        public void RemoteEwsRelaysTheCloudsRequestToTheDevicesWebPageAndTheTelemetryCallbackChecksItsToken()
         {
             Post(cloud.BaseAddress + "Tester/DeviceCache", "[{\"DeviceIdentity\":{\"ModelName\":\"Example Printer 400\",\"SerialNumber\":\"EXA1234567\",\"DeviceId\":501},"
                 + "\"Addressing\":{\"HostName\":\"" + address + "\",\"IPAddress\":\"" + address + "\",\"UseHostName\":false},"
                 + "\"Manufacturer\":\"Example\",\"MacAddress\":\"0200C0A80164\",\"IsActiveDevice\":true}]");
             var extension = new ExtServiceExtension();
+            Base.ConfigFile.Instance.Dispose(); // the config file singleton of a Connector started before in this process
             extension.ServiceStart(new[] { "/console" });
             try
             {
@@ -73,21 +72,8 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
                 var response = (JObject)answer;
                 Assert.Equal(200, (int)response["StatusCode"]);
                 Assert.Contains("Serial number: EXA1234567", Encoding.UTF8.GetString(Convert.FromBase64String((string)response["Body"])));
-            }
-            finally
-            {
-                extension.ServiceStop();
-            }
-        }
 
-        [Fact]
-        public void TheTelemetryCallbackAnswersUnauthorizedToATokenItDoesNotHold()
-        {
-            var extension = new ExtServiceExtension();
-            extension.ServiceStart(new[] { "/console" });
-            try
-            {
-                Assert.True(SpinWait.SpinUntil(() => State().Contains("\"Connected\""), TimeSpan.FromSeconds(90)));
+                // The telemetry callback, on the same Connector: a token it doesn't hold, and no notification.
                 string callback = "http://127.0.0.1:" + webApiPort + "/jamc/api/eventsink";
                 Assert.Equal(HttpStatusCode.Unauthorized, Post(callback, "{\"SubscriptionId\":\"s1\",\"Token\":\"JAMSubscription:501\",\"EventType\":\"Alerts\",\"Events\":[{\"SequenceNumber\":1}]}"));
                 Assert.Equal(HttpStatusCode.BadRequest, Post(callback, "null"));
@@ -102,7 +88,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         {
             printer.Close();
             cloud.Dispose();
-            Base.ConfigFile.Instance.Dispose();
             try
             {
                 Directory.Delete(home, true);
