@@ -140,12 +140,14 @@ namespace CloudServer
         public void Start()
         {
             listener.Start();
+            StartRemoteEws();
             thread = new Thread(Serve) { IsBackground = true, Name = "CloudServer" };
             thread.Start();
         }
 
         public void Dispose()
         {
+            remoteEwsHost?.Dispose();
             if (listener.IsListening)
             {
                 listener.Stop();
@@ -197,7 +199,7 @@ namespace CloudServer
             object answer = null;
             try
             {
-                record.ConnectorGuid = Authenticate(request);
+                record.ConnectorGuid = Authenticate(request.Headers["Authorization"]);
                 status = RouteDevices(record, request.Headers["X-API-KEY"], out answer) ?? Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
@@ -247,6 +249,11 @@ namespace CloudServer
             {
                 AddUpgradeVersion(JToken.Parse(record.Body).ToString());
                 return 204;
+            }
+
+            if (route.Equals("POST /Tester/RemoteEws", StringComparison.OrdinalIgnoreCase))
+            {
+                return RelayRemoteEws(record.Body, out answer);
             }
 
             if (route.Equals("GET /Tester/Results", StringComparison.OrdinalIgnoreCase))
@@ -432,9 +439,8 @@ namespace CloudServer
         /// Reads HTTP Basic credentials "connectorGuid:base64(authenticationKey)" and gives the
         /// connector GUID when they match a registration, else null.
         /// </summary>
-        private string Authenticate(HttpListenerRequest request)
+        private string Authenticate(string header)
         {
-            var header = request.Headers["Authorization"];
             if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
                 return null;
