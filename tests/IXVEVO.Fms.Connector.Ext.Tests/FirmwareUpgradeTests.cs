@@ -10,10 +10,6 @@ using Newtonsoft.Json.Linq;
 using NetToolWorks.Snmp;
 using Xunit;
 
-// Each test starts the Connector in this process, with its configuration folder in the process-wide
-// XDG_CONFIG_HOME and its static context: the test classes run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace IXVEVO.Fms.Connector.Ext.Tests
 {
     /// <summary>

@@ -135,7 +135,7 @@ namespace CloudServer
         {
             const string PluginFilesPath = "/ProxyAPI/Plugins/Files/";
             var path = context.Request.Url.AbsolutePath;
-            if (!path.StartsWith(PluginFilesPath, StringComparison.OrdinalIgnoreCase) || Authenticate(context.Request) == null)
+            if (!path.StartsWith(PluginFilesPath, StringComparison.OrdinalIgnoreCase) || Authenticate(context.Request.Headers["Authorization"]) == null)
             {
                 return false;
             }
