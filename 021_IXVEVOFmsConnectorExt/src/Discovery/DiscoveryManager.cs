@@ -145,10 +145,10 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                     // when it is cancelled or completes
                     var discoveryObject = new DiscoveryObject(localJobId, jobId, correlationData, (id, callbackCorrelationData, response) =>
                     {
-                        // Any status other than InProgress (completed, failed, cancelled) ends the
-                        // job, so it is dropped from the tracked list before the caller sees the
-                        // final response.
-                        if (response.Status != DiscoveryResponseStatus.InProgress.ToString())
+                        // Any status other than InProcess (the one DiscoveryObject reports while
+                        // devices come in) ends the job, so it is dropped from the tracked list
+                        // before the caller sees the final response.
+                        if (response.Status != DiscoveryResponseStatus.InProcess.ToString())
                         {
                             ConnectorDiscoveryResponse removedResponse;
                             jobs.TryRemove(id, out removedResponse);
