@@ -26,7 +26,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class CloudService : IDisposable
+    public sealed partial class CloudService : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string registrationKey;
@@ -192,7 +192,7 @@ namespace CloudServer
             try
             {
                 record.ConnectorGuid = Authenticate(request);
-                status = Route(record, request.QueryString["limit"], out answer);
+                status = RouteDevices(record, request.Headers["X-API-KEY"], out answer) ?? Route(record, request.QueryString["limit"], out answer);
             }
             catch (Exception ex)
             {
@@ -254,6 +254,12 @@ namespace CloudServer
                 return AnswerTester(route, record.Body, out answer);
             }
 
+            int? served = AnswerPolling(route, record.Body, false, out answer);
+            if (served.HasValue)
+            {
+                return served.Value;
+            }
+
             Registration registration;
             lock (registrations)
             {
@@ -261,6 +267,12 @@ namespace CloudServer
                 {
                     return 401;
                 }
+            }
+
+            served = AnswerPolling(route, record.Body, true, out answer);
+            if (served.HasValue)
+            {
+                return served.Value;
             }
 
             switch (route.ToUpperInvariant())
