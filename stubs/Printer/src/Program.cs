@@ -1,7 +1,7 @@
 // Stand-in for a network printer: an SNMP agent on 127.0.0.1 that answers get, get-next and set
 // requests (SNMP v1 and v2c) from a data file of "OID TYPE VALUE" lines; a set changes the lines
 // marked "writable" (in memory, until the agent stops).
-//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only] [--address <127.0.0.x>]
+//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only] [--address <127.0.0.x>] [--announce <host>:<port>]
 // It prints "listening on 127.0.0.1:<port>" once ready and runs until stopped (Ctrl+C).
 using System;
 using System.Collections.Generic;
@@ -23,24 +23,28 @@ namespace Printer
             string community = "public";
             bool v1Only = false;
             var address = IPAddress.Loopback;
+            string announce = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--community" && i + 1 < args.Length) community = args[++i];
                 else if (args[i] == "--v1-only") v1Only = true;
                 else if (args[i] == "--address" && i + 1 < args.Length) address = IPAddress.Parse(args[++i]);
+                else if (args[i] == "--announce" && i + 1 < args.Length) announce = args[++i];
                 else positional.Add(args[i]);
             }
             int port;
             if (positional.Count == 0 || !int.TryParse(positional[0], out port))
             {
-                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only] [--address <127.0.0.x>]");
+                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only] [--address <127.0.0.x>] [--announce <host>:<port>]");
                 return 2;
             }
             var dataFile = positional.Count > 1 ? positional[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data");
-            var agent = new Agent(MibData.Load(dataFile), community, v1Only);
+            var data = MibData.Load(dataFile);
+            var agent = new Agent(data, community, v1Only);
             using (var udp = new UdpClient(new IPEndPoint(address, port)))
             {
                 Console.WriteLine("listening on " + address + ":" + port);
+                if (announce != null) Announcement.Send(announce, data, address);
                 while (true)
                 {
                     var from = new IPEndPoint(IPAddress.Any, 0);
