@@ -28,11 +28,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         private readonly ExtServiceExtension extension = new ExtServiceExtension();
         private readonly Process printer;
 
-        public ConnectorWithPrinter() : this(null)
-        {
-        }
-
-        protected ConnectorWithPrinter(Func<string, string> extraProperties)
+        public ConnectorWithPrinter()
         {
             Cloud = new CloudServer.CloudService(FreeTcpPort(), RegistrationKey, null);
             WebUi = "http://127.0.0.1:" + FreeTcpPort();
@@ -52,7 +48,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
                 + Property("WebUIUrls", WebUi)
                 + Property("WebApiPort", FreeTcpPort().ToString())
                 + Property("MonitorPort", FreeTcpPort().ToString())
-                + (extraProperties == null ? string.Empty : extraProperties(home))
                 + "</fms:configuration>");
             Cloud.ChangeSettings("{\"EnableDeviceAnnouncement\":true}");
             Cloud.Start();
