@@ -1,6 +1,6 @@
-// Part of the cloud stand-in: the cloud's device cache and an ISV's callbacks.
-// GET /ProxyAPI/DeviceCache serves ({"Results": [...]}) the devices a tester posted (POST /Tester/DeviceCache,
-// a JSON array of devices). POST /Tester/Callback/<name> stands for an ISV's web service that the Connector calls: it keeps each
+// Part of the cloud stand-in: the cloud's device cache, its invalid devices and an ISV's callbacks.
+// GET /ProxyAPI/DeviceCache and GET /ProxyAPI/InvalidDevices serve ({"Results": [...]}) the devices a tester
+// posted (POST /Tester/DeviceCache, POST /Tester/InvalidDevices, a JSON array of devices). POST /Tester/Callback/<name> stands for an ISV's web service that the Connector calls: it keeps each
 // call (path, X-API-KEY, body; GET /Tester/Callbacks lists them) and answers 401 to a key other than the one
 // a tester gave with POST /Tester/IsvCredentials {"ApiKey": ..., "Credentials": {...}}; otherwise it answers
 // {"Results": [...]} with each device identifier posted, its DeviceCredentials set to those credentials.
@@ -14,6 +14,7 @@ namespace CloudServer
     {
         private readonly JArray callbacks = new JArray();
         private JArray deviceCache = new JArray();
+        private JArray invalidDevices = new JArray();
         private JObject isvCredentials = new JObject();
 
         private int? RouteDevices(ReceivedRequest record, string apiKey, out object answer)
@@ -25,6 +26,16 @@ namespace CloudServer
                 lock (callbacks)
                 {
                     deviceCache = JArray.Parse(record.Body);
+                }
+
+                return 204;
+            }
+
+            if (route.Equals("POST /Tester/InvalidDevices", StringComparison.OrdinalIgnoreCase))
+            {
+                lock (callbacks)
+                {
+                    invalidDevices = JArray.Parse(record.Body);
                 }
 
                 return 204;
@@ -55,7 +66,7 @@ namespace CloudServer
                 var body = string.IsNullOrEmpty(record.Body) ? null : JToken.Parse(record.Body);
                 lock (callbacks)
                 {
-                    callbacks.Add(new JObject(new JProperty("Path", record.Path), new JProperty("ApiKey", apiKey), new JProperty("Body", body)));
+                    callbacks.Add(new JObject(new JProperty("Path", record.Path), new JProperty("ApiKey", apiKey), new JProperty("Body", body?.DeepClone())));
                     if (apiKey == null || apiKey != (string)isvCredentials["ApiKey"])
                     {
                         return 401;
@@ -73,7 +84,7 @@ namespace CloudServer
                 return 200;
             }
 
-            if (route.Equals("GET /ProxyAPI/DeviceCache", StringComparison.OrdinalIgnoreCase))
+            if (route.Equals("GET /ProxyAPI/DeviceCache", StringComparison.OrdinalIgnoreCase) || route.Equals("GET /ProxyAPI/InvalidDevices", StringComparison.OrdinalIgnoreCase))
             {
                 lock (registrations)
                 {
@@ -85,7 +96,7 @@ namespace CloudServer
 
                 lock (callbacks)
                 {
-                    answer = new JObject(new JProperty("Results", deviceCache.DeepClone()));
+                    answer = new JObject(new JProperty("Results", (route.EndsWith("DeviceCache", StringComparison.OrdinalIgnoreCase) ? deviceCache : invalidDevices).DeepClone()));
                 }
 
                 return 200;
