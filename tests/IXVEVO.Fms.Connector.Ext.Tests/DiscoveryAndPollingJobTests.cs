@@ -52,7 +52,11 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             Cloud.ChangeSettings("{\"EnableDeviceAnnouncement\":true}");
             Cloud.Start();
             extension.ServiceStart(new[] { "/console" });
-            Assert.True(SpinWait.SpinUntil(() => Get("api/state").Contains("\"Connected\""), TimeSpan.FromSeconds(90)), "not connected");
+            if (!SpinWait.SpinUntil(() => Get("api/state").Contains("\"Connected\""), TimeSpan.FromSeconds(90)))
+            {
+                Dispose();
+                throw new InvalidOperationException("The Connector did not reach Connected.");
+            }
         }
 
         public CloudServer.CloudService Cloud { get; }
@@ -114,10 +118,17 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public void Dispose()
         {
-            extension.ServiceStop();
-            printer.Kill();
-            printer.WaitForExit();
-            Cloud.Dispose();
+            try
+            {
+                extension.ServiceStop();
+            }
+            finally
+            {
+                printer.Kill();
+                printer.WaitForExit();
+                Cloud.Dispose();
+            }
+
             try
             {
                 Directory.Delete(home, true);
