@@ -273,6 +273,12 @@ namespace CloudServer
                 return proxyStatus;
             }
 
+            int? served = AnswerPolling(route, record.Body, false, out answer);
+            if (served.HasValue)
+            {
+                return served.Value;
+            }
+
             Registration registration;
             lock (registrations)
             {
@@ -285,6 +291,12 @@ namespace CloudServer
             if (RouteProxy(record, registration, out answer, out proxyStatus))
             {
                 return proxyStatus;
+            }
+
+            served = AnswerPolling(route, record.Body, true, out answer);
+            if (served.HasValue)
+            {
+                return served.Value;
             }
 
             switch (route.ToUpperInvariant())

@@ -1,9 +1,9 @@
 // Stand-in for a network printer: an SNMP agent on 127.0.0.1 that answers get, get-next and set
 // requests (SNMP v1 and v2c) from a data file of "OID TYPE VALUE" lines; a set changes the lines
 // marked "writable" (in memory, until the agent stops).
-//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>] [--address <127.0.0.x>] [--pjl] [--web <port>]
+//   mono Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>] [--address <127.0.0.x>] [--pjl] [--web <port>] [--announce <host>:<port>]
 // --address binds it to another loopback address; --pjl takes firmware jobs on TCP 9100 there (Firmware.cs);
-// --web serves the device's web page on that port (WebPage.cs).
+// --web serves the device's web page on that port (WebPage.cs); --announce sends one announcement packet (Announcement.cs).
 // It prints "listening on 127.0.0.1:<port>" once ready and runs until stopped (Ctrl+C).
 using System;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace Printer
             var address = IPAddress.Loopback;
             bool pjl = false;
             int webPort = 0;
+            string announce = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--community" && i + 1 < args.Length) community = args[++i];
@@ -35,12 +36,13 @@ namespace Printer
                 else if (args[i] == "--pjl") pjl = true;
                 else if (args[i] == "--web" && i + 1 < args.Length) webPort = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--reboot-seconds" && i + 1 < args.Length) Reboot.Duration = TimeSpan.FromSeconds(int.Parse(args[++i], CultureInfo.InvariantCulture));
+                else if (args[i] == "--announce" && i + 1 < args.Length) announce = args[++i];
                 else positional.Add(args[i]);
             }
             int port;
             if (positional.Count == 0 || !int.TryParse(positional[0], out port))
             {
-                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>] [--address <127.0.0.x>] [--pjl] [--web <port>]");
+                Console.Error.WriteLine("usage: Printer.exe <port> [data file] [--community <name>] [--v1-only] [--reboot-seconds <n>] [--address <127.0.0.x>] [--pjl] [--web <port>] [--announce <host>:<port>]");
                 return 2;
             }
             var dataFile = positional.Count > 1 ? positional[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data");
@@ -51,6 +53,7 @@ namespace Printer
             using (var udp = new UdpClient(new IPEndPoint(address, port)))
             {
                 Console.WriteLine("listening on " + address + ":" + port);
+                if (announce != null) Announcement.Send(announce, data, address);
                 while (true)
                 {
                     var from = new IPEndPoint(IPAddress.Any, 0);
