@@ -197,7 +197,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             Assert.True(connector.WaitFor(() => connector.Results("long").Any()));
             connector.Cloud.AddWork("{\"WorkType\":\"CancelDiscovery\",\"CorrelationData\":{\"CorrelationId\":\"cancel\"},\"Request\":{\"JobId\":44}}");
 
-            Assert.False(connector.WaitFor(() => connector.Results("long").Any(r => (string)r["Response"]["Status"] != "InProcess"), 40));
+            Assert.False(connector.WaitFor(() => connector.Results("long").Any(r => r["Response"] is JObject response && (string)response["Status"] != "InProcess"), 40));
         }
 
         [Fact]
