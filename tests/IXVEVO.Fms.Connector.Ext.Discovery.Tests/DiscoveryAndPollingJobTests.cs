@@ -68,7 +68,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         /// <summary>The results posted back under this correlation id, oldest first.</summary>
         public JObject[] Results(string correlationId)
         {
-            return Cloud.Results.OfType<JObject>().Where(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId).ToArray();
+            return Cloud.Results.OfType<JObject>().Where(r => (string)(r["CorrelationData"] as JObject)?["CorrelationId"] == correlationId).ToArray();
         }
 
         public bool WaitFor(Func<bool> condition, int seconds = 60)
