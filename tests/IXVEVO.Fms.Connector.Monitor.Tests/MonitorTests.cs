@@ -186,24 +186,6 @@ namespace IXVEVO.Fms.Connector.Monitor.Tests
                 monitor = monitorContainer.Resolve<IJamcMonitorWebApp>();
                 monitor.Start();
                 MonitorAddress = "http://127.0.0.1:" + monitorPort + "/";
-
-                // Mono's client now and then fails the first read from a new listener ("would block"): one warm-up
-                // request, tried again, before the tests' own.
-                using (var http = new HttpClient())
-                {
-                    SpinWait.SpinUntil(() =>
-                    {
-                        try
-                        {
-                            http.GetAsync(MonitorAddress).Wait();
-                            return true;
-                        }
-                        catch (AggregateException)
-                        {
-                            return false;
-                        }
-                    }, TimeSpan.FromSeconds(20));
-                }
             }
 
             public CloudServer.CloudService Cloud { get; }
