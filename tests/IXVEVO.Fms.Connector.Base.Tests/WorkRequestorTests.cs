@@ -104,9 +104,13 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             var ids = work.Select(correlationId).ToList();
             Func<IList<JToken>> results = () => cloud.Service.Results.Where(r => ids.Contains(correlationId(r))).ToList();
 
+            int earlier = cloud.Service.Received.Count;
             using (var run = new ConnectorRegistrationTests.ConnectorRun(cloud, ConnectorRegistrationTests.AcceptedKey))
             {
+                // Connected comes before the start's update to the cloud, after which the start
+                // reports a restart it finds stored: the work waits for that update.
                 Assert.True(run.WaitFor(ConnectorStatus.Connected), "status " + run.Connector.ConnectorStatus);
+                Assert.True(ConnectorRegistrationTests.WaitUntil(() => cloud.Service.Received.Skip(earlier).Any(r => r.Body != null && r.Body.Contains("run_startup"))));
                 cloud.Service.AddWork(JsonConvert.SerializeObject(work).Replace("{cloud}", cloud.Service.BaseAddress));
                 ConnectorContext.EventRouter.PublishEvent(new RequestWorkEvent("test"));
 
