@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using IXVEVO.Fms.Common.Api.Proxy;
 using IXVEVO.Fms.Common.DependencyInjection;
 using IXVEVO.Fms.Connector.Base;
 using IXVEVO.Fms.Connector.Base.DependencyInjection.ContainerModules;
+using IXVEVO.Fms.Tests;
 using Xunit;
 
 namespace IXVEVO.Fms.Connector.Base.Tests
@@ -148,21 +147,13 @@ namespace IXVEVO.Fms.Connector.Base.Tests
         /// </summary>
         public sealed class CloudFixture : IDisposable
         {
-            private readonly string home = Path.Combine(Path.GetTempPath(), "connector-tests-" + Guid.NewGuid().ToString("N"));
+            private readonly string home;
 
             public CloudFixture()
             {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-                var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
-                Directory.CreateDirectory(configDirectory);
-                File.WriteAllText(
-                    Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
-                    "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                    + Property("WebUIUrls", "http://127.0.0.1:" + FreePort())
-                    + Property("WebApiPort", FreePort().ToString())
-                    + "</fms:configuration>");
+                home = ConfigHome.Create(false, "WebUIUrls", "http://127.0.0.1:" + ConfigHome.FreePort(), "WebApiPort", ConfigHome.FreePort().ToString());
 
-                Service = new CloudServer.CloudService(FreePort(), AcceptedKey, null);
+                Service = new CloudServer.CloudService(ConfigHome.FreePort(), AcceptedKey, null);
                 Service.Start();
             }
 
@@ -172,20 +163,6 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             {
                 Service.Dispose();
                 Directory.Delete(home, true);
-            }
-
-            private static string Property(string name, string value)
-            {
-                return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-            }
-
-            internal static int FreePort()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                return port;
             }
         }
     }

@@ -5,6 +5,7 @@ using System.Text;
 using IXVEVO.Fms.Common.Api.Proxy;
 using IXVEVO.Fms.Common.Utility;
 using IXVEVO.Fms.Common.Utility.FeatureEnablement;
+using IXVEVO.Fms.Tests;
 using LiteDB;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,7 +29,7 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             // An unsigned installer to download, no Monitor on the Monitor's port, and the restart
             // feature on (the restart handler takes no work without it).
             cloud.Service.AddFile("setup.exe", Encoding.ASCII.GetBytes("MZ unsigned installer"));
-            ConfigFile.Instance.SetConfigItem("MonitorPort", ConnectorRegistrationTests.CloudFixture.FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("MonitorPort", ConfigHome.FreePort().ToString());
             using (var db = new LiteDatabase(DirectoryFinder.GetDynamicConfigDirectory("ConnectorData.db")))
             {
                 var features = db.GetCollection<FeatureSetting>("featureEnablement");

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using IXVEVO.Fms.Tests;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -24,31 +25,25 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
     public class ConnectorWithPrinter : IDisposable
     {
         public const string RegistrationKey = "7d1c9e4b-2a3f-4b5c-8d6e-0f1a2b3c4d5e";
-        private readonly string home = Path.Combine(Path.GetTempPath(), "connector-jobs-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string home;
         private readonly ExtServiceExtension extension = new ExtServiceExtension();
         private readonly Process printer;
 
         public ConnectorWithPrinter()
         {
-            Cloud = new CloudServer.CloudService(FreeTcpPort(), RegistrationKey, null);
-            WebUi = "http://127.0.0.1:" + FreeTcpPort();
+            Cloud = new CloudServer.CloudService(ConfigHome.FreePort(), RegistrationKey, null);
+            WebUi = "http://127.0.0.1:" + ConfigHome.FreePort();
             PrinterPort = FreeUdpPort();
             printer = StartPrinter(PrinterPort.ToString());
             ConfigurationHelper.Instance.SetConfigurationItem(new ConfigurationItemString("ISnmp.Port", null) { StringValue = PrinterPort.ToString() });
 
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
-            Directory.CreateDirectory(configDirectory);
-            File.WriteAllText(Path.Combine(configDirectory, "Local.txt"), string.Empty);
-            File.WriteAllText(
-                Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
-                "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                + Property("FmsLocation", Cloud.BaseAddress)
-                + Property("RegistrationKey", RegistrationKey)
-                + Property("WebUIUrls", WebUi)
-                + Property("WebApiPort", FreeTcpPort().ToString())
-                + Property("MonitorPort", FreeTcpPort().ToString())
-                + "</fms:configuration>");
+            home = ConfigHome.Create(
+                true,
+                "FmsLocation", Cloud.BaseAddress,
+                "RegistrationKey", RegistrationKey,
+                "WebUIUrls", WebUi,
+                "WebApiPort", ConfigHome.FreePort().ToString(),
+                "MonitorPort", ConfigHome.FreePort().ToString());
             Cloud.ChangeSettings("{\"EnableDeviceAnnouncement\":true}");
             Cloud.Start();
             extension.ServiceStart(new[] { "/console" });
@@ -129,30 +124,10 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
                 Cloud.Dispose();
             }
 
-            try
-            {
-                Directory.Delete(home, true);
-            }
-            catch (IOException)
-            {
-            }
+            ConfigHome.Delete(home);
         }
 
-        private static string Property(string name, string value)
-        {
-            return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-        }
-
-        private static int FreeTcpPort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static int FreeUdpPort()
+        internal static int FreeUdpPort()
         {
             using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -264,7 +239,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             File.WriteAllText(data, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data")).Replace("EXA1234567", "EXN0000001"));
             Func<int> discovered = () => connector.Cloud.Results.OfType<JObject>().Count(r => r["CorrelationData"].Type == JTokenType.Null && r.ToString().Contains("EXA1234567"));
             int before = discovered();
-            var announcer = ConnectorWithPrinter.StartPrinter(FreeUdpPort() + " \"" + data + "\" --address 127.0.0.1 --announce 127.0.0.1:3329");
+            var announcer = ConnectorWithPrinter.StartPrinter(ConnectorWithPrinter.FreeUdpPort() + " \"" + data + "\" --address 127.0.0.1 --announce 127.0.0.1:3329");
             try
             {
                 Assert.Equal("announced to 127.0.0.1:3329, response 0", announcer.StandardOutput.ReadLine());
@@ -294,14 +269,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
                 }
 
                 Assert.Equal(1, answer[2]);
-            }
-        }
-
-        private static int FreeUdpPort()
-        {
-            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
             }
         }
     }

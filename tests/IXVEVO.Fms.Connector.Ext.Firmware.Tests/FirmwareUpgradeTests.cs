@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using IXVEVO.Fms.Tests;
 using Newtonsoft.Json.Linq;
 using NetToolWorks.Snmp;
 using Xunit;
@@ -21,28 +21,23 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
     public sealed class FirmwareUpgradeTests : IDisposable
     {
         private const string RegistrationKey = "0c4e8a2f-61d7-4b3a-9e5f-7a8b9c0d1e2f";
-        private readonly string home = Path.Combine(Path.GetTempPath(), "connector-firmware-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(FreePort(), RegistrationKey, null);
+        private readonly string home;
+        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(ConfigHome.FreePort(), RegistrationKey, null);
         private readonly IPAddress address = IPAddress.Parse("127.0.3." + new Random().Next(100, 250));
         private readonly UdpClient printer;
         private readonly TcpListener rawPort;
         private readonly Printer.MibData data = Printer.MibData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "printer.data"));
-        private readonly int webUiPort = FreePort();
+        private readonly int webUiPort = ConfigHome.FreePort();
 
         public FirmwareUpgradeTests()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
-            Directory.CreateDirectory(configDirectory);
-            File.WriteAllText(
-                Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
-                "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                + Property("FmsLocation", cloud.BaseAddress)
-                + Property("RegistrationKey", RegistrationKey)
-                + Property("WebUIUrls", "http://127.0.0.1:" + webUiPort)
-                + Property("WebApiPort", FreePort().ToString())
-                + Property("MonitorPort", FreePort().ToString())
-                + "</fms:configuration>");
+            home = ConfigHome.Create(
+                false,
+                "FmsLocation", cloud.BaseAddress,
+                "RegistrationKey", RegistrationKey,
+                "WebUIUrls", "http://127.0.0.1:" + webUiPort,
+                "WebApiPort", ConfigHome.FreePort().ToString(),
+                "MonitorPort", ConfigHome.FreePort().ToString());
             cloud.Start();
 
             // A device already in recovery mode: the upgrade goes on without the two-minute wait of the mode change.
@@ -50,7 +45,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             var agent = new Printer.Agent(data, "public", false);
             printer = new UdpClient(new IPEndPoint(address, 161));
             rawPort = Printer.Firmware.Listen(address, data);
-            new Thread(() => Serve(agent)) { IsBackground = true }.Start();
+            PrinterSocket.Serve(printer, agent);
         }
 
         [Fact]
@@ -62,12 +57,12 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             extension.ServiceStart(new[] { "/console" });
             try
             {
-                Assert.True(SpinWait.SpinUntil(() => State().Contains("\"Connected\""), TimeSpan.FromSeconds(90)));
+                Assert.True(SpinWait.SpinUntil(() => ConfigHome.Get("http://127.0.0.1:" + webUiPort + "/api/state").Contains("\"Connected\""), TimeSpan.FromSeconds(90)));
                 cloud.AddWork("{\"WorkType\":\"FirmwareUpgrade\",\"CorrelationData\":{\"CorrelationId\":\"fw\"},\"Request\":{"
                     + "\"DeviceIdentifier\":{\"DeviceIdentity\":{\"ModelName\":\"Example Printer 400\",\"SerialNumber\":\"EXA1234567\",\"DeviceId\":501},"
                     + "\"Addressing\":{\"HostName\":\"" + address + "\",\"IPAddress\":\"" + address + "\",\"UseHostName\":false}},"
                     + "\"FirmwareInfo\":{\"ImageFileName\":\"printer400_2.5.0.bdl\",\"Size\":50000,\"SourceUrl\":\"" + cloud.BaseAddress + "Tester/Files/printer400_2.5.0.bdl\",\"Version\":\"2.5.0\"}}}");
-                Post("api/workrequestor");
+                ConfigHome.Post("http://127.0.0.1:" + webUiPort + "/api/workrequestor", string.Empty);
 
                 JToken result = null;
                 Assert.True(
@@ -88,72 +83,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             rawPort.Stop();
             printer.Close();
             cloud.Dispose();
-            try
-            {
-                Directory.Delete(home, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
-        private void Serve(Printer.Agent agent)
-        {
-            try
-            {
-                while (true)
-                {
-                    var from = new IPEndPoint(IPAddress.Any, 0);
-                    var answer = agent.Answer(printer.Receive(ref from));
-                    if (answer != null)
-                    {
-                        printer.Send(answer, answer.Length, from);
-                    }
-                }
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            catch (SocketException)
-            {
-            }
-        }
-
-        private string State()
-        {
-            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
-            {
-                try
-                {
-                    return client.GetStringAsync("http://127.0.0.1:" + webUiPort + "/api/state").Result;
-                }
-                catch (AggregateException)
-                {
-                    return string.Empty;
-                }
-            }
-        }
-
-        private void Post(string path)
-        {
-            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
-            {
-                client.PostAsync("http://127.0.0.1:" + webUiPort + "/" + path, new StringContent(string.Empty, Encoding.UTF8)).Wait();
-            }
-        }
-
-        private static string Property(string name, string value)
-        {
-            return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            ConfigHome.Delete(home);
         }
     }
 }

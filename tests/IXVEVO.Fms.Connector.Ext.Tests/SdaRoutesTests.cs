@@ -3,9 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using IXVEVO.Fms.Tests;
 using SdaAgent;
 using Xunit;
 
@@ -19,8 +19,8 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
     public sealed class SdaRoutesTests : IDisposable
     {
         private const string RegistrationKey = "5b0e2c7d-9a41-4e36-b8f2-6d3c1a7e9f16";
-        private readonly string home = Path.Combine(Path.GetTempPath(), "connector-sda-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(FreePort(), RegistrationKey, null);
+        private readonly string home;
+        private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(ConfigHome.FreePort(), RegistrationKey, null);
         private readonly string webApp;
         private readonly string webApi;
         private readonly string program = Path.Combine(RepositoryRoot(), "023_IXVEVOFms", "bin", "Debug", "IXVEVO.Fms.Connector.Service.exe");
@@ -29,21 +29,16 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
 
         public SdaRoutesTests()
         {
-            int webUiPort = FreePort(), webApiPort = FreePort();
+            int webUiPort = ConfigHome.FreePort(), webApiPort = ConfigHome.FreePort();
             webApp = "http://127.0.0.1:" + webUiPort;
             webApi = "http://127.0.0.1:" + webApiPort;
-            var configDirectory = Path.Combine(home, "IXVEVO", "JAMC", "config");
-            Directory.CreateDirectory(configDirectory);
-            File.WriteAllText(Path.Combine(configDirectory, "Local.txt"), string.Empty);
-            File.WriteAllText(
-                Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
-                "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                + Property("FmsLocation", cloud.BaseAddress)
-                + Property("RegistrationKey", RegistrationKey)
-                + Property("WebUIUrls", webApp + ",http://localhost:" + webUiPort)
-                + Property("WebApiPort", webApiPort.ToString())
-                + Property("EnableDeviceAnnouncement", "True")
-                + "</fms:configuration>");
+            home = ConfigHome.Create(
+                true,
+                "FmsLocation", cloud.BaseAddress,
+                "RegistrationKey", RegistrationKey,
+                "WebUIUrls", webApp + ",http://localhost:" + webUiPort,
+                "WebApiPort", webApiPort.ToString(),
+                "EnableDeviceAnnouncement", "True");
             // Announcements enabled in the file and by the cloud alike: the settings sync changes nothing, so the device
             // listener (fixed TCP port 3329, which another Connector on this machine may hold) is not started again.
             cloud.ChangeSettings("{\"EnableDeviceAnnouncement\":true}");
@@ -119,13 +114,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             connector.WaitForExit();
             http.Dispose();
             cloud.Dispose();
-            try
-            {
-                Directory.Delete(home, true);
-            }
-            catch (IOException)
-            {
-            }
+            ConfigHome.Delete(home);
         }
 
         /// <summary>The body of a GET; empty when nothing answers or the answer is not a success.</summary>
@@ -151,20 +140,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             }
 
             return directory.FullName;
-        }
-
-        private static string Property(string name, string value)
-        {
-            return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using IXVEVO.Fms.Common.Api.Proxy;
@@ -16,6 +15,7 @@ using IXVEVO.Fms.Connector.Base.DependencyInjection.ContainerModules;
 using IXVEVO.Fms.Connector.Base.Web;
 using IXVEVO.Fms.Connector.Monitor.DependencyInjection;
 using IXVEVO.Fms.Connector.Monitor.Web;
+using IXVEVO.Fms.Tests;
 using LiteDB;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -162,21 +162,17 @@ namespace IXVEVO.Fms.Connector.Monitor.Tests
             {
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-                int monitorPort = FreePort();
+                int monitorPort = ConfigHome.FreePort();
                 System.IO.File.WriteAllText(
                     DirectoryFinder.GetDynamicConfigDirectory("IXVEVO.JAMC.Config.xml"),
-                    "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                    + Property("WebUIUrls", "http://127.0.0.1:" + FreePort())
-                    + Property("WebApiPort", FreePort().ToString())
-                    + Property("MonitorPort", monitorPort.ToString())
-                    + "</fms:configuration>");
+                    ConfigHome.Config("WebUIUrls", "http://127.0.0.1:" + ConfigHome.FreePort(), "WebApiPort", ConfigHome.FreePort().ToString(), "MonitorPort", monitorPort.ToString()));
                 System.IO.File.WriteAllText(DirectoryFinder.GetDynamicConfigDirectory("NoSigs.txt.hpc"), string.Empty);
                 using (var db = new LiteDatabase(DirectoryFinder.GetDynamicConfigDirectory("ConnectorData.db")))
                 {
                     db.GetCollection<FeatureSetting>("featureEnablement").Insert(new FeatureSetting("ConnectorRestart", true));
                 }
 
-                Cloud = new CloudServer.CloudService(FreePort(), AcceptedKey, null);
+                Cloud = new CloudServer.CloudService(ConfigHome.FreePort(), AcceptedKey, null);
                 Cloud.Start();
                 Cloud.AddFile("setup.exe", Encoding.ASCII.GetBytes("MZ unsigned installer"));
 
@@ -198,20 +194,6 @@ namespace IXVEVO.Fms.Connector.Monitor.Tests
                 monitorContainer.Dispose();
                 Cloud.Dispose();
                 Directory.Delete(home, true);
-            }
-
-            private static string Property(string name, string value)
-            {
-                return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-            }
-
-            private static int FreePort()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                return port;
             }
         }
     }

@@ -3,10 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using IXVEVO.Fms.Proxy.DependencyInjection;
+using IXVEVO.Fms.Tests;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -105,34 +105,26 @@ namespace IXVEVO.Fms.Proxy.Tests
         public sealed class ProxyFixture : IDisposable
         {
             private const string RegistrationKey = "proxy-test-key";
-            private readonly string home = Path.Combine(Path.GetTempPath(), "proxy-tests-" + Guid.NewGuid().ToString("N"));
+            private readonly string home;
             private readonly Process printer;
             private readonly Container container = new Container();
             private readonly ICloudProxy cloudProxy;
 
             public ProxyFixture()
             {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.home);
-                var configDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXVEVO", "JAMC", "config");
-                Directory.CreateDirectory(configDirectory);
-                var cloudPort = FreePort();
-                File.WriteAllText(
-                    Path.Combine(configDirectory, "IXVEVO.JAMC.Config.xml"),
-                    "<fms:configuration xmlns:fms=\"www.hp.com/schemas/fms/proxy/config/2012/03/13\">"
-                    + Property("FmsLocation", "http://127.0.0.1:" + cloudPort + "/")
-                    + Property("RegistrationKey", RegistrationKey)
-                    + "</fms:configuration>");
+                var cloudPort = ConfigHome.FreePort();
+                this.home = ConfigHome.Create(false, "FmsLocation", "http://127.0.0.1:" + cloudPort + "/", "RegistrationKey", RegistrationKey);
 
                 // Under Mono the code takes plug-ins unsigned when this file stands beside its config.
-                File.WriteAllText(Path.Combine(configDirectory, "NoSigs.txt.hpc"), string.Empty);
+                File.WriteAllText(Path.Combine(this.home, "IXVEVO", "JAMC", "config", "NoSigs.txt.hpc"), string.Empty);
 
                 this.Cloud = new CloudServer.CloudService(cloudPort, RegistrationKey, null);
                 this.Cloud.Start();
-                this.Cloud.StartXmpp(FreePort());
+                this.Cloud.StartXmpp(ConfigHome.FreePort());
 
                 var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Printer.exe");
                 bool mono = Type.GetType("Mono.Runtime") != null;
-                this.printer = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : string.Empty) + FreePort())
+                this.printer = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : string.Empty) + ConfigHome.FreePort())
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
@@ -188,20 +180,6 @@ namespace IXVEVO.Fms.Proxy.Tests
                 this.printer.Dispose();
                 this.Cloud.Dispose();
                 Directory.Delete(this.home, true);
-            }
-
-            private static string Property(string name, string value)
-            {
-                return "<property name=\"" + name + "\"><type>String</type><value>" + value + "</value></property>";
-            }
-
-            private static int FreePort()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                return port;
             }
         }
     }
