@@ -97,11 +97,14 @@ namespace IXVEVO.Fms.Connector.Monitor.Tests
             var config = ConfigFile.Instance;
             config.SetConfigItem("FmsLocation", fixture.Cloud.BaseAddress);
             config.SetConfigItem("RegistrationKey", AcceptedKey);
+            int earlier = fixture.Cloud.Received.Count;
             var data = new ContainerResolution().ResolveContainerModules(new[] { "/console" }, container);
             try
             {
+                // The start reports a restart or upgrade it finds stored after its update to the cloud: the work waits for that.
                 var connector = container.Resolve<IConnector>();
                 Assert.True(WaitUntil(() => connector.ConnectorStatus == ConnectorStatus.Connected), "status " + connector.ConnectorStatus);
+                Assert.True(WaitUntil(() => fixture.Cloud.Received.Skip(earlier).Any(r => r.Body != null && r.Body.Contains("run_startup"))));
                 fixture.Cloud.AddWork(JsonConvert.SerializeObject(new[] { work }).Replace("{cloud}", fixture.Cloud.BaseAddress));
                 ConnectorContext.EventRouter.PublishEvent(new RequestWorkEvent("test"));
 
