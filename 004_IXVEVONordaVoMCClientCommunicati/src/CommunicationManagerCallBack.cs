@@ -178,8 +178,9 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::CommunicationManager:CommunicationManager(): Subscribe for SendRegistrationStatusToClient");
                 NotificationManager.NotificationManagerInstance.Unsubscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient);
-                // The filter passes only payloads tagged RegistrationStatusForJAM.
-                predicateForShowJAMRegistrationStatus += (JAMRegistrationStatusPayload i) => (i.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM);
+                // The filter passes the JAM registration status and the JAM details and version state that the
+                // controller reads for a tray's request; registration details for the server stay with the controller.
+                predicateForShowJAMRegistrationStatus += (JAMRegistrationStatusPayload i) => (i.JAMRegistrationPayloadEnum != JAMRegistrationStatusPayloadEnum.RegistrationDetailForRegisterClient);
                 NotificationManager.NotificationManagerInstance.Subscribe<JAMRegistrationStatusPayload>(SendJAMRegistrationStatusToClient, ThreadOption.BackgroundThread, false, predicateForShowJAMRegistrationStatus);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::CommunicationManager:CommunicationManager(): Subscribed for SendRegistrationStatusToClient");
 
@@ -382,8 +383,33 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
                                     try
                                     {
                                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Info::CommunicationManagerCallBack:SendRegistrationStatusToClient():Sending to Client " + clientId);
-                                        //Fire the callback method
-                                        callbackContract.RegistrationStatusMessage(jamRegistrationStatusPayload.JamStatus);
+                                        //Fire the callback method that matches the payload
+                                        if (jamRegistrationStatusPayload.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.RegistrationStatusForJAM)
+                                        {
+                                            callbackContract.JAMRegistrationStatusMessage(jamRegistrationStatusPayload.JamStatus);
+                                        }
+                                        else
+                                        {
+                                            JAMRegistrationDetailDataContract detail = new JAMRegistrationDetailDataContract
+                                            {
+                                                JamRegistrationkey = jamRegistrationStatusPayload.JamRegistrationkey,
+                                                JamFirstName = jamRegistrationStatusPayload.JamFirstName,
+                                                JamLastName = jamRegistrationStatusPayload.JamLastName,
+                                                JamEmail = jamRegistrationStatusPayload.JamEmail,
+                                                JamPhone = jamRegistrationStatusPayload.JamPhone,
+                                                JamNotes = jamRegistrationStatusPayload.JamNotes,
+                                                JamStatus = jamRegistrationStatusPayload.JamStatus,
+                                                JamVersion = jamRegistrationStatusPayload.JamVersion,
+                                            };
+                                            if (jamRegistrationStatusPayload.JAMRegistrationPayloadEnum == JAMRegistrationStatusPayloadEnum.NotifyJAMVersionStateDetail)
+                                            {
+                                                callbackContract.JAMVersionStateMessage(detail);
+                                            }
+                                            else
+                                            {
+                                                callbackContract.JAMRegistrationDetailMessage(detail);
+                                            }
+                                        }
                                     }
                                     catch (EndpointNotFoundException endpointNotFoundException)
                                     {

@@ -212,7 +212,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -240,7 +240,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -267,7 +267,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -297,7 +297,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 finally
                 {
                     // close the client -> server communication channel
-                    CloseChannel(channel);
+                    CloseChannel((ICommunicationObject)channel);
                 }
             }
         }
@@ -395,7 +395,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                     finally
                     {
                         // close the client -> server communication channel
-                        CloseChannel(channel);
+                        CloseChannel((ICommunicationObject)channel);
                     }
                 }
             }

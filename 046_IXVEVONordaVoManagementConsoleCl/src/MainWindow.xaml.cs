@@ -113,7 +113,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 string gifIconPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 string iconGif = gifIconPath + "\\sync_icon.gif";
-                notifyIcon.Icon = Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);
+                notifyIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);
                 notifyIcon.Visible = true;
                 notifyIcon.Text = "IXVEVO Device Connect Management Console Utility";
                 // A tray icon click toggles the window between hidden and shown.
@@ -188,7 +188,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
 
                 new Thread(() =>
                 {
-                    if (installationStatus != null && (installationStatus == Installation_Status.Start.ToString()))
+                    if (installationStatus != null && (installationStatus == Installation_Status.InProgress.ToString()))
                     {
                         // The upgrade warning runs on a background thread. It is queued at
                         // Background priority so it does not block the constructor, and its
@@ -1048,7 +1048,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::MainWindow:CheckInstallationStatus()");
                 string installationStatus = RegistryClass.RegClassInstance.GetRegistryFieldValue("Installation_Status");
-                if (installationStatus == Installation_Status.Start.ToString())
+                if (installationStatus == Installation_Status.InProgress.ToString())
                 {
 
                     // The in-progress balloon is shown when none exists yet and the user has not

@@ -27,5 +27,14 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
 
         [OperationContract(IsOneWay = true)]
         void SendNotificationMessageFromCommandInterpreter(BalloonNotificationDataContractForCommandInterpreter notificationDataContract);
+
+        [OperationContract(IsOneWay = true)]
+        void JAMRegistrationStatusMessage(string messagetext);
+
+        [OperationContract(IsOneWay = true)]
+        void JAMRegistrationDetailMessage(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract);
+
+        [OperationContract(IsOneWay = true)]
+        void JAMVersionStateMessage(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract);
     }
 }
