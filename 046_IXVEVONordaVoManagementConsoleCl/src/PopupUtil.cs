@@ -33,7 +33,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         public NotificationBalloon GetBalloonObject { get; private set; }
 
         /// <summary>
-        /// True once the balloon was closed (by its close button or an answer) and until the next message is shown.
+        /// True once CloseNotification closed the balloon (its close button, an answer, or the window when setup has ended),
+        /// until the next message is shown.
         /// </summary>
         public bool IsUserClosed { get; private set; }
 
