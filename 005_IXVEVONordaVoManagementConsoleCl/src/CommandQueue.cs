@@ -309,9 +309,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     }
 
                     var cmdInCommandLibrary = (from q in xmlDocCommandLibrary.Descendants("Command") where q.Attribute("Name").Value == currentCommand select q).Select(command => command).FirstOrDefault();
-                    // A command whose name is not in the library makes cmdInCommandLibrary null
-                    // and throws here. The command then stays in the queue as InQueue, and the
-                    // error balloon is shown.
+                    // A command whose name is not in the library fails, is reported and leaves
+                    // the queue, as the interpreter fails it.
+                    if (cmdInCommandLibrary == null)
+                    {
+                        UpdateCommandStatusQueue(guid, CommandStatus.ProcessFailed, "Command not found in library.", string.Empty);
+                        NordaVoExceptionAndLogger.Log(NordavoLogCategory.LogAlways, "End::CommandQueue:AddQueueElement()");
+                        return;
+                    }
                     string commandLibraryMessage = cmdInCommandLibrary.Attribute("Message").Value.Trim();
 
                     cancelledMessage = "Command '" + commandLibraryMessage + "' from server rejected as an installation is " + culprit + ".";
@@ -709,12 +714,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
         private string GetCommandMessage(string commandName)
         {
             // This returns the library's Message text for the command, or an empty string when no
-            // library was loaded. A name missing from a loaded library throws.
+            // library was loaded. A name missing from a loaded library gives the name itself.
             string commandMessage = string.Empty;
             if (xmlDocCommandLibrary != null)
             {
                 var cmd = xmlDocCommandLibrary.Descendants("Command").Where(x => x.Attribute("Name").Value == commandName.Trim()).Select(item => item).FirstOrDefault();
-                commandMessage = cmd.Attribute("Message").Value;
+                commandMessage = cmd == null ? commandName : cmd.Attribute("Message").Value;
             }
 
             return commandMessage;
@@ -1139,10 +1144,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                                     || (!string.IsNullOrWhiteSpace(isCommandForced) && isCommandForced == "1"))
                                 {
                                     var command = (from q in xmlDocCommandLibrary.Descendants("Command") where q.Attribute("Name").Value == currentCommandName select q).Select(commandCurrent => commandCurrent).FirstOrDefault();
-                                    // An internal command skips user action and goes straight to
-                                    // Accepted. Its name must exist in the library, which must
-                                    // define IsInternalCommand.
-                                    if (command.Attribute("IsInternalCommand").Value.Trim() == "1")
+                                    // A command whose name is not in the library fails and leaves
+                                    // the queue, so the commands after it still run. An internal
+                                    // command skips user action and goes straight to Accepted; the
+                                    // library must define IsInternalCommand.
+                                    if (command == null)
+                                    {
+                                        UpdateCommandStatusQueue(currentGUID, CommandStatus.ProcessFailed, "Command not found in library.", string.Empty);
+                                    }
+                                    else if (command.Attribute("IsInternalCommand").Value.Trim() == "1")
                                     {
                                         // Process the internal commands right away
                                         string onlyEventMessage = command.Attribute("Message").Value.Trim();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 {
@@ -16,8 +17,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         {
             get
             {
-                try { return Dns.GetHostName(); }
-                catch (SocketException) { return null; }
+                try
+                {
+                    return Dns.GetHostName();
+                }
+                catch (SocketException ex)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::LocalNetworkInfo:HostName:" + ex.Message);
+                    return null;
+                }
             }
         }
 
@@ -27,8 +35,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             {
                 foreach (IPAddress address in LocalIPAddresses)
                 {
-                    if (address.AddressFamily == AddressFamily.InterNetwork) return address;
+                    if (address.AddressFamily == AddressFamily.InterNetwork)
+                    {
+                        return address;
+                    }
                 }
+
                 return null;
             }
         }
@@ -40,11 +52,20 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 var list = new Collection<IPAddress>();
                 try
                 {
-                    foreach (IPAddress address in Dns.GetHostEntry(Dns.GetHostName()).AddressList) list.Add(address);
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::LocalNetworkInfo:LocalIPAddresses");
+                    foreach (IPAddress address in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
+                    {
+                        list.Add(address);
+                    }
+
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::LocalNetworkInfo:LocalIPAddresses");
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // A host name that does not resolve leaves the list empty.
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::LocalNetworkInfo:LocalIPAddresses:" + ex.Message);
                 }
+
                 return list;
             }
         }
@@ -66,10 +87,21 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         {
             get
             {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::CloudProxyInfo:WebProxy");
                 ProxyInfo proxy = Utility.UtilityInstance.ProxySetting();
-                if (proxy == null || proxy.UseDefault) return WebRequest.GetSystemWebProxy();
+                if (proxy == null || proxy.UseDefault)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::CloudProxyInfo:WebProxy: system proxy");
+                    return WebRequest.GetSystemWebProxy();
+                }
+
                 var webProxy = new System.Net.WebProxy(new Uri(string.Format("http://{0}:{1}", proxy.ProxyAddress, proxy.ProxyPort)));
-                if (proxy.UseProxyCred) webProxy.Credentials = new NetworkCredential(proxy.UserName, proxy.Password);
+                if (proxy.UseProxyCred)
+                {
+                    webProxy.Credentials = new NetworkCredential(proxy.UserName, proxy.Password);
+                }
+
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::CloudProxyInfo:WebProxy: " + webProxy.Address);
                 return webProxy;
             }
         }
@@ -92,17 +124,24 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             var previousProxy = WebRequest.DefaultWebProxy;
             try
             {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::ServerCertificateValidator:HasCertificateBeenRevoked()");
                 WebRequest.DefaultWebProxy = webProxy;
                 using (var chain = new X509Chain())
                 {
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                     chain.Build(new X509Certificate2(certificateToCheck));
+                    bool isRevoked = false;
                     foreach (X509ChainStatus status in chain.ChainStatus)
                     {
-                        if (status.Status == X509ChainStatusFlags.Revoked) return true;
+                        if (status.Status == X509ChainStatusFlags.Revoked)
+                        {
+                            isRevoked = true;
+                        }
                     }
-                    return false;
+
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::ServerCertificateValidator:HasCertificateBeenRevoked():" + isRevoked);
+                    return isRevoked;
                 }
             }
             finally
@@ -116,6 +155,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
     {
         public IHttpWebRequestWrapper CreateRequest(Uri uri)
         {
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "HttpWebRequestFactory:CreateRequest():" + uri);
             return new HttpWebRequestWrapper { Request = (HttpWebRequest)WebRequest.Create(uri) };
         }
     }

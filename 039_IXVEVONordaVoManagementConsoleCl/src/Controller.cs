@@ -53,10 +53,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
         System.Timers.Timer jamTimer = new System.Timers.Timer();
 
-        private const string JAMConfigxmlname = "\\HP.JAMC.Config.xml";
+        private const string JAMConfigxmlname = "\\IXVEVO.JAMC.Config.xml";
 
         /// <summary>
-        /// The result is the upper-cased configured directory followed by
+        /// The result is the configured directory (the JAM connector's config folder) followed by
         /// "\IXVEVO.JAMC.Config.xml". GetJamConfigChanges and UpdateJAMConfigChanges both read and
         /// write this path.
         /// </summary>
@@ -68,10 +68,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
         /// <summary>
         /// This static field is set before any instance field uses it, so xmlFilePath always starts
-        /// with this directory. A missing JAMConfigFilePath setting makes ToUpper throw inside the
-        /// type initializer, and then every use of Controller fails.
+        /// with this directory. It is the connector's own folder, kept as written (a case-sensitive
+        /// file system does not find it upper-cased). A missing JAMConfigFilePath setting makes
+        /// Trim throw inside the type initializer, and then every use of Controller fails.
         /// </summary>
-        private static string jamxmlFileDirectory = ConfigurationManager.AppSettings["JAMConfigFilePath"].ToUpper();
+        private static string jamxmlFileDirectory = ConfigurationManager.AppSettings["JAMConfigFilePath"].Trim();
 
         /// <summary>
         /// Private Constructor
@@ -1253,6 +1254,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
 
+                    // A registered client whose JAM connector is not registered registers it now,
+                    // and the JAM timer tries again until it is.
+                    if (LicenseManager.LicenseManager.LicenseManagerInstance.IsRegistered)
+                    {
+                        NotificationPayLoad.StringValuePayload registerJAMClient = new NotificationPayLoad.StringValuePayload();
+                        registerJAMClient.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegisterJAMClient;
+                        NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(registerJAMClient);
+
+                        NotificationPayLoad.StringValuePayload startJamTimer = new NotificationPayLoad.StringValuePayload();
+                        startJamTimer.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.NotifyControllertoStartJamTimer;
+                        NotificationManager.NotificationManager.NotificationManagerInstance.Publish<NotificationPayLoad.StringValuePayload>(startJamTimer);
+                    }
                 }
 
                 proxy.Close();
@@ -2237,7 +2250,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     XElement root = xdoc.Root;
                     for (int index = 0; index < jamconfigelements.Length; index++)
                     {
-                        string[] jamelement = jamconfigelements[index].Split(':');
+                        string[] jamelement = jamconfigelements[index].Split(new[] { ':' }, 2);
                         if (jamelement != null && jamelement.Count() == 2)
                         {
                             IEnumerable<XElement> serversetting = from el in xdoc.Root.Elements("property")

@@ -49,6 +49,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
                 i => i.StringPayloadEnum == StringValuePayloadEnum.NotifytoStartSerivce || i.StringPayloadEnum == StringValuePayloadEnum.NotifytoStopService);
             Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(DownloadVersions, ThreadOption.BackgroundThread, true,
                 i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyVersionInfoToDownloader);
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(DownloadPendingVersions, ThreadOption.BackgroundThread, true,
+                i => i.StringPayloadEnum == StringValuePayloadEnum.ExecutionRepositoryUpdateStatus || i.StringPayloadEnum == StringValuePayloadEnum.SCAN_SYSTEM_BEFORE_CHANGE_WINDOW || i.StringPayloadEnum == StringValuePayloadEnum.StartDownload);
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(ToCommandQueue, ThreadOption.BackgroundThread, true,
+                i => i.StringPayloadEnum == StringValuePayloadEnum.DuplexMessageReceived);
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(StartInstallation, ThreadOption.BackgroundThread, true,
+                i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyProceedInstallationToExecuter);
             Start(() => serverHost = OpenServerPipe());
             Start(() => CommunicationManagerCallBack.CommunicationManagerCallBackInstance);
             Start(() => Client.LicenseManager.LicenseManager.LicenseManagerInstance);
@@ -63,9 +69,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
 
         protected override void OnStop()
         {
-            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:OnStop()");
-            serverHost?.Abort();
-            downloader?.Dispose();
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:OnStop()");
+            if (serverHost != null)
+            {
+                serverHost.Abort();
+            }
+
+            if (downloader != null)
+            {
+                downloader.Dispose();
+            }
+
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:OnStop()");
         }
 
         /// <summary>
@@ -85,6 +100,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
 
         private static ServiceHost OpenServerPipe()
         {
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:OpenServerPipe()");
             var host = new ServiceHost(new ClientToServerMessagesService());
             host.AddServiceEndpoint(typeof(IClientToServerMessagesServiceContract), new NetNamedPipeBinding("MCNamedPipeBinding"), "net.pipe://localhost/Server");
             host.Open();
@@ -104,6 +120,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         {
             try
             {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:SendCommandToExecuter()");
                 ExecuterPipe(out var factory).SendExternalCommandToExecute(new ExternalCommandExecuterDataContract
                 {
                     FileName = payload.FileName,
@@ -112,6 +129,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
                     CommandInvokeType = payload.CommandInvokeType,
                 });
                 factory.Close();
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:SendCommandToExecuter()");
             }
             catch (Exception ex)
             {
@@ -129,10 +147,19 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         {
             try
             {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:ToExecuter(): " + payload.StringPayloadEnum + " " + payload.StringValue);
                 var executer = ExecuterPipe(out var factory);
-                if (payload.StringPayloadEnum == StringValuePayloadEnum.NotifytoStopService) executer.StopService(payload.StringValue);
-                else executer.StartService(payload.StringValue);
+                if (payload.StringPayloadEnum == StringValuePayloadEnum.NotifytoStopService)
+                {
+                    executer.StopService(payload.StringValue);
+                }
+                else
+                {
+                    executer.StartService(payload.StringValue);
+                }
+
                 factory.Close();
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:ToExecuter()");
             }
             catch (Exception ex)
             {
@@ -147,7 +174,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         {
             try
             {
-                if (string.IsNullOrWhiteSpace(payload.StringValue)) return;
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadVersions()");
+                if (string.IsNullOrWhiteSpace(payload.StringValue))
+                {
+                    return;
+                }
+
                 var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
                 foreach (XElement element in XElement.Parse(payload.StringValue).DescendantsAndSelf("NordaVoVersion"))
                 {
@@ -162,16 +194,97 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
                         ExecutionStatus = VersionExecutionStatus.NotStarted,
                         FileDetailList = new System.Collections.Generic.List<FileDetail> { new FileDetail { RemoteName = (string)element.Element("DownloadUrl") } },
                     };
-                    if (versions.VersionInfoList.Any(v => v.VersionNumber == version.VersionNumber)) continue;
+                    if (versions.VersionInfoList.Any(v => v.VersionNumber == version.VersionNumber))
+                    {
+                        continue;
+                    }
+
                     versions.VersionInfoList.Add(version);
                     versions.CreateVersionStatusXml();
                     downloader = downloader ?? new BITSWrapper();
                     downloader.DownloadVersion(version);
                 }
+
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadVersions()");
             }
             catch (Exception ex)
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadVersions(): " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The everyday and change-window schedules and the controller ask for the pending downloads: the downloader
+        /// completes its finished jobs (and tells the executer of a version ready to install) and starts each version of
+        /// the version status file whose download has not started.
+        /// </summary>
+        private void DownloadPendingVersions(StringValuePayload payload)
+        {
+            try
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadPendingVersions(): " + payload.StringPayloadEnum);
+                var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
+                downloader = downloader ?? new BITSWrapper();
+                downloader.CompletePendingJobs();
+                foreach (VersionInfo version in versions.VersionInfoList.Where(v => v.DownloadStatus == VersionExecutionStatus.NotStarted).ToList())
+                {
+                    downloader.DownloadVersion(version);
+                }
+
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadPendingVersions()");
+            }
+            catch (Exception ex)
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadPendingVersions(): " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// A duplex message from the server is a command for the command queue: a command XML as the heartbeat brings, or
+        /// a command name, which gets a Guid of its own.
+        /// </summary>
+        private void ToCommandQueue(StringValuePayload payload)
+        {
+            try
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:ToCommandQueue(): " + payload.StringValue);
+                string command = (payload.StringValue ?? string.Empty).Trim();
+                if (!command.StartsWith("<"))
+                {
+                    string guid = Guid.NewGuid().ToString();
+                    command = new XElement("Command", new XAttribute("Name", command), new XAttribute("UniqueId", guid), new XAttribute("Guid", guid), new XAttribute("Parameters", string.Empty)).ToString();
+                }
+
+                Bus.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandInterpreter, StringValue = command });
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:ToCommandQueue()");
+            }
+            catch (Exception ex)
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:ToCommandQueue(): " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The tray's "install now": the executer runs the installer of the downloaded package, which the downloader
+        /// extracts into the download folder.
+        /// </summary>
+        private void StartInstallation(StringValuePayload payload)
+        {
+            try
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:StartInstallation(): " + payload.StringValue);
+                if (bool.Parse(payload.StringValue))
+                {
+                    var executer = ExecuterPipe(out var factory);
+                    executer.SendStartExecuterServiceNotification(AppDomain.CurrentDomain.BaseDirectory + System.Configuration.ConfigurationManager.AppSettings["DownloadPath"].ToUpper());
+                    factory.Close();
+                }
+
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:StartInstallation()");
+            }
+            catch (Exception ex)
+            {
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:StartInstallation(): executer pipe: " + ex.Message);
             }
         }
     }
@@ -252,10 +365,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         public void NotifyproceedInstallation(bool installNow)
         {
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:NotifyproceedInstallation(): " + installNow);
+            Publish(StringValuePayloadEnum.NotifyProceedInstallationToExecuter, installNow.ToString());
         }
 
         public void NotifywaitingtimeofInstallation(double waitingTime)
         {
+            // Nothing in the client waits for a postponed installation: no part offers it again.
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:NotifywaitingtimeofInstallation(): " + waitingTime);
         }
 
