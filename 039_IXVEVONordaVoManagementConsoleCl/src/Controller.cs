@@ -1256,7 +1256,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     // A registered client whose JAM connector is not registered registers it now,
                     // and the JAM timer tries again until it is.
-                    if (LicenseManager.LicenseManager.LicenseManagerInstance.IsRegistered)
+                    if (RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y")
                     {
                         NotificationPayLoad.StringValuePayload registerJAMClient = new NotificationPayLoad.StringValuePayload();
                         registerJAMClient.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegisterJAMClient;

@@ -114,12 +114,19 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.Tests
         public void ScheduledDayMatchesFromItsMinuteOnly()
         {
             Manager.ServerConfig.IsChangewindowOn = false;
+            // "Now" and the checks fall in one minute: begin with more than five seconds of it left.
+            while (DateTime.Now.Second > 54)
+            {
+                Thread.Sleep(200);
+            }
+
+            var now = DateTime.Now;
             var days = Manager.ServerConfig.Scheduler.DaySchedules;
             days.Clear();
-            days.Add(new ServerConfig.TaskScheduler.DaySchedule((int)DateTime.Now.DayOfWeek, "Today", DateTime.Now.ToString("HH:mm")));
+            days.Add(new ServerConfig.TaskScheduler.DaySchedule((int)now.DayOfWeek, "Today", now.ToString("HH:mm")));
             Assert.True(Manager.IsScheduledDayAndTime());
 
-            days[0].Time = DateTime.Now.AddMinutes(1).ToString("HH:mm");
+            days[0].Time = now.AddMinutes(1).ToString("HH:mm");
             Assert.False(Manager.IsScheduledDayAndTime());
         }
 

@@ -110,8 +110,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler.Tests
             SetRegistered("N");
             try
             {
-                Thread.Sleep(500); // a tick already under way may still publish
-                while (this.messages.TryTake(out _))
+                // A tick already under way may still publish: take its messages until the bus stays quiet for
+                // more than three heartbeat periods (a registered client never lets it).
+                var until = DateTime.Now.AddSeconds(20);
+                while (this.messages.TryTake(out _, 1000) && DateTime.Now < until)
                 {
                 }
 

@@ -20,26 +20,42 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 {
     /// <summary>
     /// The client service started as mono-service starts it, in its own application domain with its own .config (the
-    /// test's App.config pointed at the management server stand-in on a free port). The client begins registered: the
-    /// test writes that state into the registry itself (from the service's domain, which keeps Mono's registry cache), as
-    /// an earlier registration would.
+    /// test's App.config pointed at the management server stand-in on a free port, the JAM connector's config folder at
+    /// the test's own, the daily schedule a few seconds after the start). The client begins registered: the test writes
+    /// that state into the registry itself (from the service's domain, which keeps Mono's registry cache), as an earlier
+    /// registration would.
     /// </summary>
     public class ClientServiceTests
     {
         private static readonly ManagementService Server;
         private static readonly ServiceDomain Client;
+        private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 
         static ClientServiceTests()
         {
             int port = FreePort();
-            string directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+            string directory = Folder;
             string configFile = directory + "ClientService.config";
             File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
                 .Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/")
-                .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/")); // no JAM connector
+                .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/") // no JAM connector
+                .Replace("key=\"JAMConfigFilePath\" value=\"Config\"", "key=\"JAMConfigFilePath\" value=\"" + directory + "JAMC\"")
+                .Replace("3:00 AM", DateTime.Now.AddSeconds(20).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
+            Directory.CreateDirectory(directory + "JAMC");
+            new XElement("properties", new XElement("property", new XAttribute("name", "FmsLocation"), new XElement("type", "String"), new XElement("value", "old")))
+                .Save(directory + "JAMC/IXVEVO.JAMC.Config.xml");
+            // A version whose download has not started; its package is on no server.
+            new XElement("NordaVoVersions", new XAttribute("OverallInstallationStatus", "NotStarted"), new XAttribute("OverallDownloadStatus", "NotStarted"),
+                new XElement("NordaVoVersion", new XAttribute("InstallationStatus", "NotStarted"), new XAttribute("DownloadStatus", "NotStarted"),
+                    new XElement("VersionSequenceNo", 1), new XElement("VersionNumber", "2.0.0"), new XElement("VersionName", "Auto Updates"),
+                    new XElement("DownloadUrl", "http://127.0.0.1:" + FreePort() + "/setup.exe"), new XElement("LocalFilePath", string.Empty),
+                    new XElement("FileChecksum", "00"), new XElement("DownloadRetryCount", 0), new XElement("DownloadError", string.Empty),
+                    new XElement("InstallationError", string.Empty), new XElement("InstallTimeout", 60)))
+                .Save(directory + "CONFIG/NordaVoVersionStatus.xml");
+            File.Delete(directory + "NordaVoClient.log");
             var serverConfig = new XElement("ServerConfig",
                 new XElement("UnRegistered", "N"),
-                new XElement("IsAutoUpdateRequired", "N"),
+                new XElement("IsAutoUpdateRequired", "Y"),
                 new XElement("IsChangeWindowOn", "N"),
                 new XElement("IsInternalDuplexEnabled", "Y"),
                 new XElement("IsExternalDuplexEnabled", "N"),
@@ -102,13 +118,23 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 Client.Register("NEW-KEY|3");
 
                 Assert.True(Called(c => c.StartsWith("RegisterClient NEW-KEY|0 customer=3"), 60));
-                Thread.Sleep(1000);
+                Assert.True(Client.RegistrationStatusArrives("The registration is refused.", 60000));
                 Assert.Equal("N", Client.Registered());
             }
             finally
             {
                 Client.SetUpRegistration();
             }
+        }
+
+        [Fact]
+        public void RegisteredClientRegistersItsJamConnector()
+        {
+            Server.JamRegistrationKey = "JAM-KEY-1";
+
+            Client.Register("KEY-1|3");
+
+            Assert.True(Called(c => c.StartsWith("JAMRegisterClient JAM-KEY-1 "), 60));
         }
 
         [Fact]
@@ -126,14 +152,58 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         [Fact]
-        public void DuplexMessageFromTheServerReachesTheBus()
+        public void DuplexMessageFromTheServerRunsItsCommand()
         {
             // Connected now: an unregistering heartbeat stops the duplex connection until the next registered heartbeat.
             Assert.True(Called(c => Server.Calls.ToArray().LastOrDefault(h => h.StartsWith("MgtSMCHub")) == "MgtSMCHub connected instanceid=7", 60));
 
-            new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "hello client");
+            new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "HEARTBEAT");
 
-            Assert.Equal("hello client", Client.NextDuplexMessage(30000));
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Name=\"HEARTBEAT\"") && c.Contains("Status=\"6\""), 90));
+        }
+
+        [Fact]
+        public void UnknownCommandFailsAndTheCommandAfterItRuns()
+        {
+            string unknown = Guid.NewGuid().ToString();
+            string next = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"NOSUCHCOMMAND\" UniqueId=\"" + unknown + "\" Guid=\"" + unknown + "\" Parameters=\"\" />");
+            Server.Commands.Enqueue("<Command Name=\"TASKCHECK\" UniqueId=\"" + next + "\" Guid=\"" + next + "\" Parameters=\"\" />");
+
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + unknown + "\"") && c.Contains("Status=\"7\"") && c.Contains("Command not found in library."), 90));
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + next + "\"") && c.Contains("Status=\"6\""), 90));
+        }
+
+        [Fact]
+        public void UpdateJamConfigWritesAUrlIntoTheConnectorsConfigFile()
+        {
+            string guid = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"UPDATEJAMCONFIG\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"FmsLocation:http://127.0.0.1:9/fms\" />");
+
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 90));
+            Assert.Equal("http://127.0.0.1:9/fms", (string)XElement.Load(Folder + "JAMC/IXVEVO.JAMC.Config.xml").Element("property").Element("value"));
+        }
+
+        [Fact]
+        public void DailyScheduleStartsTheDownloadOfAPendingVersion()
+        {
+            // The job stops at the download's user name, encrypted under the security library's keys, which stay undecoded.
+            var until = DateTime.Now.AddSeconds(90);
+            while (!Logged("Exception::BITSWrapper:AddFiles():Exception occurred while creating new job") && DateTime.Now < until)
+            {
+                Thread.Sleep(500);
+            }
+
+            Assert.True(Logged("Begin::NordaVoClientService:DownloadPendingVersions(): ExecutionRepositoryUpdateStatus"));
+            Assert.True(Logged("Exception::BITSWrapper:AddFiles():Exception occurred while creating new job"));
+        }
+
+        private static bool Logged(string line)
+        {
+            using (var log = new StreamReader(new FileStream(Folder + "NordaVoClient.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return log.ReadToEnd().Contains(line);
+            }
         }
 
         [Fact]
@@ -166,12 +236,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     {
         private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
         private readonly ClientToServerMessagesService pipe = new ClientToServerMessagesService();
-        private readonly BlockingCollection<string> duplexMessages = new BlockingCollection<string>();
+        private readonly BlockingCollection<string> registrationStatuses = new BlockingCollection<string>();
 
         public void Start()
         {
-            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p => duplexMessages.Add(p.StringValue), ThreadOption.PublisherThread, true,
-                p => p.StringPayloadEnum == StringValuePayloadEnum.DuplexMessageReceived);
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p => registrationStatuses.Add(p.StringValue), ThreadOption.PublisherThread, true,
+                p => p.StringPayloadEnum == StringValuePayloadEnum.RegistrationStatusForClient);
             typeof(NordaVoClientService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new NordaVoClientService(), new object[] { new string[0] });
         }
 
@@ -219,9 +289,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             pipe.NotifyUploadfile(file);
         }
 
-        public string NextDuplexMessage(int milliseconds)
+        public bool RegistrationStatusArrives(string expected, int milliseconds)
         {
-            return duplexMessages.TryTake(out var message, milliseconds) ? message : null;
+            var until = DateTime.Now.AddMilliseconds(milliseconds);
+            while (registrationStatuses.TryTake(out var status, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
+            {
+                if (status == expected)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         public override object InitializeLifetimeService()
