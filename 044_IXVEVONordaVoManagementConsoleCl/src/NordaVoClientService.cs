@@ -100,7 +100,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
 
         private static ServiceHost OpenServerPipe()
         {
-            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:OpenServerPipe()");
             var host = new ServiceHost(new ClientToServerMessagesService());
             host.AddServiceEndpoint(typeof(IClientToServerMessagesServiceContract), new NetNamedPipeBinding("MCNamedPipeBinding"), "net.pipe://localhost/Server");
             host.Open();
@@ -215,7 +214,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
 
         /// <summary>
         /// The everyday and change-window schedules and the controller ask for the pending downloads: the downloader
-        /// completes its finished jobs (and tells the executer of a version ready to install) and starts each version of
+        /// completes its finished jobs (and publishes a version that is ready to install) and starts each version of
         /// the version status file whose download has not started.
         /// </summary>
         private void DownloadPendingVersions(StringValuePayload payload)
