@@ -867,9 +867,9 @@ namespace IXVEVO.Fms.Connector.Base
 
         private void CheckForCloudInitiatedRestart()
         {
-            var restartOperationId = configFile.GetConfigItem("RestartOperationId", null);
-            var restartCorrelationId = configFile.GetConfigItem("RestartCorrelationId", null);
-            var restartDescriptor = configFile.GetConfigItem("RestartDescriptor", null);
+            var restartOperationId = configFile.GetConfigItem("RestartOperationId");
+            var restartCorrelationId = configFile.GetConfigItem("RestartCorrelationId");
+            var restartDescriptor = configFile.GetConfigItem("RestartDescriptor");
 
             Tracer.InfoMsg("CheckForCloudInitiatedRestart called");
 
@@ -904,12 +904,12 @@ namespace IXVEVO.Fms.Connector.Base
 
         private void CheckForConnectorUpgrade()
         {
-            var upgradeConnectorOperationId = configFile.GetConfigItem("UpgradeConnectorOperationId", null);
-            var upgradeCorrelationId = configFile.GetConfigItem("UpgradeCorrelationId", null);
-            var upgradeOriginalVersion = configFile.GetConfigItem("UpgradeOriginalVersion", null);
-            var upgradeTargetVersion = configFile.GetConfigItem("UpgradeTargetVersion", null);
-            var upgradeFinalVersion = configFile.GetConfigItem("InstallerVersion", null);
-            var upgradeDescriptor = configFile.GetConfigItem("UpgradeDescriptor", null);
+            var upgradeConnectorOperationId = configFile.GetConfigItem("UpgradeConnectorOperationId");
+            var upgradeCorrelationId = configFile.GetConfigItem("UpgradeCorrelationId");
+            var upgradeOriginalVersion = configFile.GetConfigItem("UpgradeOriginalVersion");
+            var upgradeTargetVersion = configFile.GetConfigItem("UpgradeTargetVersion");
+            var upgradeFinalVersion = configFile.GetConfigItem("InstallerVersion");
+            var upgradeDescriptor = configFile.GetConfigItem("UpgradeDescriptor");
 
             Tracer.InfoMsg("CheckForConnectorUpgrade called");
 

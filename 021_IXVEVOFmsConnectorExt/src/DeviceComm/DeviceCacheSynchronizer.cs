@@ -58,7 +58,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             taskCompletionSource = new TaskCompletionSource<int>();
             cancellationTokenSource = new CancellationTokenSource();
 
-            // Only the Online status change is subscribed, so other connector status events never
+            // Only the Connected status change is subscribed, so other connector status events never
             // trigger a refresh.
             statusSubcription = eventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Connected.ToString()));
             updateSubscription = eventRouter.SubscribeEvent(this, typeof(UpdateDeviceCacheEvent));

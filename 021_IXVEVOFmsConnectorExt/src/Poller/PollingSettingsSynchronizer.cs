@@ -59,7 +59,7 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
         {
             Tracer.InfoMsg("ConnectorModuleStatus=starting");
             this.Status = ConnectorModuleStatus.Starting;
-            // Subscribes before the first sync, so an Online event that arrives during startup
+            // Subscribes before the first sync, so a Connected event that arrives during startup
             // still causes another sync.
             statusSubscription = ConnectorContext.EventRouter.SubscribeEvent(this, typeof(ConnectorStatusChangedEvent), EventFilter.Equals("Status", ConnectorStatus.Connected.ToString()));
             await this.SynchronizePollingSettingsAsync(false, "startup");
@@ -232,7 +232,7 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
         }
 
         /// <summary>
-        /// Listens for the connector status to become Online and when it does, runs the synchronizer.
+        /// Listens for the connector status to become Connected and when it does, runs the synchronizer.
         /// </summary>
         /// <param name="fmsEvent">The FMS event.</param>
         public void OnEvent(FmsEvent fmsEvent)
