@@ -216,7 +216,7 @@ namespace IXVEVO.Fms.Connector.Ext.Certificates
         private static IEnumerable<string> GetSubjectInfo()
         {
             var subject = new List<string>(
-                new[] { GetHostName(), "US", "IXVEVO Inc.", "IXVEVO Gartatix Management Connector" });
+                new[] { GetHostName(), "US", "IXVEVO Inc.", "IXVEVO Jetadvantage Management Connector" });
 
             return subject;
         }
