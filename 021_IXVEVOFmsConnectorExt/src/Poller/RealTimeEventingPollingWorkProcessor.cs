@@ -273,13 +273,15 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                 status = e.Message;
                 result = DeviceItemResult.Failed.ToString();
             }
+            finally
+            {
+                // The result falls back to the device response when no branch set it explicitly.
+                Tracer.InfoMsg("et=RTE1, Subscription Reconcilation, status=" + status + ", result=" + (result ?? deviceResponse?.State?.Result) + " for device=" + dsDevice.DeviceIdentity.DeviceId);
 
-            // The result falls back to the device response when no branch set it explicitly.
-            Tracer.InfoMsg("et=RTE1, Subscription Reconcilation, status=" + status + ", result=" + (result ?? deviceResponse?.State?.Result) + " for device=" + dsDevice.DeviceIdentity.DeviceId);
-
-            // Runs on every path past the device fetch, including caught exceptions, so the work
-            // item is always answered with the last device response.
-            await this.pollingWorkProcessorUtility.ProcessDeviceResponse(overdueWork, deviceResponse);
+                // Runs on every path past the device fetch, including the returns above and caught
+                // exceptions, so the work item is always answered with the last device response.
+                await this.pollingWorkProcessorUtility.ProcessDeviceResponse(overdueWork, deviceResponse);
+            }
         }
 
         /// <summary>
