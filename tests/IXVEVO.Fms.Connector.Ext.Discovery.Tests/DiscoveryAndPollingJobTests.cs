@@ -140,7 +140,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
     /// The discovery, polling and announcement jobs, each run from the cloud's work queue or the local web API
     /// of one Connector.
     /// </summary>
-    public class DiscoveryAndPollingJobTests : IClassFixture<ConnectorWithPrinter>
+    public partial class DiscoveryAndPollingJobTests : IClassFixture<ConnectorWithPrinter>
     {
         private readonly ConnectorWithPrinter connector;
 
