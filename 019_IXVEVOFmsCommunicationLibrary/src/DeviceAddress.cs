@@ -1,15 +1,13 @@
 using System.Net;
 using System.Net.Sockets;
 
-namespace IXVEVO.Fms.CommunicationLibrary
+namespace IXVEVO.Fms.Proxy.Snmp
 {
     /// <summary>
-    /// The device a request goes to, by host name or address.
+    /// What this library's managers need of 035's DeviceAddress (built here beside this part).
     /// </summary>
-    public class DeviceAddress
+    public partial class DeviceAddress
     {
-        public string HostAddress { get; set; }
-
         /// <summary>
         /// The local endpoint a manager binds for this device: any local address of the device's
         /// address family, any port.

@@ -5,7 +5,7 @@ namespace IXVEVO.Fms.Proxy.Snmp
   /// <summary>
   /// Host plus the address family to use when reaching it.
   /// </summary>
-  public class DeviceAddress
+  public partial class DeviceAddress
   {
     public string HostAddress { get; set; }
 

@@ -8,6 +8,7 @@ using System.Text;
 using IXVEVO.Fms.CommunicationLibrary;
 using IXVEVO.Fms.CommunicationLibrary.Snmp;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.Composite;
+using IXVEVO.Fms.Proxy.Snmp;
 using Xunit;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests

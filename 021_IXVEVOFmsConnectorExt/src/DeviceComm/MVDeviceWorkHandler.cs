@@ -14,6 +14,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
     using IXVEVO.Fms.CommunicationLibrary.Snmp.Composite;
     using IXVEVO.Fms.Connector.Base;
     using IXVEVO.Fms.Connector.Ext.Snmp;
+    using IXVEVO.Fms.Proxy.Snmp;
 
     /// <summary>
     /// Multivendor device work: reads the OIDs of every composite SNMP item from the device with
