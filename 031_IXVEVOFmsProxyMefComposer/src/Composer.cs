@@ -58,8 +58,8 @@ namespace IXVEVO.Fms.Proxy.MefComposer
                     CertificateValidator = pluginContainer.Resolve<IServerCertificateValidator>();
                     Log = pluginContainer.Resolve<ICloudProxyAuditLogger>();
 
-                    ValidateCertificates = Config.GetConfigItem("ValidateCertificates", "false").ToUpperInvariant() == "FALSE" ? false : true;
-                    CheckCertificateRevocations = Config.GetConfigItem("CheckCertificateRevocations", "false").ToUpperInvariant() == "FALSE" ? false : true;
+                    ValidateCertificates = Config.GetConfigItem("ValidateCertificates", "false", false).ToUpperInvariant() == "FALSE" ? false : true;
+                    CheckCertificateRevocations = Config.GetConfigItem("CheckCertificateRevocations", "false", false).ToUpperInvariant() == "FALSE" ? false : true;
 
                     proxyInfo = new CloudProxyInfo(Config);
                     CertificateValidation.SetupServicePointManager(MefComposerServerCertificateValidationCallback);

@@ -152,7 +152,7 @@ namespace IXVEVO.Fms.Proxy.UI.Tests
 
             private static List<ConnectionDiagnosisResult> Good(ConnectionDiagnosisItem item)
             {
-                return new List<ConnectionDiagnosisResult> { new ConnectionDiagnosisResult { Item = item, State = ConnectionDiagnosisResultState.Good } };
+                return new List<ConnectionDiagnosisResult> { new ConnectionDiagnosisResult { Item = item, State = ConnectionDiagnosisResultState.Success } };
             }
         }
 

@@ -8,6 +8,6 @@ namespace IXVEVO.Fms.Connector.Monitor.Certificate
         Valid,
         Invalid,
         DoesNotExist,
-        NotInstalled
+        NotInstalled = DoesNotExist
     }
 }
