@@ -65,7 +65,7 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         Info,
         Error,
         Fail,
-        Good = Success,
-        Pass
+        Pass,
+        Good = Success
     }
 }
