@@ -1,3 +1,4 @@
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
 using System.ServiceModel;
 using IXVEVO.NordaVo.MC.ExecuterService;
@@ -81,8 +82,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
         /// </summary>
         public void NotifyCommandExecutionStatus(bool isSuccess, string guid, string message, string resultFileName)
         {
-            using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"),
-                                                                                            new EndpointAddress("net.pipe://localhost/Server")))
+            using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 var channel = factory.CreateChannel();
                 try
@@ -117,8 +117,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.InformationalMessage, "Begin::ClientServiceInterfaceCommunicationManager:NotifyRegistryChange");
 
-                using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"),
-                                                                                                new EndpointAddress("net.pipe://localhost/Server")))
+                using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                 {
                     var channel = factory.CreateChannel();
                     try
@@ -162,8 +161,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.MethodStart, "Begin::ClientServiceInterfaceCommunicationManager:NotifyStartingExecution");
 
-                using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"),
-                                                                                                new EndpointAddress("net.pipe://localhost/Server")))
+                using (var factory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                 {
                     var channel = factory.CreateChannel();
                     try
@@ -212,8 +210,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 var startTime = DateTime.UtcNow;
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.MethodStart, "Begin::ExecuterService:OpenPipe():BeginTime- " + startTime.ToString());
 
-                clientHost.AddServiceEndpoint(typeof(IServerToExecuterMessagesServiceContract), new NetNamedPipeBinding("MCNamedPipeBinding"),
-                                                  "net.pipe://localhost/ExecuterClient");
+                clientHost.AddServiceEndpoint(LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient"));
                 this.clientHost.Open();
 
                 var endTime = DateTime.UtcNow;
@@ -365,8 +362,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
 
                 exeLocation = scriptParameters;
 
-                exePath = exeLocation + "\\" + exeName;
-                exePath = string.Format("\"{0}\"", exePath);
+                exePath = System.IO.Path.Combine(exeLocation, exeName);
                 Process p = new Process();
                 p.StartInfo.RedirectStandardOutput = false;
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.MethodStart, ("Begin::ServerToClientMessagesServiceContract:RunScript(string scriptParameters)exePath:" + exePath));

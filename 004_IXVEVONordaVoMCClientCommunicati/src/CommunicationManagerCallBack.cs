@@ -3,6 +3,7 @@ using System.Collections;
 using System.ServiceModel;
 using Microsoft.Practices.Prism.Events;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager.Translator;
 using IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
@@ -569,7 +570,7 @@ namespace IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallback
                 {
                         // The binding settings come from the configuration entry named
                         // MCNamedPipeBinding. Clients must use this exact address.
-                        serverHost.AddServiceEndpoint(typeof(IClientPipes), new NetNamedPipeBinding("MCNamedPipeBinding"), "net.pipe://localhost/ServerCallBackPipe");
+                        serverHost.AddServiceEndpoint(LocalPipe.Endpoint<IClientPipes>("net.pipe://localhost/ServerCallBackPipe"));
                         serverHost.Open();
                 }
                 DateTime endtime = DateTime.UtcNow;

@@ -86,14 +86,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         private static ServiceHost OpenServerPipe()
         {
             var host = new ServiceHost(new ClientToServerMessagesService());
-            host.AddServiceEndpoint(typeof(IClientToServerMessagesServiceContract), new NetNamedPipeBinding("MCNamedPipeBinding"), "net.pipe://localhost/Server");
+            host.AddServiceEndpoint(Client.CommunicationManagerContract.LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"));
             host.Open();
             return host;
         }
 
         private static IServerToExecuterMessagesServiceContract ExecuterPipe(out ChannelFactory<IServerToExecuterMessagesServiceContract> factory)
         {
-            factory = new ChannelFactory<IServerToExecuterMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/ExecuterClient"));
+            factory = new ChannelFactory<IServerToExecuterMessagesServiceContract>(Client.CommunicationManagerContract.LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient"));
             return factory.CreateChannel();
         }
 

@@ -10,6 +10,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
     using System.Xml.Linq;
     using Client.Common;
     using Client.CommunicationManagerContract.ServiceContracts;
+    using Client.CommunicationManagerContract;
     using ExceptionAndLogging;
 
     [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Reentrant, InstanceContextMode = InstanceContextMode.Single)]//Change concurrency mode to Reentrant
@@ -56,7 +57,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Information, "Begin::ClientServiceInterfaceCommunicationManager:NotifyRegistryChange");
-                using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+                using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                 {
                     var pipeProxy = pipeFactory.CreateChannel();
                     try
@@ -107,7 +108,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                 //Command Result Handling
                 if (invokeType.ToUpper() == CommandInvokeType.COMMAND.ToString())
                 {
-                    using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+                    using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                     {
                         var pipeProxy = pipeFactory.CreateChannel();
                         try
@@ -156,7 +157,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
                     //Process the result file
                     if (RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim().ToUpper() == ("Y"))
                     {
-                        using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+                        using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                         {
                             var pipeProxy = pipeFactory.CreateChannel();
                             try
@@ -214,7 +215,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Information, "Begin::ClientServiceInterfaceCommunicationManager:NotifySendLogfile");
-                using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+                using (var pipeFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                 {
                     var pipeProxy = pipeFactory.CreateChannel();
                     try
@@ -264,7 +265,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface
             {
                 if (!string.IsNullOrEmpty(sessionId.Trim()))
                 {
-                    using (var pipeFactory = new ChannelFactory<IServerToClientMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Client" + sessionId)))
+                    using (var pipeFactory = new ChannelFactory<IServerToClientMessagesServiceContract>(LocalPipe.Endpoint<IServerToClientMessagesServiceContract>("net.pipe://localhost/Client" + sessionId)))
                     {
                         var pipeProxy = pipeFactory.CreateChannel();
                         try

@@ -8,6 +8,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
     using System.Configuration;
     using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
     using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+    using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
     using IXVEVO.NordaVo.ManagementConsole.Client.Common;
     using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
     using IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts;
@@ -69,7 +70,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                     this.clientHost = new ServiceHost(this, new Uri[] { });
 
                     // Add a service endpoint
-                    this.clientHost.AddServiceEndpoint(typeof(IServerToClientMessagesServiceContract), new NetNamedPipeBinding("MCNamedPipeBinding"), _baseaddress);
+                    this.clientHost.AddServiceEndpoint(LocalPipe.Endpoint<IServerToClientMessagesServiceContract>(_baseaddress));
                     // Open the channel
                     this.clientHost.Open();
 
@@ -174,7 +175,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
             string jamLastName, string jamEmail, string jamPhone, string jamNotes)
         {
             
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -221,7 +222,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// </summary>
         public void GetJAMRegistrtationDetailfromServer()
         {
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -247,7 +248,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
 
         public void GetJAMVersionStatefromServer()
         {
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -278,7 +279,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// </summary>
         public void UpdateJAMProxyDetailsToServer()
         {
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -307,7 +308,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// </summary>
         public void NotifyproceedInstallation(bool installNow)
         {
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -338,7 +339,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// <param name="waitingTime">The waiting time.</param>
         public void NotifywaitingTimeofInstallation(double waitingTime)
         {
-            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+            using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
             {
                 IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                 try
@@ -372,7 +373,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
             // A command guid that is empty or only whitespace causes nothing to be sent.
             if (!string.IsNullOrEmpty(commandGuid.Trim()))
             {
-                using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(new NetNamedPipeBinding("MCNamedPipeBinding"), new EndpointAddress("net.pipe://localhost/Server")))
+                using (ChannelFactory<IClientToServerMessagesServiceContract> channelFactory = new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server")))
                 {
                     IClientToServerMessagesServiceContract channel = channelFactory.CreateChannel();
                     try
@@ -494,11 +495,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             serverToClientMessagesServiceContractCallBack = new ServerToClientMessagesServiceContractCallBack();
                         }                        
 
-                        // This factory uses a default NetNamedPipeBinding rather than the named
-                        // "MCNamedPipeBinding" configuration used by the other calls.
                         pipeFactory = new DuplexChannelFactory<IClientPipes>(new InstanceContext(serverToClientMessagesServiceContractCallBack)
-                                                                , new NetNamedPipeBinding(),
-                                                                          new EndpointAddress("net.pipe://localhost/ServerCallBackPipe"));
+                                                                , LocalPipe.Endpoint<IClientPipes>("net.pipe://localhost/ServerCallBackPipe"));
                         pipeProxy = pipeFactory.CreateChannel();
                         ((IClientChannel)(pipeProxy)).Faulted += PipeProxyFaulted;
                         ((IClientChannel)(pipeProxy)).Opened += PipeProxyOpened;

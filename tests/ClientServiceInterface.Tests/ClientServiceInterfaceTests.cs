@@ -57,21 +57,37 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientServiceInterface.Tests
         [Fact]
         public void CommandOrInvokeTypeOutsideTheWhitelistIsRefused()
         {
-            Assert.Equal(0, ClientServiceInterface.Main(new[] { "-EC", "DIAGNOSE", "[EMPTY]", "STANDALONE", "[EMPTY]" }));
-            Assert.Equal(0, ClientServiceInterface.Main(new[] { "-EC", "SYSTEMDIAGNOSIS", "[EMPTY]", "Tray", "user1" }));
+            // Main waits for a script it runs, so each refusal is final when Main has printed it and returned.
+            Assert.Contains("'DIAGNOSE' is not recognized argument", Run(0, "-EC", "DIAGNOSE", "[EMPTY]", "STANDALONE", "[EMPTY]"));
+            Assert.Contains("'Tray' is not recognized argument", Run(0, "-EC", "SYSTEMDIAGNOSIS", "[EMPTY]", "Tray", "user1"));
 
-            System.Threading.Thread.Sleep(1500);
             Assert.False(File.Exists(Output));
         }
 
         [Fact]
         public void ScriptWhoseChecksumDiffersOrCommandNotInLibraryFails()
         {
-            Assert.Equal(100, ClientServiceInterface.Main(new[] { "-EC", "SETCRL", "[EMPTY]", "STANDALONE", "[EMPTY]" }));
-            Assert.Equal(100, ClientServiceInterface.Main(new[] { "-EC", "RESTARTSERVER", "[EMPTY]", "STANDALONE", "[EMPTY]" }));
+            Assert.Contains("Checksum validation failed!", Run(100, "-EC", "SETCRL", "[EMPTY]", "STANDALONE", "[EMPTY]"));
+            Assert.Contains("Specified command not found in library", Run(100, "-EC", "RESTARTSERVER", "[EMPTY]", "STANDALONE", "[EMPTY]"));
 
-            System.Threading.Thread.Sleep(1500);
             Assert.False(File.Exists(Output));
+        }
+
+        private static string Run(int exitCode, params string[] args)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(exitCode, ClientServiceInterface.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            return output.ToString();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
 using Microsoft.Win32;
@@ -54,8 +55,8 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
         [Fact]
         public void UpdatePackageRunThatFailsIsRecordedInTheRegistry()
         {
-            // Mono starts no quoted file name, so the installer is not found; under Windows the run fails at its
-            // report to the client service's pipe when no client service is there. Both end in the failure record.
+            // The installer starts, but no client service hosts the Server pipe here, so its report fails: the run ends
+            // in the failure record.
             var package = Path.Combine(Path.GetTempPath(), "nordavo-package-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(package);
             WriteScript(Path.Combine(package, "setup.exe"), Path.Combine(package, "ran.txt"));
@@ -91,14 +92,27 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
                 FileName = "../outside.sh", CommandGuid = "g-2", Parameters = "", CommandInvokeType = CommandInvokeType.COMMAND
             });
 
-            Thread.Sleep(1000);
+            // The refusal is logged before the call returns; a script that ran would have been started by then.
+            Assert.Contains("Running exe file:The command file must be located inside the command library folder.", Log());
             Assert.False(File.Exists(output));
         }
 
         [Fact]
-        public void StoppingAServiceThatIsNotThereFailsToTheCaller()
+        public void StoppingAServiceThatIsNotThereFailsToTheCallerOfThePipe()
         {
-            Assert.ThrowsAny<Exception>(() => executer.StopService("NordaVoNoSuchService"));
+            for (int i = 0; i < 100 && !Log().Contains("End::ExecuterService:OpenPipe()"); i++) Thread.Sleep(100);
+            var pipe = new System.ServiceModel.ChannelFactory<IServerToExecuterMessagesServiceContract>(
+                LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient")).CreateChannel();
+
+            Assert.Throws<System.ServiceModel.FaultException>(() => pipe.StopService("NordaVoNoSuchService"));
+        }
+
+        private static string Log()
+        {
+            using (var reader = new StreamReader(new FileStream(AppDomain.CurrentDomain.BaseDirectory + "NordaVoExecuter.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }

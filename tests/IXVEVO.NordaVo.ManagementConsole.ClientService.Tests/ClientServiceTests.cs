@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Concurrent;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
 using ManagementServer;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
@@ -20,7 +24,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 {
     /// <summary>
     /// The client service started as mono-service starts it, in its own application domain with its own .config (the
-    /// test's App.config pointed at the management server stand-in on a free port). The client begins registered: the
+    /// test's App.config pointed at the management server stand-in on a free port), and the executer service beside it
+    /// in a domain of its own, both on the programs' pipe ports; the command-line interface runs as its own process. The client begins registered: the
     /// test writes that state into the registry itself (from the service's domain, which keeps Mono's registry cache), as
     /// an earlier registration would.
     /// </summary>
@@ -28,6 +33,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     {
         private static readonly ManagementService Server;
         private static readonly ServiceDomain Client;
+        private static readonly ExecuterDomain Executer;
+        private static readonly string Directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 
         static ClientServiceTests()
         {
@@ -50,6 +57,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
             File.Delete(directory + "CONFIG/CommandQueue.xml");
+            File.Delete(directory + "NordaVoClient.log");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
             Server.Start();
 
@@ -57,6 +65,48 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
             Client.SetUpRegistration();
             Client.Start();
+
+            File.WriteAllText(directory + "Executer.config", File.ReadAllText(configFile).Replace("NordaVoClient.log", "NordaVoExecuter.log"));
+            domain = AppDomain.CreateDomain("Executer", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = directory + "Executer.config" });
+            Executer = (ExecuterDomain)domain.CreateInstanceAndUnwrap(typeof(ExecuterDomain).Assembly.FullName, typeof(ExecuterDomain).FullName);
+            Executer.Start();
+        }
+
+        /// <summary>
+        /// Runs the command-line interface as a process of its own (its own .config) and returns what it printed.
+        /// </summary>
+        private static string CommandLine(string arguments)
+        {
+            var start = new ProcessStartInfo("mono", "ClientServiceInterface.exe " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Directory };
+            using (var process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        private static bool Logged(string text)
+        {
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until; Thread.Sleep(200))
+            {
+                using (var reader = new StreamReader(new FileStream(Directory + "NordaVoClient.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    if (reader.ReadToEnd().Contains(text))
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        private static void WriteScript(string path, string text)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + text + "\n");
+            using (var chmod = Process.Start("chmod", "+x \"" + path + "\"")) chmod.WaitForExit();
         }
 
         private static int FreePort()
@@ -112,17 +162,57 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         [Fact]
-        public void UploadedFileReachesTheServer()
+        public void CommandLineCallsReachTheClientService()
         {
-            string store = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/UPLOADFILESTORE";
-            Directory.CreateDirectory(store);
+            string store = Directory + "UPLOADFILESTORE";
+            System.IO.Directory.CreateDirectory(store);
             File.WriteAllText(store + "/diagnostics.log", "log lines");
 
-            Client.Upload("diagnostics.log");
+            Assert.Contains("Usage:-", CommandLine("-XX diagnostics.log"));
+            CommandLine("-RC Installation_Status Completed_Success");
+            CommandLine("-SF diagnostics.log");
 
+            Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Completed_Success"));
             Assert.True(Called(c => c.StartsWith("UploadFile diagnostics.log instance=7"), 60));
             Assert.Equal("log lines", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/Uploads/diagnostics.log"));
             Assert.False(File.Exists(store + "/diagnostics.log"));
+        }
+
+        [Fact]
+        public void ScriptCommandRunsThroughTheExecuterAndItsStatusReachesTheServer()
+        {
+            // The library's script reports its result through the command-line interface, with the guid it is given.
+            WriteScript(Directory + "CONFIG/SystemDiagnosis.cmd", "cd \"$5/..\" && mono ClientServiceInterface.exe -CS 1 \"$1\" done \"[EMPTY]\" COMMAND \"[EMPTY]\"");
+            string guid = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"SYSTEMDIAGNOSIS\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
+
+            // Under Mono the client service's checks of the script end at its signature check (signtool.exe, Windows
+            // only) once the command is in process; the test makes the call that follows them.
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"5\""), 60));
+            Client.ExecuteScript("SystemDiagnosis.cmd", guid);
+
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 60));
+        }
+
+        [Fact]
+        public void UpdatePackageInstallerStartsAndAMissingOneIsRecordedAsFailed()
+        {
+            string package = Directory + "PACKAGES/";
+            System.IO.Directory.CreateDirectory(package + "missing");
+            System.IO.Directory.CreateDirectory(package + "ok");
+            File.Delete(package + "ok/installed.txt");
+            WriteScript(package + "ok/setup.exe", "echo \"$1\" > \"$1/installed.tmp\" && mv \"$1/installed.tmp\" \"$1/installed.txt\"");
+            var executer = new ChannelFactory<IServerToExecuterMessagesServiceContract>(
+                LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient")).CreateChannel();
+
+            executer.SendStartExecuterServiceNotification(package + "ok");
+            Assert.True(Logged("NordaVoClientService:NotifyStartingExecution()"));
+            for (int i = 0; i < 100 && !File.Exists(package + "ok/installed.txt"); i++) Thread.Sleep(100);
+            Assert.Equal(package + "ok", File.ReadAllText(package + "ok/installed.txt").Trim());
+
+            executer.SendStartExecuterServiceNotification(package + "missing");
+            Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Installation package failed to execute|0"));
+            Assert.Equal("Completed_Failure", Executer.RegistryValue("Installation_Status"));
         }
 
         [Fact]
@@ -159,13 +249,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     }
 
     /// <summary>
-    /// The client service's application domain: starts the service the way its Program does and calls its Server pipe
-    /// service as the pipe would.
+    /// The client service's application domain: starts the service the way its Program does, and calls its Server pipe
+    /// and its parts.
     /// </summary>
     public class ServiceDomain : MarshalByRefObject
     {
         private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
-        private readonly ClientToServerMessagesService pipe = new ClientToServerMessagesService();
         private readonly BlockingCollection<string> duplexMessages = new BlockingCollection<string>();
 
         public void Start()
@@ -211,17 +300,43 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 
         public void Register(string key)
         {
-            pipe.SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
+            // As the tray sends it.
+            new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"))
+                .CreateChannel().SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
         }
 
-        public void Upload(string file)
+        /// <summary>
+        /// The call the client service's shell command makes once the script has passed its checks.
+        /// </summary>
+        public void ExecuteScript(string file, string guid)
         {
-            pipe.NotifyUploadfile(file);
+            Client.CommandInterpreter.InterpreterUtility.InterpreterUtilityInstance.ExecuteCommand(file, guid, string.Empty);
         }
 
         public string NextDuplexMessage(int milliseconds)
         {
             return duplexMessages.TryTake(out var message, milliseconds) ? message : null;
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// The executer service's application domain: starts the service the way its Program does.
+    /// </summary>
+    public class ExecuterDomain : MarshalByRefObject
+    {
+        public void Start()
+        {
+            typeof(MC.ExecuterService.Service1).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new MC.ExecuterService.Service1(), new object[] { new string[0] });
+        }
+
+        public string RegistryValue(string name)
+        {
+            return Client.Common.RegistryClass.RegClassInstance.GetRegistryFieldValue(name);
         }
 
         public override object InitializeLifetimeService()
