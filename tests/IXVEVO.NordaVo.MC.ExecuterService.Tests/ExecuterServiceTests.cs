@@ -109,7 +109,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
 
         private static string Log()
         {
-            using (var reader = new StreamReader(new FileStream(AppDomain.CurrentDomain.BaseDirectory + "NordaVoExecuter.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            using (var reader = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NordaVoExecuter.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 return reader.ReadToEnd();
             }

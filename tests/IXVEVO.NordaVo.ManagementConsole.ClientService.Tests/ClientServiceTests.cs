@@ -202,15 +202,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             System.IO.Directory.CreateDirectory(package + "ok");
             File.Delete(package + "ok/installed.txt");
             WriteScript(package + "ok/setup.exe", "echo \"$1\" > \"$1/installed.tmp\" && mv \"$1/installed.tmp\" \"$1/installed.txt\"");
-            var executer = new ChannelFactory<IServerToExecuterMessagesServiceContract>(
-                LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient")).CreateChannel();
 
-            executer.SendStartExecuterServiceNotification(package + "ok");
+            Client.InstallPackage(package + "ok");
             Assert.True(Logged("NordaVoClientService:NotifyStartingExecution()"));
             for (int i = 0; i < 100 && !File.Exists(package + "ok/installed.txt"); i++) Thread.Sleep(100);
             Assert.Equal(package + "ok", File.ReadAllText(package + "ok/installed.txt").Trim());
 
-            executer.SendStartExecuterServiceNotification(package + "missing");
+            Client.InstallPackage(package + "missing");
             Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Installation package failed to execute|0"));
             Assert.Equal("Completed_Failure", Executer.RegistryValue("Installation_Status"));
         }
@@ -303,6 +301,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             // As the tray sends it.
             new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"))
                 .CreateChannel().SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
+        }
+
+        /// <summary>
+        /// An update package sent to the executer's pipe, from the client service's side.
+        /// </summary>
+        public void InstallPackage(string folder)
+        {
+            new ChannelFactory<IServerToExecuterMessagesServiceContract>(LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient"))
+                .CreateChannel().SendStartExecuterServiceNotification(folder);
         }
 
         /// <summary>
