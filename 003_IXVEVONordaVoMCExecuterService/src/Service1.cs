@@ -17,6 +17,14 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
             public Service1()
             {
                 InitializeComponent();
+                // mono-service gives the service's domain its working directory as base, without the closing separator
+                // that the command library path (base directory + folder) expects, as Windows gives it: close it.
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                if (!baseDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                {
+                    var setup = typeof(AppDomain).GetProperty("SetupInformationNoCopy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    ((AppDomainSetup)setup.GetValue(AppDomain.CurrentDomain)).ApplicationBase = baseDirectory + Path.DirectorySeparatorChar;
+                }
             }
             #endregion
 
