@@ -58,6 +58,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
             File.Delete(directory + "CONFIG/CommandQueue.xml");
             File.Delete(directory + "NordaVoClient.log");
+            File.Delete(directory + "NordaVoExecuter.log");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
             Server.Start();
 
@@ -70,6 +71,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             domain = AppDomain.CreateDomain("Executer", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = directory + "Executer.config" });
             Executer = (ExecuterDomain)domain.CreateInstanceAndUnwrap(typeof(ExecuterDomain).Assembly.FullName, typeof(ExecuterDomain).FullName);
             Executer.Start();
+            Logged("End::ExecuterService:OpenPipe()", "NordaVoExecuter.log"); // its host opens in the background
         }
 
         /// <summary>
@@ -87,11 +89,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             }
         }
 
-        private static bool Logged(string text)
+        private static bool Logged(string text, string log = "NordaVoClient.log")
         {
             for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until; Thread.Sleep(200))
             {
-                using (var reader = new StreamReader(new FileStream(Directory + "NordaVoClient.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                using (var reader = new StreamReader(new FileStream(Directory + log, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite)))
                 {
                     if (reader.ReadToEnd().Contains(text))
                     {
