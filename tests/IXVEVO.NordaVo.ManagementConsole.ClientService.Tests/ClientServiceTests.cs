@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Concurrent;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.ServiceContracts;
 using ManagementServer;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
@@ -21,27 +25,29 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     /// <summary>
     /// The client service started as mono-service starts it, in its own application domain with its own .config (the
     /// test's App.config pointed at the management server stand-in on a free port, the JAM connector's config folder at
-    /// the test's own, the daily schedule a few seconds after the start). The client begins registered: the test writes
-    /// that state into the registry itself (from the service's domain, which keeps Mono's registry cache), as an earlier
-    /// registration would.
+    /// the test's own, the daily schedule a few seconds after the start), and the executer service beside it in a domain
+    /// of its own, both on the programs' pipe ports; the command-line interface runs as its own process. The client
+    /// begins registered: the test writes that state into the registry itself (from the service's domain, which keeps
+    /// Mono's registry cache), as an earlier registration would.
     /// </summary>
     public class ClientServiceTests
     {
         private static readonly ManagementService Server;
         private static readonly ServiceDomain Client;
-        private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+        private static readonly ExecuterDomain Executer;
+        private static readonly string Directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 
         static ClientServiceTests()
         {
             int port = FreePort();
-            string directory = Folder;
+            string directory = Directory;
             string configFile = directory + "ClientService.config";
             File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
                 .Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/")
                 .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/") // no JAM connector
                 .Replace("key=\"JAMConfigFilePath\" value=\"Config\"", "key=\"JAMConfigFilePath\" value=\"" + directory + "JAMC\"")
                 .Replace("3:00 AM", DateTime.Now.AddSeconds(20).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
-            Directory.CreateDirectory(directory + "JAMC");
+            System.IO.Directory.CreateDirectory(directory + "JAMC");
             new XElement("properties", new XElement("property", new XAttribute("name", "FmsLocation"), new XElement("type", "String"), new XElement("value", "old")))
                 .Save(directory + "JAMC/IXVEVO.JAMC.Config.xml");
             // A version whose download has not started; its package is on no server.
@@ -52,7 +58,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                     new XElement("FileChecksum", "00"), new XElement("DownloadRetryCount", 0), new XElement("DownloadError", string.Empty),
                     new XElement("InstallationError", string.Empty), new XElement("InstallTimeout", 60)))
                 .Save(directory + "CONFIG/NordaVoVersionStatus.xml");
-            File.Delete(directory + "NordaVoClient.log");
             var serverConfig = new XElement("ServerConfig",
                 new XElement("UnRegistered", "N"),
                 new XElement("IsAutoUpdateRequired", "Y"),
@@ -66,6 +71,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
             File.Delete(directory + "CONFIG/CommandQueue.xml");
+            File.Delete(directory + "NordaVoClient.log");
+            File.Delete(directory + "NordaVoExecuter.log");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
             Server.Start();
 
@@ -73,6 +80,49 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
             Client.SetUpRegistration();
             Client.Start();
+
+            File.WriteAllText(directory + "Executer.config", File.ReadAllText(configFile).Replace("NordaVoClient.log", "NordaVoExecuter.log"));
+            domain = AppDomain.CreateDomain("Executer", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = directory + "Executer.config" });
+            Executer = (ExecuterDomain)domain.CreateInstanceAndUnwrap(typeof(ExecuterDomain).Assembly.FullName, typeof(ExecuterDomain).FullName);
+            Executer.Start();
+            Logged("End::ExecuterService:OpenPipe()", "NordaVoExecuter.log"); // its host opens in the background
+        }
+
+        /// <summary>
+        /// Runs the command-line interface as a process of its own (its own .config) and returns what it printed.
+        /// </summary>
+        private static string CommandLine(string arguments)
+        {
+            var start = new ProcessStartInfo("mono", "ClientServiceInterface.exe " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Directory };
+            using (var process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        private static bool Logged(string text, string log = "NordaVoClient.log")
+        {
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until; Thread.Sleep(200))
+            {
+                using (var reader = new StreamReader(new FileStream(Directory + log, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    if (reader.ReadToEnd().Contains(text))
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        private static void WriteScript(string path, string text)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + text + "\n");
+            using (var chmod = Process.Start("chmod", "+x \"" + path + "\"")) chmod.WaitForExit();
         }
 
         private static int FreePort()
@@ -138,17 +188,55 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         [Fact]
-        public void UploadedFileReachesTheServer()
+        public void CommandLineCallsReachTheClientService()
         {
-            string store = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/UPLOADFILESTORE";
-            Directory.CreateDirectory(store);
+            string store = Directory + "UPLOADFILESTORE";
+            System.IO.Directory.CreateDirectory(store);
             File.WriteAllText(store + "/diagnostics.log", "log lines");
 
-            Client.Upload("diagnostics.log");
+            Assert.Contains("Usage:-", CommandLine("-XX diagnostics.log"));
+            CommandLine("-RC Installation_Status Completed_Success");
+            CommandLine("-SF diagnostics.log");
 
+            Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Completed_Success"));
             Assert.True(Called(c => c.StartsWith("UploadFile diagnostics.log instance=7"), 60));
             Assert.Equal("log lines", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/Uploads/diagnostics.log"));
             Assert.False(File.Exists(store + "/diagnostics.log"));
+        }
+
+        [Fact]
+        public void ScriptCommandRunsThroughTheExecuterAndItsStatusReachesTheServer()
+        {
+            // The library's script reports its result through the command-line interface, with the guid it is given.
+            WriteScript(Directory + "CONFIG/SystemDiagnosis.cmd", "cd \"$5/..\" && mono ClientServiceInterface.exe -CS 1 \"$1\" done \"[EMPTY]\" COMMAND \"[EMPTY]\"");
+            string guid = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"SYSTEMDIAGNOSIS\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
+
+            // Under Mono the client service's checks of the script end at its signature check (signtool.exe, Windows
+            // only) once the command is in process; the test makes the call that follows them.
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"5\""), 60));
+            Client.ExecuteScript("SystemDiagnosis.cmd", guid);
+
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 60));
+        }
+
+        [Fact]
+        public void UpdatePackageInstallerStartsAndAMissingOneIsRecordedAsFailed()
+        {
+            string package = Directory + "PACKAGES/";
+            System.IO.Directory.CreateDirectory(package + "missing");
+            System.IO.Directory.CreateDirectory(package + "ok");
+            File.Delete(package + "ok/installed.txt");
+            WriteScript(package + "ok/setup.exe", "echo \"$1\" > \"$1/installed.tmp\" && mv \"$1/installed.tmp\" \"$1/installed.txt\"");
+
+            Client.InstallPackage(package + "ok");
+            Assert.True(Logged("NordaVoClientService:NotifyStartingExecution()"));
+            for (int i = 0; i < 100 && !File.Exists(package + "ok/installed.txt"); i++) Thread.Sleep(100);
+            Assert.Equal(package + "ok", File.ReadAllText(package + "ok/installed.txt").Trim());
+
+            Client.InstallPackage(package + "missing");
+            Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Installation package failed to execute|0"));
+            Assert.Equal("Completed_Failure", Executer.RegistryValue("Installation_Status"));
         }
 
         [Fact]
@@ -181,7 +269,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Server.Commands.Enqueue("<Command Name=\"UPDATEJAMCONFIG\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"FmsLocation:http://127.0.0.1:9/fms\" />");
 
             Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 90));
-            Assert.Equal("http://127.0.0.1:9/fms", (string)XElement.Load(Folder + "JAMC/IXVEVO.JAMC.Config.xml").Element("property").Element("value"));
+            Assert.Equal("http://127.0.0.1:9/fms", (string)XElement.Load(Directory + "JAMC/IXVEVO.JAMC.Config.xml").Element("property").Element("value"));
         }
 
         [Fact]
@@ -196,14 +284,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 
             Assert.True(Logged("Begin::NordaVoClientService:DownloadPendingVersions(): ExecutionRepositoryUpdateStatus"));
             Assert.True(Logged("Exception::BITSWrapper:AddFiles():Exception occurred while creating new job"));
-        }
-
-        private static bool Logged(string line)
-        {
-            using (var log = new StreamReader(new FileStream(Folder + "NordaVoClient.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                return log.ReadToEnd().Contains(line);
-            }
         }
 
         [Fact]
@@ -229,13 +309,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     }
 
     /// <summary>
-    /// The client service's application domain: starts the service the way its Program does and calls its Server pipe
-    /// service as the pipe would.
+    /// The client service's application domain: starts the service the way its Program does, and calls its Server pipe
+    /// and its parts.
     /// </summary>
     public class ServiceDomain : MarshalByRefObject
     {
         private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOCLIENTSERVICETESTS";
-        private readonly ClientToServerMessagesService pipe = new ClientToServerMessagesService();
         private readonly BlockingCollection<string> registrationStatuses = new BlockingCollection<string>();
 
         public void Start()
@@ -281,12 +360,26 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 
         public void Register(string key)
         {
-            pipe.SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
+            // As the tray sends it.
+            new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"))
+                .CreateChannel().SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key });
         }
 
-        public void Upload(string file)
+        /// <summary>
+        /// An update package sent to the executer's pipe, from the client service's side.
+        /// </summary>
+        public void InstallPackage(string folder)
         {
-            pipe.NotifyUploadfile(file);
+            new ChannelFactory<IServerToExecuterMessagesServiceContract>(LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient"))
+                .CreateChannel().SendStartExecuterServiceNotification(folder);
+        }
+
+        /// <summary>
+        /// The call the client service's shell command makes once the script has passed its checks.
+        /// </summary>
+        public void ExecuteScript(string file, string guid)
+        {
+            Client.CommandInterpreter.InterpreterUtility.InterpreterUtilityInstance.ExecuteCommand(file, guid, string.Empty);
         }
 
         public bool RegistrationStatusArrives(string expected, int milliseconds)
@@ -301,6 +394,27 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             }
 
             return false;
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// The executer service's application domain: starts the service the way its Program does.
+    /// </summary>
+    public class ExecuterDomain : MarshalByRefObject
+    {
+        public void Start()
+        {
+            typeof(MC.ExecuterService.Service1).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new MC.ExecuterService.Service1(), new object[] { new string[0] });
+        }
+
+        public string RegistryValue(string name)
+        {
+            return Client.Common.RegistryClass.RegClassInstance.GetRegistryFieldValue(name);
         }
 
         public override object InitializeLifetimeService()
