@@ -168,11 +168,27 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         [Fact]
         public void CancelDiscoveryStopsARunningCloudJob()
         {
-            connector.Cloud.AddWork("{\"WorkType\":\"ResolverDiscover\",\"CorrelationData\":{\"CorrelationId\":\"long\"},\"Request\":{\"JobId\":44,\"Ranges\":[{\"StartIP\":\"127.0.0.1\",\"EndIP\":\"127.0.0.120\"}],\"DevicesPerResult\":1}}");
-            Assert.True(connector.WaitFor(() => connector.Results("long").Any()));
-            connector.Cloud.AddWork("{\"WorkType\":\"CancelDiscovery\",\"CorrelationData\":{\"CorrelationId\":\"cancel\"},\"Request\":{\"JobId\":44}}");
+            // A cloud job is not among the local jobs of api/devicediscovery; the discovery core traces each run's start
+            // (with its address count) and its end, Stopped when it was cancelled.
+            var traced = new StringWriter();
+            var listener = new TextWriterTraceListener(TextWriter.Synchronized(traced));
+            Func<string> trace = () => { lock (listener.Writer) return traced.ToString(); };
+            Trace.Listeners.Add(listener);
+            try
+            {
+                connector.Cloud.AddWork("{\"WorkType\":\"ResolverDiscover\",\"CorrelationData\":{\"CorrelationId\":\"long\"},\"Request\":{\"JobId\":44,\"Ranges\":[{\"StartIP\":\"127.0.0.1\",\"EndIP\":\"127.0.0.120\"}],\"DevicesPerResult\":1}}");
+                Assert.True(connector.WaitFor(() => connector.Results("long").Any()));
+                string run = System.Text.RegularExpressions.Regex.Match(trace(), @"StartDiscovery\(\) - (\S+): 120 addresses").Groups[1].Value;
+                Assert.True(run.Length > 0, trace());
+                connector.Cloud.AddWork("{\"WorkType\":\"CancelDiscovery\",\"CorrelationData\":{\"CorrelationId\":\"cancel\"},\"Request\":{\"JobId\":44}}");
 
-            Assert.False(connector.WaitFor(() => connector.Results("long").Any(r => r["Response"] is JObject response && (string)response["Status"] != "InProcess"), 40));
+                Assert.True(connector.WaitFor(() => trace().Contains("Run() - " + run + " ended: Stopped")), trace());
+                Assert.DoesNotContain(connector.Results("long"), r => r["Response"] is JObject response && (string)response["Status"] != "InProcess");
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
         }
 
         [Fact]

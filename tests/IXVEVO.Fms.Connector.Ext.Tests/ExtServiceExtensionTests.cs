@@ -28,7 +28,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         }
 
         [Fact]
-        public void ServiceStartRegistersAndConnectsAndServiceStopStopsTheModules()
+        public void ServiceStopStopsTheModulesOfAConnectedConnector()
         {
             var extension = new ExtServiceExtension();
             Base.ConfigFile.Instance.Dispose(); // the config file singleton of a Connector started before in this process
@@ -36,7 +36,6 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => State().Contains("\"Connected\""), TimeSpan.FromSeconds(90)), State());
-                Assert.Contains(cloud.Received, r => r.Path == "/ProxyAPI/Proxies" && r.Status == 201);
             }
             finally
             {

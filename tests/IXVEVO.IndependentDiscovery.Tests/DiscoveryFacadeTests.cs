@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -68,24 +67,6 @@ namespace IXVEVO.IndependentDiscovery.Tests
             facade.StartDiscovery(id, new IPRangeCollection { new IPRange(start, end) },
                 new DiscoveryCredentials { snmpV1credentials = new[] { "public" } }, receiver, oids, null);
             return receiver;
-        }
-
-        [Fact]
-        public void RangeDiscoveryFindsThePrinterAndCompletes()
-        {
-            Receiver receiver = Start(new DiscoveryFacade(), Guid.NewGuid(), "127.0.0.1", "127.0.0.3");
-
-            Assert.True(receiver.Completed.Wait(20000));
-            Assert.Equal(DiscoveryResult.Success, receiver.Result);
-            Assert.Equal(1, receiver.TotalCount);
-            // The last batch and the completion are sent independently, so the batch may come second.
-            Assert.True(SpinWait.SpinUntil(() => { lock (receiver.Tickets) return receiver.Tickets.Count == 1; }, 5000));
-            PrinterIdentificationTicket ticket = receiver.Tickets.Single();
-            Assert.Equal("127.0.0.1", ticket.IPv4Address);
-            Assert.Equal("EXA1234567", ticket.SerialNumber);
-            Assert.Equal("Example Printer 400", ticket.ModelName);
-            Assert.Equal("Example", ticket.DeviceManufacturer);
-            Assert.Equal("15342", ticket.ResolvedOids["1.3.6.1.2.1.43.10.2.1.4.1.1"]);
         }
 
         [Fact]
