@@ -495,8 +495,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             serverToClientMessagesServiceContractCallBack = new ServerToClientMessagesServiceContractCallBack();
                         }                        
 
+                        // This factory uses a default NetNamedPipeBinding rather than the named
+                        // "MCNamedPipeBinding" configuration used by the other calls.
                         pipeFactory = new DuplexChannelFactory<IClientPipes>(new InstanceContext(serverToClientMessagesServiceContractCallBack)
-                                                                , LocalPipe.Endpoint<IClientPipes>("net.pipe://localhost/ServerCallBackPipe"));
+                                                                , LocalPipe.Endpoint<IClientPipes>("net.pipe://localhost/ServerCallBackPipe", new NetNamedPipeBinding()));
                         pipeProxy = pipeFactory.CreateChannel();
                         ((IClientChannel)(pipeProxy)).Faulted += PipeProxyFaulted;
                         ((IClientChannel)(pipeProxy)).Opened += PipeProxyOpened;
