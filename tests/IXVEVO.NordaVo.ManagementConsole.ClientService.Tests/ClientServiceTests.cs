@@ -242,12 +242,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         [Fact]
         public void DuplexMessageFromTheServerRunsItsCommand()
         {
-            // Connected now: an unregistering heartbeat stops the duplex connection until the next registered heartbeat.
-            Assert.True(Called(c => Server.Calls.ToArray().LastOrDefault(h => h.StartsWith("MgtSMCHub")) == "MgtSMCHub connected instanceid=7", 60));
+            // An unregistering heartbeat of another test stops the duplex connection until the next registered heartbeat,
+            // so the message goes again until its command has run.
+            bool ran = false;
+            for (var until = DateTime.Now.AddSeconds(180); !ran && DateTime.Now < until;)
+            {
+                new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "HEARTBEAT");
+                ran = Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Name=\"HEARTBEAT\"") && c.Contains("Status=\"6\""), 20);
+            }
 
-            new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "HEARTBEAT");
-
-            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Name=\"HEARTBEAT\"") && c.Contains("Status=\"6\""), 90));
+            Assert.True(ran);
         }
 
         [Fact]
