@@ -1254,9 +1254,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<JAMRegistrationStatusPayload>(jamvalue);
 
-                    // A registered client whose JAM connector is not registered registers it now,
-                    // and the JAM timer tries again until it is.
-                    if (RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y")
+                    // A registered client whose JAM connector is still not registered (read afresh, since the
+                    // registration above may have registered it) registers it now, and the JAM timer tries again until it is.
+                    if (RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y" &&
+                        RegistryClass.RegClassInstance.GetRegistryFieldValue("JAMRegistered").Trim() != "Y")
                     {
                         NotificationPayLoad.StringValuePayload registerJAMClient = new NotificationPayLoad.StringValuePayload();
                         registerJAMClient.StringPayloadEnum = NotificationPayLoad.StringValuePayloadEnum.RegisterJAMClient;

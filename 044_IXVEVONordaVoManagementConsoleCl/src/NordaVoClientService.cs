@@ -27,6 +27,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
     {
         private ServiceHost serverHost;
         private BITSWrapper downloader;
+        private readonly object downloads = new object(); // the two download handlers take it: each version is downloaded once, by one downloader
 
         public NordaVoClientService()
         {
@@ -171,44 +172,47 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         /// </summary>
         private void DownloadVersions(StringValuePayload payload)
         {
-            try
+            lock (downloads)
             {
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadVersions()");
-                if (string.IsNullOrWhiteSpace(payload.StringValue))
+                try
                 {
-                    return;
-                }
-
-                var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
-                foreach (XElement element in XElement.Parse(payload.StringValue).DescendantsAndSelf("NordaVoVersion"))
-                {
-                    var version = new VersionInfo
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadVersions()");
+                    if (string.IsNullOrWhiteSpace(payload.StringValue))
                     {
-                        VersionNumber = (string)element.Element("VersionNumber"),
-                        VersionName = (string)element.Element("VersionName"),
-                        VersionSequenceNumber = (int?)element.Element("VersionSequenceNo") ?? 0,
-                        Checksum = (string)element.Element("FileChecksum"),
-                        InstallTimeout = (string)element.Element("InstallTimeout"),
-                        DownloadStatus = VersionExecutionStatus.NotStarted,
-                        ExecutionStatus = VersionExecutionStatus.NotStarted,
-                        FileDetailList = new System.Collections.Generic.List<FileDetail> { new FileDetail { RemoteName = (string)element.Element("DownloadUrl") } },
-                    };
-                    if (versions.VersionInfoList.Any(v => v.VersionNumber == version.VersionNumber))
-                    {
-                        continue;
+                        return;
                     }
 
-                    versions.VersionInfoList.Add(version);
-                    versions.CreateVersionStatusXml();
-                    downloader = downloader ?? new BITSWrapper();
-                    downloader.DownloadVersion(version);
-                }
+                    var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
+                    foreach (XElement element in XElement.Parse(payload.StringValue).DescendantsAndSelf("NordaVoVersion"))
+                    {
+                        var version = new VersionInfo
+                        {
+                            VersionNumber = (string)element.Element("VersionNumber"),
+                            VersionName = (string)element.Element("VersionName"),
+                            VersionSequenceNumber = (int?)element.Element("VersionSequenceNo") ?? 0,
+                            Checksum = (string)element.Element("FileChecksum"),
+                            InstallTimeout = (string)element.Element("InstallTimeout"),
+                            DownloadStatus = VersionExecutionStatus.NotStarted,
+                            ExecutionStatus = VersionExecutionStatus.NotStarted,
+                            FileDetailList = new System.Collections.Generic.List<FileDetail> { new FileDetail { RemoteName = (string)element.Element("DownloadUrl") } },
+                        };
+                        if (versions.VersionInfoList.Any(v => v.VersionNumber == version.VersionNumber))
+                        {
+                            continue;
+                        }
 
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadVersions()");
-            }
-            catch (Exception ex)
-            {
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadVersions(): " + ex.Message);
+                        versions.VersionInfoList.Add(version);
+                        versions.CreateVersionStatusXml();
+                        downloader = downloader ?? new BITSWrapper();
+                        downloader.DownloadVersion(version);
+                    }
+
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadVersions()");
+                }
+                catch (Exception ex)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadVersions(): " + ex.Message);
+                }
             }
         }
 
@@ -219,42 +223,37 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         /// </summary>
         private void DownloadPendingVersions(StringValuePayload payload)
         {
-            try
+            lock (downloads)
             {
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadPendingVersions(): " + payload.StringPayloadEnum);
-                var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
-                downloader = downloader ?? new BITSWrapper();
-                downloader.CompletePendingJobs();
-                foreach (VersionInfo version in versions.VersionInfoList.Where(v => v.DownloadStatus == VersionExecutionStatus.NotStarted).ToList())
+                try
                 {
-                    downloader.DownloadVersion(version);
-                }
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:DownloadPendingVersions(): " + payload.StringPayloadEnum);
+                    var versions = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail;
+                    downloader = downloader ?? new BITSWrapper();
+                    downloader.CompletePendingJobs();
+                    foreach (VersionInfo version in versions.VersionInfoList.Where(v => v.DownloadStatus == VersionExecutionStatus.NotStarted).ToList())
+                    {
+                        downloader.DownloadVersion(version);
+                    }
 
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadPendingVersions()");
-            }
-            catch (Exception ex)
-            {
-                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadPendingVersions(): " + ex.Message);
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:DownloadPendingVersions()");
+                }
+                catch (Exception ex)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Error::NordaVoClientService:DownloadPendingVersions(): " + ex.Message);
+                }
             }
         }
 
         /// <summary>
-        /// A duplex message from the server is a command for the command queue: a command XML as the heartbeat brings, or
-        /// a command name, which gets a Guid of its own.
+        /// A duplex message from the server is a command XML for the command queue, as the heartbeat brings.
         /// </summary>
         private void ToCommandQueue(StringValuePayload payload)
         {
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::NordaVoClientService:ToCommandQueue(): " + payload.StringValue);
-                string command = (payload.StringValue ?? string.Empty).Trim();
-                if (!command.StartsWith("<"))
-                {
-                    string guid = Guid.NewGuid().ToString();
-                    command = new XElement("Command", new XAttribute("Name", command), new XAttribute("UniqueId", guid), new XAttribute("Guid", guid), new XAttribute("Parameters", string.Empty)).ToString();
-                }
-
-                Bus.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandInterpreter, StringValue = command });
+                Bus.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.NotifyToCommandInterpreter, StringValue = payload.StringValue });
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::NordaVoClientService:ToCommandQueue()");
             }
             catch (Exception ex)

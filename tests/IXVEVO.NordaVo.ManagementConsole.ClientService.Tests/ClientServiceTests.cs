@@ -71,6 +71,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
             File.Delete(directory + "CONFIG/CommandQueue.xml");
+            SignLibraryProgram(directory);
             File.Delete(directory + "NordaVoClient.log");
             File.Delete(directory + "NordaVoExecuter.log");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
@@ -89,6 +90,64 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         /// <summary>
+        /// The library's program, signed as a publisher signs it (Mono's makecert, cert2spc and signcode) under a test root
+        /// that the user who runs the client service trusts (Mono's trust store, in a config folder of the test's own), is
+        /// SYSTEMDIAGNOSIS's file; the same program unsigned is SENDDIAGNOSTICSLOG's, which times out after 10 s (a refused
+        /// command stays in process until then, and the queue waits for it). Each entry holds its file's SHA-512.
+        /// </summary>
+        private static void SignLibraryProgram(string directory)
+        {
+            string signing = directory + "SIGNING/";
+            if (System.IO.Directory.Exists(signing))
+            {
+                System.IO.Directory.Delete(signing, true);
+            }
+
+            System.IO.Directory.CreateDirectory(signing);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", signing + "config");
+            // It reports its result through the command-line interface, with the guid it is given, from the library's parent folder.
+            File.WriteAllText(signing + "Diagnosis.cs", "class Diagnosis { static void Main(string[] a) { System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(\"mono\", " +
+                "\"ClientServiceInterface.exe -CS 1 \" + a[0] + \" done [EMPTY] COMMAND [EMPTY]\") { UseShellExecute = false, WorkingDirectory = a[4] + \"/..\" }).WaitForExit(); } }");
+            Run(signing, "mcs", "-out:Diagnosis.exe Diagnosis.cs");
+            File.Copy(signing + "Diagnosis.exe", directory + "CONFIG/Unsigned.exe", true);
+            Run(signing, "makecert", "-r -n \"CN=NordaVo Test Root\" -sv root.pvk root.cer");
+            Run(signing, "makecert", "-iv root.pvk -ic root.cer -n \"CN=NordaVo Test Publisher\" -eku 1.3.6.1.5.5.7.3.3 -sv publisher.pvk publisher.cer");
+            Run(signing, "cert2spc", "publisher.cer publisher.spc");
+            Run(signing, "signcode", "-spc publisher.spc -v publisher.pvk -a sha1 -$ commercial Diagnosis.exe");
+            Run(signing, "certmgr", "-add -c Trust root.cer");
+            File.Copy(signing + "Diagnosis.exe", directory + "CONFIG/Diagnosis.exe", true);
+
+            var library = XElement.Load(directory + "CONFIG/CommandLibrary.xml");
+            foreach (var entry in new[] { new[] { "SYSTEMDIAGNOSIS", "Diagnosis.exe", "600" }, new[] { "SENDDIAGNOSTICSLOG", "Unsigned.exe", "10" } })
+            {
+                var command = library.Elements("Command").Single(c => (string)c.Attribute("Name") == entry[0]);
+                command.SetAttributeValue("FileName", entry[1]);
+                command.SetAttributeValue("CommandProcessingTimeOutInSeconds", entry[2]);
+                using (var sha = System.Security.Cryptography.SHA512.Create())
+                {
+                    command.SetAttributeValue("CheckSum", BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(directory + "CONFIG/" + entry[1]))).Replace("-", string.Empty));
+                }
+            }
+
+            library.Save(directory + "CONFIG/CommandLibrary.xml");
+        }
+
+        private static void Run(string directory, string file, string arguments)
+        {
+            var start = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = directory };
+            using (var process = Process.Start(start))
+            {
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException(file + " " + arguments + ": " + output);
+                }
+            }
+        }
+
+        /// <summary>
         /// Runs the command-line interface as a process of its own (its own .config) and returns what it printed.
         /// </summary>
         private static string CommandLine(string arguments)
@@ -103,9 +162,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             }
         }
 
-        private static bool Logged(string text, string log = "NordaVoClient.log")
+        private static bool Logged(string text, string log = "NordaVoClient.log", int seconds = 30)
         {
-            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until; Thread.Sleep(200))
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(200))
             {
                 using (var reader = new StreamReader(new FileStream(Directory + log, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite)))
                 {
@@ -205,38 +264,37 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         [Fact]
-        public void ScriptCommandRunsThroughTheExecuterAndItsStatusReachesTheServer()
+        public void SignedLibraryProgramRunsThroughTheExecuterAndItsStatusReachesTheServer()
         {
-            // The library's script reports its result through the command-line interface, with the guid it is given.
-            WriteScript(Directory + "CONFIG/SystemDiagnosis.cmd", "cd \"$5/..\" && mono ClientServiceInterface.exe -CS 1 \"$1\" done \"[EMPTY]\" COMMAND \"[EMPTY]\"");
             string guid = Guid.NewGuid().ToString();
             Server.Commands.Enqueue("<Command Name=\"SYSTEMDIAGNOSIS\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
 
-            // Under Mono the client service's checks of the script end at its signature check (signtool.exe, Windows
-            // only) once the command is in process; the test makes the call that follows them.
-            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"5\""), 60));
-            Client.ExecuteScript("SystemDiagnosis.cmd", guid);
-
-            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 60));
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 90));
         }
 
         [Fact]
-        public void UpdatePackageInstallerStartsAndAMissingOneIsRecordedAsFailed()
+        public void UnsignedLibraryProgramIsRefusedAtTheSignatureCheck()
         {
-            string package = Directory + "PACKAGES/";
-            System.IO.Directory.CreateDirectory(package + "missing");
-            System.IO.Directory.CreateDirectory(package + "ok");
-            File.Delete(package + "ok/installed.txt");
-            WriteScript(package + "ok/setup.exe", "echo \"$1\" > \"$1/installed.tmp\" && mv \"$1/installed.tmp\" \"$1/installed.txt\"");
+            string guid = Guid.NewGuid().ToString();
+            Server.Commands.Enqueue("<Command Name=\"SENDDIAGNOSTICSLOG\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
 
-            Client.InstallPackage(package + "ok");
-            Assert.True(Logged("NordaVoClientService:NotifyStartingExecution()"));
-            for (int i = 0; i < 100 && !File.Exists(package + "ok/installed.txt"); i++) Thread.Sleep(100);
-            Assert.Equal(package + "ok", File.ReadAllText(package + "ok/installed.txt").Trim());
+            Assert.True(Logged("Exception::ShellCommand:ValidateScriptFile:Signature validation failed", seconds: 90));
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"8\""), 90));
+            Assert.DoesNotContain(Server.Calls.ToArray(), c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""));
+        }
 
-            Client.InstallPackage(package + "missing");
-            Assert.True(Logged("NordaVoClientService:NotifyRegistryChange(): Installation_Status = Installation package failed to execute|0"));
-            Assert.Equal("Completed_Failure", Executer.RegistryValue("Installation_Status"));
+        [Fact]
+        public void InstallNowFromTheTrayRunsTheDownloadedInstaller()
+        {
+            string downloads = Directory + "DOWNLOADS";
+            System.IO.Directory.CreateDirectory(downloads);
+            File.Delete(downloads + "/installed.txt");
+            WriteScript(downloads + "/setup.exe", "echo \"$1\" > \"$1/installed.tmp\" && mv \"$1/installed.tmp\" \"$1/installed.txt\"");
+
+            Client.ProceedInstallation();
+
+            for (int i = 0; i < 300 && !File.Exists(downloads + "/installed.txt"); i++) Thread.Sleep(100);
+            Assert.Equal(downloads, File.ReadAllText(downloads + "/installed.txt").Trim());
         }
 
         [Fact]
@@ -244,11 +302,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         {
             // An unregistering heartbeat of another test stops the duplex connection until the next registered heartbeat,
             // so the message goes again until its command has run.
+            string guid = Guid.NewGuid().ToString();
             bool ran = false;
             for (var until = DateTime.Now.AddSeconds(180); !ran && DateTime.Now < until;)
             {
-                new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "HEARTBEAT");
-                ran = Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Name=\"HEARTBEAT\"") && c.Contains("Status=\"6\""), 20);
+                new WebClient().UploadString(Server.BaseAddress + "Tester/Duplex", "<Command Name=\"HEARTBEAT\" UniqueId=\"" + guid + "\" Guid=\"" + guid + "\" Parameters=\"\" />");
+                ran = Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + guid + "\"") && c.Contains("Status=\"6\""), 20);
             }
 
             Assert.True(ran);
@@ -370,20 +429,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         /// <summary>
-        /// An update package sent to the executer's pipe, from the client service's side.
+        /// The tray's "install now".
         /// </summary>
-        public void InstallPackage(string folder)
+        public void ProceedInstallation()
         {
-            new ChannelFactory<IServerToExecuterMessagesServiceContract>(LocalPipe.Endpoint<IServerToExecuterMessagesServiceContract>("net.pipe://localhost/ExecuterClient"))
-                .CreateChannel().SendStartExecuterServiceNotification(folder);
-        }
-
-        /// <summary>
-        /// The call the client service's shell command makes once the script has passed its checks.
-        /// </summary>
-        public void ExecuteScript(string file, string guid)
-        {
-            Client.CommandInterpreter.InterpreterUtility.InterpreterUtilityInstance.ExecuteCommand(file, guid, string.Empty);
+            new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"))
+                .CreateChannel().NotifyproceedInstallation(true);
         }
 
         public bool RegistrationStatusArrives(string expected, int milliseconds)
@@ -414,11 +465,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         public void Start()
         {
             typeof(MC.ExecuterService.Service1).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new MC.ExecuterService.Service1(), new object[] { new string[0] });
-        }
-
-        public string RegistryValue(string name)
-        {
-            return Client.Common.RegistryClass.RegClassInstance.GetRegistryFieldValue(name);
         }
 
         public override object InitializeLifetimeService()
