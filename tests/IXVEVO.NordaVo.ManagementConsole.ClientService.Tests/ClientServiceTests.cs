@@ -132,7 +132,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             library.Save(directory + "CONFIG/CommandLibrary.xml");
         }
 
-        private static void Run(string directory, string file, string arguments)
+        /// <summary>
+        /// Runs a program as a process of its own and returns what it printed; it must end with 0.
+        /// </summary>
+        private static string Run(string directory, string file, string arguments)
         {
             var start = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = directory };
             using (var process = Process.Start(start))
@@ -142,8 +145,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 process.WaitForExit();
                 if (process.ExitCode != 0)
                 {
-                    throw new InvalidOperationException(file + " " + arguments + ": " + output);
+                    throw new InvalidOperationException(file + " " + arguments + " ended with " + process.ExitCode + ": " + output);
                 }
+
+                return output;
             }
         }
 
@@ -152,14 +157,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         /// </summary>
         private static string CommandLine(string arguments)
         {
-            var start = new ProcessStartInfo("mono", "ClientServiceInterface.exe " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Directory };
-            using (var process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
+            return Run(Directory, "mono", "ClientServiceInterface.exe " + arguments);
         }
 
         private static bool Logged(string text, string log = "NordaVoClient.log", int seconds = 30)
