@@ -99,7 +99,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         NotificationManager.NotificationManager.NotificationManagerInstance.Publish<UpdateCommandStatusPayload>(updateCommandPayLoard);
                         //Re-publish.
                         StringValuePayload commandDetails = new StringValuePayload();
-                        commandDetails.StringPayloadEnum = StringValuePayloadEnum.ClientCommandSentToInterpreter;
+                        commandDetails.StringPayloadEnum = StringValuePayloadEnum.NotifyCommandInQueueToUser;
                         // The XML is sent as a single line, with CR LF pairs removed, so it has
                         // the same form as a command string received from the server.
                         commandDetails.StringValue = xmlDocProcessingCommand.ToString().Trim().Replace("\r\n", string.Empty);

@@ -56,6 +56,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
                 i => i.StringPayloadEnum == StringValuePayloadEnum.DuplexMessageReceived);
             Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(StartInstallation, ThreadOption.BackgroundThread, true,
                 i => i.StringPayloadEnum == StringValuePayloadEnum.NotifyProceedInstallationToExecuter);
+            Bus.NotificationManagerInstance.Subscribe<VersionInfo>(AskToInstall, ThreadOption.BackgroundThread, true);
             Start(() => serverHost = OpenServerPipe());
             Start(() => CommunicationManagerCallBack.CommunicationManagerCallBackInstance);
             Start(() => Client.LicenseManager.LicenseManager.LicenseManagerInstance);
@@ -263,6 +264,21 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
         }
 
         /// <summary>
+        /// A downloaded version that is ready to install: the trays ask the user (the balloon's permission panel), who
+        /// installs it now or postpones the question.
+        /// </summary>
+        private void AskToInstall(VersionInfo version)
+        {
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:AskToInstall(): " + version.VersionNumber);
+            Bus.NotificationManagerInstance.Publish(new BalloonNotificationPayload
+            {
+                Message = "Version " + version.VersionNumber + " is ready to install.",
+                NotificationType = BalloonPayloadNotificationType.Information,
+                GeneralpanelVisibleTrueFalse = false,
+            });
+        }
+
+        /// <summary>
         /// The tray's "install now": the executer runs the installer of the downloaded package, which the downloader
         /// extracts into the download folder.
         /// </summary>
@@ -366,10 +382,20 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService
             Publish(StringValuePayloadEnum.NotifyProceedInstallationToExecuter, installNow.ToString());
         }
 
+        /// <summary>
+        /// The tray's Postpone: after the chosen minutes the version that is still ready then is offered again.
+        /// </summary>
         public void NotifywaitingtimeofInstallation(double waitingTime)
         {
-            // Nothing in the client waits for a postponed installation: no part offers it again.
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "NordaVoClientService:NotifywaitingtimeofInstallation(): " + waitingTime);
+            System.Threading.Tasks.Task.Delay(TimeSpan.FromMinutes(waitingTime)).ContinueWith(delay =>
+            {
+                VersionInfo version = Client.ConfigManager.ConfigurationManager.ConfigurationManagerInstance.NordaVoVersionDetail.GetExecutionPendingOrInProgressVersion();
+                if (version != null && version.ExecutionStatus != VersionExecutionStatus.Failed)
+                {
+                    Bus.NotificationManagerInstance.Publish(version);
+                }
+            });
         }
 
         public void OkayCancelBalloonNotificationResponse(OkayCancelBalloonNotificationResponseDataContract response)

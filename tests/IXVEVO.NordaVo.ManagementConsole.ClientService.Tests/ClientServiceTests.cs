@@ -26,7 +26,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
     /// The client service started as mono-service starts it, in its own application domain with its own .config (the
     /// test's App.config pointed at the management server stand-in on a free port, the JAM connector's config folder at
     /// the test's own, the daily schedule a few seconds after the start), and the executer service beside it in a domain
-    /// of its own, both on the programs' pipe ports; the command-line interface runs as its own process. The client
+    /// of its own, both on the programs' pipe ports; the command-line interface runs as its own process, and a tray joins
+    /// the callback pipe of the software-only install. The queue file holds a command left in process. The client
     /// begins registered: the test writes that state into the registry itself (from the service's domain, which keeps
     /// Mono's registry cache), as an earlier registration would.
     /// </summary>
@@ -35,25 +36,33 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         private static readonly ManagementService Server;
         private static readonly ServiceDomain Client;
         private static readonly ExecuterDomain Executer;
+        private static readonly Tray SystemTray = new Tray();
+        private static readonly string InProcessGuid = Guid.NewGuid().ToString();
         private static readonly string Directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 
         static ClientServiceTests()
         {
             int port = FreePort();
             string directory = Directory;
+            SignLibraryProgram(directory);
             string configFile = directory + "ClientService.config";
             File.WriteAllText(configFile, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
                 .Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/")
                 .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/") // no JAM connector
                 .Replace("key=\"JAMConfigFilePath\" value=\"Config\"", "key=\"JAMConfigFilePath\" value=\"" + directory + "JAMC\"")
-                .Replace("3:00 AM", DateTime.Now.AddSeconds(20).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
+                .Replace("3:00 AM", DateTime.Now.AddSeconds(15).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
             System.IO.Directory.CreateDirectory(directory + "JAMC");
             new XElement("properties", new XElement("property", new XAttribute("name", "FmsLocation"), new XElement("type", "String"), new XElement("value", "old")))
                 .Save(directory + "JAMC/IXVEVO.JAMC.Config.xml");
-            // A version whose download has not started; its package is on no server.
+            // A version that is downloaded and ready to install, and one whose download has not started; its package is on no server.
             new XElement("NordaVoVersions", new XAttribute("OverallInstallationStatus", "NotStarted"), new XAttribute("OverallDownloadStatus", "NotStarted"),
+                new XElement("NordaVoVersion", new XAttribute("InstallationStatus", "NotStarted"), new XAttribute("DownloadStatus", "Completed"),
+                    new XElement("VersionSequenceNo", 1), new XElement("VersionNumber", "1.5.0"), new XElement("VersionName", "Auto Updates"),
+                    new XElement("DownloadUrl", string.Empty), new XElement("LocalFilePath", string.Empty),
+                    new XElement("FileChecksum", "00"), new XElement("DownloadRetryCount", 0), new XElement("DownloadError", string.Empty),
+                    new XElement("InstallationError", string.Empty), new XElement("InstallTimeout", 60)),
                 new XElement("NordaVoVersion", new XAttribute("InstallationStatus", "NotStarted"), new XAttribute("DownloadStatus", "NotStarted"),
-                    new XElement("VersionSequenceNo", 1), new XElement("VersionNumber", "2.0.0"), new XElement("VersionName", "Auto Updates"),
+                    new XElement("VersionSequenceNo", 2), new XElement("VersionNumber", "2.0.0"), new XElement("VersionName", "Auto Updates"),
                     new XElement("DownloadUrl", "http://127.0.0.1:" + FreePort() + "/setup.exe"), new XElement("LocalFilePath", string.Empty),
                     new XElement("FileChecksum", "00"), new XElement("DownloadRetryCount", 0), new XElement("DownloadError", string.Empty),
                     new XElement("InstallationError", string.Empty), new XElement("InstallTimeout", 60)))
@@ -70,8 +79,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 new XElement("EndSchedule", new XAttribute("Date", 1), new XAttribute("Month", 1), new XAttribute("Year", 2026), new XAttribute("Time", "00:00")),
                 new XElement("Day", new XAttribute("Id", 0), new XAttribute("DayName", "Sunday"), new XAttribute("Time", "03:00")));
             serverConfig.Save(directory + "CONFIG/ServerConfig.xml");
-            File.Delete(directory + "CONFIG/CommandQueue.xml");
-            SignLibraryProgram(directory);
+            // A command that was in process when the client last stopped.
+            string started = DateTime.UtcNow.ToString(new System.Globalization.CultureInfo("en-US"));
+            new XElement("NordaVoCommandQueue", new XElement("Commands", new XElement("Command", new XAttribute("Id", 1), new XAttribute("UniqueId", InProcessGuid),
+                new XAttribute("Guid", InProcessGuid), new XAttribute("Parameters", string.Empty), new XAttribute("Name", "TASKCHECK"), new XAttribute("Status", 5),
+                new XAttribute("CommandQueuedUTCTime", started), new XAttribute("CommandPickedUTCTime", started), new XAttribute("CommandAcceptedUTCTime", started),
+                new XAttribute("CommandCancelledUTCTime", string.Empty), new XAttribute("ProcessStartUTCTime", started), new XAttribute("ProcessCompletedUTCTime", string.Empty),
+                new XAttribute("ProcessFailedUTCTime", string.Empty), new XAttribute("ProcessTimedOutUTCTime", string.Empty), new XAttribute("Message", "Command in process."),
+                new XAttribute("IsCommandForced", string.Empty))))
+                .Save(directory + "CONFIG/CommandQueue.xml");
             File.Delete(directory + "NordaVoClient.log");
             File.Delete(directory + "NordaVoExecuter.log");
             Server = new ManagementService(port, directory + "Uploads") { ServerConfig = serverConfig.ToString() };
@@ -81,12 +97,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
             Client.SetUpRegistration();
             Client.Start();
+            SystemTray.Join();
 
             File.WriteAllText(directory + "Executer.config", File.ReadAllText(configFile).Replace("NordaVoClient.log", "NordaVoExecuter.log"));
             domain = AppDomain.CreateDomain("Executer", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = directory + "Executer.config" });
             Executer = (ExecuterDomain)domain.CreateInstanceAndUnwrap(typeof(ExecuterDomain).Assembly.FullName, typeof(ExecuterDomain).FullName);
             Executer.Start();
             Logged("End::ExecuterService:OpenPipe()", "NordaVoExecuter.log"); // its host opens in the background
+            Logged("Begin::NordaVoClientService:DownloadPendingVersions(): ExecutionRepositoryUpdateStatus"); // the daily schedule fires before a test unregisters the client
         }
 
         /// <summary>
@@ -217,6 +235,22 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         }
 
         [Fact]
+        public void CommandLeftInProcessIsPickedAgainAndRuns()
+        {
+            Assert.True(Called(c => c.StartsWith("UpdateCommandStatus") && c.Contains("Guid=\"" + InProcessGuid + "\"") && c.Contains("Status=\"6\""), 90));
+        }
+
+        [Fact]
+        public void ReadyVersionIsOfferedToTheTrayAndPostponeOffersItAgain()
+        {
+            Assert.True(SystemTray.Asked("Version 1.5.0 is ready to install.", 90));
+
+            Client.Postpone(0.05);
+
+            Assert.True(SystemTray.Asked("Version 1.5.0 is ready to install.", 60));
+        }
+
+        [Fact]
         public void RegistrationIsRefusedAndTheClientStaysUnregistered()
         {
             Client.SetRegistered("N");
@@ -224,7 +258,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             {
                 Client.Register("NEW-KEY|3");
 
-                Assert.True(Called(c => c.StartsWith("RegisterClient NEW-KEY|0 customer=3"), 60));
+                Assert.True(Called(c => c.StartsWith("RegisterClient NEW-KEY|1 customer=3"), 60));
                 Assert.True(Client.RegistrationStatusArrives("The registration is refused.", 60000));
                 Assert.Equal("N", Client.Registered());
             }
@@ -392,7 +426,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 foreach (var value in new[]
                 {
                     "Registered", "Y", "RegistrationKey", "KEY-1", "InstanceID", "7", "CustomerID", "3", "AuthorizationKey", "",
-                    "InstallTypeSWOnly", "0", "InstallTypeSWOnlyMode", "0", "NordaVoVersion", "1.0.0", "TrialPeriod", "30",
+                    "InstallTypeSWOnly", "1", "InstallTypeSWOnlyMode", "0", "NordaVoVersion", "1.0.0", "TrialPeriod", "30",
                     "TimeRemaining", "2592000", "InstallDate", DateTime.Now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture),
                     "HeartbeatFailureCount", "0", "Installation_Status", "No_Installation", "Backup_Restore_Status", "No_Backup",
                     "JAMRegistered", "N", "JAMCRegistrationKey", "", "Proxy", "", "BITSCredential", "", "BITSDomain", "",
@@ -435,6 +469,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 .CreateChannel().NotifyproceedInstallation(true);
         }
 
+        /// <summary>
+        /// The tray's Postpone, with the minutes chosen in the balloon.
+        /// </summary>
+        public void Postpone(double minutes)
+        {
+            new ChannelFactory<IClientToServerMessagesServiceContract>(LocalPipe.Endpoint<IClientToServerMessagesServiceContract>("net.pipe://localhost/Server"))
+                .CreateChannel().NotifywaitingtimeofInstallation(minutes);
+        }
+
         public bool RegistrationStatusArrives(string expected, int milliseconds)
         {
             var until = DateTime.Now.AddMilliseconds(milliseconds);
@@ -452,6 +495,76 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
         public override object InitializeLifetimeService()
         {
             return null;
+        }
+    }
+
+    /// <summary>
+    /// A tray as the software-only install runs it: joins the client service's callback pipe with its user and session,
+    /// and keeps the install questions (balloons with the permission panel) that come back.
+    /// </summary>
+    [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class Tray : MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts.IServerToClientMessagesServiceContractCallBack
+    {
+        private readonly BlockingCollection<string> questions = new BlockingCollection<string>();
+
+        public void Join()
+        {
+            string id = new System.Security.Principal.NTAccount(Environment.UserDomainName, Environment.UserName).Value + Process.GetCurrentProcess().SessionId;
+            for (var until = DateTime.Now.AddSeconds(30); ; Thread.Sleep(200))
+            {
+                try
+                {
+                    new DuplexChannelFactory<MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts.IClientPipes>(new InstanceContext(this),
+                        LocalPipe.Endpoint<MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts.IClientPipes>("net.pipe://localhost/ServerCallBackPipe"))
+                        .CreateChannel().ClientCallbackHeartBeat(id);
+                    return;
+                }
+                catch (Exception) when (DateTime.Now < until) // its callback pipe opens in the background
+                {
+                }
+            }
+        }
+
+        public bool Asked(string question, int seconds)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (questions.TryTake(out var asked, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
+            {
+                if (asked == question)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public void SendNotificationMessage(BalloonNotificationDataContract notificationDataContract)
+        {
+            if (!notificationDataContract.GeneralpanelVisibleTrueFalse)
+            {
+                questions.Add(notificationDataContract.Message);
+            }
+        }
+
+        public void RegistrationStatusMessage(string messagetext)
+        {
+        }
+
+        public void SendNotificationMessageFromCommandInterpreter(BalloonNotificationDataContractForCommandInterpreter notificationDataContract)
+        {
+        }
+
+        public void JAMRegistrationStatusMessage(string messagetext)
+        {
+        }
+
+        public void JAMRegistrationDetailMessage(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract)
+        {
+        }
+
+        public void JAMVersionStateMessage(JAMRegistrationDetailDataContract jamRegistrationDetailDataContract)
+        {
         }
     }
 
