@@ -50,7 +50,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
                 .Replace("http://127.0.0.1:18500/", "http://127.0.0.1:" + port + "/")
                 .Replace("http://127.0.0.1:12350/", "http://127.0.0.1:" + FreePort() + "/") // no JAM connector
                 .Replace("key=\"JAMConfigFilePath\" value=\"Config\"", "key=\"JAMConfigFilePath\" value=\"" + directory + "JAMC\"")
-                .Replace("3:00 AM", DateTime.Now.AddSeconds(15).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
+                .Replace("3:00 AM", DateTime.Now.AddSeconds(30).ToString("h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture)));
             System.IO.Directory.CreateDirectory(directory + "JAMC");
             new XElement("properties", new XElement("property", new XAttribute("name", "FmsLocation"), new XElement("type", "String"), new XElement("value", "old")))
                 .Save(directory + "JAMC/IXVEVO.JAMC.Config.xml");
@@ -104,7 +104,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Executer = (ExecuterDomain)domain.CreateInstanceAndUnwrap(typeof(ExecuterDomain).Assembly.FullName, typeof(ExecuterDomain).FullName);
             Executer.Start();
             Logged("End::ExecuterService:OpenPipe()", "NordaVoExecuter.log"); // its host opens in the background
-            Logged("Begin::NordaVoClientService:DownloadPendingVersions(): ExecutionRepositoryUpdateStatus"); // the daily schedule fires before a test unregisters the client
+            // The daily schedule fires after the tray has joined (which takes up to some 20 s under load) and before a test unregisters the client.
+            Logged("Begin::NordaVoClientService:DownloadPendingVersions(): ExecutionRepositoryUpdateStatus", seconds: 60);
         }
 
         /// <summary>
@@ -387,12 +388,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Server.HeartbeatResult = 0;
             try
             {
-                var until = DateTime.Now.AddSeconds(60);
-                while (Client.Registered() != "N" && DateTime.Now < until)
-                {
-                    Thread.Sleep(200);
-                }
-
+                // Logged once the heartbeat has cleared the registration, which the test then writes again.
+                Assert.True(Logged("Controller:Heartbeat()::Stop the duplex connection, as instance is unregistered.", seconds: 60));
                 Assert.Equal("N", Client.Registered());
             }
             finally
