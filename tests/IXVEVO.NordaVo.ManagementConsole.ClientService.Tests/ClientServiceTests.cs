@@ -477,10 +477,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 
         public bool RegistrationStatusArrives(string expected, int milliseconds)
         {
+            return Arrives(registrationStatuses, expected, milliseconds);
+        }
+
+        /// <summary>
+        /// Takes what arrives until the expected value comes or the time is up.
+        /// </summary>
+        public static bool Arrives(BlockingCollection<string> arrived, string expected, int milliseconds)
+        {
             var until = DateTime.Now.AddMilliseconds(milliseconds);
-            while (registrationStatuses.TryTake(out var status, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
+            while (arrived.TryTake(out var value, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
             {
-                if (status == expected)
+                if (value == expected)
                 {
                     return true;
                 }
@@ -524,16 +532,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
 
         public bool Asked(string question, int seconds)
         {
-            var until = DateTime.Now.AddSeconds(seconds);
-            while (questions.TryTake(out var asked, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
-            {
-                if (asked == question)
-                {
-                    return true;
-                }
-            }
-
-            return false;
+            return ServiceDomain.Arrives(questions, question, seconds * 1000);
         }
 
         public void SendNotificationMessage(BalloonNotificationDataContract notificationDataContract)
