@@ -571,8 +571,8 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
 								// datagram.
 								byte[] data = new byte[NetMfp.BufferSize];
 								EndPoint sender = new IPEndPoint(IPAddress.Any, 0);
-								socket.ReceiveFrom(data, ref sender);
-								string dret = Encoding.UTF8.GetString(data);
+								int received = socket.ReceiveFrom(data, ref sender);
+								string dret = Encoding.UTF8.GetString(data, 0, received);
 								// Ignore null responses
 								if (dret == null)
 									continue;
