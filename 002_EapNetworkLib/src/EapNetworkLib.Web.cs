@@ -170,7 +170,7 @@ namespace EapNetworkLib
             {
                 // The option value is compared ordinally and case-sensitively with setting.Value.
                 value = (string)option.GetAttribute("value");
-                if (value.Equals(setting.Value))
+                if (String.Equals(value, setting.Value))
                 {
                     Log.DebugFormat("Web.VerifySet: Found option {0} in select element option list for {1}", value, select.Name);
                     return;
