@@ -284,7 +284,7 @@ namespace EapNetworkLib
                 else
                 {
                     ServicePointManager.Expect100Continue = false;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
                                                            | SecurityProtocolType.Tls11
                                                            | SecurityProtocolType.Tls12;
                 }
@@ -402,7 +402,13 @@ namespace EapNetworkLib
 
             string address = request.RequestUri.Host;
             bool validateFlag;
-            deviceTlsValidationFlags.TryGetValue(address, out validateFlag);
+            lock (DeviceTlsValidationFlagsLock)
+            {
+                if (!deviceTlsValidationFlags.TryGetValue(address, out validateFlag))
+                {
+                    validateFlag = true;
+                }
+            }
             if (!isChainError && errors == SslPolicyErrors.None)
             {
                 Log.DebugFormat("EapWebClient: Certificate validation succeeded for address {0}.", address);
