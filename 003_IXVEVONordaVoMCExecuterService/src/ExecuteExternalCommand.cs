@@ -21,6 +21,8 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
 
         public void ExecuteScript(string fileName, string commandGuid, string parameters, string commandInvokeType, string sessionId)
         {
+            Mutex commandMutex = null;
+            bool mutexOwned = false;
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.InformationalMessage, "Begin::ExecuteExternalCommand:ExecuteScript");
@@ -28,8 +30,9 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 MutexSecurity mSec = new MutexSecurity();
                 MutexAccessRule rule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.Modify | MutexRights.Synchronize, AccessControlType.Allow);
                 mSec.AddAccessRule(rule);
-                commandExecuteMutex = new Mutex(false, fileName, out createdNew, mSec);
-                commandExecuteMutex.WaitOne();
+                commandMutex = new Mutex(false, fileName, out createdNew, mSec);
+                commandMutex.WaitOne();
+                mutexOwned = true;
                 string cmdLibArgs = ConfigurationManager.AppSettings["CommandLibraryPath"].ToUpper();
                 string cmdLibrary = AppDomain.CurrentDomain.BaseDirectory + cmdLibArgs;
                 //Create the command with fileName
@@ -74,6 +77,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 catch (Exception ex)
                 {
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.ErrorOccurred, "Error::ExecuteExternalCommand:ExecuteScript:Process Start failed" + ex.Message);
+                    CommunicationManager.CommunicationManagerInstance.NotifyCommandExecutionStatus(false, commandGuid, ex.Message, String.Empty);
                 }
 
                 p.Close();
@@ -93,7 +97,10 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
             }
             finally
             {
-                commandExecuteMutex.ReleaseMutex();
+                if (mutexOwned)
+                {
+                    commandMutex.ReleaseMutex();
+                }
             }
         }
         #endregion
