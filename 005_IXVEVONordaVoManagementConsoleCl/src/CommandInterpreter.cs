@@ -92,20 +92,33 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             // Execute.
             string commandXmlString = commandElement.StringValue.Trim().Replace("\r\n", string.Empty);
 
-            XDocument selectedCommand = XDocument.Parse(commandXmlString);
-
-            // Only the first Command element is used; any others in the payload are ignored.
-            XElement selectedElement = (from item in selectedCommand.Descendants("Command")
-                                        select item).FirstOrDefault();
-
-            // With no Command element the name stays empty, the lookup below finds nothing and a
-            // Failed status is published with an empty Guid.
-            if (null != selectedElement)
+            try
             {
-                // Name and Guid attributes are required here; if either is missing, Value throws
-                // outside any catch in this method.
-                commandName = selectedElement.Attribute("Name").Value.Trim();
-                commandGuid = selectedElement.Attribute("Guid").Value.Trim();
+                XDocument selectedCommand = XDocument.Parse(commandXmlString);
+
+                // Only the first Command element is used; any others in the payload are ignored.
+                XElement selectedElement = (from item in selectedCommand.Descendants("Command")
+                                            select item).FirstOrDefault();
+
+                // With no Command element the name stays empty, the lookup below finds nothing and a
+                // Failed status is published with an empty Guid.
+                if (null != selectedElement)
+                {
+                    // Name and Guid attributes are required here; if either is missing, a Failed
+                    // status is published.
+                    commandName = selectedElement.Attribute("Name").Value.Trim();
+                    commandGuid = selectedElement.Attribute("Guid").Value.Trim();
+                }
+            }
+            catch (Exception parseException)
+            {
+                UpdateCommandStatusPayload commandStatusPayload = new UpdateCommandStatusPayload();
+                commandStatusPayload.Guid = commandGuid;
+                commandStatusPayload.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed;
+                commandStatusPayload.Message = parseException.Message;
+
+                NotificationManager.NotificationManager.NotificationManagerInstance.Publish(commandStatusPayload);
+                return;
             }
             //attempt to find the command
             Command cmd = (Command)this.commands[commandName];
