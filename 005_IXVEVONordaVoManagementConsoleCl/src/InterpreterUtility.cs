@@ -219,6 +219,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 commandWaitTimer.Stop();
                 commandWaitTimer.Enabled = false;
                 commandWaitTimer.Close();
+                commandWaitTimer = new System.Timers.Timer();
             }
 
             // Attached again each time, because the handler detaches itself and drops the timer
@@ -417,12 +418,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         DateTime dtvalForEventLogEntry = DateTime.MinValue;
                         // MinValue is the default for when no event is found. In that case the
                         // comparison below is skipped.
-                        dtvalForEventLogEntry = Convert.ToDateTime(dtvalForEventLogEntry.ToString(new CultureInfo("en-US")));
+                        dtvalForEventLogEntry = Convert.ToDateTime(dtvalForEventLogEntry.ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
                         if (lastEventEntryForShutDownIni != null)
                         {
-                            dtvalForEventLogEntry = Convert.ToDateTime(lastEventEntryForShutDownIni.TimeGenerated.ToString(new CultureInfo("en-US")));
+                            dtvalForEventLogEntry = Convert.ToDateTime(lastEventEntryForShutDownIni.TimeGenerated.ToUniversalTime().ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
                         }
-                        DateTime commandProcessDateTime = Convert.ToDateTime(processStartDateTimeval.ToString(new CultureInfo("en-US")));
+                        DateTime commandProcessDateTime = Convert.ToDateTime(processStartDateTimeval.ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
                         if (lastEventEntryForShutDownIni != null)
                         {
                             int result = DateTime.Compare(commandProcessDateTime, dtvalForEventLogEntry);
@@ -585,6 +586,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                     loggedInUserResponseForCommand[sessionNumber] = okayCancelResponsePayLoad.IsOkaySelected ? "TRUE" : "FALSE";
                 }
+
+                if (loggedInUserResponseForCommand == null)
+                    return;
 
                 bool areAllUsersProvideResponseForCommand = true;
                 foreach (DictionaryEntry dictonaryEntryItem in loggedInUserResponseForCommand)
