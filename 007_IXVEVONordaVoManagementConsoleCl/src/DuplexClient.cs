@@ -133,6 +133,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::DuplexClient:StopConnection()");
+                // A deliberate stop also cancels any pending retry, so no tick reconnects afterwards.
+                StopTimer();
                 if (hubConnection != null)
                 {
                     // The flag must be set before Stop() because Stop() raises Closed.
