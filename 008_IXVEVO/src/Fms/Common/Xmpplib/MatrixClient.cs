@@ -306,7 +306,10 @@ namespace IXVEVO.Fms.Common.Xmpplib
 				else
 				{
 					// Before login nothing else may signal, so both waits are released here.
-					ErrorState = MatrixErrorState.ConnectionError;
+					if (ErrorState != MatrixErrorState.CredentialsError)
+					{
+						ErrorState = MatrixErrorState.ConnectionError;
+					}
 					MatrixClient.SafeSet(loginEvent);
 					MatrixClient.SafeSet(closeEvent);
 				}
