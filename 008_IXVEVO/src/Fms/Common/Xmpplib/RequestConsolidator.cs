@@ -104,7 +104,14 @@ namespace IXVEVO.Fms.Common.Xmpplib
 						if (running)
 						{
 							// Runs outside the lock, so Queue is not blocked by a slow callback.
-							executeCallback(item);
+							try
+							{
+								executeCallback(item);
+							}
+							catch (Exception e)
+							{
+								Debug("Caught exception in Execute, consuming and continuing loop", e);
+							}
 						}
 					}
 					catch (InvalidOperationException)
