@@ -146,7 +146,11 @@ namespace IXVEVO.Fms.Common.Xmpplib
         internal void StopPingTimer()
         {
             this.activePing = false;
-            this.pingCheckTimer.Stop();
+            System.Timers.Timer timer = this.pingCheckTimer;
+            if (timer != null)
+            {
+                timer.Stop();
+            }
         }
         internal void StartPingTimer(TimeSpan timeout)
         {
