@@ -17,8 +17,8 @@ namespace IXVEVO.Fms.Common.Xmpplib
         private static readonly int reservedBuffSize = 2;
         /// <summary>
         /// The readers always take exactly 90 bytes for the id, which is 45 UTF-16 chars.
-        /// GetEncodedBuffer writes the id at whatever length it has, so only a 45-character id
-        /// makes the data start where GetDataBuffer expects it.
+        /// GetEncodedBuffer pads or cuts the id to that size, so the data always starts where
+        /// GetDataBuffer expects it.
         /// </summary>
         private static readonly int idBuffSize = 90;
 
@@ -74,11 +74,11 @@ namespace IXVEVO.Fms.Common.Xmpplib
             if (buffer == null) return null;
 
             byte[] idBuff = GetBytes(messageId);
-            int idLength = idBuff.Length;
+            int idLength = Math.Min(idBuff.Length, idBuffSize);
             // The reserved bytes are never written, so they stay zero.
-            byte[] dataBuff = new byte[reservedBuffSize + idLength + buffer.Length];
+            byte[] dataBuff = new byte[reservedBuffSize + idBuffSize + buffer.Length];
             System.Buffer.BlockCopy(idBuff, 0, dataBuff, reservedBuffSize, idLength);
-            System.Buffer.BlockCopy(buffer, 0, dataBuff, idLength + reservedBuffSize, buffer.Length);
+            System.Buffer.BlockCopy(buffer, 0, dataBuff, idBuffSize + reservedBuffSize, buffer.Length);
 
             return dataBuff;
         }
