@@ -35,7 +35,7 @@ namespace IXVEVO.Fms.Common.Plugins
         {
             FmsDecimalId fmsId = obj as FmsDecimalId;
 
-            return this == fmsId;
+            return this.Equals(fmsId);
         }
 
         /// <summary>
