@@ -116,7 +116,7 @@ namespace IXVEVO.Fms.Common.Plugins
             {
                 for (int i = 0; i < items.Count; i++)
                 {
-                    List<string> value = new List<string>(items.GetValues(i));
+                    List<string> value = new List<string>(items.GetValues(i) ?? new string[0]);
                     // A null key from the collection is skipped by the overload it calls.
                     this.Add(items.GetKey(i), value);
                 }
