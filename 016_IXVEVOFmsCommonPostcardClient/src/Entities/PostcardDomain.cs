@@ -23,6 +23,7 @@ namespace IXVEVO.Fms.Common.PostcardClient.Entities
         {
             var list = new List<PostcardDomain>();
             list.Add(CertificateDevice);
+            list.Add(CertificateEntity);
             list.Add(CertificateModel);
             foreach (PostcardDomain domain in list)
             {
