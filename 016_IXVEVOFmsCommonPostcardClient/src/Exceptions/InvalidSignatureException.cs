@@ -43,7 +43,7 @@ namespace IXVEVO.Fms.Common.PostcardClient.Exceptions
         {
             // validate arguments
             Guard.ArgumentNotNull(info, "info");
-            info.AddValue("Message", this.clientResponseMessage);
+            info.AddValue("ClientResponseMessage", this.clientResponseMessage);
             base.GetObjectData(info, context);
         }
 
