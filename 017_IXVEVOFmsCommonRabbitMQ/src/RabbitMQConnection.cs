@@ -59,6 +59,10 @@ namespace IXVEVO.Fms.Common.RabbitMQ
         {
             if (internalBus == null || !IsConnected)
             {
+                if (internalBus != null)
+                {
+                    internalBus.Dispose();
+                }
                 internalBus = busFactory.Create();
             }
 
