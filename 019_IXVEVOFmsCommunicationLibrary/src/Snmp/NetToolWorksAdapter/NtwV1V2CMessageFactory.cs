@@ -20,7 +20,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         {
             if (bytes != null)
             {
-                byte version = bytes[VersionIndex];
+                byte version = bytes[GetVersionIndex(bytes)];
                 switch (version)
                 {
                     // SNMP encodes version 2c as 1 and version 1 as 0.
@@ -41,7 +41,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         {
             if (responseMessage != null)
             {
-                byte version = responseMessage[VersionIndex];
+                byte version = responseMessage[GetVersionIndex(responseMessage)];
                 switch (version)
                 {
                     case 1:
@@ -52,6 +52,15 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
             }
 
             throw new ArgumentException("bytes do not contain a supported SNMP version.", "responseMessage");
+        }
+
+        /// <summary>
+        /// Offset of the version value, allowing for a long-form outer SEQUENCE length.
+        /// </summary>
+        private static int GetVersionIndex(byte[] bytes)
+        {
+            int lengthByte = bytes[1];
+            return (lengthByte & 0x80) == 0 ? VersionIndex : VersionIndex + (lengthByte & 0x7F);
         }
 
         public V1V2CRequestMessage CreateV1Request()
