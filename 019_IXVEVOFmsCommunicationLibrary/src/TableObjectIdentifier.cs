@@ -20,7 +20,9 @@ namespace IXVEVO.Fms.CommunicationLibrary {
                 return false;
             }
             if (index == 0) {
-                return true;
+                return objectIdentifier.Length == objectId.Length
+                    || objectIdentifier[objectId.Length] == '.'
+                    || objectId.EndsWith(".", StringComparison.Ordinal);
             }
             return false;
             
