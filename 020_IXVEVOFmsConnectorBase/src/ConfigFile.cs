@@ -261,14 +261,23 @@ namespace IXVEVO.Fms.Connector.Base
 
             // Load must run before the entropy check, so an entropy value already stored in the
             // primary file is reused. Otherwise existing encrypted values could not be decrypted.
-            this.Load();
+            bool loaded = this.Load();
 
             if (!this.properties.ContainsSetting("InternalGeneratedEntropy"))
             {
                 // This runs only on first start, or when the stored entropy is gone. It goes
                 // through the entropy setter, which bypasses the block in SetConfigItem, and is
-                // flushed to the primary file at once.
-                this.SetEntropyConfigItem("InternalGeneratedEntropy", Convert.ToBase64String(Encryption.GenerateRandomEntropy()));
+                // flushed to the primary file at once. When a config file failed to load, the
+                // value is kept in memory only and the files are left as they are.
+                var entropy = Convert.ToBase64String(Encryption.GenerateRandomEntropy());
+                if (loaded)
+                {
+                    this.SetEntropyConfigItem("InternalGeneratedEntropy", entropy);
+                }
+                else
+                {
+                    this.SetConfigItemNoFlush("InternalGeneratedEntropy", entropy);
+                }
             }
 
             // This reads the raw stored value, skipping the CustomerSet override logic and the
@@ -670,6 +679,7 @@ namespace IXVEVO.Fms.Connector.Base
         private bool Load()
         {
             var currentFile = ""; // for debug log
+            var loaded = true;
             // tempProperties is replaced on every load, so it holds only what the files contain
             // right now.
             tempProperties = new ConfigHelper(AllConfigFiles);
@@ -682,9 +692,17 @@ namespace IXVEVO.Fms.Connector.Base
                     foreach (var file in this.AllConfigFiles)
                     {
                         currentFile = file;
-                        // Files are parsed in AllConfigFiles order. One failure stops the loop,
-                        // skips the merge, and leaves properties unchanged.
-                        LoadAndParseFile(currentFile);
+                        // Files are parsed in AllConfigFiles order. A failing file is logged
+                        // and skipped so the other files still load.
+                        try
+                        {
+                            LoadAndParseFile(currentFile);
+                        }
+                        catch (Exception ex)
+                        {
+                            Tracer.InfoMsg("Error loading a config file: " + currentFile, ex);
+                            loaded = false;
+                        }
                     }
 
                     // Merge the new properties with old properties
@@ -693,13 +711,13 @@ namespace IXVEVO.Fms.Connector.Base
                 catch (Exception ex)
                 {
                     Tracer.InfoMsg("Error loading a config file: " + currentFile, ex);
-                    // Load failures are logged and reported as false; the constructor ignores the
-                    // result and continues.
+                    // Load failures are logged and reported as false; the constructor then
+                    // avoids writing the files.
                     return false;
                 }
             }
 
-            return true;
+            return loaded;
         }
 
         /// <summary>
