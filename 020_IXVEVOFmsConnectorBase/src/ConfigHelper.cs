@@ -242,8 +242,8 @@ namespace IXVEVO.Fms.Connector.Base
         /// <returns>null if <paramref name="setting"/> not found, else returns value of <paramref name="setting"/></returns>
         public string GetValue(string setting)
         {
-            // Returns null only for settings outside the hardcoded map. A mapped setting that was
-            // never added makes the indexer below throw KeyNotFoundException.
+            // Returns null for settings outside the hardcoded map and for mapped settings that
+            // were never added.
             Tuple<string, string> key = GetKeyForSetting(setting);
 
             // if null we haven't seen the setting
@@ -252,7 +252,7 @@ namespace IXVEVO.Fms.Connector.Base
                 return null;
             }
 
-            return settings[key];
+            return settings.ContainsKey(key) ? settings[key] : null;
         }
 
         /// <summary>
