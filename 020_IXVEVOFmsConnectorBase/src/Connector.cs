@@ -740,7 +740,15 @@ namespace IXVEVO.Fms.Connector.Base
                                         break;
                                     case HttpStatusCode.BadRequest:
                                     {
-                                        throw new ArgumentException("Invalid Registration Key");
+                                        Tracer.WarningMsg("Run() - Registration Failed: Invalid Registration Key");
+
+                                        ConnectorStatus = ConnectorStatus.InvalidKey;
+                                        ExternalConnectorStatus = ConnectorStatus.InvalidKey;
+
+                                        // Remove the invalid key so that registration is not attempted again with it.
+                                        proxyData.RegistrationKey = string.Empty;
+                                        proxyInfo.ConnectorId = null;
+                                        return;
                                     }
                                     case HttpStatusCode.ProxyAuthenticationRequired:
                                     {
