@@ -59,6 +59,7 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorRestart
         {
             ConnectorRestartWorkHandler.tracer.InfoMsg("ConnectorRestartWorkHandler - Enter");
             ConnectorRestartResponse response = null;
+            bool restartFlagSet = false;
 
             try
             {
@@ -68,6 +69,7 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorRestart
 
                 if (response.OperationResult == "InProgress")
                 {
+                    restartFlagSet = true;
                     request.CorrelationId = correlationData[CorrelationIdKey];
                     tracer.InfoMsg("ConnectorRestartWorkHandler: request.CorrelationId:{0}", request.CorrelationId);
 
@@ -101,7 +103,7 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorRestart
                 
                 // InProgress is the success state here: the monitor carries out the restart, so
                 // the flag and the stored items are kept for the new process.
-                if (response?.OperationResult != "InProgress")
+                if (restartFlagSet && response?.OperationResult != "InProgress")
                 {
                     this.connectorStateQuery.IsRestartingConnector = false;
                     this.configFile.SetConfigItem("RestartOperationId", null);
