@@ -60,6 +60,7 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorUpgrade
             ConnectorUpgradeV2Response response = null;
 
             string originalVersion = string.Empty;
+            bool upgradeClaimed = false;
             try
             {
                 // A missing or empty dictionary sets the failure here but does not return; when
@@ -88,9 +89,10 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorUpgrade
                     response = await ValidateRequestData(request, correlationData, originalVersion);
 
                     // InProgress means validation passed and the upgrading flag is now set; every
-                    // other result leaves the flag as the finally block expects to clear it.
+                    // other result leaves the flag untouched.
                     if (response.OperationResult == "InProgress")
                     {
+                        upgradeClaimed = true;
                         tracer.InfoMsg("ConnectorUpgradeV2WorkHandler: Downloading connector bits from installerLocation={0}", request.InstallerLocation);
                         var installerFile = await this.connectorUpgradeUtility.DownloadInstallerToDiskAsync(request.InstallerLocation);
                         if (!string.IsNullOrEmpty(installerFile))
@@ -170,10 +172,10 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorUpgrade
                     tracer.InfoMsg("ConnectorUpgradeV2WorkHandler: Failed to schedule upgrade in scheduler due to corruption in task scheduler. Attempting to clean up task scheduler.");
                     try
                     {
-                        // When cleanup succeeds, response keeps its earlier value, which may be
-                        // null or InProgress, and the finally block then clears state because that
-                        // value is not ConnectorUpgradeStarted.
+                        // When cleanup succeeds, the upgrade was scheduled again by the cleanup,
+                        // so it counts as started and the finally block keeps the state.
                         await connectorUpgradeUtility.CleanTaskSchedulerAsync(request);
+                        response.OperationResult = "ConnectorUpgradeStarted";
                     }
                     catch(Exception et)
                     {
@@ -223,19 +225,23 @@ namespace IXVEVO.Fms.Connector.Base.ConnectorUpgrade
             {
                 tracer.InfoMsg("ConnectorUpgradeV2WorkHandler: posting response, operationResult:{0}", response?.OperationResult);
                 
-                // Any result except a started upgrade resets the busy flag and wipes the persisted
-                // upgrade items, so a later request is not refused as already upgrading.
+                // Any result except a started upgrade, when this request claimed the busy flag,
+                // resets the flag and wipes the persisted upgrade items, so a later request is not
+                // refused as already upgrading.
                 if (response?.OperationResult != "ConnectorUpgradeStarted")
                 {
                     // Add throws on a duplicate key or a null dictionary; throwing here would skip
                     // posting the result.
                     correlationData.Add("FinalVersion", originalVersion);
-                    connectorStateQuery.IsUpgradingConnector = false;
-                    configFile.SetConfigItem("UpgradeConnectorOperationId", null);
-                    configFile.SetConfigItem("UpgradeCorrelationId", null);
-                    configFile.SetConfigItem("UpgradeOriginalVersion", null);
-                    configFile.SetConfigItem("UpgradeTargetVersion", null);
-                    configFile.SetConfigItem("UpgradeDescriptor", null);
+                    if (upgradeClaimed)
+                    {
+                        connectorStateQuery.IsUpgradingConnector = false;
+                        configFile.SetConfigItem("UpgradeConnectorOperationId", null);
+                        configFile.SetConfigItem("UpgradeCorrelationId", null);
+                        configFile.SetConfigItem("UpgradeOriginalVersion", null);
+                        configFile.SetConfigItem("UpgradeTargetVersion", null);
+                        configFile.SetConfigItem("UpgradeDescriptor", null);
+                    }
                 }
 
                 // With a Descriptor the result is posted through the descriptor overload;
