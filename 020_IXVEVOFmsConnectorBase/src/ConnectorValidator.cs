@@ -148,6 +148,7 @@ namespace IXVEVO.Fms.Connector.Base
             {
                 tracer.ErrorMsg("Error in GetHttpResponseFromFmsUrl()", e);
                 logger.LogError("ConectorValidator", "GetHttpResponseFromFmsUrl() Exception", e);
+                throw;
             }
             finally
             {
