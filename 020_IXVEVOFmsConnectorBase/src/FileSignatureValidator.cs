@@ -285,7 +285,10 @@ namespace IXVEVO.Fms.Connector.Base
             }
             var searchString = "CN=Velvito-Calmelix";
             var serarchString2 = "CN=IXVEVO Inc.";
-            if (!(subjectName.Contains(searchString) || subjectName.Contains(serarchString2)))
+            var subjectParts = fileCertificate.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines)
+                .Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Trim()).ToList();
+            if (!(subjectParts.Contains(searchString) || subjectParts.Contains(serarchString2)))
             {
                 tracer.WarningMsg("Expected common name search string " + searchString + " or " + serarchString2 + " was not found in certificate's subject name " + subjectName);
                 return false;
