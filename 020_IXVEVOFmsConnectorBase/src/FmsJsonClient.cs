@@ -144,8 +144,8 @@ namespace IXVEVO.Fms.Connector.Base
                     CreateClient();
                 }
 
-                // This writes DefaultRequestHeaders on a client that other threads may already be
-                // sending with.
+                // This writes DefaultRequestHeaders only when the credential changes, since other
+                // threads may already be sending with the client.
                 SetAuth();
             }
         }
@@ -283,7 +283,7 @@ namespace IXVEVO.Fms.Connector.Base
         /// </summary>
         private class CompressionHandler : DelegatingHandler
         {
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 if (request != null)
                 {
@@ -298,8 +298,8 @@ namespace IXVEVO.Fms.Connector.Base
                         using (content)
                         using (GZipStream gZipStream = new GZipStream(memoryStream, CompressionMode.Compress, true))
                         {
-                            // The returned task is not awaited before the stream is disposed.
-                            content.CopyToAsync(gZipStream);
+                            // The copy completes before the stream is disposed.
+                            await content.CopyToAsync(gZipStream);
                         }
 
                         memoryStream.Position = 0;
@@ -311,7 +311,7 @@ namespace IXVEVO.Fms.Connector.Base
                     }
                 }
 
-                return base.SendAsync(request, cancellationToken);
+                return await base.SendAsync(request, cancellationToken);
             }
         }
 
@@ -427,9 +427,13 @@ namespace IXVEVO.Fms.Connector.Base
             {
                 var scheme = AuthenticationSchemes.Basic.ToString();
                 var parameter = Convert.ToBase64String(Encoding.UTF8.GetBytes(config.Id + @":" + config.AuthKey));
-                Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(scheme, parameter);
+                var value = new AuthenticationHeaderValue(scheme, parameter);
+                if (!value.Equals(Client.DefaultRequestHeaders.Authorization))
+                {
+                    Client.DefaultRequestHeaders.Authorization = value;
+                }
             }
-            else
+            else if (Client.DefaultRequestHeaders.Authorization != null)
             {
                 Client.DefaultRequestHeaders.Authorization = null;
             }
