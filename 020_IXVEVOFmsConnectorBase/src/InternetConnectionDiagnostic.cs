@@ -65,9 +65,17 @@ namespace IXVEVO.Fms.Connector.Base
 
                 // This request will fail if there is no valid internet conenction but it may also fail if the connection is bad
                 // Request-URI Too Long can be returned but we have a successful connection so we simply disose the reponse and return success
-                using (var response = request.GetResponse())
+                try
                 {
-                    Tracer.InfoMsg("ConnectorDiagnostics: ConnectionTest - Proxy successfully created.");
+                    using (var response = request.GetResponse())
+                    {
+                        Tracer.InfoMsg("ConnectorDiagnostics: ConnectionTest - Proxy successfully created.");
+                    }
+                }
+                catch (WebException webEx) when ((webEx.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.RequestUriTooLong)
+                {
+                    webEx.Response.Close();
+                    Tracer.InfoMsg("ConnectorDiagnostics: ConnectionTest - Server responded with Request-URI Too Long.");
                 }
             }
             catch (Exception ex)
