@@ -229,9 +229,22 @@ namespace IXVEVO.Fms.Connector.Base.RetrieveLogFiles
                 {
                     string readFile = null;
                     string fileName = fileToRead;
-                    string fileToSearch = fileName.Contains("IXVEVO" + Path.DirectorySeparatorChar + "JAMC" + Path.DirectorySeparatorChar)
-                                              ? Path.Combine(hprootPath, fileToRead)
-                                              : Path.Combine(locationOfConnector, fileToRead);
+                    string searchRoot = fileName.Contains("IXVEVO" + Path.DirectorySeparatorChar + "JAMC" + Path.DirectorySeparatorChar)
+                                              ? hprootPath
+                                              : locationOfConnector;
+                    string fileToSearch = Path.Combine(searchRoot, fileToRead);
+                    string fullRoot = Path.GetFullPath(searchRoot);
+                    if (!fullRoot.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
+                    {
+                        fullRoot += Path.DirectorySeparatorChar;
+                    }
+
+                    if (!Path.GetFullPath(fileToSearch).StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase))
+                    {
+                        Tracer.ErrorMsg("Error: File " + fileToSearch + " is outside the permitted directories.");
+                        continue;
+                    }
+
                     string baseFileToSearch = fileToSearch;
 
                     // special case is 0, since it's a regular old file
@@ -292,9 +305,10 @@ namespace IXVEVO.Fms.Connector.Base.RetrieveLogFiles
                 // Wait until all sub posts are complete.
                 await Task.WhenAll(postAwaitables);
             }
-            catch (AggregateException ex)
+            catch (Exception ex)
             {
                 Tracer.ErrorMsg("Encountered exception while retrieving log files: " + ex.Message);
+                successfulFilenames = successfulFilenames.Where((name, index) => !postAwaitables[index].IsFaulted && !postAwaitables[index].IsCanceled).ToList();
             }
             finally
             {
