@@ -74,6 +74,12 @@ namespace IXVEVO.Fms.Connector.Base.SDA
                 return;
             }
 
+            var existingStream = workStreamManager.GetWorkStream(sdaDeviceId);
+            if ((existingStream != null) && (existingStream.ClientId != this.Context.ConnectionId))
+            {
+                workStreamManager.RemoveWorkStream(sdaDeviceId);
+            }
+
             if (workStreamManager.GetWorkStream(sdaDeviceId) == null)
             {
                 if ((workStreamManager.WorkStreamCount + 1) > workStreamManager.WorkStreamMaxCount)
@@ -127,7 +133,7 @@ namespace IXVEVO.Fms.Connector.Base.SDA
         public override Task OnDisconnected(bool stopCalled)
         {
             var stream = this.workStreamManager.GetWorkStream(this.Context.QueryString["deviceId"]);
-            if (stream != null)
+            if ((stream != null) && (stream.ClientId == this.Context.ConnectionId))
             {
                 Tracer.DebugMsg($"et=SDA, msg=Disconnecting Stream, sdaId={stream.SdaDeviceId}");
                 this.workStreamManager.RemoveWorkStream(stream.SdaDeviceId);
