@@ -167,8 +167,11 @@ namespace IXVEVO.Fms.Connector.Base.SDA
             Tracer.DebugMsg($"Creating workstream, sdaid={sdaId}, connectionid={connectionId}");
 
             WorkStream workStream = new WorkStream(sdaId, connectionId);
-            this.activeStreams.Add(sdaId, workStream);
-            this.streamCount++;
+            lock (SyncRoot)
+            {
+                this.activeStreams.Add(sdaId, workStream);
+                this.streamCount++;
+            }
 
             return workStream;
         }
@@ -184,10 +187,13 @@ namespace IXVEVO.Fms.Connector.Base.SDA
         /// </returns>
         public WorkStream GetOldestInactiveStream(bool forceOldest)
         {
-            return forceOldest
-                ? this.activeStreams.Values.OrderBy(stream => stream.LastOperationTime).FirstOrDefault()
-                : this.activeStreams.Values.OrderBy(stream => stream.LastOperationTime)
-                .FirstOrDefault(sorted => !sorted.ActiveStream);
+            lock (SyncRoot)
+            {
+                return forceOldest
+                    ? this.activeStreams.Values.OrderBy(stream => stream.LastOperationTime).FirstOrDefault()
+                    : this.activeStreams.Values.OrderBy(stream => stream.LastOperationTime)
+                    .FirstOrDefault(sorted => !sorted.ActiveStream);
+            }
         }
 
         /// <summary>
@@ -225,8 +231,11 @@ namespace IXVEVO.Fms.Connector.Base.SDA
         /// </returns>
         public WorkStream GetWorkStream(string sdaId)
         {
-            this.activeStreams.TryGetValue(sdaId, out var workStream);
-            return workStream;
+            lock (SyncRoot)
+            {
+                this.activeStreams.TryGetValue(sdaId, out var workStream);
+                return workStream;
+            }
         }
 
         /// <summary>
@@ -239,10 +248,13 @@ namespace IXVEVO.Fms.Connector.Base.SDA
         {
             Tracer.DebugMsg($"Attempting to remove workstream, sdaid={sdaId}");
 
-            if (this.activeStreams.Remove(sdaId))
+            lock (SyncRoot)
             {
-                Tracer.DebugMsg($"Workstream removed, sdaid={sdaId}");
-                this.streamCount--;
+                if (this.activeStreams.Remove(sdaId))
+                {
+                    Tracer.DebugMsg($"Workstream removed, sdaid={sdaId}");
+                    this.streamCount--;
+                }
             }
         }
 
@@ -257,13 +269,16 @@ namespace IXVEVO.Fms.Connector.Base.SDA
         /// </param>
         public void UpdateStreamState(string sdaId, bool active)
         {
-            if (!this.activeStreams.ContainsKey(sdaId))
+            lock (SyncRoot)
             {
-                return;
-            }
+                if (!this.activeStreams.ContainsKey(sdaId))
+                {
+                    return;
+                }
 
-            this.activeStreams[sdaId].ActiveStream = active;
-            this.activeStreams[sdaId].LastOperationTime = DateTime.Now;
+                this.activeStreams[sdaId].ActiveStream = active;
+                this.activeStreams[sdaId].LastOperationTime = DateTime.Now;
+            }
         }
     }
 }
