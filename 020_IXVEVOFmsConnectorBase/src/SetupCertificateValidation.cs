@@ -12,7 +12,7 @@ namespace IXVEVO.Fms.Connector.Base
         public void SetupServicePointManager(RemoteCertificateValidationCallback callback)
         {
             ServicePointManager.ServerCertificateValidationCallback = callback;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         }
     }
 }
