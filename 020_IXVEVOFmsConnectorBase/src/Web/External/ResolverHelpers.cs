@@ -11,7 +11,7 @@ namespace IXVEVO.Fms.Connector.Base.Web.External
         internal static HttpConfiguration CreateTypedConfiguration<T>()
            where T : IHttpController
         {
-            using (var httpConfig = new HttpConfiguration())
+            var httpConfig = new HttpConfiguration();
             {
                 // We want to replace the default controller type resolver with one that returns all types of controller
                 httpConfig.Services.Replace(typeof(System.Web.Http.Dispatcher.IHttpControllerTypeResolver), new TypedHttpControllerTypeResolver<T>());
