@@ -125,7 +125,7 @@ namespace IXVEVO.Fms.Connector.Base.Web.External
         {
             Guard.ArgumentNotNull(appBuilder, "appBuilder");
 
-            using (var httpConfig = ResolverHelpers.CreateTypedConfiguration<BaseExternalController>())
+            var httpConfig = ResolverHelpers.CreateTypedConfiguration<BaseExternalController>();
             {
                 // we want to DI controllers
                 httpConfig.DependencyResolver = new DependencyResolver(this.apiConfig.Container);
