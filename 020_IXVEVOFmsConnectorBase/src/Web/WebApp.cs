@@ -118,7 +118,8 @@ namespace IXVEVO.Fms.Connector.Base.Web
         {
             Guard.ArgumentNotNull(appBuilder, "appBuilder");
 
-            using (var config = ResolverHelpers.CreateTypedConfiguration<BaseInternalController>())
+            // The configuration stays alive with the running pipeline; it is not disposed here.
+            var config = ResolverHelpers.CreateTypedConfiguration<BaseInternalController>();
             {
                 //setup dependency resolver for web api using the container being shared between modules.
                 config.DependencyResolver = new DependencyResolver(this.appConfig.Container);
