@@ -46,9 +46,8 @@ namespace IXVEVO.Fms.Connector.Base
             IEnumerable<string> uriLines = extensionValue.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Where(s => s.Trim().StartsWith("URL=", StringComparison.OrdinalIgnoreCase));
             foreach (String currUrlLine in uriLines)
             {
-                // Splits on every '=', so any URL that itself contains '=' is cut off at that
-                // character.
-                String[] components = currUrlLine.Split(new char[] { '=' });
+                // Splits only on the first '=', so a URL that itself contains '=' stays whole.
+                String[] components = currUrlLine.Split(new char[] { '=' }, 2);
                 // Keeps only http and https URLs. LDAP and file URLs are skipped.
                 if (components[1].StartsWith("http", StringComparison.OrdinalIgnoreCase))
                 {
