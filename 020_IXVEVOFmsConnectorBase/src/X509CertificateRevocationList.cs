@@ -460,14 +460,13 @@ namespace IXVEVO.Fms.Connector.Base
 
         private X509Extension FindAuthorityKeyIdExtension()
         {
-            // Matches on the friendly name rather than the OID. That name depends on the system's
-            // OID name table and can differ when the UI language is not English.
-            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "Authority Key Identifier").FirstOrDefault();
+            // Matches on the OID value, which does not depend on the system's UI language.
+            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.35").FirstOrDefault();
         }
 
         private X509Extension FindCrlNumberExtension()
         {
-            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "CRL Number").FirstOrDefault();
+            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.20").FirstOrDefault();
         }
     }
 }
