@@ -55,6 +55,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryEventReceiver
                     tracer.InfoMsg("Cancellation was requested - returning");
                     return;
                 }
+                SyncData syncData = null;
                 await this.masterLock.WaitAsync(shutdown);
                 try
                 {
@@ -79,6 +80,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryEventReceiver
                     {
                         this.synchronizer[notification.SubscriptionId].NumConcurrentThreads++;
                     }
+                    syncData = this.synchronizer[notification.SubscriptionId];
                 }
                 catch (Exception e)
                 {
@@ -96,7 +98,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryEventReceiver
                     tracer.DebugMsg("[Sync] Synchronizer master lock released");
                     this.masterLock.Release();
                 }
-                await this.synchronizer[notification.SubscriptionId].SubscriptionMutex.WaitAsync(shutdown);
+                await syncData.SubscriptionMutex.WaitAsync(shutdown);
                 try
                 {
                     if (shutdown.IsCancellationRequested)
