@@ -150,7 +150,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.Common
             if (Enum.TryParse(
                 dataAsObject.HttpStatusCode.ToString(CultureInfo.InvariantCulture),
                 true,
-                out httpStatusCode))
+                out httpStatusCode) && Enum.IsDefined(typeof(HttpStatusCode), httpStatusCode))
             {
                 this.HttpStatusCode = httpStatusCode;
                 this.StatusCode = ConvertToStatusCode(this.HttpStatusCode);
@@ -168,12 +168,12 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.Common
             {
                 if (!string.IsNullOrEmpty(content))
                 {
-                    // Only JsonSerializationException is caught; other JSON exceptions, such as
-                    // JsonReaderException raised by malformed text, propagate to the caller.
+                    // Any JsonException is caught, including JsonReaderException raised by
+                    // malformed text.
                     data = JsonConvert.DeserializeObject<T1>(content);
                 }
             }
-            catch (JsonSerializationException ex)
+            catch (JsonException ex)
             {
                 // On a serialization failure, the raw body becomes the error message, replacing
                 // any message set earlier.
