@@ -25,6 +25,11 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         private readonly ITelemetryUriHelper uriHelper;
 
         /// <summary>
+        /// Device Telemetry service url for this client.
+        /// </summary>
+        private readonly Uri baseAddress;
+
+        /// <summary>
         /// Flag to determine if the dispose method has been called.
         /// </summary>
         private bool isDisposed { get; set; }
@@ -43,6 +48,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
 
             this.uriHelper = uriHelper;
             this.telemetryClient = httpClient;
+            this.baseAddress = baseAddress;
             
             // Changes the BaseAddress of the http client that was passed in, which the factory
             // shares across all clients.
@@ -76,7 +82,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         {
             // Uses the same range rules as GetEventHistoryUri, so a start of 0 or less returns
             // events 1-100.
-            return Get<List<Event>>(this.uriHelper.GetEventHistoryUri(this.telemetryClient.BaseAddress, eventCategory, sequenceStart, sequenceEnd), certThumbprint);
+            return Get<List<Event>>(this.uriHelper.GetEventHistoryUri(this.baseAddress, eventCategory, sequenceStart, sequenceEnd), certThumbprint);
         }
 
         /// <summary>
@@ -88,7 +94,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
             // Builds the address from the first resource whose category contains "Alerts". The
             // match is case-sensitive and is a substring match. Returns null when no resource
             // matches.
-            var result = Get<EventCapabilityResponse<AssetSpecificActionsEventCapability>>(this.uriHelper.GetCapabilitiesUri(this.telemetryClient.BaseAddress), certThumbprint);
+            var result = Get<EventCapabilityResponse<AssetSpecificActionsEventCapability>>(this.uriHelper.GetCapabilitiesUri(this.baseAddress), certThumbprint);
             foreach (var resource in result.Resources)
             {
                 if (resource.Category.Contains("Alerts"))
@@ -99,7 +105,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
                     Regex removeWord = new Regex("/eventHistory");
                     relativeUri = removeWord.Replace(relativeUri, "");
                     relativeUri = string.Join(Separator, relativeUri, resource.Timestamp);
-                    return new Uri(this.telemetryClient.BaseAddress, relativeUri);
+                    return new Uri(this.baseAddress, relativeUri);
                 }
             }
 
@@ -127,7 +133,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         {
             // The eventCategory argument is not used. The subscription is posted to the general
             // subscriptions address.
-            var response = this.telemetryClient.PostAsync<AssetEventSubscription>(this.uriHelper.GetSubscriptionsUri(this.telemetryClient.BaseAddress), subscription, certThumbprint).Result;
+            var response = this.telemetryClient.PostAsync<AssetEventSubscription>(this.uriHelper.GetSubscriptionsUri(this.baseAddress), subscription, certThumbprint).Result;
 
             return response.GetContentAs<AssetEventSubscription>();
         }
@@ -142,7 +148,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         {
             // Deletes by category through the "subscriptions?eventCategory=" query. Returns the
             // HTTP status instead of throwing for non-success responses.
-            var result = this.telemetryClient.DeleteAsync(this.uriHelper.GetSubscriptionsForSpecificResourceUri(this.telemetryClient.BaseAddress, eventCategory), certThumbprint).Result;
+            var result = this.telemetryClient.DeleteAsync(this.uriHelper.GetSubscriptionsForSpecificResourceUri(this.baseAddress, eventCategory), certThumbprint).Result;
             return result.StatusCode;
         }
 
@@ -153,7 +159,7 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         public List<AssetEventSubscription> GetAllSubscription()
         {
             // Sends no certificate thumbprint and writes to the console instead of the tracer.
-            var result = Get<List<AssetEventSubscription>>(this.uriHelper.GetSubscriptionsUri(this.telemetryClient.BaseAddress), null);
+            var result = Get<List<AssetEventSubscription>>(this.uriHelper.GetSubscriptionsUri(this.baseAddress), null);
             if (result != null && result.Count > 0)
             {
                 foreach (var subscription in result)
