@@ -182,7 +182,13 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                 else if (setOnly)
                 {
                     includeAssessment = false;
-                    responseConfig = RemediationResult.ConfigItems.FirstOrDefault(c => c.Name == requestConfig.Name);
+                    responseConfig = (RemediationResult != null && RemediationResult.ConfigItems != null)
+                        ? RemediationResult.ConfigItems.FirstOrDefault(c => c.Name == requestConfig.Name)
+                        : null;
+                    if (responseConfig == null)
+                    {
+                        continue;
+                    }
                 }
                 else
                 {
