@@ -169,6 +169,15 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                 // RemediationNotPerformed instead of AssessmentFailure.
                 if (isGetOnly)
                 {
+                    // Secret items report a marker instead of the value, so SET_MATCH or SET
+                    // counts as compliant.
+                    if (configItemResultStatus == IXVEVO.Fms.Common.Plugins.ConfigItemResultStatus.DeviceExecutionSucceeded &&
+                        response.Value != null && Strings.SecretConfigs.Contains(response.Name.ToUpperInvariant()) &&
+                        (UnknownTypeHandler.AreEqual(response.Value.ToString(), Strings.SetMatch) ||
+                         UnknownTypeHandler.AreEqual(response.Value.ToString(), Strings.Set)))
+                    {
+                        return ComplianceStatus.Compliant.ToString();
+                    }
                     if (configItemResultStatus == IXVEVO.Fms.Common.Plugins.ConfigItemResultStatus.DeviceExecutionSucceeded &&
                         UnknownTypeHandler.AreEqual(response.Value, request.Value))
                     {
