@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Net;
 
 namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
@@ -115,9 +116,14 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
             else
             {
                 DateTime dt;
-                // Any value whose text parses as a date is converted, including numbers that look
-                // like dates.
-                if(DateTime.TryParse(obj.ToString(), out dt))
+                decimal number;
+                Version version;
+                string text = obj.ToString();
+                // A value whose text parses as a date is converted, unless the text is a plain
+                // number or version-like text.
+                if(!decimal.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number)
+                    && !Version.TryParse(text, out version)
+                    && DateTime.TryParse(text, out dt))
                 {
                     rval = dt;
                 }
