@@ -293,9 +293,8 @@ namespace IXVEVO.Fms.Connector.Ext.Credentials
                     return credentialsDS.UpdateCredentials(deviceDsCredentials, false);
                 }
 
-                // An empty set deletes the local set at -1, even when the call targets -2 or
-                // another type.
-                return credentialsDS.DeleteCredentials(-1, DSCredentialsType.Local);
+                // An empty set deletes the targeted set of the given type.
+                return credentialsDS.DeleteCredentials(deviceDocumentId, credentialType);
             }
 
             var dsDevice = deviceDS.GetDevice(deviceDocumentId);
