@@ -102,8 +102,9 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             {
                 Tracer.WarningMsg("DeviceCacheSynchronizer experienced an error. We may not stop correctly.", e);
                 // The completion source is faulted here, so the SetResult call after the catch
-                // throws.
+                // is skipped.
                 taskCompletionSource.SetException(e);
+                return;
             }
 
             taskCompletionSource.SetResult(0);
