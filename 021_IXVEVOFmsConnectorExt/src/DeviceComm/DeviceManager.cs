@@ -92,10 +92,16 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 // The per-device slot is held for the whole credential search, not for a single
                 // attempt.
                 await deviceLimiter.WaitItemAsync(matcher);
-                deviceResponse =
-                    await
-                        EapSubmitAsync(request, dsDevice, ocvStatus, cancelToken, performDeviceVerification);
-                deviceLimiter.Release(matcher);
+                try
+                {
+                    deviceResponse =
+                        await
+                            EapSubmitAsync(request, dsDevice, ocvStatus, cancelToken, performDeviceVerification);
+                }
+                finally
+                {
+                    deviceLimiter.Release(matcher);
+                }
             }
             else
             {
@@ -173,8 +179,14 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                             // Calls to the ISV credential source are rate limited per device, on
                             // top of the per-device slot already held in SubmitAsync.
                             LimitedItem<DeviceIdentifierMatcher> waiting = await deviceRateLimiter.WaitItemRateAsync(new DeviceIdentifierMatcher(request.DeviceIdentifier));
-                            creds = await isvCredManager.GetDeviceCredentialsAsync(request.DeviceIdentifier);                        
-                            deviceRateLimiter.Release(waiting);
+                            try
+                            {
+                                creds = await isvCredManager.GetDeviceCredentialsAsync(request.DeviceIdentifier);
+                            }
+                            finally
+                            {
+                                deviceRateLimiter.Release(waiting);
+                            }
                         }
                         else
                         {
