@@ -238,9 +238,9 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             // The task is returned unstarted (status Created). RebootMonitor starts every entry
             // still in that state, so a caller that does not go through RebootMonitor has to start
             // it itself.
-            return new Task(() => DoWork());
+            return new Task(() => DoWork().GetAwaiter().GetResult());
 
-            async void DoWork()
+            async Task DoWork()
             {
                 tracer.InfoMsg("Monitoring the reboot of device with DeviceId: " + device.DeviceIdentity.DeviceId + ".");
                 string result;
@@ -300,6 +300,8 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
 
                 tracer.InfoMsg("Stopping monitor for device with DeviceId: " + device.DeviceIdentity.DeviceId + " because of result: " + result + ".");
 
+                try
+                {
                 switch (device.Reboot.MonitorType)
                 {
                     case WorkType.DeviceFirmwareUpgrade:
@@ -406,6 +408,11 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                     default:
                         tracer.ErrorMsg("Invalid monitor type " + device.Reboot.MonitorType + " in RebootMonitorDoWork while monitoring device with DeviceId: " + device.DeviceIdentity.DeviceId);
                         break;
+                }
+                }
+                catch (Exception ex)
+                {
+                    tracer.WarningMsg("Exception caught while reporting the monitor result for device with DeviceId: " + device.DeviceIdentity.DeviceId + ".", ex);
                 }
             }
         }
@@ -587,9 +594,10 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
         public Task LostDeviceMonitor()
         {
             tracer.DebugMsg("Creating LostDeviceMonitor");
+            var token = this.cancellationTokenSource.Token;
             return new Task(async () =>
             {
-                while (!this.cancellationTokenSource.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
                     try
                     {
