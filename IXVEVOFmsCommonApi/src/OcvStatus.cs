@@ -11,6 +11,7 @@ namespace IXVEVO.Fms.Common.Api.Proxy
         Success,
         Full_Clone,
         Swap_Check,
-        Copy_Detected
+        Copy_Detected,
+        Additional_Devices
     }
 }

@@ -112,9 +112,8 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
         private static IEnumerable<ConfigItemResponse> BuildConfigItemResponses(DeviceIdentifier deviceIdentifier, OcvStatus ocvStatus, RequestOperationType operation, ResolvedDeviceResponse resolvedDeviceState)
         {
             var configItems = new List<ConfigItemResponse>();
-            // Additional_Devices is not in this condition, so those totals are not filtered for
-            // that status even though the list comment names it.
-            var isOcvTotalsRestricted = ocvStatus == OcvStatus.Full_Clone || ocvStatus == OcvStatus.Swap_Check || ocvStatus == OcvStatus.Copy_Detected;
+            // The statuses in this condition match those named in the list comment.
+            var isOcvTotalsRestricted = ocvStatus == OcvStatus.Full_Clone || ocvStatus == OcvStatus.Swap_Check || ocvStatus == OcvStatus.Additional_Devices || ocvStatus == OcvStatus.Copy_Detected;
             foreach (var deviceItem in resolvedDeviceState.DeviceItemResponses)
             {
                 // Only the CountTotals and CountDetails items are filtered, and only when their
