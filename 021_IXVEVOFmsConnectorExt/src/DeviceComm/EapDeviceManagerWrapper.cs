@@ -182,6 +182,11 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 // signal with the api response
                 taskContext.Tcs.TrySetResult(internalDeviceResponse);
             }
+            catch (Exception ex)
+            {
+                Tracer.ErrorMsg("OnDeviceRequestCompleted, failed to build response for mcoRequestId={0}: {1}", null, args.McoDeviceRequestId, ex.Message);
+                taskContext?.Tcs.TrySetException(ex);
+            }
             finally
             {
                 // unhook the event or leak memory, even if loose notes around here and there
