@@ -24,7 +24,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                         result = SnmpV3AuthenticationProtocolType.Md5;
                         break;
                     case AuthenticationProtocolType.Sha1:
-                        result = SnmpV3AuthenticationProtocolType.Md5;
+                        result = SnmpV3AuthenticationProtocolType.Sha1;
                         break;
                     default:
                         break;
@@ -49,7 +49,7 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                         result = SnmpV3PrivacyProtocolType.Aes128;
                         break;
                     case PrivacyProtocolType.Des:
-                        result = SnmpV3PrivacyProtocolType.Aes128;
+                        result = SnmpV3PrivacyProtocolType.Des;
                         break;
                     default:
                         break;

@@ -35,12 +35,14 @@ namespace EapDeviceLib
         {
             Unknown,
             Md5,
+            Sha1,
         }
 
         public enum SnmpV3PrivacyProtocolType
         {
             Unknown,
             Aes128,
+            Des,
         }
 
         public string SnmpGetCommunityName { get; set; } = "public";
