@@ -88,7 +88,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
             if (!string.IsNullOrWhiteSpace(FileName) && File.Exists(FileName))
             {
                 ReadAndMergeDeviceListFile();
-                watcher = new FileSystemWatcher(Path.GetDirectoryName(FileName), Path.GetFileName(FileName));
+                watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(FileName)), Path.GetFileName(FileName));
                 // Only LastWrite is watched; renames, deletes and recreations of the file raise no
                 // reload.
                 watcher.NotifyFilter = NotifyFilters.LastWrite;
@@ -108,7 +108,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
         {
             // Changed can fire several times for one save; FullPath must match FileName exactly,
             // including case.
-            if (e != null && e.FullPath == this.FileName)
+            if (e != null && e.FullPath == Path.GetFullPath(this.FileName))
             {
                 lock (syncRoot)
                 {
