@@ -189,12 +189,13 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                 }
                 catch (Exception ex)
                 {
-                    // A start failure reports failure here and then falls through to the
-                    // invalid-request path, so the callback gets a second failure response and
-                    // null is returned. The job added above stays in the tracked list, because
-                    // only the wrapped callback removes it.
+                    // A start failure drops the job from the tracked list, reports failure once
+                    // and returns null.
                     Tracer.ErrorMsg("Exception while starting discovery.", ex);
+                    ConnectorDiscoveryResponse failedJob;
+                    jobs.TryRemove(localJobId, out failedJob);
                     callback(correlationData, CreateFailureResponse(jobId));
+                    return null;
                 }
             }
 
