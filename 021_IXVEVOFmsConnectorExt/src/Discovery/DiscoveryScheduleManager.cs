@@ -308,7 +308,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
         internal void DeleteExistingDevicesNotInList(IEnumerable<DiscoveryRange> fileAddresses)
         {
             List<string> existingAddressesFromDevDS = new List<string>();
-            Dictionary<string, long> ipToSerial = new Dictionary<string, long>();
+            List<KeyValuePair<string, long>> ipToSerial = new List<KeyValuePair<string, long>>();
             // Only each range's start address is compared, so a device is kept only if its address
             // equals the start of some range.
             List<string> fileAddressList = fileAddresses.Select(range => range.StartIP).ToList();
@@ -324,9 +324,9 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                         existingAddressesFromDevDS.Add(dsDevice.Addressing.IPAddress);
                         if (dsDevice.DeviceIdentity?.DeviceId != null)
                         {
-                            // Dictionary.Add throws if two stored devices share an address; the
-                            // exception escapes and stops the scheduled start.
-                            ipToSerial.Add(dsDevice.Addressing.IPAddress, dsDevice.DeviceIdentity.DeviceId.Value);
+                            // Two stored devices may share an address, so each keeps its own
+                            // entry.
+                            ipToSerial.Add(new KeyValuePair<string, long>(dsDevice.Addressing.IPAddress, dsDevice.DeviceIdentity.DeviceId.Value));
                         }
                     }
                 }
@@ -341,10 +341,10 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
             {
                 // get serials corresponding to addresses to delete
                 List<long> devicesToDelete = new List<long>();
-                foreach (string ip in ipsToDelete)
+                foreach (string ip in ipsToDelete.Distinct())
                 {
                     // Devices with an address but no device id are left out of the removal list.
-                    if (ipToSerial.TryGetValue(ip, out var serial))
+                    foreach (long serial in ipToSerial.Where(pair => pair.Key == ip).Select(pair => pair.Value))
                     {
                         Tracer.InfoMsg("Removing device from JAM: ip={0}, deviceId={1}", null, ip, serial);
                         devicesToDelete.Add(serial);
