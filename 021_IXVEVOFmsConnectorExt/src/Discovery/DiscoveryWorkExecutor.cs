@@ -53,10 +53,13 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                     // may run with fewer ranges or none.
                     if (resolvedIp != null)
                     {
-                        // Dictionary.Add throws if two names resolve to the same address, which
-                        // ends the work with an exception.
-                        ipToHostNameMap.Add(resolvedIp, hostName);
-                        ipRanges.Add(new DiscoveryRange { StartIP = resolvedIp, EndIP = resolvedIp });
+                        // A name that resolves to an address already listed is skipped, so the
+                        // first name for that address is kept.
+                        if (!ipToHostNameMap.ContainsKey(resolvedIp))
+                        {
+                            ipToHostNameMap.Add(resolvedIp, hostName);
+                            ipRanges.Add(new DiscoveryRange { StartIP = resolvedIp, EndIP = resolvedIp });
+                        }
                     }
                 }
             }
