@@ -85,10 +85,10 @@ namespace IXVEVO.Fms.Connector.Ext
         public void ServiceStop()
         {
             tracer.InfoMsg("Stopping");
-            List<Task> tasks = runningTask.Result;
+            List<Task> tasks = runningTask?.Result ?? new List<Task>();
             connector?.ShutdownNotification();
 
-            foreach (IConnectorModule module in modules)
+            foreach (IConnectorModule module in modules ?? new List<IConnectorModule>())
             {
                 try
                 {
