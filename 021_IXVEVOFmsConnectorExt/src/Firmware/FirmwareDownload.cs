@@ -123,7 +123,8 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
 				using (WebClient client = new WebClient())
 				{
 					client.Proxy = cloudProxyInfo.WebProxy;
-					using (cancelToken.Register(() => { client?.CancelAsync(); }))
+					CancellationTokenRegistration registration = cancelToken.Register(() => { client?.CancelAsync(); });
+					client.DownloadFileCompleted += (sender, args) => registration.Dispose();
 					{
 						try
 						{
@@ -224,8 +225,17 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
                         if (imageFilename.ToLowerInvariant().EndsWith(".bdl", StringComparison.Ordinal))
                         {
                             Tracer.DebugMsg("Creating PJL Wrapper for {0}.", null, imageFilename);
-                            imageFilename = PJLWrapper.CreatePJLWrapper(imageFilename, firmwareImageInfo);
-                            firmwareCache.ChangeImageFilename(key, imageFilename);
+                            try
+                            {
+                                imageFilename = PJLWrapper.CreatePJLWrapper(imageFilename, firmwareImageInfo);
+                                firmwareCache.ChangeImageFilename(key, imageFilename);
+                            }
+                            catch (Exception ex)
+                            {
+                                downloadCompletionTask.TrySetException(ex);
+                                imageDictionary.TryRemove(key, out _);
+                                return;
+                            }
                         }
                         
 						// Get image Info from local file
