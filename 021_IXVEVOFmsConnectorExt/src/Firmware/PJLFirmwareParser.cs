@@ -32,7 +32,7 @@ namespace IXVEVO.Fms.Connector.Ext.Firmware
 
             if (ParseHeaderData(imageStream, out languages, out version, out dateCode, out compatibility))
             {
-                imageInfo = new PJLFirmwareImageInfo(filename, version, dateCode, new List<string>(), fileInfo.Length.ToString(CultureInfo.CurrentCulture));
+                imageInfo = new PJLFirmwareImageInfo(filename, version, dateCode, languages, fileInfo.Length.ToString(CultureInfo.CurrentCulture));
                 imageInfo.Compatibility = compatibility;
             }
 
