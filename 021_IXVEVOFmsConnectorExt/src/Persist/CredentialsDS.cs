@@ -89,10 +89,13 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         var retVal = col.Find(x => x.DeviceDocumentId == credentials.DeviceDocumentId && x.DSCredentialsType == credentials.DSCredentialsType, 0, int.MaxValue);
 
                         // With no stored record the incoming credentials are inserted as they are,
-                        // even when isDeleteCredentials is true.
+                        // unless isDeleteCredentials is true.
                         if (retVal == null || !retVal.Any())
                         {
-                            col.Insert(credentials);
+                            if (!isDeleteCredentials)
+                            {
+                                col.Insert(credentials);
+                            }
                         }
                         else
                         {
