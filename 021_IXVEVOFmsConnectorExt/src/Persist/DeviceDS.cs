@@ -369,15 +369,19 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         // DecryptDSDeviceCredentials writes back into existing, so from here on
                         // the credential fields of existing are plaintext. The copies made below
                         // and the encryption at the save step rely on that.
-                        device.CloudCredentials = UpsertCredentials(DecryptDSDeviceCredentials(existing, this.encryption).CloudCredentials, device.CloudCredentials, isDeleteCredentials);
+                        var storedCloudCredentials = DecryptDSDeviceCredentials(existing, this.encryption).CloudCredentials;
 
                         // If disable cloud credential sync flag is true, we want to keep the cloud credentials the same (e.g., ignore cloud updates to cloud credentials)
                         if (existing.DisableCloudCredentialSync & useExistingCredentials)
                         {
-                            // When sync is disabled, the stored cloud credentials win over both
-                            // the incoming ones and the merge just computed.
+                            // When sync is disabled, the stored cloud credentials win over the
+                            // incoming ones, and no merge is computed.
                             device.CloudCredentials = existing.CloudCredentials;
                             device.DisableCloudCredentialSync = existing.DisableCloudCredentialSync;
+                        }
+                        else
+                        {
+                            device.CloudCredentials = UpsertCredentials(storedCloudCredentials, device.CloudCredentials, isDeleteCredentials);
                         }
 
                         // On a credential deletion, a null LocalCredentials or LastGoodCredentials
