@@ -172,12 +172,12 @@ namespace IXVEVO.Fms.Connector.Ext.Persist
                         var col = db.GetCollection<DSDeviceListDevice>(collectionName);
                         foreach (var mDev in devices)
                         {
-                            // Removal stops at the first device that deletes nothing, and devices
-                            // removed before it stay removed.
+                            // A device that deletes nothing is logged and skipped, and removal
+                            // continues with the remaining devices.
                             if (!Convert.ToBoolean(col.DeleteMany(d => d.IPAddress == mDev.IPAddress)))
                             {
                                 tracer.ErrorMsg("Failed to remove device {0}", null, mDev.IPAddress);
-                                return;
+                                continue;
                             }
 
                             tracer.InfoMsg("Removed device {0}", null, mDev.IPAddress);
