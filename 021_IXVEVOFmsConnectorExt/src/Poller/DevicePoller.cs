@@ -183,16 +183,23 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                 {
                     GatedMoveState(ConnectorModuleStatus.LookupInProgress);
 
-                    // The fetch size equals the semaphore size, so one pass never asks for more
-                    // items than there are slots.
-                    var overdueDevicePollingWork = await pollingWorkManager.RetrieveOverdueWorkAsync(pollerConfig.MaximumOverdueWorkCount);
+                    try
+                    {
+                        // The fetch size equals the semaphore size, so one pass never asks for more
+                        // items than there are slots.
+                        var overdueDevicePollingWork = await pollingWorkManager.RetrieveOverdueWorkAsync(pollerConfig.MaximumOverdueWorkCount);
 
-                    var overdueWorkList = overdueDevicePollingWork.ToList();
-                    Tracer.VerboseMsg("Requested overdueWork count={0}", null, overdueWorkList.Count);
-                    
-                    // Not awaited, since DoWork only dispatches work; each processor call runs on
-                    // its own and frees its slot when done.
-                    DoWork(overdueWorkList, cancellationTokenSource.Token);
+                        var overdueWorkList = overdueDevicePollingWork.ToList();
+                        Tracer.VerboseMsg("Requested overdueWork count={0}", null, overdueWorkList.Count);
+                        
+                        // Not awaited, since DoWork only dispatches work; each processor call runs on
+                        // its own and frees its slot when done.
+                        DoWork(overdueWorkList, cancellationTokenSource.Token);
+                    }
+                    catch (Exception retrievalException)
+                    {
+                        PostPollerExceptionLogMessage(retrievalException);
+                    }
                 }
                 else
                 {
