@@ -185,10 +185,11 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                                 await pollingWorkProcessorUtility.SubmitAsync(deviceRequest, dsDevice,
                                     overdueWork.CorrelationData,
                                     cancelToken);
-                            dsOperation = deviceResponse.State.Result;
+                            dsOperation = deviceResponse?.State?.Result ?? "Failed";
                             // Each returned item writes its own "_Result" and "_Reason" keys,
                             // replacing the matching "Unknown" defaults.
-                            foreach (var item in deviceResponse?.ConfigItems)
+                            if (deviceResponse?.ConfigItems != null)
+                            foreach (var item in deviceResponse.ConfigItems)
                             {
                                 customData[item.Name + "_Result"] = item.State?.Result;
                                 customData[item.Name + "_Reason"] = item.State?.Reason;
@@ -216,7 +217,8 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                     // The read reply failed the announcement check, so the item states are copied
                     // as reported. Items without a name are skipped so that no "_Result" key is
                     // built from null.
-                    foreach (var item in deviceResponse?.ConfigItems)
+                    if (deviceResponse?.ConfigItems != null)
+                    foreach (var item in deviceResponse.ConfigItems)
                     {
                         if (item.Name != null)
                         {
