@@ -68,7 +68,15 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                 // and removes every state that was not touched.
                 foreach (PollingInstruction pollingInstruction in pollingInstructions.Where(pi => pi.PollingInstructionType == PollingInstructionType.DevicePolling || pi.PollingInstructionType == PollingInstructionType.MultivendorDevicePolling))
                 {
-                    await this.SaveDevicePollingWorkItemAsync(pollingInstruction, resetState);
+                    try
+                    {
+                        await this.SaveDevicePollingWorkItemAsync(pollingInstruction, resetState);
+                    }
+                    catch (ArgumentException ex)
+                    {
+                        // Log and ignore the invalid work instruction so the rest of the batch is saved.
+                        Tracer.WarningMsg("SavePollingWorkAsync: invalid polling instruction was ignored. " + ex.Message);
+                    }
                 }
             }
 
@@ -81,8 +89,7 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
         private async Task SaveDevicePollingWorkItemAsync(PollingInstruction pollingInstruction, bool resetState)
         {
             Guard.ArgumentNotNull(pollingInstruction, "pollingInstruction");
-            // Throws on missing data, and this stops the whole save partway through: the work
-            // already deleted stays deleted and untouched states are not cleaned up.
+            // Throws on missing data; the caller logs it and skips this instruction.
             Guard.ArgumentNotNull(pollingInstruction.PollingData, "pollingInstruction.PollingData");
 
             if (pollingInstruction.PollingInstructionType == PollingInstructionType.MultivendorDevicePolling)
@@ -100,8 +107,7 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
             var devicePollingData = GenericDeserializationUtility.DeserializeAs<DevicePollingData>(pollingInstruction.PollingData);
             if (devicePollingData == null)
             {
-                // A null result from deserialization throws instead of skipping, which ends the
-                // save for the rest of the batch.
+                // A null result from deserialization throws; the caller logs it and skips this instruction.
                 throw new System.ArgumentException("Expected a device polling instruction.");
             }
 
