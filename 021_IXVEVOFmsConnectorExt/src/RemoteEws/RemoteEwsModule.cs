@@ -230,9 +230,20 @@ namespace IXVEVO.Fms.Connector.Ext.RemoteEws
                     await ExecuteHttpRequest(baseAddress, connection, data, deviceId, remoteEwsEvent.IsCSRFSupported);
                 };
 
-                if (signalRConnections.ContainsKey(remoteEwsEvent.DeviceIdentifier))
+                Connection oldConnection;
+                if (signalRConnections.TryGetValue(remoteEwsEvent.DeviceIdentifier, out oldConnection))
                 {
                     tracer.InfoMsg("SignalR connection for DeviceID: {0} already exists! Overwriting old connection", null, remoteEwsEvent.DeviceIdentifier.DeviceIdentity.DeviceId.Value);
+                    try
+                    {
+                        // Stop needs to be called before a connection can be disposed
+                        oldConnection.Stop();
+                        oldConnection.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        tracer.ErrorMsg(string.Format("PerformRemoteEwsWork could not close old connection: {0}", ex.Message));
+                    }
                 }
                 signalRConnections[remoteEwsEvent.DeviceIdentifier] = connection;
                 await connection.Start().ContinueWith(task =>
