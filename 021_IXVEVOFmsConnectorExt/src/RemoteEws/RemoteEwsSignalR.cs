@@ -55,7 +55,7 @@ namespace IXVEVO.Fms.Connector.Ext.RemoteEws
             };
             httpRequestMessage.SetConfiguration(new HttpConfiguration());
 
-            if (httpRequestMessage.Method != HttpMethod.Get)
+            if (httpRequestMessage.Method != HttpMethod.Get && request.Content != null)
             {
                 httpRequestMessage.Content = new StringContent(request.Content, System.Text.Encoding.UTF8, request.ContentType);
             }
