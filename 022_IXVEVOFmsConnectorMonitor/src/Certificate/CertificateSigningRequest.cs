@@ -44,8 +44,7 @@ namespace IXVEVO.Fms.Connector.Monitor.Certificate
         private string CreateWithKeyPair(RSAParameters rsaParameters)
         {
             string result;
-            // The subject order comes from the Hashtable's key order, which is not guaranteed to
-            // be CN, C, O, OU.
+            // The subject order is set by an explicit ordering list below: C, O, OU, CN.
             var attrs = new System.Collections.Hashtable
             {
                     {X509Name.CN, CommonName},
@@ -93,7 +92,7 @@ namespace IXVEVO.Fms.Connector.Monitor.Certificate
                 var csrAttribute = new X509Attribute(PkcsObjectIdentifiers.Pkcs9AtExtensionRequest.Id, x509Attributes);
 
                 var pkcs10Req = new Pkcs10CertificationRequest(signatureFactory,
-                    new X509Name(new System.Collections.ArrayList(attrs.Keys), attrs), keyPair.Public, new DerSet(csrAttribute),
+                    new X509Name(new System.Collections.ArrayList { X509Name.C, X509Name.O, X509Name.OU, X509Name.CN }, attrs), keyPair.Public, new DerSet(csrAttribute),
                     keyPair.Private);
                 // Plain base64 of the DER bytes, with no PEM header or line breaks.
                 result = System.Convert.ToBase64String(pkcs10Req.GetDerEncoded());
