@@ -32,7 +32,7 @@ namespace IXVEVO.Fms.Connector.Monitor.Certificate
             {
                 // Each install uses a new random key container name, so keys from earlier installs
                 // are never overwritten.
-                var cspParams = new CspParameters { KeyContainerName = Guid.NewGuid().ToString(), KeyNumber = 1 };
+                var cspParams = new CspParameters { KeyContainerName = Guid.NewGuid().ToString(), KeyNumber = 1, Flags = CspProviderFlags.UseMachineKeyStore };
                 X509Certificate2 convertedCert;
                 using (var rsaProvider = new RSACryptoServiceProvider(cspParams))
                 {
