@@ -61,7 +61,8 @@ namespace IXVEVO.Fms.Connector.Monitor.Upgrade
             {
                 "Plain",
                 "Logon",
-                "Boot"
+                "Boot",
+                "Tasks"
             };
 
             var response = new CleanTaskSchedulerResponse();
