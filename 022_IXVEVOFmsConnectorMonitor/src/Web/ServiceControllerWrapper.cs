@@ -27,10 +27,11 @@ namespace IXVEVO.Fms.Connector.Monitor.Web
         /// </summary>
         public void RestartService()
         {
-            // A service that is stopping or stopped skips Stop, but all non-running states then
-            // wait for Stopped. A service that is paused or starting could make this wait without
-            // end.
-            if (this.controller.Status.Equals(ServiceControllerStatus.Running))
+            // A service that is stopping or stopped skips Stop; every other state is asked to
+            // stop before the wait for Stopped. The cached status is refreshed first.
+            this.controller.Refresh();
+            if (!this.controller.Status.Equals(ServiceControllerStatus.Stopped)
+                && !this.controller.Status.Equals(ServiceControllerStatus.StopPending))
             {
                 this.controller.Stop();
             }
