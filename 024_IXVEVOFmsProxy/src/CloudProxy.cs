@@ -501,7 +501,7 @@ namespace IXVEVO.Fms.Proxy
             // Disable system certificate validation because we are doing it already
             ServicePointManager.CheckCertificateRevocationList = false;
 
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             this.stopping = false;
             this.wakeBGThread = new AutoResetEvent(false);
