@@ -39,7 +39,10 @@ namespace IXVEVO.Fms.Proxy.Common
             // Load the config file parameters
             //
 
-            this.Load();
+            if (!this.Load())
+            {
+                throw new InvalidOperationException("The configuration file could not be read.");
+            }
 
             //Initialize the encryption class.
             if (!this.IsConfigItemExist(ConfigFilePropertyNames.InternalGeneratedEntropy))
@@ -267,9 +270,9 @@ namespace IXVEVO.Fms.Proxy.Common
                 }
                 catch (Exception)
                 {
-                    // Every failure is swallowed and reported as success, so a corrupt file leaves
-                    // earlier values in place.
-                    return true;
+                    // Every failure is swallowed and reported as a failed load, so a corrupt file
+                    // leaves earlier values in place.
+                    return false;
                 }
             }
 
