@@ -269,9 +269,16 @@ namespace IXVEVO.Fms.Proxy.Common.Crypto
         /// <summary>
         /// Walks issuer URLs upward, adding each certificate before its own issuers. For leaf,
         /// intermediate and root, the result is intermediate then root. Recursion ends when a
-        /// certificate has no issuer URLs or none of them yields a parseable certificate.
+        /// certificate has no issuer URLs, none of them yields a parseable certificate, or the
+        /// parsed certificate was already seen earlier in the walk.
         /// </summary>
         private IEnumerable<X509Certificate2> InternalAcquireCertificateChain(X509Certificate2 certificate, IWebProxy proxy)
+        {
+            Guard.ArgumentNotNull(certificate, "certificate");
+            return this.InternalAcquireCertificateChain(certificate, proxy, new HashSet<string>(StringComparer.OrdinalIgnoreCase) { certificate.Thumbprint });
+        }
+
+        private IEnumerable<X509Certificate2> InternalAcquireCertificateChain(X509Certificate2 certificate, IWebProxy proxy, HashSet<string> visitedThumbprints)
         {
             Guard.ArgumentNotNull(certificate, "certificate");
             var certificateChain = new List<X509Certificate2>();
@@ -319,8 +326,14 @@ namespace IXVEVO.Fms.Proxy.Common.Crypto
                             // Bytes that do not parse throw CryptographicException, and the next
                             // URL is tried. Other exception types propagate to the caller.
                             acquiredCertificate = new X509Certificate2(responseAry);
+                            if (!visitedThumbprints.Add(acquiredCertificate.Thumbprint))
+                            {
+                                tracer.InfoMsg("Certificate retrieved from " + url + " was already in the chain. Stopping the chain walk");
+                                break;
+                            }
+
                             certificateChain.Add(acquiredCertificate);
-                            var acquiredCertificates = new List<X509Certificate2>(this.InternalAcquireCertificateChain(acquiredCertificate, proxy));
+                            var acquiredCertificates = new List<X509Certificate2>(this.InternalAcquireCertificateChain(acquiredCertificate, proxy, visitedThumbprints));
                             certificateChain.AddRange(acquiredCertificates);
                             // Stops at the first URL whose content parses. That certificate's
                             // issuers were already collected by the recursive call.
