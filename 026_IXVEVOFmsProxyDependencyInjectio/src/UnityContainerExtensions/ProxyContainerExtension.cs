@@ -49,9 +49,9 @@ namespace IXVEVO.Fms.Proxy.DependencyInjection.UnityContainerExtensions
             //Proxy.Core caution: The code may not work as well as before because of the issue of
             // IDisposable in Unity 3, but we can only change the way for now
             // convert from using to using new
-            using (new ContainerControlledLifetimeManager())
+            using (var diagnosticsLifetimeManager = new ContainerControlledLifetimeManager())
             {
-                Container.RegisterType<IConnectorDiagnostics, ConnectorDiagnostics>();
+                Container.RegisterType<IConnectorDiagnostics, ConnectorDiagnostics>(diagnosticsLifetimeManager);
             }
 
             // CloudProxy
