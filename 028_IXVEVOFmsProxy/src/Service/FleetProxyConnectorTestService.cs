@@ -55,8 +55,8 @@ namespace IXVEVO.Fms.Proxy.Service
 
         /// <summary>
         /// Stops the callback before disposing the container and nulling the statics, because its
-        /// thread resolves services from container and reads cloudProxy. Stop only signals that
-        /// thread and does not wait for it.
+        /// thread resolves services from container and reads cloudProxy. Stop signals that
+        /// thread and waits for it to finish.
         /// </summary>
         protected override void OnStop()
         {
@@ -130,6 +130,7 @@ namespace IXVEVO.Fms.Proxy.Service
             /// Lets Stop cut short the wait between collection rounds.
             /// </summary>
             private readonly AutoResetEvent timeoutEvent = new AutoResetEvent(false);
+            private Thread dataCollectionThread;
             private int dataCollectionInterval = 30; // Minutes
 
             public CloudConnectorCallback(IConfigFile config)
@@ -382,6 +383,7 @@ namespace IXVEVO.Fms.Proxy.Service
                         return;
                     }
                     this.dataCollectionStarted = true;
+                    this.dataCollectionThread = Thread.CurrentThread;
                 }
 
                 this.ImportDevice();
@@ -426,6 +428,17 @@ namespace IXVEVO.Fms.Proxy.Service
                 // request already in flight is not interrupted.
                 this.stopping = true;
                 this.timeoutEvent.Set();
+
+                Thread thread;
+                lock (syncObject)
+                {
+                    thread = this.dataCollectionThread;
+                }
+
+                if (thread != null)
+                {
+                    thread.Join();
+                }
             }
 
             #endregion
