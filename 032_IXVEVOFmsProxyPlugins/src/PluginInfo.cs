@@ -228,7 +228,18 @@ namespace IXVEVO.Fms.Proxy.Plugins
                 plugin.LoadPlugin(this.Path, this.Assembly);
 
                 // Create the thread
-                var job = new ThreadStart(() => this.RunTask(resource));
+                var job = new ThreadStart(() =>
+                {
+                    try
+                    {
+                        this.RunTask(resource);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Don't kill proxy
+                        tracer.DebugMsg(this.DebugPluginMessage("Failed: " + ex.Message, resource));
+                    }
+                });
                 var thread = new Thread(job);
                 lock (threadSync)
                 {
@@ -347,8 +358,8 @@ namespace IXVEVO.Fms.Proxy.Plugins
             }
             catch (Exception ex)
             {
-                // In the asynchronous path this exception is thrown on the worker thread, where
-                // nothing catches it.
+                // In the asynchronous path this exception is caught and traced by the worker
+                // thread's start routine.
                 throw new PluginException("Plugin did not execute successfully: " + this.FullName, ex);
             }
             finally
