@@ -245,12 +245,12 @@ namespace IXVEVO.Fms.Proxy.Snmp
 				mvbRequest = body.XmlDeserialize<V2.MultiVariableBindingRequest>();
 
 				// An absent community name takes the default; an empty string is kept as given.
-				if (mvbRequest.CommunityName == null)
+				if (mvbRequest != null && mvbRequest.CommunityName == null)
 				{
 					mvbRequest.CommunityName = DefaultCommunityName;
 				}
 
-				result = true;
+				result = mvbRequest != null;
 			}
 
 			return result;
