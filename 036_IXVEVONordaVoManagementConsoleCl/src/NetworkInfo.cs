@@ -147,8 +147,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 //call the function GetDNSAddress to get the DNS Addresses
                 //for one primary, secondary and tertiary DNS
                 var DNSAddresses = GetDnsAdress();
-                // Only one, two or three DNS entries are mapped. With four or more, all three
-                // fields stay empty rather than taking the first three.
+                // Up to three DNS entries are mapped. With four or more, the first three are
+                // taken.
                 if (DNSAddresses.Count > 0)
                 {
                     networkInfo.PrimaryDNSIP = string.Empty;
@@ -166,7 +166,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                         if (DNSAddresses[1] != null)
                             networkInfo.SecondaryDNSIP = DNSAddresses[1];
                     }
-                    else if (DNSAddresses.Count == 3)
+                    else if (DNSAddresses.Count >= 3)
                     {
                         if (DNSAddresses[0] != null)
                             networkInfo.PrimaryDNSIP = DNSAddresses[0];
