@@ -302,20 +302,27 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 {
                     foreach (string str in rk.GetSubKeyNames())
                     {
-                        // The match tests subkey names, but the value deleted is the field on this
-                        // key itself, so a second matching subkey name asks to delete a value that
-                        // is already gone and throws. The comparison lowercases only the subkey
+                        // The match tests subkey names, and the field is deleted from each
+                        // matching subkey. The comparison lowercases only the subkey
                         // name, so field must be lowercase to match.
-                        if (str.ToLower().Contains(field)) rk.DeleteValue(field);
+                        if (str.ToLower().Contains(field))
+                        {
+                            using (RegistryKey matchKey = rk.OpenSubKey(str, true))
+                            {
+                                matchKey.DeleteValue(field);
+                            }
+                        }
                     }
 
                     foreach (string str in rk.GetSubKeyNames())
                     {
-                        // Each subkey is opened read-only and not disposed; the recursive call
-                        // receives such a read-only key, so a delete on it fails.
-                        if (rk.OpenSubKey(str).SubKeyCount > 0)
+                        // Each subkey is opened writable and disposed after the recursive call.
+                        using (RegistryKey subKey = rk.OpenSubKey(str, true))
                         {
-                            this.DeleteFieldValue(rk.OpenSubKey(str), field);
+                            if (subKey.SubKeyCount > 0)
+                            {
+                                this.DeleteFieldValue(subKey, field);
+                            }
                         }
                     }
                 }
