@@ -87,10 +87,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Trace, "Begin::Utility::string RunPowerShellScript(string scriptFile, string scriptParameters)");
                 string psOutput = null;
                 RunspaceConfiguration runspaceConfiguration = RunspaceConfiguration.Create();
-                Runspace runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
+                using (Runspace runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration))
+                {
                 runspace.Open();
-                RunspaceInvoke scriptInvoker = new System.Management.Automation.RunspaceInvoke(runspace);
-                Pipeline pipeline = runspace.CreatePipeline();
+                using (RunspaceInvoke scriptInvoker = new System.Management.Automation.RunspaceInvoke(runspace))
+                using (Pipeline pipeline = runspace.CreatePipeline())
+                {
 
                 string script = scriptFile;
                 Command scriptCmd = new Command(script);
@@ -122,6 +124,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Trace, "End::Utility::string RunPowerShellScript(string scriptFile, string scriptParameters)");
                 return psOutput;
+                }
+                }
             }
             catch (Exception)
             {
@@ -148,7 +152,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 
             foreach (ManagementBaseObject envVar in searcher.Get())
             {
-                string user = System.Security.Principal.WindowsIdentity.GetCurrent().Name; 
+                foreach (ManagementObject account in ((ManagementObject)envVar).GetRelated("Win32_Account"))
+                {
+                    string user = account["Domain"] + "\\" + account["Name"];
+                    loggedInUsers.Add(user);
+                }
             }
 
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.Trace, "End::Utility::List<string> GetLoggedOnUsers()");
