@@ -288,15 +288,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             // The split is limited to 3 parts, so a reason phrase with spaces stays whole in
             // parts[2]. Example: "HTTP/1.1 404 Not Found" gives "404" and "Not Found".
             string[] parts = line.Trim().Split(" ".ToCharArray(), 3);
-            if (parts.Length < 3)
+            if (parts.Length < 2)
             {
-                throw new ArgumentException("HTTP Request-Line does not have 3 parts");
+                throw new ArgumentException("HTTP Request-Line does not have 2 parts");
             }
 
             // "HTTP/1.1" becomes Version 1.1. A malformed version or status code throws here.
             wrapper.ProtocolVersion = new Version(parts[0].Replace("HTTP/", string.Empty));
             wrapper.StatusCode = int.Parse(parts[1], CultureInfo.InvariantCulture);
-            wrapper.StatusDescription = parts[2];
+            wrapper.StatusDescription = parts.Length > 2 ? parts[2] : string.Empty;
 
             ParseHeaders(wrapper, ParseHeaders(reader, lines));
 
@@ -309,10 +309,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             // commas as one string.
             foreach (string key in headers.AllKeys)
             {
+                string caseKey = string.Equals(key, "Content-Length", StringComparison.OrdinalIgnoreCase) ? "Content-Length" : key;
                 string value = headers[key];
                 try
                 {
-                    switch (key)
+                    switch (caseKey)
                     {
                         case "Content-Length":
                             long contentLength = 0;
@@ -384,6 +385,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             wrapper.Expect100Continue = false;
             foreach (string key in headers.AllKeys)
             {
+                string caseKey = string.Equals(key, "Content-Length", StringComparison.OrdinalIgnoreCase) ? "Content-Length" : key;
                 // Hop-by-hop headers fail the whole parse instead of being skipped, because this
                 // catch only handles ArgumentException.
                 if (IsHopByHopHeader(key))
@@ -395,7 +397,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                 string value = headers[key];
                 try
                 {
-                    switch (key)
+                    switch (caseKey)
                     {
                         case "Accept":
                             wrapper.Accept = value;
