@@ -397,11 +397,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                 }
 
                 var maxDownloadCount = from downloadCount in xdoc.Descendants("MaximumDownloadCount")
-                                       select downloadCount.Value.First();
+                                       select downloadCount.Value;
                 if (maxDownloadCount.Count() > 0)
                 {
                     int downloadCount = 0;
-                    char maxDwnCnt = maxDownloadCount.First();
+                    string maxDwnCnt = maxDownloadCount.First();
                     int.TryParse(maxDwnCnt.ToString(), out downloadCount);
                     this.ServerConfig.FileVersionChecker.MaximumDownloadCount = downloadCount;
                 }
@@ -696,11 +696,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                     isXMLChanged = true;
                 }
                 var maxDownloadCount = from downloadCount in xdoc.Descendants("MaximumDownloadCount")
-                                       select downloadCount.Value.First();
+                                       select downloadCount.Value;
                 if (maxDownloadCount.Count() > 0)
                 {
                     int downloadCount = 0;
-                    char maxDwnCnt = maxDownloadCount.First();
+                    string maxDwnCnt = maxDownloadCount.First();
                     int.TryParse(maxDwnCnt.ToString(), out downloadCount);
                     if (this.ServerConfig.FileVersionChecker.MaximumDownloadCount != downloadCount)
                     {
