@@ -186,7 +186,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                 bitsManager.EnumJobs(JobOwner.CurrentUser);
                 foreach (BitsJob job in bitsManager.Jobs.Values)
                 {
-                    if (job != null && job.DisplayName.Contains(JOBNAME) && job.DisplayName.Contains(versName))
+                    if (job != null && job.DisplayName == JOBNAME + JOBNAMEDELIMITER + versName)
                     {
                         return true;
                     }
@@ -220,7 +220,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                 foreach (BitsJob job in bitsManager.Jobs.Values)
                 {
                     ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Enter, "BITSWrapper:CheckAndUpdateJobState() :Inside foreach");
-                    if (job != null && job.DisplayName.Contains(JOBNAME) && job.DisplayName.Contains(versInfo.VersionNumber))
+                    if (job != null && job.DisplayName == JOBNAME + JOBNAMEDELIMITER + versInfo.VersionNumber)
                     {
                         ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Enter, "BITSWrapper:CheckAndUpdateJobState() :" + job.DisplayName);
                         if (job.State == JobState.TransientError)
@@ -566,9 +566,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                         string output = sout.ReadToEnd();
 
                         process.WaitForExit();
+                        int exitCode = process.ExitCode;
                         process.Close();
                         ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Enter, "BITSWrapper:ValidateSignature(string):output :" + output);
-                        if (!string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
+                        if (exitCode == 0 && !string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
                         {
                             return true;
                         }
@@ -703,8 +704,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                     process.StartInfo.CreateNoWindow = true;
                     process.Start();
                     process.WaitForExit();
+                    isExtracted = process.ExitCode == 0;
                     process.Close();
-                    isExtracted = true;
                 }
                 ExceptionAndLoggingInterface.NordaVoExceptionAndLogger.Log(ExceptionAndLoggingInterface.NordavoLogCategory.Enter, "End::BITSWrapper:ExtractDownloadedFile(string)");
             }
