@@ -146,7 +146,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager
                 // caller never sees this wrapper, Unsubscribe(Action<TEvent>) cannot find it. Only
                 // the returned token removes this subscription.
                 Action<TEvent> act = e => action();
-                var subscriptionToken = this.Subscribe(act, threadOption, keepSubscriberReferenceAlive);
+                // The wrapper is referenced only by the event, so it must be held strongly.
+                var subscriptionToken = this.Subscribe(act, threadOption, true);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::NotificationManager:Subscribe<TEvent>(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)");
                 return subscriptionToken;
             }
