@@ -82,6 +82,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
 
                     // A fresh timer is created on each call, so a later NotifyToStartChangewindowtimer
                     // notification restarts the hourly countdown from now.
+                    DisableTimer();
                     changeManagementTimer = new Timer();
                     StartTimer();
                 }
