@@ -109,6 +109,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::EverydayScheduler:InitializeEverydayScheduler(StringValuePayload everydayschedulerPayload)");
                     // A new ScheduleTimer is built on every initialise notification, and the
                     // Elapsed handler is attached before any jobs are added.
+                    if (everydayschedulerTimer != null)
+                        everydayschedulerTimer.Elapsed -= EverydayschedulerTimer_Elapsed;
+                    KillEverydayScheduler(null);
                     everydayschedulerTimer = new ScheduleTimer();
                     everydayschedulerTimer.Elapsed += EverydayschedulerTimer_Elapsed;
                     TaskSchedulerTimer();
