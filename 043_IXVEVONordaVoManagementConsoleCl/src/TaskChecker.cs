@@ -41,8 +41,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.DEBUG, "Begin::" + "TaskChecker" + ":" + "TaskChecker()");
 
-                // Initialize Task Scheduler
-                this.InitializeTaskChecker();
+                // Initialize Task Scheduler; a failure here is logged and a later rebuild can recover
+                try
+                {
+                    this.InitializeTaskChecker();
+                }
+                catch (Exception initExp)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.ERROR, "Error::" + "TaskChecker" + ":" + "TaskChecker Constructor" + initExp.Message);
+                }
 
                // Create the change management schedule
                  changeManagementSchedule = new ChangeManagementSchedule();
