@@ -55,6 +55,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
         /// </summary>
         private int registrationTimerlimit;
         /// <summary>
+        /// This holds the restart button state from before a registration disabled it.
+        /// </summary>
+        private bool serviceRestartEnabledBeforeRegistration;
+        /// <summary>
         /// This matches a single digit or a minus sign. It is used when filtering numeric text
         /// boxes.
         /// </summary>
@@ -542,11 +546,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                                                 // "HH:mm" is turned into "HHmm" and shown in 12-hour
                                                 // form. For example, "14:30" becomes "1430" and then
                                                 // "02:30 PM".
-                                                startTime = Regex.Replace(startTime, ":", string.Empty);
+                                                if (!string.IsNullOrEmpty(startTime))
+                                                {
+                                                    startTime = Regex.Replace(startTime, ":", string.Empty);
 
-                                                DateTime time = DateTime.ParseExact(startTime, "HHmm", CultureInfo.CurrentCulture);
-                                                string convertedtime = time.ToString("hh:mm tt");
-                                                schedule = schedule + " " + convertedtime;
+                                                    DateTime time = DateTime.ParseExact(startTime, "HHmm", CultureInfo.CurrentCulture);
+                                                    string convertedtime = time.ToString("hh:mm tt");
+                                                    schedule = schedule + " " + convertedtime;
+                                                }
 
                                             }
                                             else
@@ -737,7 +744,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             registrationTimerCounter = 0;
                             ProxySetting.IsEnabled = true;
                             Command.IsEnabled = true;
-                            btnServiceRestart.IsEnabled = true;
+                            Status.IsEnabled = true;
+                            btnServiceRestart.IsEnabled = serviceRestartEnabledBeforeRegistration;
                             SetClientRegistrationStatus("Apply", true);
                         }
                         else
@@ -773,6 +781,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                     DiagExecutiontimer.Enabled = false;
                     DiagExecutiontimer.Close();
                 }
+                DiagExecutiontimer = new System.Timers.Timer();
                 DiagExecutiontimer.Elapsed += OnDiagCheckTimedEvent;
                 if (selectedCommand != null)
                 {
@@ -865,6 +874,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                     commandResulttimer.Enabled = false;
                     commandResulttimer.Close();
                 }
+                commandResulttimer = new System.Timers.Timer();
                 commandResulttimer.Elapsed += OnCommandResultTimedEvent;
                 // The CommandResultTimer setting is the poll interval, in milliseconds.
                 if (ConfigurationManager.AppSettings["CommandResultTimer"].ToString() != null)
@@ -1333,6 +1343,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                         Command.IsEnabled = false;
                         Status.IsEnabled = false;
 
+                        serviceRestartEnabledBeforeRegistration = btnServiceRestart.IsEnabled;
                         btnServiceRestart.IsEnabled = false;
                         RegisterButton.IsEnabled = false;
                     }
@@ -1596,8 +1607,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             {
                                 // Index 1 is the start time written by
                                 // UpdateTrayCommandStatusRegistry in en-US format.
-                                DateTime processStartTime = Convert.ToDateTime((arrCommandStatus[1].ToString(new CultureInfo("en-US"))));
-                                DateTime CurrentTime = Convert.ToDateTime(DateTime.Now.ToString(new CultureInfo("en-US")).ToString());
+                                DateTime processStartTime = Convert.ToDateTime(arrCommandStatus[1].ToString(), new CultureInfo("en-US"));
+                                DateTime CurrentTime = Convert.ToDateTime(DateTime.Now.ToString(new CultureInfo("en-US")).ToString(), new CultureInfo("en-US"));
                                 double diffInSeconds = (CurrentTime - processStartTime).TotalSeconds;
 
                                 // The running command is released once its age reaches the
@@ -1659,11 +1670,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                         if (command != null)
                         {
                             timeout = Convert.ToDouble(command.Attribute("CommandProcessingTimeOutInSeconds").Value);
-                            DateTime processStartedTime = Convert.ToDateTime(processStartTime.ToString(new CultureInfo("en-US")));
+                            DateTime processStartedTime = Convert.ToDateTime(processStartTime, new CultureInfo("en-US"));
                             // The current time is sent through the same en-US string as the stored
                             // start time. Both values then carry whole-second precision and parse
                             // by the same rules.
-                            DateTime CurrentTime = Convert.ToDateTime(DateTime.Now.ToString(new CultureInfo("en-US")).ToString());
+                            DateTime CurrentTime = Convert.ToDateTime(DateTime.Now.ToString(new CultureInfo("en-US")).ToString(), new CultureInfo("en-US"));
                             double delta = (CurrentTime - processStartedTime).TotalSeconds;
                             // Worked example: a timeout of 60 with a start 75 seconds ago gives
                             // delta 75 >= 60, so the command counts as timed out.
