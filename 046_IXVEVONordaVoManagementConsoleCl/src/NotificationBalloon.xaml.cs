@@ -137,7 +137,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                         }
                         else
                         {
-                            imgClose.Visibility = Visibility.Visible;
+                            imgClose.Visibility = Visibility.Hidden;
                             circularBar.Visibility = Visibility.Visible;
                         }
                     }
