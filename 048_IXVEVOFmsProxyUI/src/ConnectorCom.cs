@@ -98,9 +98,14 @@ namespace IXVEVO.Fms.Proxy.UI
                 // Communcation object to the service is broken, repair..
                 if (null == service)
                 {
-                    // If Create returns null on both attempts, the loop ends without calling
-                    // property and without any error reaching the caller.
+                    // If Create returns null on both attempts, a CommunicationException reaches
+                    // the caller.
                     service = connectionFactory.Create(this);
+                }
+
+                if (null == service && a == RETRIES - 1)
+                {
+                    throw new CommunicationException("Unable to connect to the connector service.");
                 }
 
                 // The communication object service initialization did not fail, so we can retrieve a value.
