@@ -274,16 +274,16 @@ namespace IXVEVO.Fms.Common.Http
             // The split allows at most 3 parts, so a reason phrase with spaces stays whole. For
             // example, "HTTP/1.1 404 Not Found" gives "HTTP/1.1", "404" and "Not Found".
             string[] parts = requestLine.Trim().Split(" ".ToCharArray(), 3);
-            if (parts.Length < 3)
+            if (parts.Length < 2)
             {
-                throw new ArgumentException("HTTP Request-Line does not have 3 parts");
+                throw new ArgumentException("HTTP Request-Line does not have 2 parts");
             }
 
             // Stripping the prefix leaves "1.1" for Version to parse. A non-numeric status or
             // version throws here.
             wrapper.ProtocolVersion = new Version(parts[0].Replace("HTTP/", string.Empty));
             wrapper.StatusCode = int.Parse(parts[1], CultureInfo.InvariantCulture);
-            wrapper.StatusDescription = parts[2];
+            wrapper.StatusDescription = parts.Length > 2 ? parts[2] : string.Empty;
 
             ParseHeaders(wrapper, ParseHeaders(reader, lines));
 
@@ -305,10 +305,11 @@ namespace IXVEVO.Fms.Common.Http
         {
             foreach (string header in headers.AllKeys)
             {
+                string caseKey = string.Equals(header, "Content-Length", StringComparison.OrdinalIgnoreCase) ? "Content-Length" : header;
                 string value = headers[header];
                 try
                 {
-                    switch (header)
+                    switch (caseKey)
                     {
                         case "Content-Length":
                             long length = 0;
@@ -597,6 +598,7 @@ namespace IXVEVO.Fms.Common.Http
                 {
                     throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "{0} header is not supported.", header));
                 }
+                string caseKey = string.Equals(header, "Content-Length", StringComparison.OrdinalIgnoreCase) ? "Content-Length" : header;
                 string value = headers[header];
                 try
                 {
@@ -604,7 +606,7 @@ namespace IXVEVO.Fms.Common.Http
                     // WebHeaderCollection raises ArgumentException when such restricted headers
                     // are added through Headers.Add. That exception is caught below, logged, and
                     // the header skipped.
-                    switch (header)
+                    switch (caseKey)
                     {
                         case "Accept":
                             wrapper.Accept = value;
@@ -693,8 +695,9 @@ namespace IXVEVO.Fms.Common.Http
         {
             foreach (string header in headers.AllKeys)
             {
+                string caseKey = string.Equals(header, "Content-Length", StringComparison.OrdinalIgnoreCase) ? "Content-Length" : header;
                 string value = headers[header];
-                switch (header)
+                switch (caseKey)
                 {
                     case "Content-Length":
                         if (value != null)
