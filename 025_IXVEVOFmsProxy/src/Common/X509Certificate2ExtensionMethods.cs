@@ -45,9 +45,8 @@ namespace IXVEVO.Fms.Proxy.Common
                 StringSplitOptions.RemoveEmptyEntries).Where(s => s.Trim().StartsWith("URL=", StringComparison.OrdinalIgnoreCase)).ToArray();
             foreach (string line in lines)
             {
-                // Splitting on '=' keeps only the text between the first and second '='; a URI
-                // that itself contains '=' is cut short there.
-                string[] split = line.Split('=');
+                // Splitting only on the first '=' keeps a URI that itself contains '=' whole.
+                string[] split = line.Split(new char[] { '=' }, 2);
                 // Only http and https addresses are kept; directory-style entries such as LDAP are
                 // skipped.
                 if (split[1].StartsWith("http", StringComparison.OrdinalIgnoreCase))
