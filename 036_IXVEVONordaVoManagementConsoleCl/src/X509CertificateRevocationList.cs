@@ -474,12 +474,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 
         private X509Extension FindAuthorityKeyIdExtension()
         {
-            return Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "Authority Key Identifier").FirstOrDefault();
+            return Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.35").FirstOrDefault();
         }
 
         private X509Extension FindCrlNumberExtension()
         {
-            return Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "CRL Number").FirstOrDefault();
+            return Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.20").FirstOrDefault();
         }
     }
 }

@@ -441,13 +441,12 @@ namespace IXVEVO.Fms.Proxy.Common
 
         private X509Extension FindAuthorityKeyIdExtension()
         {
-            // Matched by friendly name, which depends on the OS language.
-            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "Authority Key Identifier").FirstOrDefault();
+            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.35").FirstOrDefault();
         }
 
         private X509Extension FindCrlNumberExtension()
         {
-            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.FriendlyName == "CRL Number").FirstOrDefault();
+            return this.Extensions.OfType<X509Extension>().Where(ext => ext.Oid.Value == "2.5.29.20").FirstOrDefault();
         }
     }
 }
