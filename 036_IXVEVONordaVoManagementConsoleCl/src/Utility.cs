@@ -506,6 +506,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                         // /pa verifies against the default Authenticode policy.
                         string arguments = "verify /pa " + filePath;
                         string output = String.Empty;
+                        int exitCode;
                         using (Process process = new System.Diagnostics.Process())
                         {
                             process.StartInfo.UseShellExecute = false;
@@ -519,15 +520,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                             StreamReader myOutput = process.StandardOutput;
 
                             // Standard output is read to the end before WaitForExit, so a full
-                            // output pipe cannot leave both processes waiting. The exit code is
-                            // not examined. The result rests only on the output containing
-                            // "success", matched case-insensitively.
+                            // output pipe cannot leave both processes waiting. The file is valid
+                            // when the tool exits with 0 and its output contains "success",
+                            // matched case-insensitively.
                             output = myOutput.ReadToEnd();
                             process.WaitForExit();
+                            exitCode = process.ExitCode;
                             process.Close();
                         }
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.Trace, "Utility:ValidateSignature():output :" + output);
-                        if (!string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
+                        if (exitCode == 0 && !string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
                         {
                             isValidFile = true;
                         }
