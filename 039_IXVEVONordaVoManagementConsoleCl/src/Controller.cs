@@ -1892,6 +1892,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     jamTimer.Enabled = false;
                     jamTimer.Close();
                 }
+                jamTimer = new System.Timers.Timer();
 
                 if (ConfigurationManager.AppSettings["JAMRegKeyRetryTime"].ToString() != null)
                 {
