@@ -91,6 +91,19 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.Tests
         }
 
         [Fact]
+        public void MaximumDownloadCountOfTwoDigitsIsReadWhole()
+        {
+            Assert.NotNull(Manager.ServerConfig);
+            var xml = ServerConfigXml(30000, "10:00");
+            xml.Descendants("MaximumDownloadCount").Single().Value = "25";
+            PublishServerConfig(xml);
+
+            // The changed Period's restart message marks the end of the (background) load.
+            Assert.Equal(StringValuePayloadEnum.NotifyConfigChangeToHeartbeat, Take());
+            Assert.Equal(25, Manager.ServerConfig.FileVersionChecker.MaximumDownloadCount);
+        }
+
+        [Fact]
         public void InstallTimeMustEndInsideTheChangeWindow()
         {
             Manager.ServerConfig.IsChangewindowOn = true;
