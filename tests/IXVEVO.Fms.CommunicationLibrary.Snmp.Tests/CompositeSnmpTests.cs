@@ -91,6 +91,27 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests
         }
 
         [Fact]
+        public void TableWalkStopsAtSiblingColumnWithSameLeadingDigits()
+        {
+            const string Column = "1.3.6.1.2.1.43.5.1.1.1";
+            var data = Path.GetTempFileName();
+            File.WriteAllLines(data, new[] { Column + ".1 Integer 7", "1.3.6.1.2.1.43.5.1.1.16.1 OctetString Example Printer 400", SerialNumber + " OctetString EXA1234567" });
+            try
+            {
+                using (var printer = new Printer("\"" + data + "\""))
+                {
+                    var table = new CompositeSnmp().GetTableValues(printer.Address, null, new[] { new SnmpTableGetRequest { TableObjectId = Column } }, 1000, 0).Single();
+
+                    Assert.Equal(new[] { Column + ".1" }, table.SnmpGetResponses.Select(r => r.SnmpVariable.ObjectIdentifier));
+                }
+            }
+            finally
+            {
+                File.Delete(data);
+            }
+        }
+
+        [Fact]
         public void FallsBackToVersion1WhenDeviceAnswersOnlyVersion1()
         {
             using (var printer = new Printer("--v1-only"))
