@@ -70,6 +70,26 @@ namespace IXVEVO.Fms.Connector.Base.Tests
             }
         }
 
+        [Fact]
+        public void AMalformedSecondaryConfigFileLeavesThePrimaryFileItsSettings()
+        {
+            string webUiUrls = ConfigFile.Instance.GetConfigItem("WebUIUrls", null);
+            string eapLogConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EapLogConfig.xml");
+            File.WriteAllText(eapLogConfig, "<log4net><appender name=\"broken\">");
+            ConfigFile.Instance.Dispose();
+            try
+            {
+                // The config is loaded anew, as the connector's container gets it.
+                string primary = File.ReadAllText(ConfigFile.Instance.FullPrimaryFileName);
+                Assert.Contains(webUiUrls, primary);
+            }
+            finally
+            {
+                File.Delete(eapLogConfig);
+                ConfigFile.Instance.Dispose();
+            }
+        }
+
         /// <summary>
         /// Long enough for the connector's start: its network check pings the DNS server, which under Mono can
         /// block for about 30 s before the other modules start.
