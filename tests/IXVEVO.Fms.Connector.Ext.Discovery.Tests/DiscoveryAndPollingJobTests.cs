@@ -166,6 +166,15 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         }
 
         [Fact]
+        public void HostNameDiscoveryOfTwoNamesForOneAddressPostsThePrinterAndCompletes()
+        {
+            connector.Cloud.AddWork("{\"WorkType\":\"ResolverHostNameDiscover\",\"CorrelationData\":{\"CorrelationId\":\"same\"},\"Request\":{\"JobId\":45,\"HostNames\":[\"127.0.0.1\",\"127.0.0.1\"]}}");
+
+            Assert.True(connector.WaitFor(() => connector.Results("same").Any(r => (string)r["Response"]["Status"] == "Completed")));
+            Assert.Contains(connector.Results("same"), r => r.ToString().Contains("EXA1234567"));
+        }
+
+        [Fact]
         public void CancelDiscoveryStopsARunningCloudJob()
         {
             // A cloud job is not among the local jobs of api/devicediscovery; the discovery core traces each run's start
