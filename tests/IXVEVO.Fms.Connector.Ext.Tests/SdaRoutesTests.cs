@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Fms.Tests;
@@ -79,6 +81,25 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
                 Assert.Equal(HttpStatusCode.OK, http.PutAsync(webApp + "/usb/" + deviceId + "/http?resourcePath=/DevMgmt/Settings.xml", new StringContent("<Settings/>")).Result.StatusCode);
                 Assert.Equal("<Settings/>", File.ReadAllText(Path.Combine(files, "DevMgmt", "Settings.xml")));
                 Assert.Equal(HttpStatusCode.NotFound, http.DeleteAsync(webApp + "/usb/" + deviceId + "/http?resourcePath=/DevMgmt/Missing.xml").Result.StatusCode);
+            }
+        }
+
+        [Fact]
+        public void SerialNumberIsReadFromASnmpResponseWithATwoByteMessageLength()
+        {
+            // A v2c GetResponse of 272 bytes (a 220-character community): SEQUENCE 82 01 0C, version 1, community, then
+            // the PDU with one varbind, prtGeneralSerialNumber.1, whose value's first two characters the Connector drops.
+            byte[] head = { 0x30, 0x82, 0x01, 0x0C, 0x02, 0x01, 0x01, 0x04, 0x81, 0xDC };
+            byte[] pdu = { 0xA2, 0x28, 0x02, 0x01, 0x01, 0x02, 0x01, 0x00, 0x02, 0x01, 0x00, 0x30, 0x1D, 0x30, 0x1B, 0x06, 0x0B, 0x2B, 0x06, 0x01, 0x02, 0x01, 0x2B, 0x05, 0x01, 0x01, 0x11, 0x01, 0x04, 0x0C };
+            byte[] message = head.Concat(Encoding.ASCII.GetBytes(new string('c', 220))).Concat(pdu).Concat(Encoding.ASCII.GetBytes("..USB0000002")).ToArray();
+            string announcement = "{\"manufacturer\":\"IXVEVO\",\"model\":\"IXVEVO USB Printer\",\"supportedProtocols\":[\"HTTP\"],\"hostName\":\"host\",\"serialNumberSnmpPdu\":\"" + Convert.ToBase64String(message) + "\"}";
+
+            var response = http.PostAsync(webApi + "/usb/deviceAnnouncement", new StringContent(announcement, Encoding.UTF8, "application/json")).Result;
+            Assert.Equal(HttpStatusCode.Created, response.StatusCode);
+            string deviceId = (string)Newtonsoft.Json.Linq.JObject.Parse(response.Content.ReadAsStringAsync().Result)["deviceId"];
+            using (var agent = new Agent(webApi, home, TextWriter.Null))
+            {
+                Assert.Equal(deviceId, agent.AnnounceAsync("IXVEVO", "IXVEVO USB Printer", "USB0000002").Result);
             }
         }
 
