@@ -77,6 +77,32 @@ namespace IXVEVO.Fms.Proxy.Tests
             }
         }
 
+        [Fact]
+        public void LeavesAConfigFileItCannotReadAsItIsWhenItStarts()
+        {
+            // A second Proxy in its own AppDomain (so its own ConfigFile.Instance) over a truncated config file.
+            var proxyHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            var home = ConfigHome.Create(false, "RegistrationKey", "stored-key");
+            var file = Path.Combine(home, "IXVEVO", "JAMC", "config", "IXVEVO.JAMC.Config.xml");
+            var truncated = ConfigHome.Config("RegistrationKey", "stored-key");
+            truncated = truncated.Substring(0, truncated.Length - 10);
+            File.WriteAllText(file, truncated);
+            var domain = AppDomain.CreateDomain("second-proxy", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var error = Record.Exception(() => domain.DoCallBack(() => new Container().AddDefaultModules()));
+
+                Assert.Equal(truncated, File.ReadAllText(file));
+                Assert.NotNull(error);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", proxyHome);
+                ConfigHome.Delete(home);
+            }
+        }
+
         /// <summary>A plug-in as the cloud serves one: exports IMefPlugin by convention and posts its domain and work id.</summary>
         private static byte[] CompileEchoPlugin()
         {
