@@ -8,6 +8,6 @@ namespace IXVEVO.Fms.Connector.Base.Web
     /// </summary>
     public abstract partial class BaseInternalController : ApiController
     {
-        // The constructor is in BaseInternalController.2.cs.
+        // The constructor is in BaseInternalController.Constructor.cs.
     }
 }

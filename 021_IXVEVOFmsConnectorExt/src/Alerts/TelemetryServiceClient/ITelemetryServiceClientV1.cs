@@ -7,7 +7,7 @@ using IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient.V1;
 namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
 {
     /// <summary>
-    /// Telemetry service client interface: the asynchronous client (TelemetryServiceClientV1.2.cs)
+    /// Telemetry service client interface: the asynchronous client (TelemetryServiceClientV1.Asynchronous.cs)
     /// that TelemetryEventReceiverLogic calls.
     /// </summary>
     public interface ITelemetryServiceClientV1
