@@ -25,7 +25,7 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         private readonly CloudServer.CloudService cloud = new CloudServer.CloudService(ConfigHome.FreePort(), RegistrationKey, null);
         private readonly string webApp;
         private readonly string webApi;
-        private readonly string program = Path.Combine(RepositoryRoot(), "023_IXVEVOFms", "bin", "Debug", "IXVEVO.Fms.Connector.Service.exe");
+        private readonly string program = Path.Combine(RepositoryRoot(), "IXVEVO.Fms.Connector.Service", "bin", "Debug", "IXVEVO.Fms.Connector.Service.exe");
         private readonly Process connector;
         private readonly HttpClient http = new HttpClient();
 
