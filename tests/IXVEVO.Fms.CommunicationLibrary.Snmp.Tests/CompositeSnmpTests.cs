@@ -5,11 +5,14 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using IXVEVO.Fms.CommunicationLibrary;
 using IXVEVO.Fms.CommunicationLibrary.Snmp;
 using IXVEVO.Fms.CommunicationLibrary.Snmp.Composite;
 using IXVEVO.Fms.Proxy.Snmp;
 using Xunit;
+using Ntw = NetToolWorks.Snmp;
 
 namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests
 {
@@ -46,6 +49,50 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests
             {
                 process.Kill();
                 process.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Passes datagrams between the client and a printer through a port of its own, losing the
+        /// requests whose numbers (counted from 1) are given.
+        /// </summary>
+        private sealed class LossyLink : IDisposable
+        {
+            private readonly UdpClient front = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            private readonly UdpClient back = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+
+            public LossyLink(DeviceAddress printer, params int[] lost)
+            {
+                var agent = printer.HostAddress.Split(':');
+                back.Connect(agent[0], int.Parse(agent[1]));
+                new Thread(() =>
+                {
+                    try
+                    {
+                        for (int count = 1; ; count++)
+                        {
+                            var client = new IPEndPoint(IPAddress.Any, 0);
+                            var request = front.Receive(ref client);
+                            if (lost.Contains(count)) continue;
+                            back.Send(request, request.Length);
+                            var from = new IPEndPoint(IPAddress.Any, 0);
+                            var answer = back.Receive(ref from);
+                            front.Send(answer, answer.Length, client);
+                        }
+                    }
+                    catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                    {
+                    }
+                }) { IsBackground = true }.Start();
+                Address = new DeviceAddress { HostAddress = "127.0.0.1:" + ((IPEndPoint)front.Client.LocalEndPoint).Port };
+            }
+
+            public DeviceAddress Address { get; }
+
+            public void Dispose()
+            {
+                front.Close();
+                back.Close();
             }
         }
 
@@ -112,6 +159,56 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests
         }
 
         [Fact]
+        public void TableWalkOfManyRowsKeepsItsTimeout()
+        {
+            using (var printer = new Printer())
+            {
+                var table = new CompositeSnmp().GetTableValues(printer.Address, null, new[] { new SnmpTableGetRequest { TableObjectId = "1.3.6.1.2.1" } }, 1000, 0).Single();
+
+                Assert.Equal(31, table.SnmpGetResponses.Count());
+            }
+        }
+
+        [Fact]
+        public void TableWalkRetryGoesOnFromTheLastRowRead()
+        {
+            using (var printer = new Printer())
+            using (var link = new LossyLink(printer.Address, 3, 4))
+            {
+                var table = new CompositeSnmp().GetTableValues(link.Address, null, new[] { new SnmpTableGetRequest { TableObjectId = SuppliesTable } }, 300, 1).Single();
+
+                var oids = table.SnmpGetResponses.Select(r => r.SnmpVariable.ObjectIdentifier).ToList();
+                Assert.Equal(6, oids.Count);
+                Assert.Equal(oids.Distinct(), oids);
+            }
+        }
+
+        [Theory]
+        [InlineData(false, SnmpErrorStatus.NoSuchName)]
+        [InlineData(true, SnmpErrorStatus.NotWritable)]
+        public void DecodedResponseKeepsTheAgentsErrorStatusAndIndex(bool v2c, SnmpErrorStatus status)
+        {
+            using (var printer = new Printer())
+            using (var udp = new UdpClient())
+            {
+                // A set of the model, which the printer doesn't let change.
+                var request = v2c ? (Ntw.SnmpMessage)new Ntw.SnmpVersion2C() : new Ntw.SnmpVersion1();
+                request.PDU = new Ntw.SetPdu { RequestID = 1 };
+                request.PDU.Variables.Add(new Ntw.SnmpOctetStringVariable(Model, Encoding.UTF8.GetBytes("Other")));
+                var bytes = request.Encode();
+                var agent = printer.Address.HostAddress.Split(':');
+                udp.Client.ReceiveTimeout = 5000;
+                udp.Send(bytes, bytes.Length, agent[0], int.Parse(agent[1]));
+                var from = new IPEndPoint(IPAddress.Any, 0);
+
+                var response = new SnmpV1V2MessageClient().MessageFactory.CreateResponse(udp.Receive(ref from));
+
+                Assert.Equal(status, response.Error.Status);
+                Assert.Equal(1, response.Error.Index);
+            }
+        }
+
+        [Fact]
         public void FallsBackToVersion1WhenDeviceAnswersOnlyVersion1()
         {
             using (var printer = new Printer("--v1-only"))
@@ -120,6 +217,18 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Tests
 
                 Assert.Equal("printer-400", Text(values[0]));
                 Assert.Equal(SnmpOidType.NoSuchInstanceException, values[1].ObjectIdentifierType);
+            }
+        }
+
+        [Fact]
+        public void TableWalkEndsAtTheEndOfTheMibOfVersion1Device()
+        {
+            using (var printer = new Printer("--v1-only"))
+            {
+                var walk = Task.Run(() => new CompositeSnmp().GetTableValues(printer.Address, null, new[] { new SnmpTableGetRequest { TableObjectId = "1.3.6.1.4.1.99999.2" } }, 300, 0).Single());
+
+                Assert.True(walk.Wait(10000), "The walk did not end.");
+                Assert.Equal(3, walk.Result.SnmpGetResponses.Count());
             }
         }
 

@@ -98,7 +98,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
 
         /// <summary>
         /// Collects every row of one table with repeated GetNext calls starting at the table object
-        /// id; rows already read are kept when a retry restarts the walk.
+        /// id; a retry goes on from the last row read, keeping the rows already read.
         /// </summary>
         private SnmpTableGetResponse WalkTable(DeviceAddress device, SnmpCredentials credentials, SnmpTableGetRequest tableGetRequest, int timeout, int maximumRetries)
         {
@@ -110,12 +110,11 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
 
                 int retryCount = 0;
                 bool done = false;
+                string objectId = tableGetRequest.TableObjectId;
                 // With maximumRetries 2 there are up to three passes, numbered 0, 1 and 2.
                 while (!done && retryCount <= maximumRetries)
                 {
-                    // Each retry pass restarts from the table root, so rows read on an earlier
-                    // pass can be added again.
-                    string objectId = tableGetRequest.TableObjectId;
+                    // Each retry pass goes on from the last row read, so no row is added twice.
                     do
                     {
                         try
@@ -148,7 +147,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
                                     if (retryCount >= maximumRetries) throw;
                                     retryCount++;
                                     // Leaves the inner loop so the outer loop starts a new pass
-                                    // from the table root.
+                                    // from the last row read.
                                     break;
                                 }
                             }
@@ -165,12 +164,10 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
                                 break;
                             }
                         }
-                        // Doubles the timeout after every row that is read, not only after
-                        // failures: 1000 ms becomes 2000, then 4000, and so on for the rest of the
-                        // walk.
-                        timeout *= 2;
-                        Tracer.DebugMsg("timeout=" + timeout);
                     } while (!done);
+                    // Doubles the timeout for the next pass: 1000 ms becomes 2000, then 4000.
+                    timeout *= 2;
+                    Tracer.DebugMsg("timeout=" + timeout);
                 }
 
                 
@@ -180,14 +177,15 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.Composite
 
         /// <summary>
         /// Reads the next variable after objectId; the walk ends once a result falls outside the
-        /// table or the device reports the end of its MIB view.
+        /// table or the device reports the end of its MIB view, which a version 1 device does with
+        /// noSuchName (a NoSuchInstance result for objectId).
         /// </summary>
         private static void GetTableWalkResult(DeviceAddress device, int timeout, ISnmpProtocolManager manager, TableObjectIdentifier tableObjectId, SnmpTableGetResponse tableResponse, ref bool done, ref string objectId)
         {
             var result = manager.SnmpGetNext(device, objectId, timeout);
             if (tableObjectId.IsInTable(result.ObjectIdentifier))
             {
-                if(result.SnmpOidType != SnmpOidType.EndOfMibViewException)
+                if(result.SnmpOidType != SnmpOidType.EndOfMibViewException && result.SnmpOidType != SnmpOidType.NoSuchInstanceException)
                 {
                     var response = ConvertTo(result);
                     tableResponse.Add(response);

@@ -27,7 +27,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         }
 
         /// <summary>
-        /// Operation is not set on responses, and the received error status is not preserved.
+        /// Operation is not set on responses; Error holds the agent's error status and index.
         /// </summary>
         public override V1V2CResponseMessage CreateResponseMessage(byte[] bytes)
         {
@@ -36,7 +36,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
             return new NtwV1ResponseMessage
             {
                 Community = decodeSnmpMessage.Community,
-                Error = new NtwError { Index = 0, Status = SnmpErrorStatus.NoError },
+                Error = new NtwError { Index = decodeSnmpMessage.PDU.ErrorIndex, Status = NtwError.NtwErrorStatusToErrorStatus[decodeSnmpMessage.PDU.ErrorStatus] },
                 MessageId = decodeSnmpMessage.MessageID,
                 Variables = NtwPduVariablesToVariables(decodeSnmpMessage.PDU.Variables)
             };

@@ -28,8 +28,8 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
         }
 
         /// <summary>
-        /// Operation is not set on responses, and any error status in the received PDU is dropped
-        /// in favour of NoError.
+        /// Operation is not set on responses; Error holds the error status and index of the
+        /// received PDU.
         /// </summary>
         public override V1V2CResponseMessage CreateResponseMessage(byte[] bytes)
         {
@@ -38,7 +38,7 @@ namespace IXVEVO.Fms.CommunicationLibrary.Snmp.NetToolWorksAdapter
             return new NtwV2CResponseMessage
                        {
                            Community = decodeSnmpMessage.Community,
-                           Error = new NtwError {Index = 0, Status = SnmpErrorStatus.NoError},
+                           Error = new NtwError {Index = decodeSnmpMessage.PDU.ErrorIndex, Status = NtwError.NtwErrorStatusToErrorStatus[decodeSnmpMessage.PDU.ErrorStatus]},
                            MessageId = decodeSnmpMessage.MessageID,
                            Variables = NtwPduVariablesToVariables(decodeSnmpMessage.PDU.Variables)
                        };
