@@ -172,14 +172,14 @@ namespace IXVEVO.Fms.Common.PostcardClient.Client
             Tracer.DebugMsg("Retrieving the shared secret.");
             PostcardEntity postcardEntity = secretGenerator.RetrieveSecret(postcardContent);
 
-            this.CheckPostcardSequenceNumber(postcardContent, postcardEntity);
-            
             Tracer.DebugMsg("Generating the derived key.");
             byte[] postcardId = Convert.FromBase64String(postcardContent.PostcardSignedInfoValue.PostcardId);
             var derivedKey = derivedKeyGenerator.GenerateDK(postcardEntity.GetSecret(), postcardId);
 
             //Integrity Check
             IntegrityCheck(postcardContent, derivedKey);
+
+            this.CheckPostcardSequenceNumber(postcardContent, postcardEntity);
 
             //Decrypt
             return DecryptAndGetMessageContents(postcardContent, derivedKey);
