@@ -49,6 +49,8 @@ namespace IXVEVO.Fms.Proxy.Service
                 // which ends the loop.
                 if (requestListener.IsListening)
                 {
+                    // keep listening for further notifications, before this request's body is read
+                    requestListener.BeginGetContext(ListenerCallback, requestListener);
                     HttpListenerRequest request = context.Request;
                     HttpListenerResponse response = context.Response;
                     StreamReader sr = new StreamReader(request.InputStream);
@@ -59,8 +61,6 @@ namespace IXVEVO.Fms.Proxy.Service
                     // The success reply carries no body.
                     response.ContentLength64 = 0;
                     response.Close();
-                    // keep listening for further notifications
-                    requestListener.BeginGetContext(ListenerCallback, requestListener);
                 }
             }
             catch (Exception e) // this thread must not die, so catch any/all exceptions here
