@@ -440,6 +440,9 @@ namespace EapNetworkLib
             {
                 if (deviceTlsValidationFlags.ContainsKey(addressKey))
                 {
+                    // The flag is shared by the clients of the host: one that validates keeps it on until a client of the host
+                    // is disposed, so another client cannot turn validation off under its request.
+                    validateTlsCertificate |= deviceTlsValidationFlags[addressKey];
                     deviceTlsValidationFlags.Remove(addressKey);
                 }
 
