@@ -180,6 +180,26 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         }
 
         [Fact]
+        public void DeviceWorkOnAPrinterThatDoesNotAnswerReportsItsItemsAsAFailedConnection()
+        {
+            JObject get = Device("silent", ConfigHome.FreePort(), "{\"Name\":\"DeviceContact\",\"Operation\":\"Get\"}");
+
+            Assert.True((string)get["State"]["Reason"] == "TargetNotOnline", get.ToString());
+            Assert.Equal("FailedConnection", (string)get["ConfigItems"][0]["State"]["Reason"]);
+        }
+
+        [Fact]
+        public void ADeviceResponseOfSuccessWithTheDeviceCreatedIsCompleted()
+        {
+            var reply = new McoTranslation.Message.McoDeviceResponse { DeviceResultCode = EapDeviceLib.DeviceResultCode.SuccessWithDeviceCreated };
+            reply.McoResponses[new McoCommonLib.MCObjectModel.Mco { Name = "DeviceContact" }] = new McoTranslation.Message.McoResponseResult();
+
+            var resolved = DeviceComm.ConvertDeviceResponse.CreateResolvedDeviceResult(new DeviceComm.EapMcoDeviceResponse(reply));
+
+            Assert.Equal(Common.Plugins.DeviceResultStatus.Completed, resolved.DeviceResultState.Status);
+        }
+
+        [Fact]
         public void DeviceRestartRebootsThePrinterAndTheRebootMonitorPostsSuccessOnceItIsBack()
         {
             // The printer stand-in answers nothing for 30 s after the reset; the monitor checks a minute apart.

@@ -23,11 +23,10 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
             switch (resultCode)
             {
                 case DeviceResultCode.Success:
-                    return DeviceResultStatus.Completed;
-                // Both partial-success codes are treated as Failed at the device level.
-                // ToDeviceResultReason still reports Success for SuccessWithDeviceCreated.
-                case DeviceResultCode.SuccessWithMinorError:
                 case DeviceResultCode.SuccessWithDeviceCreated:
+                    return DeviceResultStatus.Completed;
+                // A minor error is treated as Failed at the device level.
+                case DeviceResultCode.SuccessWithMinorError:
                     return DeviceResultStatus.Failed;
                 case DeviceResultCode.Unavailable:
                     // Only a communication timeout counts as a real failure. Any other Unavailable
@@ -164,11 +163,11 @@ namespace IXVEVO.Fms.Connector.Ext.DeviceComm
                 case DeviceResultCode.SuccessWithDeviceCreated:
                     return ConfigItemResultReason.Success;
                 case DeviceResultCode.Unavailable:
-                    // A timeout gives NotPresent and any other reason gives FailedConnection. The
-                    // status is NotSupported in both cases.
+                    // A timeout gives FailedConnection and any other reason gives NotPresent, as
+                    // the device status does. The status is NotSupported in both cases.
                     return resultReason == DeviceResultReason.CommunicationTimeout
-                               ? ConfigItemResultReason.NotPresent
-                               : ConfigItemResultReason.FailedConnection;
+                               ? ConfigItemResultReason.FailedConnection
+                               : ConfigItemResultReason.NotPresent;
                 case DeviceResultCode.Failure:
                     return ConfigItemResultReason.WriteFailure;
                 case DeviceResultCode.BadOperation:
