@@ -245,6 +245,56 @@ namespace IXVEVO.Fms.Connector.Ext.Tests
         }
 
         [Fact]
+        public void ASchedulePostedAfterTheSchedulesCouldNotBeReadOnceStillRuns()
+        {
+            // The data file, held without sharing for longer than one poll of the schedules (a minute), cannot be read.
+            FileStream held = null;
+            Assert.True(connector.WaitFor(() =>
+            {
+                try
+                {
+                    held = new FileStream(Persist.ScheduledDiscoveryDS.ConnectionString, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                    return true;
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            }));
+            using (held)
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(65));
+            }
+
+            string created = connector.Send(HttpMethod.Post, "api/scheduleddiscovery", "{\"DiscoveryType\":\"Specified\",\"Recurrence\":\"Weekly\",\"AddressRanges\":[{\"StartAddress\":\"127.0.0.1\",\"EndAddress\":\"127.0.0.1\"}]}", out _);
+            int id = (int)JObject.Parse(created)["scheduleId"];
+            try
+            {
+                Assert.True(connector.WaitFor(() => JObject.Parse(connector.Get("api/scheduleddiscovery"))["results"].Any(s => (int)s["scheduleId"] == id && s["info"]["lastRun"].Type != JTokenType.Null), 150));
+            }
+            finally
+            {
+                connector.Send(HttpMethod.Delete, "api/scheduleddiscovery/" + id, null, out _);
+            }
+        }
+
+        [Fact]
+        public void ACachedDeviceWithoutAnAddressIsPolledAgainAtItsInterval()
+        {
+            // The Connector answers the polling of a device it has no address for at once, as a failure.
+            ConfigHome.Post(connector.Cloud.BaseAddress + "Tester/DeviceCache", "[{\"DeviceIdentity\":{\"ModelName\":\"Example Printer 400\",\"SerialNumber\":\"EXA0000602\",\"DeviceId\":602},"
+                + "\"Addressing\":{},\"Manufacturer\":\"Example\",\"MacAddress\":\"0200C0A80602\",\"IsActiveDevice\":true}]");
+            connector.Send(HttpMethod.Post, "api/devices/refresh", null, out _);
+            connector.Cloud.SetPollingInstructions("[{\"PollingInstructionType\":\"DevicePolling\",\"IntervalInSeconds\":20,\"CorrelationData\":{\"PollingRef\":\"no-address\"},\"PollingData\":{\"DevicePollingWorkId\":9,\"DeviceIds\":[602],\"ConfigItems\":[{\"Name\":\"DeviceContact\",\"Operation\":\"Get\"}]}}]");
+            connector.Cloud.AddWork("{\"WorkType\":\"Polling\",\"CorrelationData\":{\"CorrelationId\":\"poll9\"},\"Request\":{\"WorkType\":\"GetPollingInstructions\",\"Settings\":{\"ResetState\":true}}}");
+            connector.Send(HttpMethod.Post, "api/workrequestor", null, out _);
+
+            Func<JObject[]> polled = () => connector.Cloud.Results.OfType<JObject>()
+                .Where(r => (string)r["WorkType"] == "DevicePolling" && (string)(r["CorrelationData"] as JObject)?["PollingRef"] == "no-address").ToArray();
+            Assert.True(connector.WaitFor(() => polled().Length >= 2, 120), polled().Length + " polling results");
+        }
+
+        [Fact]
         public void PollingInstructionsForUnknownDevicesPostTheMissingDevices()
         {
             connector.Cloud.SetPollingInstructions("[{\"PollingInstructionType\":\"DevicePolling\",\"IntervalInSeconds\":60,\"CorrelationData\":{\"PollingRef\":\"p7\"},\"PollingData\":{\"DevicePollingWorkId\":7,\"DeviceIds\":[901,902],\"ConfigItems\":[{\"Name\":\"DeviceContact\",\"Operation\":\"Get\"}]}}]");

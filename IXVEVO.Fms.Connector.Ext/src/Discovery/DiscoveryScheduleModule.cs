@@ -66,7 +66,7 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
             CreateDefaultAutoDiscoveryIfNecessary();
             cancellationTokenSource = new CancellationTokenSource();
             // The continuation marks the module Stopped however the polling task ends, including
-            // by cancellation or a rethrown exception.
+            // by cancellation or an exception.
             return StartDiscoverySchedulePollingAsync()
                 .ContinueWith(t =>
                 {
@@ -233,10 +233,8 @@ namespace IXVEVO.Fms.Connector.Ext.Discovery
                 }
                 catch (Exception err)
                 {
+                    // The error is logged and the loop polls again after the delay below.
                     Tracer.WarningMsg("Caught exception in StartDiscoverySchedulePollingAsync: ",err);
-                    // Rethrowing ends the polling loop for good; the finally block still runs and
-                    // delays once before the task faults.
-                    throw;
                 }
                 finally
                 {

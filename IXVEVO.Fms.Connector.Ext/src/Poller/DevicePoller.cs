@@ -297,17 +297,17 @@ namespace IXVEVO.Fms.Connector.Ext.Poller
                             Interlocked.Increment(ref DevicePoller.activeTaskCount);
                             Tracer.VerboseMsg("Active polling tasks = {0}", null, activeTaskCount);
 
+                            // This is set before dispatch, so work whose processor finishes at once
+                            // is not left in progress, and once for each processor that accepted it.
+                            pollingWorkManager.SetPollingInProgressState(
+                                overdueDevicePollingWork.DevicePollingWorkId,
+                                overdueDevicePollingWork.DeviceId);
+
                             // ReSharper disable once MethodSupportsCancellation
                             ProcessPollingWorkWrapperAsync(processor, overdueDevicePollingWork, cancellationToken)
                                 .ContinueWith(
                                     this.PostPollingWorkProcessorExceptionLogMessage,
                                     TaskContinuationOptions.OnlyOnFaulted);
-
-                            // This is set after dispatch, and once for each processor that
-                            // accepted the item.
-                            pollingWorkManager.SetPollingInProgressState(
-                                overdueDevicePollingWork.DevicePollingWorkId,
-                                overdueDevicePollingWork.DeviceId);
                         }
                     }
                 }
