@@ -139,8 +139,8 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
         }
 
         /// <summary>
-        /// Merges the assessment and remediation results into one entry per requested config item,
-        /// in request order.
+        /// Merges the assessment and remediation results into one entry per requested config item
+        /// that the device reported, in request order.
         /// </summary>
         public ARResponse BuildAssessAndRemediationResponse()
         {
@@ -197,7 +197,7 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                     if (RemediationResult != null)
                     {
                         assessConfig = AssessmentResult.ConfigItems.FirstOrDefault(c => c.Name == requestConfig.Name);
-                        responseConfig = RemediationResult.ConfigItems.FirstOrDefault(i => i.Name == assessConfig.Name);
+                        responseConfig = RemediationResult.ConfigItems.FirstOrDefault(i => i.Name == requestConfig.Name);
 
                         if (responseConfig == null)
                         {
@@ -218,6 +218,13 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                     }
                 }
 
+                // An item the device left out of its results is left out here as well, as a
+                // set-only item that was not set is.
+                if (responseConfig == null)
+                {
+                    continue;
+                }
+
                 ARConfigItemResponse arcfgResponseItem = new ARConfigItemResponse()
                 {
                     Name = responseConfig.Name,
@@ -228,10 +235,10 @@ namespace IXVEVO.Fms.Connector.Ext.AssessAndRemediate
                     Operation = responseConfig.Operation,
                     ComplianceDetails = new ComplianceDetails()
                     {
-                        AssessmentState = includeAssessment ? assessConfig.State : null,
+                        AssessmentState = includeAssessment ? assessConfig?.State : null,
                         RemediationState = remediationErrors ? responseConfig.State : null,
                         ComplianceStatus = responseConfig.AssessComplianceStatus(requestConfig, getOnly, setOnly),
-                        PreviousValue = (includeAssessment && remediationErrors) ? assessConfig.Value : null
+                        PreviousValue = (includeAssessment && remediationErrors) ? assessConfig?.Value : null
                     }
                 };
                 arConfigItemResponse.Add(arcfgResponseItem);
