@@ -193,16 +193,8 @@ namespace IXVEVO.Fms.Connector.Ext.Alerts.TelemetryServiceClient
         {
             if (!this.isDisposed)
             {
-                if (disposing)
-                {
-                    if (this.telemetryClient != null)
-                    {
-                        // Disposes the shared http client, which affects every other client made
-                        // by the same factory.
-                        this.telemetryClient.Dispose();
-                    }
-                }
-
+                // The http client is the factory's, shared by every client it makes, so it is
+                // not disposed here.
                 this.isDisposed = true;
             }
         }
