@@ -363,6 +363,10 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
                 exeLocation = scriptParameters;
 
                 exePath = System.IO.Path.Combine(exeLocation, exeName);
+                if (!ExecuteExternalCommand.IsInsideFolder(exePath, AppDomain.CurrentDomain.BaseDirectory + ConfigurationManager.AppSettings["DownloadPath"].ToUpper()))
+                {
+                    throw new ArgumentException("The installation package must be located inside the download folder.");
+                }
                 Process p = new Process();
                 p.StartInfo.RedirectStandardOutput = false;
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.MethodStart, ("Begin::ServerToClientMessagesServiceContract:RunScript(string scriptParameters)exePath:" + exePath));

@@ -110,7 +110,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService
         /// <summary>
         /// Tells whether the full path lies below the given folder.
         /// </summary>
-        private static bool IsInsideFolder(string path, string folder)
+        internal static bool IsInsideFolder(string path, string folder)
         {
             string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);

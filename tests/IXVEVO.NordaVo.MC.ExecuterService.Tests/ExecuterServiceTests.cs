@@ -18,6 +18,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
     {
         private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOEXECUTERTESTS";
         private static readonly string Library = AppDomain.CurrentDomain.BaseDirectory + "COMMANDLIBRARY";
+        private static readonly string Downloads = AppDomain.CurrentDomain.BaseDirectory + "DOWNLOADS";
         private readonly IServerToExecuterMessagesServiceContract executer = CommunicationManager.CommunicationManagerInstance;
 
         public ExecuterServiceTests()
@@ -57,7 +58,7 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
         {
             // The installer starts, but no client service hosts the Server pipe here, so its report fails: the run ends
             // in the failure record.
-            var package = Path.Combine(Path.GetTempPath(), "nordavo-package-" + Guid.NewGuid().ToString("N"));
+            var package = Downloads;
             Directory.CreateDirectory(package);
             WriteScript(Path.Combine(package, "setup.exe"), Path.Combine(package, "ran.txt"));
 
@@ -66,6 +67,22 @@ namespace IXVEVO.NordaVo.MC.ExecuterService.Tests
             for (int i = 0; i < 100 && RegistryValue("Installation_Status") != Installation_Status.Completed_Failure.ToString(); i++) Thread.Sleep(100);
             Assert.Equal(Installation_Status.Completed_Failure.ToString(), RegistryValue("Installation_Status"));
             Assert.Equal(Backup_Restore_Status.Backup_Completed_Failure.ToString(), RegistryValue("Backup_Restore_Status"));
+        }
+
+        [Fact]
+        public void UpdatePackageOutsideTheDownloadFolderIsNotRun()
+        {
+            var package = Path.Combine(Path.GetTempPath(), "nordavo-package-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(package);
+            var output = WriteScript(Path.Combine(package, "setup.exe"), Path.Combine(package, "ran.txt"));
+
+            executer.SendStartExecuterServiceNotification(package);
+
+            // The refusal ends in the failure record; an installer that ran would have written its file by then.
+            for (int i = 0; i < 100 && RegistryValue("Installation_Status") != Installation_Status.Completed_Failure.ToString(); i++) Thread.Sleep(100);
+            Thread.Sleep(500);
+            Assert.Contains("The installation package must be located inside the download folder.", Log());
+            Assert.False(File.Exists(output));
         }
 
         [Fact]
