@@ -21,9 +21,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         }
 
         /// <summary>
-        /// Each attempt publishes the payload; the action is never invoked. A successful publish
-        /// returns default(T); if every attempt fails, an AggregateException is thrown. A sleep
-        /// follows each failure only.
+        /// Each attempt publishes the payload and then invokes the action, whose result is
+        /// returned; if every attempt fails, an AggregateException is thrown. A sleep follows each
+        /// failure only.
         /// A retryCount of zero or less means no attempt, and an empty AggregateException is
         /// thrown.
         /// </summary>
@@ -40,7 +40,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                     NotificationManager.NotificationManagerInstance.Publish<PayLoadType>(payLoad);
                     
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.Information, "Begin::Retry:Do<T, PayLoadType>(Func<T> action, TimeSpan retryInterval, PayLoadType payLoad, int retryCount = 1) : Retry to Publish");
-                    return default(T);
+                    return action();
                 }
                 catch (Exception ex)
                 {
