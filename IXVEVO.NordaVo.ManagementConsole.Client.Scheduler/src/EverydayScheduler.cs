@@ -186,8 +186,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
 
         /// <summary>
         /// Returns true only when the server change window is off and today's day schedule time
-        /// equals one of the "DailyScheduleTime" entries by hour and minute. DayId is compared with
-        /// DayOfWeek as an int, where Sunday is 0 and Saturday is 6.
+        /// equals the "DailyScheduleTime" entry that is due now by hour and minute. DayId is
+        /// compared with DayOfWeek as an int, where Sunday is 0 and Saturday is 6.
         /// </summary>
         public bool IsDayScheduleandTimeOn()
         {
@@ -235,7 +235,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                                             hourtoCompare = Convert.ToInt16(dailyScheduleTimeArraynew[0]);
                                             minutetoCompare = Convert.ToInt16(dailyScheduleTimeArraynew[1]);
                                         }
-                                        if (hourtoCompare == hourtorun && minutetoCompare == minutetorun)
+                                        // Only the entry due now, the one that fired, is compared.
+                                        if (hourtoCompare == hourtorun && minutetoCompare == minutetorun && hourtoCompare == DateTime.Now.Hour && minutetoCompare == DateTime.Now.Minute)
                                         {
                                             isdaytimeon = true;
                                             break;

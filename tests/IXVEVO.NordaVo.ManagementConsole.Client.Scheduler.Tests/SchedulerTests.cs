@@ -18,8 +18,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler.Tests
     {
         private const string RegistryPath = "SOFTWARE\\IXVEVO\\NORDAVOSCHEDULERTESTS";
         private static readonly DateTime EverydayDue = DateTime.Now.Date.AddSeconds((int)DateTime.Now.TimeOfDay.TotalSeconds + 5);
+        private static readonly DateTime OtherDue = EverydayDue.AddHours(12); // a second daily time, not due in the tests
         private static readonly ManualResetEventSlim EverydayFired = new ManualResetEventSlim();
         private static DateTime everydayFiredAt;
+        private static bool dueTimeMatched, nextMinuteMatched;
         private readonly BlockingCollection<StringValuePayloadEnum> messages = new BlockingCollection<StringValuePayloadEnum>();
         private readonly SubscriptionToken token;
 
@@ -31,13 +33,20 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler.Tests
                 key.SetValue("RegistrationKey", "KEY-1");
             }
 
-            // The daily time is read from the .config file on first use, so it is written before that.
+            // The daily times are read from the .config file on first use, so they are written before that.
             var configFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             var config = XDocument.Load(configFile);
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "DailyScheduleTime")
-                .SetAttributeValue("value", EverydayDue.ToString("h:mm:ss tt", CultureInfo.InvariantCulture));
+                .SetAttributeValue("value", EverydayDue.ToString("h:mm:ss tt", CultureInfo.InvariantCulture) + "," + OtherDue.ToString("h:mm:ss tt", CultureInfo.InvariantCulture));
             config.Save(configFile);
-            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p => { everydayFiredAt = DateTime.Now; EverydayFired.Set(); }, ThreadOption.PublisherThread, true,
+            // At the firing, while its daily time is due, today's day schedule is matched with it and with the next minute.
+            Bus.NotificationManagerInstance.Subscribe<StringValuePayload>(p =>
+                {
+                    everydayFiredAt = DateTime.Now;
+                    dueTimeMatched = DayScheduleMatches(EverydayDue);
+                    nextMinuteMatched = DayScheduleMatches(EverydayDue.AddMinutes(1));
+                    EverydayFired.Set();
+                }, ThreadOption.PublisherThread, true,
                 p => p.StringPayloadEnum == StringValuePayloadEnum.ExecutionRepositoryUpdateStatus && !EverydayFired.IsSet);
 
             var folder = AppDomain.CurrentDomain.BaseDirectory + "CONFIG";
@@ -74,6 +83,24 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler.Tests
         }
 
         private static ServerConfig Config => ConfigManager.ConfigurationManager.ConfigurationManagerInstance.ServerConfig;
+
+        /// <summary>
+        /// Whether today's day schedule, holding the given time, covers the daily time due now.
+        /// </summary>
+        private static bool DayScheduleMatches(DateTime time)
+        {
+            Config.IsChangewindowOn = false;
+            var day = new ServerConfig.TaskScheduler.DaySchedule((int)DateTime.Now.DayOfWeek, "Today", time.ToString("HH:mm"));
+            Config.Scheduler.DaySchedules.Add(day);
+            try
+            {
+                return Scheduler.SchedulerInstance.EverydaySchedulerInstance.IsDayScheduleandTimeOn();
+            }
+            finally
+            {
+                Config.Scheduler.DaySchedules.Remove(day);
+            }
+        }
 
         private static void SetRegistered(string value)
         {
@@ -160,20 +187,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler.Tests
         [Fact]
         public void TwelveHourDailyTimeMatchesTodaysDaySchedule()
         {
-            var everyday = Scheduler.SchedulerInstance.EverydaySchedulerInstance;
-            Config.IsChangewindowOn = false;
-            var day = new ServerConfig.TaskScheduler.DaySchedule((int)DateTime.Now.DayOfWeek, "Today", EverydayDue.ToString("HH:mm"));
-            Config.Scheduler.DaySchedules.Add(day);
-            try
-            {
-                Assert.True(everyday.IsDayScheduleandTimeOn());
-                day.Time = EverydayDue.AddMinutes(1).ToString("HH:mm");
-                Assert.False(everyday.IsDayScheduleandTimeOn());
-            }
-            finally
-            {
-                Config.Scheduler.DaySchedules.Remove(day);
-            }
+            Assert.True(EverydayFired.IsSet);
+            Assert.True(dueTimeMatched);
+            Assert.False(nextMinuteMatched);
+        }
+
+        [Fact]
+        public void DailyTimeInTodaysDayScheduleMatchesOnlyWhenItIsDue()
+        {
+            // Today's day schedule holds the second daily time, which is not due now.
+            Assert.False(DayScheduleMatches(OtherDue));
         }
     }
 }
