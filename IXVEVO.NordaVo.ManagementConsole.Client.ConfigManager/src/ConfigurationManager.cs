@@ -50,8 +50,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
         /// </summary>
         private ConfigurationManager()
         {
-            // Failures in Initialize are logged and swallowed here, so the instance can still be
-            // created with some settings left unset.
+            // Failures in Initialize are logged. One that leaves the server config unread (the
+            // version detail is made only after it is read) is passed on, so that no instance
+            // without it is handed out and the next use tries again; a failure in reading the
+            // version status keeps the instance.
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin ConfigurationManager");
@@ -62,6 +64,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::ConfigurationManager:ConfigurationManager(): While initializing the config manager");
                 NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.LogAndContinuePolicy);
+                if (this.NordaVoVersionDetail == null)
+                {
+                    throw;
+                }
             }
         }
 

@@ -143,10 +143,61 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager.Tests
             Assert.False(Manager.IsScheduledDayAndTime());
         }
 
+        [Fact]
+        public void ServerConfigNotThereAtTheFirstUseIsReadAtTheNextUse()
+        {
+            // A manager of its own, in a domain of its own, whose config folder has no ServerConfig.xml at its first use.
+            string directory = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(directory + "PENDING");
+            File.Delete(directory + "PENDING\\ServerConfig.xml");
+            File.WriteAllText(directory + "Pending.config", File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
+                .Replace("key=\"ConfigFilePath\" value=\"Config\"", "key=\"ConfigFilePath\" value=\"Pending\"").Replace("NordaVoClient.log", "NordaVoClientPending.log"));
+            var domain = AppDomain.CreateDomain("Pending", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = directory + "Pending.config" });
+            try
+            {
+                var pending = (PendingManager)domain.CreateInstanceAndUnwrap(typeof(PendingManager).Assembly.FullName, typeof(PendingManager).FullName);
+                pending.HeartbeatPeriod();
+                ServerConfigXml(45000, "10:00").Save(directory + "PENDING\\ServerConfig.xml");
+
+                Assert.Equal(45000, pending.HeartbeatPeriod());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
         private StringValuePayloadEnum Take()
         {
             Assert.True(this.restarts.TryTake(out var item, 10000), "no restart message");
             return item;
+        }
+    }
+
+    /// <summary>
+    /// The configuration manager of another domain (its registry state written there, as the client's own).
+    /// </summary>
+    public class PendingManager : MarshalByRefObject
+    {
+        public PendingManager()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\IXVEVO\\NORDAVOCONFIGMANAGERTESTS"))
+            {
+                key.SetValue("Registered", "Y");
+                key.SetValue("RegistrationKey", "KEY-1");
+            }
+        }
+
+        public int HeartbeatPeriod()
+        {
+            try
+            {
+                return ConfigurationManager.ConfigurationManagerInstance.ServerConfig.Scheduler.SchedulerHeartbeat.HeartbeatSchedule;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
         }
     }
 }
