@@ -20,16 +20,18 @@ namespace IXVEVO.Fms.Common.Notification.Tests
         [Fact]
         public async Task SendsTheMessageOverStartTlsToTheSmtpServer()
         {
-            var listener = new TcpListener(IPAddress.Loopback, SmtpPort);
-            // A run just before may leave the port in TIME_WAIT.
-            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            // A loopback address of its own, so that no other run listening on port 25 (or its
+            // TIME_WAIT) meets this one.
+            var random = new Random();
+            var address = new IPAddress(new[] { (byte)127, (byte)random.Next(1, 255), (byte)random.Next(1, 255), (byte)random.Next(2, 255) });
+            var listener = new TcpListener(address, SmtpPort);
             listener.Start();
             var received = ServeOneMessage(listener, CreateCertificate());
             var previous = ServicePointManager.ServerCertificateValidationCallback;
             ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => true;
             try
             {
-                new EmailNotification(new SmtpClientWrapper()).SendEmail("127.0.0.1", "admin@example.com", "Device offline", "Alert");
+                new EmailNotification(new SmtpClientWrapper()).SendEmail(address.ToString(), "admin@example.com", "Device offline", "Alert");
 
                 var transcript = await received;
                 Assert.Contains("STARTTLS", transcript.Before);
