@@ -388,8 +388,20 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientService.Tests
             Server.HeartbeatResult = 0;
             try
             {
-                // Logged once the heartbeat has cleared the registration, which the test then writes again.
-                Assert.True(Logged("Controller:Heartbeat()::Stop the duplex connection, as instance is unregistered.", seconds: 60));
+                // Logged once the heartbeat has cleared the registration, which the test then writes again. Mono's
+                // registry store can refuse one of those writes ("marked for deletion") while another thread closes
+                // the same key; the heartbeat then stops halfway, so the test registers again for the next one.
+                var logged = false;
+                for (var attempt = 0; attempt < 3 && !logged; attempt++)
+                {
+                    logged = Logged("Controller:Heartbeat()::Stop the duplex connection, as instance is unregistered.", seconds: 30);
+                    if (!logged)
+                    {
+                        Client.SetUpRegistration();
+                    }
+                }
+
+                Assert.True(logged);
                 Assert.Equal("N", Client.Registered());
             }
             finally
